@@ -1,0 +1,35 @@
+using SignsOfLife.Entities.NPCs.Aliens;
+using SignsOfLife.Entities.Player;
+using Demina;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
+
+namespace SignsOfLife.Entities.Items.Armor
+{
+    /// <summary>
+    /// Boot piece. Female boot and lower-leg textures select the eight-argument base overload.
+    /// </summary>
+    internal class SteelBoots : BootArmor
+    {
+        /// <summary>
+        /// Argument order: icon, boot, female boot, name, male front/back lower leg, then female
+        /// front/back lower leg.
+        /// </summary>
+        public SteelBoots()
+            : base(_itemTextureName, _textureName, _femaleTextureName, _itemName, _frontLowerlegTextureName, _backLowerlegTextureName, _femaleFrontLowerlegTextureName, _femaleBackLowerlegTextureName) 
+        {
+            // Marks which inventory entry this piece is stored as.
+            NewInventoryItemType = _itemType;
+        }
+
+        private static string _itemName = "Steel Boots";
+        private static InventoryItemType _itemType = InventoryItemType.STEEL_BOOTS;
+        private static string _itemTextureName = "steel_boots";
+        private static string _textureName = "steel_boot";
+        private static string _femaleTextureName = "steel_boot_female";
+        private static string _frontLowerlegTextureName = "steel_lowerleg";
+        private static string _backLowerlegTextureName = "steel_lowerleg";
+        private static string _femaleFrontLowerlegTextureName = "steel_lowerleg_female";
+        private static string _femaleBackLowerlegTextureName = "steel_lowerleg_female";
+    }
+}

@@ -1,0 +1,18 @@
+using SignsOfLife.Entities.Items;
+using SignsOfLife.Item;
+
+namespace SignsOfLife.Entities.Items.Furniture
+{
+    /// <summary>
+    /// Carafe; decorative cafe prop placed like any furniture item.
+    /// </summary>
+    class Carafe : FurnitureItem
+    {
+        public Carafe() : base("carafe")
+        {
+            Name = "Carafe";
+            Description = "A carafe.";
+            NewInventoryItemType = InventoryItemType.CARAFE;
+        }
+    }
+}

@@ -1,0 +1,18 @@
+using SignsOfLife.Entities.Items;
+using SignsOfLife.Item;
+
+namespace SignsOfLife.Entities.Items.Furniture
+{
+    /// <summary>
+    /// Stacked plates; decorative cafe prop with no custom behaviour.
+    /// </summary>
+    class StackedPlates : FurnitureItem
+    {
+        public StackedPlates() : base("stacked_plates")
+        {
+            Name = "Stacked Plates";
+            Description = "Stacked Plates.";
+            NewInventoryItemType = InventoryItemType.STACKED_PLATES;
+       }
+    }
+}

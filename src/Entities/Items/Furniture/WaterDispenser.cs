@@ -1,0 +1,18 @@
+using SignsOfLife.Entities.Items;
+using SignsOfLife.Item;
+
+namespace SignsOfLife.Entities.Items.Furniture
+{
+    /// <summary>
+    /// Water dispenser; decorative only, it dispenses nothing.
+    /// </summary>
+    class WaterDispenser : FurnitureItem
+    {
+        public WaterDispenser() : base("water_dispenser")
+        {
+            Name = "Water Dispenser";
+            Description = "A dispenser for water.";
+            NewInventoryItemType = InventoryItemType.DISPENSER_WATER;
+        }
+    }
+}

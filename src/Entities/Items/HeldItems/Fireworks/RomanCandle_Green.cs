@@ -1,0 +1,31 @@
+using SignsOfLife.Entities.Items.HeldItems.Gadgets;
+using System.Collections.Generic;
+
+namespace SignsOfLife.Entities.Items.HeldItems.Fireworks
+{
+    /// <summary>
+    /// A green roman candle. Sprite, particle and texture names are all given to the base
+    /// constructor.
+    /// </summary>
+    class RomanCandle_Green : RomanCandle
+    {
+        public RomanCandle_Green() : base(_itemSpriteName, _trailParticlePaths, _explodeParticlePaths, _boneTextureDefault, _boneTexureLit)
+        {
+            Name = "Green Roman Candle";
+            NewInventoryItemType = InventoryItemType.ROMAN_CANDLE_GREEN;
+        }
+
+        /// <summary>
+        /// Static initialisers run before the first constructor call, so these fields are already
+        /// set when they are passed to base.
+        /// </summary>
+        private static string _itemSpriteName = "firework_romanCandle_green";
+
+        private static List<string> _trailParticlePaths = new List<string>() { "ParticleEffects/firework_romanCandle_trail_green" };
+
+        private static List<string> _explodeParticlePaths = new List<string>() { "ParticleEffects/firework_romanCandle_impact_green" };
+
+        private static string _boneTextureDefault = "firework_romanCandle_held_green_unlit";
+        private static string _boneTexureLit = "firework_romanCandle_held_green_lit";
+    }
+}

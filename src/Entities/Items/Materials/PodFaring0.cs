@@ -1,0 +1,19 @@
+using SignsOfLife.Entities.Items.HeldItems;
+
+namespace SignsOfLife.Entities.Items.Materials
+{
+    /// <summary>
+    /// Stackable construction item with no custom behaviour; everything is set in the constructor.
+    /// </summary>
+    class PodFaring0 : InventoryItem
+    {              
+        public PodFaring0() : base(0, 0, ContentHandler.GetItemTextureBounds("pod_faring_0"))
+        {            
+            Category = "Construction";
+            Stackable = true;
+            Name = "Escape Pod Faring 0";
+            Description = "A faring for an escape pod.";
+            NewInventoryItemType = InventoryItemType.POD_FARING_0;
+        }                                
+    }
+}

@@ -1,0 +1,30 @@
+using DeminaRuntime;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
+using SignsOfLife.Engine;
+using SignsOfLife.Engine.Lighting;
+using SignsOfLife.Engine.Pathfinding;
+using SignsOfLife.GameContent;
+using SignsOfLife.Screens;
+
+namespace SignsOfLife.Entities.Items.Weapons.Guns.Projectiles
+{
+    internal class Ammo_Rifle : Ammo
+    {
+        /// <summary>
+        /// One Round_556 is built when the class is first used and shared by every Ammo_Rifle
+        /// through the base constructor.
+        /// </summary>
+        private static Projectile _projectileObject = new Round_556(0f, 0f, 0, 0, 0f, null);
+
+        private const string _itemTextureName = "ammo_rifle";
+
+        public Ammo_Rifle() : base(_itemTextureName, _projectileObject)
+        {
+            this.Name = "5.56 Ammo";
+            this.Description = "基础步枪弹药。";
+            // Sets the inventory category used to file this item as rifle ammo.
+            NewInventoryItemType = InventoryItemType.AMMO_RIFLE;
+        }
+    }
+}

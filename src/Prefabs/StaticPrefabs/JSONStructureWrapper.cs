@@ -1,0 +1,19 @@
+using log4net;
+using SignsOfLife.Entities;
+using SignsOfLife.Entities.Projectiles;
+
+namespace SignsOfLife.Prefabs.StaticPrefabs
+{
+    /// <summary>
+    /// Holds one loaded prefab under a "Structure" property, matching the shape of the JSON it is
+    /// read from.
+    /// </summary>
+    class JSONStructureWrapper
+    {
+        public LoadedPrefab Structure
+        {
+            get;
+            set;
+        }
+    }
+}

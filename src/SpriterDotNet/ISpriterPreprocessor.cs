@@ -1,0 +1,10 @@
+namespace SpriterDotNet
+{
+	public interface ISpriterPreprocessor
+	{
+		/// <summary>
+		/// Runs on the parsed Spriter data before it is used.
+		/// </summary>
+		void Preprocess(Spriter spriter);
+	}
+}

@@ -1,0 +1,34 @@
+namespace SignsOfLife.Tiles
+{
+    /// <summary>
+    /// Byte-backed ids, so every value must stay within 0 to 255; values are not in order and ids
+    /// are absent, so lookups must not assume a dense range.
+    /// </summary>
+    public enum TileType : byte
+    {
+        TILE_AIR = 0,
+        TILE_DIRT = 2,
+        TILE_STONE = 3,
+        TILE_SAND = 13,
+        TILE_GRANITE = 14,
+        TILE_SLATE = 15,
+        TILE_QUARTZITE = 16,
+        TILE_MARBLE = 17,
+        TILE_ASTEROID_ROCK = 19,
+        TILE_MUD = 20,
+        TILE_LIMESTONE = 21,
+        TILE_CLAY = 22,
+
+        TILE_BRICK = 18,
+        TILE_ANT_HUMUS = 23,
+
+        //Climbing
+        TILE_CLIMBABLE = 24,
+
+        TILE_ELEVATOR_TOP_RIGHT_DEACTIVATED = 103,
+        TILE_ELEVATOR_TOP_RIGHT_ACTIVATED = 104,
+
+        TILE_ELEVATOR_SHAFT_RIGHT_DEACTIVATED = 105,
+        TILE_ELEVATOR_SHAFT_RIGHT_ACTIVATED = 106
+    }
+}

@@ -1,0 +1,20 @@
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
+using Microsoft.Xna.Framework.Input;
+
+using SignsOfLife.Containers;
+using SignsOfLife.Framework;
+using SignsOfLife.Input;
+using SSP = SignsOfLife.Settings.SettingStaticProxy;
+
+namespace SignsOfLife.UI
+{
+	/// <summary>
+	/// There is no NULL member, so the default value 0 is SOFT.
+	/// </summary>
+	enum ContainerSoundType : int
+	{
+		SOFT,
+		HARD
+	}
+}

@@ -1,0 +1,5 @@
+using SignsOfLife.Input;
+
+namespace SignsOfLife.UI.Gumps
+{
+}

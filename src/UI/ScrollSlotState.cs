@@ -1,0 +1,19 @@
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
+
+using SignsOfLife.Framework;
+using SignsOfLife.Input;
+using SignsOfLife.Containers;
+using SSP = SignsOfLife.Settings.SettingStaticProxy;
+
+namespace SignsOfLife.UI
+{
+	/// <summary>
+	/// There is no NULL member, so the default value 0 is AUTOMATIC.
+	/// </summary>
+	enum ScrollSlotState : int
+	{
+		AUTOMATIC,
+		MANUAL
+	}
+}

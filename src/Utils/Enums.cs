@@ -1,0 +1,9 @@
+namespace SignsOfLife.Utils
+{
+    /// <summary>
+    /// Declares no members.
+    /// </summary>
+    class Enums
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace SignsOfLife.Utils
+{
+    public class IntLineSegment
+    {
+        public IntLineSegment(int startX, int endX)
+        {
+        }
+    }
+}
