@@ -1,6 +1,6 @@
 using ProjectMercury.Controllers;
 using Microsoft.Xna.Framework;
-using Mono.Data.Sqlite;
+using Microsoft.Data.Sqlite;
 using System;
 using System.Collections.Generic;
 using System.Linq;

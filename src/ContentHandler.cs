@@ -200,7 +200,7 @@ namespace SignsOfLife
         {
             // Builds the stroked Courier system with a 1024x1024 atlas. The graphics device must
             // already exist when this runs.
-            CourierFontSystem = FontSystemFactory.CreateStroked(SpaceGame.GetGraphicsDevice(), 1, 1024, 1024, true);
+            CourierFontSystem = new FontSystem(new FontSystemSettings { Effect = FontSystemEffect.Stroked, EffectAmount = 1, TextureWidth = 1024, TextureHeight = 1024, PremultiplyAlpha = true });
             CourierFontSystem.AddFont(File.ReadAllBytes("Content/Fonts/courbd.ttf"));
             // Each callback ignores the page name the BMFont parser passes in and always opens the
             // single _0 page, so these fonts must fit on one texture page. The opened stream is

@@ -2,7 +2,6 @@ using Microsoft.Xna.Framework;
 using SignsOfLife.Spriter;
 using Demina;
 using System;
-using Demina.XNA.Extensions;
 using System.Collections.Generic;
 using System.Linq;
 using SignsOfLife.Utils;

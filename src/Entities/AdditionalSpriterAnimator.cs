@@ -1,7 +1,6 @@
 using Microsoft.Xna.Framework;
 using SignsOfLife.Spriter;
 using Demina;
-using Demina.XNA.Extensions;
 using System.Collections.Generic;
 using SignsOfLife.Entities.Mobs;
 using SignsOfLife.Utils;

@@ -17,7 +17,6 @@ using SignsOfLife.Tiles;
 using System.Xml;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Converters;
-using DeminaRuntime;
 using SignsOfLife.Entities.Items.Weapons.Melee;
 
 namespace SignsOfLife.Entities {

@@ -1,12 +1,9 @@
 namespace SignsOfLife.Entities
 {
 	using Demina;
-	using Demina.Classes.Engine.AssetManager;
-	using Demina.Classes.Engine.UI.Components;
-	using Demina.Extras.InputManager;
 	using Microsoft.Xna.Framework;
 	using Microsoft.Xna.Framework.Graphics;
-	using Mono.Data.Sqlite;
+	using Microsoft.Data.Sqlite;
 	using SignsOfLife.Audio;
 	using SignsOfLife.AutoPilot;
 	using SignsOfLife.Core;

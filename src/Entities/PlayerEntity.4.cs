@@ -17,7 +17,6 @@ using SignsOfLife.Particles.Layer1;
 using SignsOfLife.Scripting;
 using SignsOfLife.Tiles;
 using SignsOfLife.Utils;
-using Raldetor.PhysicsSystem;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;

@@ -1,7 +1,7 @@
 using System;
 using System.Data.Common;
 using Microsoft.Xna.Framework;
-using Mono.Data.Sqlite;
+using Microsoft.Data.Sqlite;
 
 namespace SignsOfLife.IO
 {

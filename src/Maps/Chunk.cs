@@ -30,7 +30,7 @@ using SignsOfLife.Tiles;
 using SignsOfLife.Types;
 using SignsOfLife.Utils;
 using SignsOfLife.XML;
-using Mono.Data.Sqlite;
+using Microsoft.Data.Sqlite;
 using BushTrunkData = SignsOfLife.XML.BushTrunkData;
 using BushLeafClusterData = SignsOfLife.XML.BushLeafClusterData;
 

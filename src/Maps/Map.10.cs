@@ -12,7 +12,6 @@ using SignsOfLife.Audio;
 using SignsOfLife.Prefabs.DynamicPrefabs;
 using SignsOfLife.Generators.Terrain;
 using SignsOfLife.Utils;
-using DeminaRuntime;
 using System.Runtime.CompilerServices;
 
 namespace SignsOfLife.Maps

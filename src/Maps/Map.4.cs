@@ -1,4 +1,3 @@
-using AdvancedTimers;
 using Microsoft.Xna.Framework;
 using ProjectMercury;
 using SignsOfLife.Background;

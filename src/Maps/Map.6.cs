@@ -41,32 +41,14 @@ using SignsOfLife.Prefabs.StaticPrefabs;
 
 namespace SignsOfLife.Maps
 {
-    class Map
+    partial class Map
     {
-        public int NumChunksWidth { get; set; }
-        public int NumChunksHeight { get; set; }
-        public Tile[,] _foregroundTiles;
-        public Tile[,] _permanentBackgroundTiles;
-        public Chunk[,] _chunks;
-        Rectangle _worldBounds = new Rectangle(0, 0, 0, 0);
-        public Biome _biome;
-        private Background.ParallaxMaps.ParallaxMap _parallaxMap;
 
-        public int WORLD_GEN_WIDTH;
-        public int WORLD_GEN_HEIGHT;
 
-        List<AnimatedDecal> _animatedDecals = new List<AnimatedDecal>();
-        private List<ManualParticle> _aboveLightingManualParticles = new List<ManualParticle>();
-        private List<ManualParticle> _belowLightingManualParticles = new List<ManualParticle>();
 
-        public List<Effects.GameEffect> Effects { get; set; } = new List<Effects.GameEffect>();
 
-        public List<Vehicle> _escapePods = new List<Vehicle>();
 
-        Dictionary<string, BurningTile> _burningTiles = new Dictionary<string, BurningTile>();
-        Dictionary<string, BurningTile> _burningBackgroundTiles = new Dictionary<string, BurningTile>();
 
-        public List<PlayerEntity> Players { get; set; } = new List<PlayerEntity>();
 
         public void DrawManualParticlesAboveLighting(SpriteBatch spriteBatch)
         {
@@ -151,7 +133,6 @@ namespace SignsOfLife.Maps
             spriteBatch.End();
         }
 
-        public bool _recentlyDrewHologram = false;
 
         public void DrawBackgroundFoliage(SpriteBatch spriteBatch)
         {
@@ -511,7 +492,6 @@ namespace SignsOfLife.Maps
             }
         }
 
-        public bool _recentlyDrewShaderPlayer = false;
 
         public void CompileShaderPlayers(SpriteBatch spriteBatch)
         {

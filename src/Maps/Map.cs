@@ -1,6 +1,5 @@
 #region
 
-using DeminaRuntime;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Graphics;
@@ -10,7 +9,6 @@ using System.Collections;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
-using System.Management;
 using System.Xml.Linq;
 using log4net;
 using ProjectMercury;

@@ -17,7 +17,6 @@ using System.IO;
 using System.IO.Compression;
 using System.Linq;
 using System.Timers;
-using System.Windows.Forms;
 
 namespace SignsOfLife.Steam
 {

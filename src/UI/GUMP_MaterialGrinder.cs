@@ -20,6 +20,8 @@ using SignsOfLife.Time;
 using SignsOfLife.UI.Gumps;
 using SignsOfLife.Utils;
 using SignsOfLife.XML;
+using SignsOfLife.UI.Containers;
+using SignsOfLife.Entities.Items.HeldItems;
 
 namespace SignsOfLife.UI
 {

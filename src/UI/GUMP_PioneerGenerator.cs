@@ -7,6 +7,7 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using System.Collections.Generic;
 using System;
+using SignsOfLife.UI.Containers;
 
 namespace SignsOfLife.UI
 {

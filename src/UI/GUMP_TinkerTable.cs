@@ -7,6 +7,7 @@ using SignsOfLife.Gameplay;
 using SignsOfLife.Networking.Client;
 using SignsOfLife.UI.Gumps;
 using System.Collections.Generic;
+using SignsOfLife.UI.Containers;
 
 namespace SignsOfLife.UI
 {

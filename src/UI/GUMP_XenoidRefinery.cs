@@ -8,6 +8,7 @@ using SignsOfLife.UI.Gumps;
 using SignsOfLife.Utils;
 using System;
 using System.Collections.Generic;
+using SignsOfLife.UI.Containers;
 
 namespace SignsOfLife.UI {
 	class GUMP_XenoidRefinery : PrefabGump {

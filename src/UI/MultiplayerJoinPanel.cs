@@ -5,6 +5,7 @@ using SignsOfLife.Network;
 using SignsOfLife.Utils;
 using Steamworks;
 using System;
+using SignsOfLife.UI.MenuControls;
 
 namespace SignsOfLife.UI
 {

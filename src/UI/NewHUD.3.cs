@@ -4,6 +4,7 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using SignsOfLife.Entities.StatusEffects;
 using SignsOfLife.Entities.Items.HeldItems.Consumables.Potions;
+using SignsOfLife.Entities.Items.HeldItems;
 
 namespace SignsOfLife.UI
 {

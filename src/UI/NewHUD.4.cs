@@ -1,5 +1,4 @@
 using Lidgren.Network;
-using LibNoise.Combiner;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;

@@ -9,7 +9,6 @@ using Lidgren.Network;
 using SignsOfLife.Entities.Items;
 using SignsOfLife.Entities.Player;
 using SignsOfLife.Utils;
-using PNGPacker;
 using SignsOfLife.UI.DialogTree;
 
 namespace SignsOfLife.UI

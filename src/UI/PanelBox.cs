@@ -5,6 +5,7 @@ using Microsoft.Xna.Framework.Graphics;
 using SignsOfLife.UI.Gumps;
 using SignsOfLife.UI.Menus;
 using Steamworks;
+using SignsOfLife.UI.MenuControls;
 
 namespace SignsOfLife.UI
 {

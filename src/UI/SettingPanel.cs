@@ -2,6 +2,7 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using FontStashSharp;
 using SignsOfLife.UI.Menus;
+using SignsOfLife.UI.MenuControls;
 
 namespace SignsOfLife.UI
 {

@@ -5,6 +5,7 @@ using SignsOfLife.Entities.Items.HeldItems.Consumables.Potions;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using SignsOfLife.Entities.Items.HeldItems;
 
 namespace SignsOfLife.UI
 {

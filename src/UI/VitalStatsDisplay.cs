@@ -7,6 +7,7 @@ using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Media;
 using SignsOfLife.Entities.Items;
+using SignsOfLife.UI.Containers;
 
 namespace SignsOfLife.UI
 {

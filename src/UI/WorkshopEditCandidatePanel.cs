@@ -6,6 +6,7 @@ using SignsOfLife.States;
 using SignsOfLife.UI.Menus;
 using SignsOfLife.Utils;
 using System;
+using SignsOfLife.UI.MenuControls;
 
 namespace SignsOfLife.UI
 {

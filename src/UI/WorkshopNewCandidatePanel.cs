@@ -5,6 +5,7 @@ using SignsOfLife.Modding;
 using SignsOfLife.States;
 using SignsOfLife.UI.Menus;
 using SignsOfLife.Utils;
+using SignsOfLife.UI.MenuControls;
 
 namespace SignsOfLife.UI
 {

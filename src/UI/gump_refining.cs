@@ -19,6 +19,7 @@ using SignsOfLife.UI.Gumps;
 using SignsOfLife.Entities.Items.ToolUpgrades;
 using SignsOfLife.Entities.Items.HeldItems.Consumables;
 using SignsOfLife.Entities.Items.HeldItems;
+using SignsOfLife.UI.Containers;
 
 namespace SignsOfLife.UI
 {

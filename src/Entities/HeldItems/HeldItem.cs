@@ -7,7 +7,6 @@ using Microsoft.Xna.Framework.Input;
 using Demina;
 using System.Security.Cryptography;
 using Steamworks;
-using LuaInterface;
 using SignsOfLife.Entities.Projectiles;
 using SignsOfLife.Utils;
 using SignsOfLife.Entities.Items;

@@ -12,7 +12,6 @@ using SignsOfLife.UI.Containers;
 using SignsOfLife.Entities.Player;
 using SignsOfLife.Particles;
 using SignsOfLife.Particles.Gibs;
-using FarseerPhysics;
 using Microsoft.Xna.Framework;  
 
 namespace SignsOfLife.Entities.Items

@@ -1,5 +1,4 @@
 using Demina;
-using Demina.Graphics;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;

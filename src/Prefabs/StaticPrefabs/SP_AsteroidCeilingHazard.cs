@@ -1,4 +1,3 @@
-using Demina.Graphics;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using SignsOfLife.Entities;

@@ -1,6 +1,5 @@
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework;
-using DeminaRuntime;
 
 namespace SignsOfLife.Prefabs.StaticPrefabs
 {

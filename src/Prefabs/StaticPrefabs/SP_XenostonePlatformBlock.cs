@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Demina;
-using DeminaRuntime;
 using SignsOfLife.Particles;
 using SignsOfLife.Particles.Gibs;
 using SignsOfLife.Utils;

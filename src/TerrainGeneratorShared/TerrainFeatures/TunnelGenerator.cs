@@ -4,6 +4,7 @@ using Microsoft.Xna.Framework;
 using TerrainGeneratorShared.Prefabs;
 using TerrainGeneratorShared.Utils;
 using TerrainGeneratorShared.WorldGenPasses;
+using SignsOfLife.Utils;
 
 namespace TerrainGeneratorShared.TerrainFeatures
 {

@@ -5,6 +5,7 @@ using Microsoft.Xna.Framework.Graphics;
 using SignsOfLife.Entities.Items;
 using SignsOfLife.Entities.Items.Tools;
 using SignsOfLife.Prefabs.StaticPrefabs;
+using SignsOfLife.UI.Containers;
 
 namespace SignsOfLife.UI.Gumps
 {

@@ -9,6 +9,7 @@ using SignsOfLife.Prefabs.StaticPrefabs;
 using SignsOfLife.Utils;
 using System;
 using System.Collections.Generic;
+using SignsOfLife.UI.Containers;
 
 namespace SignsOfLife.UI.Gumps
 {

@@ -10,6 +10,7 @@ using SignsOfLife.Handlers;
 using SignsOfLife.Entities.Items.RiggedItems;
 using SignsOfLife.Entities;
 using SignsOfLife.Entities.Items.Weapons.Guns.Projectiles;
+using SignsOfLife.UI.Containers;
 
 namespace SignsOfLife.UI.Gumps
 {

@@ -17,6 +17,7 @@ using SignsOfLife.UI.Elements;
 using SignsOfLife.Utils;
 using System.Collections.Generic;
 using System.Text;
+using SignsOfLife.UI.Containers;
 
 namespace SignsOfLife.UI.Gumps
 {

@@ -1,6 +1,5 @@
 namespace SignsOfLife.Entities.Items.Furniture
 {
-    using Network.Packets;
 
     /// <summary>
     /// Furniture with no behaviour beyond its sprite, name and inventory type.

@@ -11,6 +11,7 @@ using SignsOfLife.Maps;
 using SignsOfLife.Particles;
 using Log = SignsOfLife.DebugLogger;
 using SignsOfLife.Network;
+using SignsOfLife.UI;
 
 namespace SignsOfLife.Entities.Items.Furniture
 {

@@ -2,7 +2,6 @@ namespace SignsOfLife.Entities.Items.Furniture
 {
     using System.IO;
     using Network;
-    using Network.Packets;
     using Steamworks;
 
     /// <summary>

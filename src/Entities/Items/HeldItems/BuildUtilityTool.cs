@@ -1,6 +1,6 @@
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using Mono.Data.Sqlite;
+using Microsoft.Data.Sqlite;
 using SignsOfLife.Entities.HeldItems;
 using SignsOfLife.Entities.Items.HeldItems.BuildUtilityTools;
 using System;

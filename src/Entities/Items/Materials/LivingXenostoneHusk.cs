@@ -6,7 +6,6 @@ using SignsOfLife.Maps;
 using SignsOfLife.Particles;
 using SignsOfLife.UI.Containers;
 using SignsOfLife.Utils;
-using SpaceGameCore.Audio;
 
 namespace SignsOfLife.Entities.Items.Materials {
     /// <summary>

@@ -5,7 +5,6 @@ using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using System.Media;
 using System.Xml.Linq;
-using Microsoft.Xna.Framework.Storage;
 using System.Xml;
 using SignsOfLife.Menus;
 using SignsOfLife.Mobile_Cells;

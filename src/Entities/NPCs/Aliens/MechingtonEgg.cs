@@ -6,7 +6,6 @@ using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using System.Media;
-using Microsoft.Xna.Framework.Storage;
 using SignsOfLife.Menus;
 using SignsOfLife.Mobile_Cells;
 using SignsOfLife.Particles;

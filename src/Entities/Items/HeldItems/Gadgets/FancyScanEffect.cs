@@ -7,7 +7,6 @@ using System.Collections.Generic;
 using System.Text;
 using SignsOfLife.Crafting;
 using FontStashSharp;
-using DeminaRuntime;
 using SignsOfLife.XML;
 
 namespace SignsOfLife.Entities.Items.HeldItems.Gadgets

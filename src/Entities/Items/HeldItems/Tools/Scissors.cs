@@ -1,5 +1,4 @@
 using Demina;
-using Framework;
 
 using log4net;
 

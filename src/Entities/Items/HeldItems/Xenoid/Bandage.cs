@@ -9,7 +9,6 @@ using SignsOfLife.Entities.Items.Weapons.Claws.Projectiles;
 using SignsOfLife.Particles;
 using SignsOfLife.Network;
 using ProjectMercury;
-using Demina.Graphics;
 
 namespace SignsOfLife.Entities.Items.HeldItems.Xenoid
 {

@@ -1,12 +1,7 @@
 using Demina;
-using Demina.Dataset;
-using Demina.DataStructure;
-using Demina.Renderer;
-using Demina.Scene;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Content;
-using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Media;

@@ -1,4 +1,3 @@
-using DeminaRuntime;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using SignsOfLife.Engine;

@@ -28,7 +28,6 @@ using SignsOfLife.Entities.Scenary;
 using SignsOfLife.XML;
 using SignsOfLife.IO;
 using SignsOfLife.Splatters.Stains;
-using LibNoise.Models;
 
 namespace SignsOfLife.Entities.Items.Weapons.Guns.Projectiles
 {

@@ -1,4 +1,3 @@
-using DeminaRuntime;
 using Microsoft.Xna.Framework;
 using System;
 using System.Collections.Generic;

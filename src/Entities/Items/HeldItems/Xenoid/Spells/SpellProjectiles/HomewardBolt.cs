@@ -2,7 +2,6 @@ using Microsoft.Xna.Framework;
 using SignsOfLife.Maps;
 using SignsOfLife.Prefabs.StaticPrefabs;
 using SignsOfLife.Entities.Items.Weapons.Guns.Projectiles;
-using DeminaRuntime;
 using SignsOfLife.Utils;
 using SignsOfLife.Network;
 using SignsOfLife.Particles;
