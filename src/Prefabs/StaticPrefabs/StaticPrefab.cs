@@ -75,4 +75,12 @@ namespace SignsOfLife.Prefabs.StaticPrefabs {
         //The center will be aligned to the given position
         CENTER_ALIGNED,
     }
+
+    internal abstract class StaticPrefab {
+        public StaticPrefab() {
+        }
+
+        public StaticPrefab(string prefabName, int[,] tileData, StaticPrefabType staticPrefabType) {
+        }
+    }
 }

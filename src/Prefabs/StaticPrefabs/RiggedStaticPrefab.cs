@@ -1,0 +1,9 @@
+namespace SignsOfLife.Prefabs.StaticPrefabs
+{
+    abstract class RiggedStaticPrefab : StaticPrefab
+    {
+        public RiggedStaticPrefab(string prefabName, int[,] tileData, StaticPrefabType staticPrefabType) : base(prefabName, tileData, staticPrefabType)
+        {
+        }
+    }
+}
