@@ -42,6 +42,11 @@ namespace SignsOfLife
         public static string INVENTORY_ITEMTEXTURE_MAP_PATH = "SpriteSheets/InventorySpriteSheetMap";
         public static string INVENTORY_ITEMTEXTURE_PATH = "SpriteSheets/InventorySpriteSheet";
 
+        public static Texture2D LargeItemTileSheet
+        {
+            get { return GetTexture(INVENTORY_ITEMTEXTURE_PATH); }
+        }
+
         public static string PREFAB_TEXTURE_PATH = "SpriteSheets/prefabSpriteSheet";
         public static string PREFAB_MAP_PATH = "SpriteSheets/prefabSpriteSheetMap";
         public static string ALIEN_SHIP_PREFAB_MAP_PATH = "SpriteSheets/alienShipPrefabSpriteSheetMap";

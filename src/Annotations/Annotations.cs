@@ -200,4 +200,19 @@ namespace SignsOfLife.Annotations {
 	/// </summary>
 	[AttributeUsage(AttributeTargets.All)]
 	sealed class NoReorder:Attribute { }
+
+	/// <summary>
+	/// Marks a method as string.Format-like; formatParameterName names its format string.
+	/// </summary>
+	[AttributeUsage(AttributeTargets.Constructor | AttributeTargets.Method)]
+	sealed class StringFormatMethodAttribute:Attribute {
+		public StringFormatMethodAttribute(string formatParameterName) {
+			FormatParameterName = formatParameterName;
+		}
+
+		public string FormatParameterName { get; private set; }
+	}
+
+	[AttributeUsage(AttributeTargets.Method | AttributeTargets.Parameter | AttributeTargets.Property | AttributeTargets.Delegate | AttributeTargets.Field)]
+	sealed class NotNullAttribute:Attribute { }
 }

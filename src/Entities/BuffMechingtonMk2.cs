@@ -2651,7 +2651,7 @@ namespace SignsOfLife.Entities
 
 			if (_laserAlpha > 0 && _laserWidth > 0 && _additionalAnimator_Turret.Animator.FrameData.PointData.ContainsKey("beam_emit"))
 			{
-				spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.Additive, null, null, null, null, SpaceGame.GetCamera().transformation);
+				spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.Additive, null, null, null, null, SpaceGame.GetCamera().get_transformation());
 				SpriterObject obj = _additionalAnimator_Turret.Animator.FrameData.PointData["beam_emit"];
 				Vector2 beamOrigin = _additionalAnimator_Turret.Animator.GetPosition(obj);
 
@@ -2666,7 +2666,7 @@ namespace SignsOfLife.Entities
 
 			if (_largeBombExists)
 			{
-				spriteBatch.Begin(SpriteSortMode.Deferred, null, null, null, null, null, SpaceGame.GetCamera().transformation);
+				spriteBatch.Begin(SpriteSortMode.Deferred, null, null, null, null, null, SpaceGame.GetCamera().get_transformation());
 				// The bomb sprite scales with charge progress and is centred on its texture. For
 				// example, 1500 of 3000 ms draws it at half size.
 				var scale = _curChargeTimeMS / _maxChargeTimeMS;

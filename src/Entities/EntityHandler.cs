@@ -151,7 +151,7 @@ namespace SignsOfLife.Entities
         /// </summary>
         public static void DrawBottomProjectiles(SpriteBatch spriteBatch)
         {
-            spriteBatch.Begin(SpriteSortMode.Deferred, null, null, null, null, null, SpaceGame.GetCamera().transformation);
+            spriteBatch.Begin(SpriteSortMode.Deferred, null, null, null, null, null, SpaceGame.GetCamera().get_transformation());
             foreach (var entity in _bottomProjectiles)
             {
                 entity.DrawInWorld(spriteBatch);
@@ -166,7 +166,7 @@ namespace SignsOfLife.Entities
         public static void DrawTopProjectiles(SpriteBatch spriteBatch)
         {
             _ownSpriteBatchProjectiles.Clear();
-            spriteBatch.Begin(SpriteSortMode.Deferred, null, null, null, null, null, SpaceGame.GetCamera().transformation);
+            spriteBatch.Begin(SpriteSortMode.Deferred, null, null, null, null, null, SpaceGame.GetCamera().get_transformation());
             foreach (var entity in _topProjectiles)
             {
                 if (!entity._ownSpriteBatch)

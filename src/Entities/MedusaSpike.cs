@@ -114,7 +114,7 @@ namespace SignsOfLife.Entities
             {
                 //Translate the matrix of the camera to draw its contents
                 spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.AlphaBlend,
-                    null, null, Graphics._scissorRasterizerState, null, SpaceGame.GetCamera().transformation);
+                    null, null, Graphics._scissorRasterizerState, null, SpaceGame.GetCamera().get_transformation());
                 _animationPlayer.Draw(spriteBatch, Color.White, new Vector2(offsetX + DisplayPos.X + _animationOffsetX,
                     DisplayPos.Y + _animationOffsetY));
                 spriteBatch.End();

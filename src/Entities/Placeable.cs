@@ -54,8 +54,8 @@ namespace SignsOfLife.Entities {
         public int _vertDistFromDefault;  // same thing but for the vertical component
         private int _nextCheckTreeAttachTime;
 
-        public Placeable(string itemName, string spriteName)
-            : base(itemName, spriteName, "club") {
+        public Placeable(string itemName, string sheetItemName)
+            : base(itemName, sheetItemName, "club") {
             Category = "Placeable";
             _canEquip = false;
             _currentBounds = SpriteBounds;

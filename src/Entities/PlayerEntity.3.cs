@@ -564,7 +564,7 @@ namespace SignsOfLife.Entities {
                 return false;
             }
 
-            if (item is Placeable && ((Placeable)item).AttachedDirection != EntitySide.NONE) {
+            if (item is Placeable && ((Placeable)item).AttachedDirection != AttachDirection.NULL) {
                 return false;
             }
 

@@ -105,7 +105,7 @@ using SignsOfLife.Entities.Items.HeldItems;
 using static SignsOfLife.Essentials.InputField;
 using Color = Microsoft.Xna.Framework.Color;
 using EmitterBlendMode = ProjectMercury.Renderers.EmitterBlendMode;
-using GameInput = SignsOfLife.IO.GameInput;
+using GameInput = SignsOfLife.GameInput;
 
 namespace SignsOfLife.Entities
 {
@@ -672,7 +672,7 @@ namespace SignsOfLife.Entities
                         }
                     }
                 }
-                else if (GameInput.ControlState == ControlMode.KeyboardMouse)
+                else if (GameInput.ControlState == ControlState.MOUSE_AND_KEYBOARD)
                 {
                     // With mouse and keyboard, facing follows which half of the screen the cursor
                     // is on, not the cursor's world position.

@@ -71,7 +71,7 @@ namespace SignsOfLife.Entities
             // so the body is drawn over them.
             if (_stomachBurst)
             {
-                spriteBatch.Begin(SpriteSortMode.Deferred, null, null, null, null, null, SpaceGame.GetCamera().transformation);
+                spriteBatch.Begin(SpriteSortMode.Deferred, null, null, null, null, null, SpaceGame.GetCamera().get_transformation());
                 _tendrilAnimator.Draw(spriteBatch);
                 spriteBatch.End();
             }
@@ -101,7 +101,7 @@ namespace SignsOfLife.Entities
                 // Additive blending brightens the pixels already drawn. The matrix is the same
                 // mirror, then translate, then camera order used by DrawPlayer, so each glow piece
                 // falls on its bone. Changing the order would move the glow off the body.
-                spriteBatch.Begin(SpriteSortMode.Immediate, BlendState.Additive, SamplerState.LinearClamp, DepthStencilState.Default, RasterizerState.CullNone, null, Matrix.CreateScale(Vector2.One.X * (!IsFlipped ? -1 : 1), Vector2.One.Y, 1) * Matrix.CreateTranslation(scaleVector.X, scaleVector.Y, 0) * SpaceGame.GetCamera().transformation);
+                spriteBatch.Begin(SpriteSortMode.Immediate, BlendState.Additive, SamplerState.LinearClamp, DepthStencilState.Default, RasterizerState.CullNone, null, Matrix.CreateScale(Vector2.One.X * (!IsFlipped ? -1 : 1), Vector2.One.Y, 1) * Matrix.CreateTranslation(scaleVector.X, scaleVector.Y, 0) * SpaceGame.GetCamera().get_transformation());
                 // Back limbs first, then the trunk and head, then the front limbs, matching the
                 // draw order of the body. Thigh, leg, foot and arm bounds are shared by the back
                 // and front bones.
@@ -132,7 +132,7 @@ namespace SignsOfLife.Entities
             // stored by the last laser update, rotated about the middle of the frame.
             if (HasMEGTool)
             {
-                spriteBatch.Begin(SpriteSortMode.Deferred, null, null, null, null, null, SpaceGame.GetCamera().transformation);
+                spriteBatch.Begin(SpriteSortMode.Deferred, null, null, null, null, null, SpaceGame.GetCamera().get_transformation());
                 spriteBatch.Draw(_itemTexture, _laserGlobalCenter, _lastLaserBounds, Color.White, _curLaserRot, new Vector2(_lastLaserBounds.Width / 2, _lastLaserBounds.Height / 2), 1, SpriteEffects.None, 0);
                 spriteBatch.End();
             }
@@ -249,7 +249,7 @@ namespace SignsOfLife.Entities
             var animation = _animationPlayer.Animations[_animationPlayer.CurrentAnimation];
             if (_stomachBurst)
             {
-                spriteBatch.Begin(SpriteSortMode.Deferred, null, null, null, null, null, SpaceGame.GetCamera().transformation);
+                spriteBatch.Begin(SpriteSortMode.Deferred, null, null, null, null, null, SpaceGame.GetCamera().get_transformation());
                 _tendrilAnimator.Draw(spriteBatch);
                 spriteBatch.End();
             }
@@ -262,7 +262,7 @@ namespace SignsOfLife.Entities
                 // unchanged.
                 Graphics.ColorShader.Parameters["blend"].SetValue(Graphics._transparentTexture);
                 Graphics.ColorShader.Parameters["desaturation"].SetValue(0.0f);
-                spriteBatch.Begin(SpriteSortMode.Immediate, BlendState, SamplerState.LinearClamp, DepthStencilState.Default, RasterizerState.CullNone, Graphics.ColorShader, Matrix.CreateScale(Vector2.One.X * (!IsFlipped ? -1 : 1), Vector2.One.Y, 1) * Matrix.CreateTranslation(pos.X, pos.Y, 0) * SpaceGame.GetCamera().transformation);
+                spriteBatch.Begin(SpriteSortMode.Immediate, BlendState, SamplerState.LinearClamp, DepthStencilState.Default, RasterizerState.CullNone, Graphics.ColorShader, Matrix.CreateScale(Vector2.One.X * (!IsFlipped ? -1 : 1), Vector2.One.Y, 1) * Matrix.CreateTranslation(pos.X, pos.Y, 0) * SpaceGame.GetCamera().get_transformation());
             }
 
             // The backpack pieces are drawn only in backpack animations, and not while switching

@@ -602,7 +602,7 @@ namespace SignsOfLife.Entities
                 {
                     _animationPlayer.Draw(spriteBatch, new Vector2(offsetX + DisplayPos.X + _animationOffsetX,
                         DisplayPos.Y + _animationOffsetY), IsFlipped, false, 0F, Color.White * _alpha,
-                        new Vector2(1, 1), SpaceGame.GetCamera().transformation, Graphics.GrayscaleFX);
+                        new Vector2(1, 1), SpaceGame.GetCamera().get_transformation(), Graphics.GrayscaleFX);
                 }
             }
             else
@@ -612,7 +612,7 @@ namespace SignsOfLife.Entities
                 {
                     _animationPlayer.Draw(spriteBatch, new Vector2(offsetX + DisplayPos.X + _animationOffsetX,
                         DisplayPos.Y + _animationOffsetY), IsFlipped, false, 0F, Color.White * _alpha,
-                        new Vector2(1, 1), SpaceGame.GetCamera().transformation);
+                        new Vector2(1, 1), SpaceGame.GetCamera().get_transformation());
                 }
             }
         }

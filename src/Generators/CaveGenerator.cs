@@ -157,7 +157,7 @@ namespace SignsOfLife.Generators
 
                     // Unlike the overlay checks, this block does not skip tiles that are already
                     // covered. A covered tile still gets backdrops.
-                    if (map.Hostility != MapHostility.NONE
+                    if (map.Hostility != (int)MapHostility.NONE
                         && !tile.IsSlope
                         && row - 1 >= 0
                         && row - 1 >= startPoint.Y)

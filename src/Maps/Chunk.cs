@@ -38,6 +38,8 @@ namespace SignsOfLife.Maps
 {
     internal class Chunk
     {
+        public const int WIDTH = 64 * Tile.WIDTH;
+
         private bool _active = false;
         private int _chunkId;
 

@@ -40,6 +40,7 @@ namespace SignsOfLife.Maps {
         /// NULL at 0 is unset; LIGHT, MEDIUM and HEAVY rise in value as hostility rises.
         /// </summary>
         NULL,
+        NONE = NULL,
         LIGHT,
         MEDIUM,
         HEAVY,

@@ -477,6 +477,66 @@ namespace SignsOfLife.Maps
             set { _timeMS = value; }
         }
 
+        public MapGenType MapGenType
+        {
+            get { return _worldGenType; }
+            set { _worldGenType = value; }
+        }
+
+        /// <summary>
+        /// 0 turns creature spawning off; higher values are harsher worlds.
+        /// </summary>
+        public int Hostility
+        {
+            get { return _hostility; }
+            set { _hostility = value; }
+        }
+
+        public bool SpawningEnabled
+        {
+            get { return _spawningEnabled; }
+            set { _spawningEnabled = value; }
+        }
+
+        public bool UpdatingTime
+        {
+            get { return _updatingTime; }
+            set { _updatingTime = value; }
+        }
+
+        public string CelestialObjectsRotCSV
+        {
+            get { return _celestialObjectsRotCSV; }
+            set { _celestialObjectsRotCSV = value; }
+        }
+
+        public TileChangedEvent ForegroundTileChanged
+        {
+            get { return _foregroundTileChanged; }
+        }
+
+        public TileChangedEvent ModifiableBackgroundTileChanged
+        {
+            get { return _modifiableBackgroundTileChanged; }
+        }
+
+        public TileChangedEvent PermanentBackgroundTileChanged
+        {
+            get { return _permanentBackgroundTileChanged; }
+        }
+
+        /// <summary>
+        /// World position of the screen's top-left corner.
+        /// </summary>
+        public Vector2 _screenGameFieldPosition
+        {
+            get
+            {
+                Rectangle view = SpaceGame.GetCamera().GetCameraViewRect();
+                return new Vector2(view.X, view.Y);
+            }
+        }
+
         public int NumChunksWidth
         {
             get { return _numChunksWidth; }

@@ -246,7 +246,7 @@ namespace SignsOfLife.Maps
             float minDistance = float.MaxValue;
             SpriterPlant nearestPlant = null;
 
-            Chunk[] chunkAndSurrounding = GetChunkAndSurroundingChunks(new Vector2(posX, posY));
+            List<Chunk> chunkAndSurrounding = GetChunkAndSurroundingChunks(new Vector2(posX, posY));
             foreach (Chunk chunk in chunkAndSurrounding)
             {
                 for (int i = 0; i < chunk._spriterPlants.Count; i++)
@@ -274,7 +274,7 @@ namespace SignsOfLife.Maps
             StaticPrefabType structureType = StaticPrefab.GetPrefabType(structureID);
             List<StaticPrefab> nearbyOutposts = new List<StaticPrefab>();
 
-            Chunk[] chunkAndSurrounding = GetChunkAndSurroundingChunks(location);
+            List<Chunk> chunkAndSurrounding = GetChunkAndSurroundingChunks(location);
             foreach (Chunk c in chunkAndSurrounding)
             {
                 foreach (StaticPrefab sp in c.StaticPrefabs)

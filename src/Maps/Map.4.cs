@@ -42,8 +42,8 @@ namespace SignsOfLife.Maps
 		{
 			// x wraps around the world width so callers may pass columns left of 0 or past the
 			// right edge; y is not wrapped and out-of-range rows are ignored.
-			int num = MathUtils.LoopInt(Map.WORLD_GEN_WIDTH, x);
-			if (y < 0 || y >= Map.WORLD_GEN_HEIGHT)
+			int num = MathUtils.LoopInt(this.WORLD_GEN_WIDTH, x);
+			if (y < 0 || y >= this.WORLD_GEN_HEIGHT)
 			{
 				return;
 			}
@@ -59,7 +59,7 @@ namespace SignsOfLife.Maps
 				this._modifiableBackgroundTiles[y, num] = newTile;
 			}
 			Chunk chunkAtTile = this.GetChunkAtTile(num, y);
-			int tileX = MathUtils.LoopInt(Map.WORLD_GEN_WIDTH, x);
+			int tileX = MathUtils.LoopInt(this.WORLD_GEN_WIDTH, x);
 			BackgroundObject groundScatterAtTile = chunkAtTile.GetGroundScatterAtTile(tileX, y);
 			if (groundScatterAtTile != null)
 			{
@@ -140,7 +140,7 @@ namespace SignsOfLife.Maps
 		/// </summary>
 		public void CalculateHighestBlock(int tileX)
 		{
-			int num = Map.WORLD_GEN_HEIGHT;
+			int num = this.WORLD_GEN_HEIGHT;
 			int skipTilesLighting = TG_Old.GetSkipTilesLighting(this.MapGenType);
 			// If no blocking tile is found the previous value in _highestBlockData is kept, not
 			// reset.
@@ -171,7 +171,7 @@ namespace SignsOfLife.Maps
 		/// </summary>
 		public int CalculateHighestPermanentBlock(int tileX)
 		{
-			int num = Map.WORLD_GEN_HEIGHT;
+			int num = this.WORLD_GEN_HEIGHT;
 			for (int i = 0; i < num; i++)
 			{
 				if (!this._permanentBackgroundTiles[i, tileX].IsAir())
@@ -238,7 +238,7 @@ namespace SignsOfLife.Maps
 			{
 				return SpaceGame.DummyTile;
 			}
-			return this.GetTileUnsafe(MathUtils.LoopInt(Map.WORLD_GEN_WIDTH, tileLocAtPoint.X), tileLocAtPoint.Y);
+			return this.GetTileUnsafe(MathUtils.LoopInt(this.WORLD_GEN_WIDTH, tileLocAtPoint.X), tileLocAtPoint.Y);
 		}
 
 		public Tile GetPermanentBackgroundTileAtPoint(Vector2 pos)
@@ -248,7 +248,7 @@ namespace SignsOfLife.Maps
 			{
 				return SpaceGame.DummyTile;
 			}
-			return this.GetPermanentBackgroundTile(MathUtils.LoopInt(Map.WORLD_GEN_WIDTH, tileLocAtPoint.X), tileLocAtPoint.Y);
+			return this.GetPermanentBackgroundTile(MathUtils.LoopInt(this.WORLD_GEN_WIDTH, tileLocAtPoint.X), tileLocAtPoint.Y);
 		}
 
 		public Tile GetModifiableBackgroundTileAtPoint(Vector2 pos)
@@ -258,7 +258,7 @@ namespace SignsOfLife.Maps
 			{
 				return SpaceGame.DummyTile;
 			}
-			return this.GetModifiableBackgroundTileUnsafe(MathUtils.LoopInt(Map.WORLD_GEN_WIDTH, tileLocAtPoint.X), tileLocAtPoint.Y);
+			return this.GetModifiableBackgroundTileUnsafe(MathUtils.LoopInt(this.WORLD_GEN_WIDTH, tileLocAtPoint.X), tileLocAtPoint.Y);
 		}
 
 		public bool IsPointWalkable(Vector2 globalPosition)
@@ -305,7 +305,7 @@ namespace SignsOfLife.Maps
 		/// </summary>
 		private bool IsTileWalkable(IntPoint tileLoc)
 		{
-			if (tileLoc.Y >= Map.WORLD_GEN_HEIGHT || tileLoc.Y < 0)
+			if (tileLoc.Y >= this.WORLD_GEN_HEIGHT || tileLoc.Y < 0)
 			{
 				return true;
 			}
@@ -317,7 +317,7 @@ namespace SignsOfLife.Maps
 		{
 			// Below the map counts as solid and above the map as open, so entities cannot fall out
 			// of the bottom but can rise past the top.
-			if (tileY >= Map.WORLD_GEN_HEIGHT)
+			if (tileY >= this.WORLD_GEN_HEIGHT)
 			{
 				return false;
 			}
@@ -333,7 +333,7 @@ namespace SignsOfLife.Maps
 
 		public bool IsTileWalkableUnsafe(int tileX, int tileY)
 		{
-			if (tileY >= Map.WORLD_GEN_HEIGHT)
+			if (tileY >= this.WORLD_GEN_HEIGHT)
 			{
 				return false;
 			}
@@ -350,7 +350,7 @@ namespace SignsOfLife.Maps
 
 		public bool IsTileCrawlable(int tileX, int tileY)
 		{
-			if (tileY >= Map.WORLD_GEN_HEIGHT)
+			if (tileY >= this.WORLD_GEN_HEIGHT)
 			{
 				return false;
 			}
@@ -364,7 +364,7 @@ namespace SignsOfLife.Maps
 
 		public bool IsTileBackgroundBreakable(int tileX, int tileY)
 		{
-			if (tileY >= Map.WORLD_GEN_HEIGHT)
+			if (tileY >= this.WORLD_GEN_HEIGHT)
 			{
 				return false;
 			}
@@ -397,7 +397,7 @@ namespace SignsOfLife.Maps
 
 		public bool IsTileBlockingGrab(int tileX, int tileY)
 		{
-			if (tileY >= Map.WORLD_GEN_HEIGHT)
+			if (tileY >= this.WORLD_GEN_HEIGHT)
 			{
 				return false;
 			}
@@ -411,19 +411,19 @@ namespace SignsOfLife.Maps
 
 		public int GetHighestBlock(int tileX)
 		{
-			int num = MathUtils.LoopInt(Map.WORLD_GEN_WIDTH, tileX);
+			int num = MathUtils.LoopInt(this.WORLD_GEN_WIDTH, tileX);
 			return this._highestBlockData[num];
 		}
 
 		public int GetSkipTileHighestBlock(int tileX)
 		{
-			int num = MathUtils.LoopInt(Map.WORLD_GEN_WIDTH, tileX);
+			int num = MathUtils.LoopInt(this.WORLD_GEN_WIDTH, tileX);
 			return this._skipTilesHighestBlockData[num];
 		}
 
 		public int GetHighestPermanentBlock(int tileX)
 		{
-			int num = MathUtils.LoopInt(Map.WORLD_GEN_WIDTH, tileX);
+			int num = MathUtils.LoopInt(this.WORLD_GEN_WIDTH, tileX);
 			return this._highestPermanentBlockData[num];
 		}
 
@@ -738,8 +738,8 @@ namespace SignsOfLife.Maps
             Microsoft.Xna.Framework.Rectangle cameraViewRect = SpaceGame.GetCamera().GetCameraViewRect();
             Vector2 pos = new Vector2((float)cameraViewRect.X + (float)MathUtils.random.NextDouble() * (float)cameraViewRect.Width, (float)cameraViewRect.Y + (float)MathUtils.random.NextDouble() * (float)cameraViewRect.Height);
             IntPoint tileLocAtPoint = Map.GetTileLocAtPoint(pos.X, pos.Y);
-            int x1 = MathUtils.LoopInt(Map.WORLD_GEN_WIDTH, tileLocAtPoint.X);
-            if (tileLocAtPoint.Y < 0 || tileLocAtPoint.Y >= Map.WORLD_GEN_HEIGHT)
+            int x1 = MathUtils.LoopInt(this.WORLD_GEN_WIDTH, tileLocAtPoint.X);
+            if (tileLocAtPoint.Y < 0 || tileLocAtPoint.Y >= this.WORLD_GEN_HEIGHT)
                 return;
             Tile backgroundTile = this._modifiableBackgroundTiles[tileLocAtPoint.Y, x1];
             Tile permanentBackgroundTile = this._permanentBackgroundTiles[tileLocAtPoint.Y, x1];

@@ -704,7 +704,7 @@ namespace SignsOfLife.Maps
                     // Chunk column from the item's X over a 2048-unit chunk width, wrapped into
                     // 0..NumChunksWidth-1 so positions past either world edge land in a real
                     // column; e.g. X = 5000 gives column 2.
-                    int chunkLocX = MathUtils.LoopInt((int)(item.Pos.X / 2048f), NumChunksWidth);
+                    int chunkLocX = MathUtils.LoopInt(NumChunksWidth, (int)(item.Pos.X / 2048f));
 
                     // Only items above the top bound or below the bottom bound get a row here; any
                     // other Y leaves chunkLocY at -1, and the array index then throws.
@@ -743,6 +743,77 @@ namespace SignsOfLife.Maps
             {
                 SteamNetworkClient.SendNewItem(item);
             }
+        }
+
+        /// <summary>
+        /// Puts the item straight into the chunk under it, on any side of the network; used while
+        /// a world is generated or loaded.
+        /// </summary>
+        public void ForceAddItem(InventoryItem item)
+        {
+            SaveHandler.ApplyItemIDRecursively(item);
+            Chunk itemChunk = GetLoopedChunkAtPoint(item.GetGlobalCenter());
+            if (itemChunk == null)
+            {
+                int chunkLocX = MathUtils.LoopInt(NumChunksWidth, (int)(item.Pos.X / 2048f));
+                int chunkLocY = item.CurGlobalCenter.Y <= _worldBounds.Y ? 0 : NumChunksHeight - 1;
+                itemChunk = _chunks[chunkLocY, chunkLocX];
+            }
+            itemChunk.AddItem(item);
+            InventoryItem.AddInventoryItemToDictionaryRecursively(item);
+        }
+
+        /// <summary>
+        /// Spawns the item at (locX, locY) and throws it upward, up to 45 degrees off vertical, at
+        /// a speed between minVelocity and maxVelocity.
+        /// </summary>
+        public void PopItemAt(float locX, float locY, InventoryItem inventoryItem, float minVelocity, float maxVelocity)
+        {
+            double angle = -Math.PI / 2 + (MathUtils.random.NextDouble() - 0.5) * (Math.PI / 2);
+            float speed = MathUtils.RandomFloat(minVelocity, maxVelocity);
+            inventoryItem.X = locX;
+            inventoryItem.Y = locY;
+            inventoryItem.VelX = (float)Math.Cos(angle) * speed;
+            inventoryItem.VelY = (float)Math.Sin(angle) * speed;
+            ManagedAddItem(inventoryItem);
+        }
+
+        public void RemoveItemFromWorld(InventoryItem inventoryItem)
+        {
+            Chunk chunk = inventoryItem.CurChunk ?? GetLoopedChunkAtPoint(inventoryItem.GetGlobalCenter());
+            if (chunk != null)
+            {
+                chunk.RemoveItemFromWorld(inventoryItem);
+            }
+        }
+
+        /// <summary>
+        /// The topmost item under the point among the items near it; backdrop items only count
+        /// when skipBackdropItems is false.
+        /// </summary>
+        public InventoryItem getInventoryItemAtPoint(Vector2 mouseGlobalPoint, bool skipBackdropItems = true)
+        {
+            Chunk chunk = GetLoopedChunkAtPoint(mouseGlobalPoint);
+            if (chunk == null)
+            {
+                return null;
+            }
+            List<InventoryItem> nearbyItems = chunk.NearbyItems;
+            for (int i = nearbyItems.Count - 1; i >= 0; i--)
+            {
+                InventoryItem item = nearbyItems[i];
+                if (item.IsDead || !item.IsInWorld || (skipBackdropItems && item.IsBackdropItem))
+                {
+                    continue;
+                }
+                Vector2 point = mouseGlobalPoint;
+                point.X -= DetermineLoopOffsetXFrom(item.CurGlobalCenter, point);
+                if (item.IsAtPointInWorld(this, point))
+                {
+                    return item;
+                }
+            }
+            return null;
         }
 
         /// <summary>

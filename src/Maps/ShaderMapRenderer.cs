@@ -260,7 +260,7 @@ namespace SignsOfLife.Maps
             SpaceGame.GetGraphicsDevice().Textures[1] = _spriteTexture;
 
             spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.Opaque, SamplerState.PointWrap, null, null,
-                _visualizeTiles, SpaceGame.GetCamera().transformation);
+                _visualizeTiles, SpaceGame.GetCamera().get_transformation());
             foreach (ColorChunk chunk in selected)
             {
                 var newBounds = new Rectangle(-1*worldX + OffsetWidth + chunk.Bounds.X,

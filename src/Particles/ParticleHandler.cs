@@ -10,10 +10,8 @@ using Microsoft.Xna.Framework;
 using ProjectMercury;
 using ProjectMercury.Emitters;
 using ProjectMercury.Modifiers;
-using SignsOfLife.Common;
 using SignsOfLife.Entities;
 using SignsOfLife.Maps;
-using SignsOfLife.MenuSystem;
 using SignsOfLife.Utils;
 using SignsOfLife.XML;
 

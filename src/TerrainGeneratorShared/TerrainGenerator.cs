@@ -6,6 +6,7 @@ using System.Threading.Tasks;
 using TerrainGeneratorShared.Prefabs;
 using TerrainGeneratorShared.TerrainFeatures;
 using TerrainGeneratorShared.Utils;
+using SignsOfLife.Utils;
 using TerrainGeneratorShared.WorldGenPasses;
 
 namespace TerrainGeneratorShared

@@ -21,6 +21,12 @@ namespace SignsOfLife.Tiles
     /// </summary>
     struct Tile
     {
+        public const int WIDTH = 32;
+        public const int TILE_WIDTH = WIDTH;
+        public const int TILE_HEIGHT = 32;
+        public const int TILE_HEIGHT_HALF = TILE_HEIGHT / 2;
+        public const int TileSize = WIDTH;
+
         //
         // Binary flags; for easy reference
         //

@@ -160,7 +160,7 @@ namespace SignsOfLife.UI
 
         private void AnalyzeButtonPressed(object sender, System.EventArgs e)
         {
-            GameInput.SetTargetType(TargetType.TOOL_TARGET);
+            GameInput.SetTargetType(GameInput.TargetType.TOOL_TARGET);
         }
 
         private void FlipButtonPressed(object sender, System.EventArgs e)

@@ -36,6 +36,11 @@ namespace SignsOfLife.UI
         //container ones.
         public static Vector2 UIELEMENT_SCALE_VECTOR = new Vector2(1f, 1f);
 
+        public static Texture2D UI_ELEMENT_TEXTURE
+        {
+            get { return ContentHandler.LargeItemTileSheet; }
+        }
+
         //SMALL LABELS
         private List<string> _smallLabels = new List<string>();
         private List<Vector2> _smallLabelLocalCenterLocations = new List<Vector2>();

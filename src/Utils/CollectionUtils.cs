@@ -2,13 +2,13 @@ using System.Collections.Generic;
 
 namespace SignsOfLife.Utils
 {
-    class CollectionUtils
+    static class CollectionUtils
     {
         /// <summary>
         /// Empties the passed list and returns its items in random order. Each remaining item is
         /// equally likely to be picked next.
         /// </summary>
-        public static List<T> Randomize<T>(List<T> list)
+        public static List<T> Randomize<T>(this List<T> list)
         {
             List<T> randomizedList = new List<T>();
             while (list.Count > 0)

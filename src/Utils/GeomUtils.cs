@@ -13,8 +13,11 @@ namespace SignsOfLife.Utils
     /// DirectionToRotRad treat angle 0 as (0,-1), while the _Good variants and
     /// DirectionVector2AngleRad treat 0 as (1,0).
     /// </summary>
-    class GeomUtils
+    static class GeomUtils
     {
+        public const double PI = Math.PI;
+        public const double HalfPI = Math.PI / 2.0;
+
         private static readonly List<IntPoint> _intPointPool = new List<IntPoint>();
 
         private static int _intPointCounter = 0;
@@ -47,7 +50,7 @@ namespace SignsOfLife.Utils
         /// squared stands in for the sine term under the root. Example: u 10, g 10, h 0 gives 7.071
         /// * (7.071 + 7.071) / 10 = 10.
         /// </summary>
-        private double CalculateMaximumRange(Vector2 emitPosition, Vector2 targetPosition, float gravity, float projectileSpeed)
+        private static double CalculateMaximumRange(Vector2 emitPosition, Vector2 targetPosition, float gravity, float projectileSpeed)
         {
             double g = gravity;
             double h = emitPosition.Y;
@@ -404,7 +407,7 @@ namespace SignsOfLife.Utils
         /// Rotates in the direction that takes +X toward +Y. Example: (1,0) about the origin by
         /// pi/2 gives (0,1). The maths is done in double.
         /// </summary>
-        public static Vector2 rotatePoint(Vector2 PointToRotate, Vector2 OriginOfRotation, float ThetaInRads)
+        public static Vector2 rotatePoint(this Vector2 PointToRotate, Vector2 OriginOfRotation, float ThetaInRads)
         {
             double cosTheta = Math.Cos(ThetaInRads);
             double sinTheta = Math.Sin(ThetaInRads);
@@ -472,6 +475,12 @@ namespace SignsOfLife.Utils
         public static float distance(Vector2 vector1, Vector2 vector2)
         {
             return Vector2.Distance(vector1, vector2);
+        }
+
+        [Obsolete("This method returns rotated 90 degrees because of stupid")]
+        public static Vector2 angleRadToVector(this float angle)
+        {
+            return angleRadToVector((double)angle);
         }
 
         [Obsolete("This method returns rotated 90 degrees because of stupid")]
@@ -570,7 +579,7 @@ namespace SignsOfLife.Utils
         /// <returns>Returns whether the Vector2 position is within the Rectangular bounds</returns>
         /// <param name="bufferX">Allows you to generously check outside of the bounds to the x coordinate</param>
         /// <param name="bufferY">Allows you to generously check outside of the bounds to the y coordinate</param>
-        public static bool IsWithinBounds(Vector2 position, Rectangle bounds, int bufferX = 0, int bufferY = 0)
+        public static bool IsWithinBounds(this Vector2 position, Rectangle bounds, int bufferX = 0, int bufferY = 0)
         {
             // Exclusive on all four edges, widened by the buffers. A point exactly on an edge is
             // outside.

@@ -126,6 +126,11 @@ namespace SignsOfLife.Entities.HeldItems
 
         InventoryItem _curAmmoItem;
 
+        public bool DisplayHUDAmmo;
+        public int AmmoBoxWidth;
+        public int AmmoBoxHeight;
+        public string HUDAmmoDisplayOverrideString;
+
         /// <summary>
         /// Loads the item sprite, the hold animation player and its animations. The parameterless
         /// constructor does neither LoadAnimations nor the keyframe hookup, so animations must be
@@ -585,6 +590,20 @@ namespace SignsOfLife.Entities.HeldItems
         public virtual List<UI.CombinedAmmo> GetMatchingCombinedAmmo()
         {
             return SpaceGame._playerEntity.GetInventory().GetMatchingCombinedAmmo(this);
+        }
+
+        /// <summary>
+        /// The pooled stacks of the given ammo type in the player's inventory, or null when none
+        /// is left.
+        /// </summary>
+        public virtual UI.CombinedAmmo GetCombinedAmmo(PlayerEntity playerEntity, InventoryItemType ammoType)
+        {
+            if (playerEntity == null || ammoType == InventoryItemType.NONE) return null;
+            foreach (UI.CombinedAmmo combinedAmmo in playerEntity.GetInventory().GetMatchingCombinedAmmo(this))
+            {
+                if (combinedAmmo.InventoryItemType == ammoType && combinedAmmo.TotalQuantity > 0) return combinedAmmo;
+            }
+            return null;
         }
 
         public virtual int GetAmmoRemaining(InventoryItemType ammoType)

@@ -17,9 +17,9 @@ namespace SignsOfLife.Prefabs.StaticPrefabs
         public HorizontalDrawAnchor HorizontalDrawAnchor;
         public VerticalDrawAnchor VerticalDrawAnchor;
 
-        public SpriteStaticPrefab(string prefabName, int[,] tileData, StaticPrefabType staticPrefabType, string texturePath) : base(prefabName, tileData, staticPrefabType)
+        public SpriteStaticPrefab(string prefabName, int[,] tileData, StaticPrefabType staticPrefabType, string spriteSheetLocation) : base(prefabName, tileData, staticPrefabType)
         {
-            _texture = ContentHandler.GetTexture(texturePath);
+            _texture = ContentHandler.GetTexture(spriteSheetLocation);
         }
 
         public SpriteStaticPrefab(string prefabName, int[,] tileData, StaticPrefabType staticPrefabType, Texture2D texture) : base(prefabName, tileData, staticPrefabType)

@@ -9,6 +9,7 @@ namespace SignsOfLife.Prefabs.StaticPrefabs
 		NULL = 0,
 		TOP_ALIGNED,
 		BOTTOM_ALIGNED,
-		CENTER_ALIGNED
+		CENTER_ALIGNED,
+		NONE
 	}
 }

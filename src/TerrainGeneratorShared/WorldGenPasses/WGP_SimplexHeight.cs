@@ -4,6 +4,7 @@ using System.Linq;
 using LibNoise;
 using Microsoft.Xna.Framework;
 using TerrainGeneratorShared.Utils;
+using SignsOfLife.Utils;
 using TerrainGeneratorShared.Prefabs;
 using TerrainGeneratorShared;
 using TerrainGeneratorShared.Simplex;

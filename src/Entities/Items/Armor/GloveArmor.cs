@@ -2,7 +2,6 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using SignsOfLife.Entities.NPCs.Aliens;
 using SignsOfLife.Entities.Player;
-using SignsOfLife.Graphics;
 using Demina;
 
 namespace SignsOfLife.Entities.Items.Armor
@@ -92,25 +91,25 @@ namespace SignsOfLife.Entities.Items.Armor
             // desaturation makes the blend colour replace the texture's own hue.
             if (CanHue && HueColor != Color.Transparent)
             {
-                Demina.Graphics.ColorShader.Parameters["blend"].SetValue(Demina.Graphics.GetColorTexture(HueColor));
-                Demina.Graphics.ColorShader.Parameters["desaturation"].SetValue(1f);
+                Graphics.ColorShader.Parameters["blend"].SetValue(Graphics.GetColorTexture(HueColor));
+                Graphics.ColorShader.Parameters["desaturation"].SetValue(1f);
             }
 
             // Any gender other than MALE falls through to the female textures.
-            if (playerEntity._playerGender == Demina.PlayerGender.MALE)
+            if (playerEntity._playerGender == PlayerGender.MALE)
                 DrawBone(ref spriteBatch, ref animationPlayer, ref animation, playerEntity._backForearmBoneName, ref _backLowerArmTextureName, ref playerEntity);
             else
                 DrawBone(ref spriteBatch, ref animationPlayer, ref animation, playerEntity._backForearmBoneName, ref _femaleBackLowerArmTextureName, ref playerEntity);
 
-            if (playerEntity._playerGender == Demina.PlayerGender.MALE)
+            if (playerEntity._playerGender == PlayerGender.MALE)
                 DrawBone(ref spriteBatch, ref animationPlayer, ref animation, playerEntity._backHandBoneName, ref _ItemAnimationTextureName, ref playerEntity);
             else
                 DrawBone(ref spriteBatch, ref animationPlayer, ref animation, playerEntity._backHandBoneName, ref _femaleItemAnimationTextureName, ref playerEntity);
 
             // Resets the shared shader after drawing. Without this, the tint would leak into every
             // sprite drawn later with ColorShader.
-            Demina.Graphics.ColorShader.Parameters["blend"].SetValue(Demina.Graphics._transparentTexture);
-            Demina.Graphics.ColorShader.Parameters["desaturation"].SetValue(0f);
+            Graphics.ColorShader.Parameters["blend"].SetValue(Graphics._transparentTexture);
+            Graphics.ColorShader.Parameters["desaturation"].SetValue(0f);
         }
 
         /// <summary>
@@ -120,24 +119,24 @@ namespace SignsOfLife.Entities.Items.Armor
         {
             if (CanHue && HueColor != Color.Transparent)
             {
-                Demina.Graphics.ColorShader.Parameters["blend"].SetValue(Demina.Graphics.GetColorTexture(HueColor));
-                Demina.Graphics.ColorShader.Parameters["desaturation"].SetValue(1f);
+                Graphics.ColorShader.Parameters["blend"].SetValue(Graphics.GetColorTexture(HueColor));
+                Graphics.ColorShader.Parameters["desaturation"].SetValue(1f);
             } 
             
-            if (playerEntity._playerGender == Demina.PlayerGender.MALE)
+            if (playerEntity._playerGender == PlayerGender.MALE)
                 DrawBone(ref spriteBatch, ref animationPlayer, ref animation, playerEntity._frontForearmBoneName, ref _frontLowerArmTextureName, ref playerEntity);
             else
                 DrawBone(ref spriteBatch, ref animationPlayer, ref animation, playerEntity._frontForearmBoneName, ref _femaleFrontLowerArmTextureName, ref playerEntity);
 
-            if (playerEntity._playerGender == Demina.PlayerGender.MALE)
+            if (playerEntity._playerGender == PlayerGender.MALE)
                 DrawBone(ref spriteBatch, ref animationPlayer, ref animation, playerEntity._frontHandBoneName, ref _ItemAnimationTextureName, ref playerEntity);
             else
                 DrawBone(ref spriteBatch, ref animationPlayer, ref animation, playerEntity._frontHandBoneName, ref _femaleItemAnimationTextureName, ref playerEntity);
 
             // Same shader reset as DrawBackGlove. This must run even when no tint was applied, so
             // it is not inside the if block.
-            Demina.Graphics.ColorShader.Parameters["blend"].SetValue(Demina.Graphics._transparentTexture);
-            Demina.Graphics.ColorShader.Parameters["desaturation"].SetValue(0f);
+            Graphics.ColorShader.Parameters["blend"].SetValue(Graphics._transparentTexture);
+            Graphics.ColorShader.Parameters["desaturation"].SetValue(0f);
         }
 
         /// <summary>
@@ -145,12 +144,12 @@ namespace SignsOfLife.Entities.Items.Armor
         /// </summary>
         public void DrawBackGlove(SpriteBatch spriteBatch, NPCEntity npcEntity, AnimationPlayer animationPlayer, Animation animation)
         {
-            if (npcEntity.PlayerGender == Demina.PlayerGender.MALE)
+            if (npcEntity.PlayerGender == PlayerGender.MALE)
                 DrawBone(ref spriteBatch, ref animationPlayer, ref animation, npcEntity._backForearmBoneName, ref _backLowerArmTextureName, ref npcEntity);
             else
                 DrawBone(ref spriteBatch, ref animationPlayer, ref animation, npcEntity._backForearmBoneName, ref _femaleBackLowerArmTextureName, ref npcEntity);
 
-            if (npcEntity.PlayerGender == Demina.PlayerGender.MALE)
+            if (npcEntity.PlayerGender == PlayerGender.MALE)
                 DrawBone(ref spriteBatch, ref animationPlayer, ref animation, npcEntity._backHandBoneName, ref _ItemAnimationTextureName, ref npcEntity);
             else
                 DrawBone(ref spriteBatch, ref animationPlayer, ref animation, npcEntity._backHandBoneName, ref _femaleItemAnimationTextureName, ref npcEntity);
@@ -162,12 +161,12 @@ namespace SignsOfLife.Entities.Items.Armor
         /// </summary>
         public void DrawFrontGlove(SpriteBatch spriteBatch, NPCEntity npcEntity, AnimationPlayer animationPlayer, Animation animation)
         {
-            if (npcEntity.PlayerGender == Demina.PlayerGender.MALE)
+            if (npcEntity.PlayerGender == PlayerGender.MALE)
                 DrawBone(ref spriteBatch, ref animationPlayer, ref animation, npcEntity._frontForearmBoneName, ref _frontLowerArmTextureName, ref npcEntity);
             else
                 DrawBone(ref spriteBatch, ref animationPlayer, ref animation, npcEntity._frontForearmBoneName, ref _femaleFrontLowerArmTextureName, ref npcEntity);
             
-            if (npcEntity.PlayerGender == Demina.PlayerGender.MALE)
+            if (npcEntity.PlayerGender == PlayerGender.MALE)
                 DrawBone(ref spriteBatch, ref animationPlayer, ref animation, npcEntity._frontHandBoneName, ref _ItemAnimationTextureName, ref npcEntity);
             else
                 DrawBone(ref spriteBatch, ref animationPlayer, ref animation, npcEntity._frontHandBoneName, ref _femaleItemAnimationTextureName, ref npcEntity);

@@ -3,7 +3,6 @@ using Microsoft.Xna.Framework.Graphics;
 using SignsOfLife.Entities.NPCs.Aliens;
 using SignsOfLife.Entities.Player;
 using Demina;
-using SignsOfLife.Graphics;
 
 namespace SignsOfLife.Entities.Items.Armor
 {
@@ -75,8 +74,8 @@ namespace SignsOfLife.Entities.Items.Armor
             // colour fully replace the original hue.
             if (CanHue && HueColor != Color.Transparent)
             {
-                Demina.Graphics.ColorShader.Parameters["blend"].SetValue(Demina.Graphics.GetColorTexture(HueColor));
-                Demina.Graphics.ColorShader.Parameters["desaturation"].SetValue(1f);
+                Graphics.ColorShader.Parameters["blend"].SetValue(Graphics.GetColorTexture(HueColor));
+                Graphics.ColorShader.Parameters["desaturation"].SetValue(1f);
             }
 
             if(playerEntity._playerGender == PlayerGender.MALE)
@@ -85,8 +84,8 @@ namespace SignsOfLife.Entities.Items.Armor
                 DrawBone(ref spriteBatch, ref playerEntity._animationPlayer, ref animation, playerEntity._headBoneName, ref _femaleTextureName, ref playerEntity);
 
             // Resets the shared shader so the tint does not carry over to later sprites.
-            Demina.Graphics.ColorShader.Parameters["blend"].SetValue(Demina.Graphics._transparentTexture);
-            Demina.Graphics.ColorShader.Parameters["desaturation"].SetValue(0f);
+            Graphics.ColorShader.Parameters["blend"].SetValue(Graphics._transparentTexture);
+            Graphics.ColorShader.Parameters["desaturation"].SetValue(0f);
         }
 
         /// <summary>

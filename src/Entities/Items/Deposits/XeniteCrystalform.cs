@@ -59,7 +59,7 @@ namespace SignsOfLife.Entities.Items.Deposits
             // The unstable sprite is overlaid only while fading; at 1 the base sprite alone shows,
             // and at 0 nothing is added.
             if(_lightAlpha > 0 && _lightAlpha < 1)
-                spriteBatch.Draw(_spriteSheet, Pos, _unstableBounds, Color.White * _lightAlpha);
+                spriteBatch.Draw(InventoryTexture, Pos, _unstableBounds, Color.White * _lightAlpha);
         }
 
         protected override void PlayDamagedParticleEffect(Vector2 position)

@@ -20,7 +20,7 @@ namespace SignsOfLife.Entities.Items.Furniture
         FurnitureType _furnitureType;
         static string _textureMapPath = "SpriteSheets/InventorySpriteSheetMap";
 
-        public FurnitureItem(string textureName) : base(0, 0, ContentHandler.GetCompiledRectangle(_textureMapPath, textureName))
+        public FurnitureItem(string sheetItemName) : base(0, 0, ContentHandler.GetCompiledRectangle(_textureMapPath, sheetItemName))
         {
             // Furniture is set never to be suckable.
             SuckableType = Entities.Items.SuckableType.NONE;

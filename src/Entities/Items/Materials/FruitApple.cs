@@ -62,7 +62,7 @@ namespace SignsOfLife.Entities.Items.Materials
             {
                 // Offset by -2 on both axes so the outline, presumably slightly larger than the
                 // sprite, frames it.
-                spriteBatch.Draw(ContentHandler._spriteSheetTexture, Pos + new Vector2(-2, -2), _outlineBounds, Color.White * _outlineAlpha);
+                spriteBatch.Draw(ContentHandler.LargeItemTileSheet, Pos + new Vector2(-2, -2), _outlineBounds, Color.White * _outlineAlpha);
             }
         }
     }

@@ -613,7 +613,7 @@ namespace SignsOfLife.Entities.NPCs.Aliens {
                 // skipped then, because a zero-size scissor is not wanted.
                 if (screenIntersection.Width > 0 && screenIntersection.Height > 0) {
                     spriteBatch.GraphicsDevice.ScissorRectangle = screenIntersection;
-                    spriteBatch.Begin(SpriteSortMode.Immediate, BlendState.AlphaBlend, null, null, Graphics._scissorRasterizerState, null, SpaceGame.GetCamera().transformation);
+                    spriteBatch.Begin(SpriteSortMode.Immediate, BlendState.AlphaBlend, null, null, Graphics._scissorRasterizerState, null, SpaceGame.GetCamera().get_transformation());
                     SpriteEffects flipXEffect = SpriteEffects.None;
                     if (IsFlipped) {
                         flipXEffect = SpriteEffects.FlipHorizontally;
@@ -630,7 +630,7 @@ namespace SignsOfLife.Entities.NPCs.Aliens {
                 }
                 // The rig fades out as the death sprite fades in, so the two cross-fade.
                 // ReversedDirection inverts the flip for rigs drawn facing the other way.
-                _animationPlayer.Draw(spriteBatch, new Vector2(entityLoopOffset + DisplayPos.X + _animationOffsetX, DisplayPos.Y + _animationOffsetY), flip, false, _rotation, Color.White * (1f - _deathSpriteFadeInPercent), new Vector2(_scale, _scale), SpaceGame.GetCamera().transformation);
+                _animationPlayer.Draw(spriteBatch, new Vector2(entityLoopOffset + DisplayPos.X + _animationOffsetX, DisplayPos.Y + _animationOffsetY), flip, false, _rotation, Color.White * (1f - _deathSpriteFadeInPercent), new Vector2(_scale, _scale), SpaceGame.GetCamera().get_transformation());
             }
         }
 

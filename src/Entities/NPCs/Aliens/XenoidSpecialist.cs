@@ -706,7 +706,7 @@ namespace SignsOfLife.Entities.NPCs.Aliens
 
                     // Immediate mode with the scissor rasterizer state, so the clip applies to
                     // this draw before the old rectangle is restored.
-                    spriteBatch.Begin(SpriteSortMode.Immediate, BlendState.AlphaBlend, null, null, Graphics._scissorRasterizerState, null, SpaceGame.GetCamera().transformation);
+                    spriteBatch.Begin(SpriteSortMode.Immediate, BlendState.AlphaBlend, null, null, Graphics._scissorRasterizerState, null, SpaceGame.GetCamera().get_transformation());
                     SpriteEffects spriteEffect = SpriteEffects.None;
                     if (_flipped)
                     {
@@ -734,7 +734,7 @@ namespace SignsOfLife.Entities.NPCs.Aliens
                 // transform applies.
                 spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.AlphaBlend, SamplerState.LinearClamp, DepthStencilState.Default, RasterizerState.CullNone, null, Matrix.CreateScale(scale.X * (_flipped ? -1 : 1), scale.Y, 1) *
                                                                                                                                                                                Matrix.CreateTranslation(animationFinalPos.X, animationFinalPos.Y, 0.0f)
-                                                                                                                                                                               * SpaceGame.GetCamera().transformation);
+                                                                                                                                                                               * SpaceGame.GetCamera().get_transformation());
 
                 // Bones are drawn back to front: back-side limbs first, then torso and head, then
                 // front-side limbs. Changing this order changes what overlaps what.

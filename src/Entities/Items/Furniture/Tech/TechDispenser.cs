@@ -131,12 +131,12 @@ namespace SignsOfLife.Entities.Items.Furniture.Tech {
 
                 Vector2 displayFluidOffset = lowestFluidPos + new Vector2(0, heightFromMax);
 
-                spriteBatch.Draw(SpaceGame.worldSpriteTexture, displayFluidOffset,
+                spriteBatch.Draw(ContentHandler.LargeItemTileSheet, displayFluidOffset,
                     _fluidBounds, Color.White);
                 // Restore the scissor before the overlay so the glass is not clipped.
                 spriteBatch.GraphicsDevice.ScissorRectangle = oldRect;
 
-                spriteBatch.Draw(SpaceGame.worldSpriteTexture, Pos + _overlayDrawPosition,
+                spriteBatch.Draw(ContentHandler.LargeItemTileSheet, Pos + _overlayDrawPosition,
                    _overlayBounds, Color.White);
 
             }

@@ -557,7 +557,7 @@ namespace SignsOfLife.Entities.Items.HeldItems.Gadgets
 			{
 				// Additive blending lets the stacked red and white strokes brighten into a glowing
 				// core, widest first and narrowest last.
-				spriteBatch.Begin(transformMatrix: SpaceGame.GetCamera().transformation, blendState: BlendState.Additive);
+				spriteBatch.Begin(transformMatrix: SpaceGame.GetCamera().get_transformation(), blendState: BlendState.Additive);
 				Graphics.DrawLaser(spriteBatch, _laserStartPoint, _laserEndPoint, Color.Red, 12);
 				Graphics.DrawLaser(spriteBatch, _laserStartPoint, _laserEndPoint, Color.White * .7f, 13);
 				Graphics.DrawLaser(spriteBatch, _laserStartPoint, _laserEndPoint, Color.Red, 9);

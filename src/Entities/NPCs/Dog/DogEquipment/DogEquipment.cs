@@ -190,7 +190,7 @@ namespace SignsOfLife.Entities.NPCs.Dog.DogEquipment {
             }
             drawRotation += (float) Math.PI / 2;
             
-            _animationPlayer.Draw(spriteBatch, rotationCenter - screenGameFieldPosition, attachedDog.IsFlipped, false, drawRotation, Color.White, Vector2.One, SpaceGame.GetCamera().transformation);
+            _animationPlayer.Draw(spriteBatch, rotationCenter - screenGameFieldPosition, attachedDog.IsFlipped, false, drawRotation, Color.White, Vector2.One, SpaceGame.GetCamera().get_transformation());
         }
         
         public void AddAnimation(string animationName, Animation animation) {

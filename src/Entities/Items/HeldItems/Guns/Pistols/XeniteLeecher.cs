@@ -358,7 +358,7 @@ namespace SignsOfLife.Entities.Items.HeldItems.Guns.Pistols
                 {
                     // Additive blending makes the purple triangle brighten what lies beneath it;
                     // the origin at the top middle of the triangle pivots it at its tip.
-                    spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.Additive, null, null, null, null, SpaceGame.GetCamera().transformation);
+                    spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.Additive, null, null, null, null, SpaceGame.GetCamera().get_transformation());
                     spriteBatch.Draw(_effectsTexture, 
                         firstSpot, _triangleFadeBounds,
                         Color.Purple * 0.8f * ((float)openPercent), angle,
