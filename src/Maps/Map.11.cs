@@ -459,12 +459,11 @@ namespace SignsOfLife.Maps
         public void AddStaticPrefab(StaticPrefab staticPrefab, IntPoint startTile)
         {
             int tileX = MathUtils.LoopInt(WORLD_GEN_WIDTH, startTile.X);
-            if (staticPrefab.ID <= 0)
+            if (staticPrefab.Guid == Guid.Empty)
             {
-                staticPrefab.ID = _highestStaticPrefabID++;
+                staticPrefab.Guid = Guid.NewGuid();
             }
-            staticPrefab.StartTileX = tileX;
-            staticPrefab.StartTileY = startTile.Y;
+            staticPrefab.SetStartTile(tileX, startTile.Y);
             Chunk chunk = GetChunkAtTile(tileX, startTile.Y);
             if (chunk != null)
             {
