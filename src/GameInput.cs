@@ -62,6 +62,7 @@ namespace SignsOfLife
         private UIElement _pressedElement;
         private bool _mouseOverUI;
         private bool _wasInGameMenuOpen;
+        private System.Collections.Generic.HashSet<BindableAction> _blockedActions = new System.Collections.Generic.HashSet<BindableAction>();
 
         public GameInput()
         {
@@ -359,13 +360,13 @@ namespace SignsOfLife
         private void UpdatePlacingPrefab(PlayerEntity player, Map map)
         {
             Vector2 mouse = GetGlobalMousePosition();
-            int tileX = (int)Math.Floor((mouse.X - _placingPrefab.Width / 2f) / 32f);
-            int tileY = (int)Math.Floor((mouse.Y - _placingPrefab.Height / 2f) / 32f);
+            int tileX = (int)Math.Floor(mouse.X / 32f) - _placingPrefab.TileWidth / 2;
+            int tileY = (int)Math.Floor(mouse.Y / 32f) - _placingPrefab.TileHeight / 2;
             _placingPrefab.X = tileX * 32;
             _placingPrefab.Y = tileY * 32;
             if (LeftPressed() && !_mouseOverUI)
             {
-                if (map.CanEntityFitPrecise(_placingPrefab, new Vector2(_placingPrefab.X, _placingPrefab.Y)))
+                if (map.CanStaticPrefabFit(_placingPrefab, tileX, tileY))
                 {
                     map.AddStaticPrefab(_placingPrefab, new IntPoint(tileX, tileY));
                     AudioHandler.PlaySoundFX("ui_click");
@@ -647,6 +648,14 @@ namespace SignsOfLife
                 }
                 if (down && !wasDown && blockMouse && binding.MouseBind != MouseBind.NULL && binding.MouseBind != MouseBind.MIDDLE)
                 {
+                    _blockedActions.Add(action);
+                }
+                if (_blockedActions.Contains(action))
+                {
+                    if (!down)
+                    {
+                        _blockedActions.Remove(action);
+                    }
                     continue;
                 }
                 ActionState state = ActionState.NULL;

@@ -44,11 +44,5 @@ namespace SignsOfLife
                 AverageMS[name] = AverageMS.TryGetValue(name, out avg) ? avg * 0.95 + ms * 0.05 : ms;
             }
         }
-
-        public string GetCategory(string name)
-        {
-            string category;
-            return _categories.TryGetValue(name, out category) ? category : null;
-        }
     }
 }

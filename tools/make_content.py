@@ -1,5 +1,8 @@
-"""Makes the binary placeholders of Content/ (see README): run from the repo root."""
-import sys
+"""Makes the binary placeholders of Content/ (see README): run from the repo root.
+Textures and sprite-sheet maps are named by the string literals of src/: every texture path the code
+loads gets a blank texture, and every sprite-sheet map holds every sprite-like literal of the code
+(plus the names the data files use), all pointing at the sheet's top-left 16x16 cell."""
+import glob, os, re, struct, sys, zlib
 sys.path.insert(0, 'tools')
 import xnb
 
@@ -16,3 +19,79 @@ EFFECTS = {
 
 for name, params in EFFECTS.items():
     xnb.effect('Content/' + name + '.xnb', params)
+
+literals = set()
+for path in glob.glob('src/**/*.cs', recursive=True):
+    with open(path, encoding='utf-8-sig', errors='replace') as f:
+        literals.update(re.findall(r'"([^"\\\n]*)"', f.read()))
+
+# Sprite names the data files (Content/XML, Content/Runtime) use.
+data_names = set()
+for path in glob.glob('Content/XML/*.xml') + glob.glob('Content/Runtime/**/*.json', recursive=True):
+    with open(path, encoding='utf-8-sig') as f:
+        data_names.update(re.findall(r'(?:[Ii]mage[A-Za-z]*|[Tt]exture[A-Za-z]*|[Ss]prite[A-Za-z]*|fringe[A-Za-z]*)"?\s*[=:>]\s*"?([A-Za-z][\w\-]*)', f.read()))
+
+keys = sorted(n for n in literals | data_names if re.fullmatch(r'[A-Za-z][\w\-]*', n) and re.search('[a-z]', n))
+cell = (0, 0, 16, 16)
+maps = {n for n in literals if re.fullmatch(r'SpriteSheets/[\w/]+(Map|Dict)', n)}
+maps |= {'SpriteSheets/Biomes/bgDefaultTextureMap', 'SpriteSheets/Biomes/woodlandBackgroundMap'}
+for m in sorted(maps):
+    xnb.sprite_map('Content/' + m + '.xnb', {k: cell for k in keys})
+
+CONTAINER_GUMPS = re.findall(r'<textureName>([^<]+)<', open('Content/XML/ContainerGumpData.xml').read())
+textures = {n for n in literals if re.fullmatch(r'(Sprites|SpriteSheets|Cursors|Decals)/[\w/]+', n) and n not in maps}
+textures |= {'UISpriteSheet', 'circularGradient', 'entitySpriteSheet', 'gradient', 'greenpixel', 'tilesheet',
+             'water_anim_sheet', 'FX/perlin', 'SpriteSheets/Biomes/woodlandBackground'}
+textures |= {'Sprites/ContainerGumps/' + n for n in CONTAINER_GUMPS + ['simple_inventory_primary_clean', 'simple_inventory_secondary_clean']}
+COLOURS = [('Cursors/', (230, 230, 230, 255)), ('Sprites/Background/', (12, 12, 24, 255)), ('Sprites/Gumps/', (60, 64, 72, 230)),
+           ('Sprites/ContainerGumps/', (60, 64, 72, 230)), ('SpriteSheets/Gumps/', (60, 64, 72, 230)),
+           ('SpriteSheets/hud', (80, 90, 100, 255)), ('SpriteSheets/tile', (110, 84, 60, 255)), ('SpriteSheets/ore', (140, 140, 150, 255)),
+           ('SpriteSheets/Inventory', (170, 170, 170, 255)), ('SpriteSheets/UI', (60, 64, 72, 230)), ('UISpriteSheet', (60, 64, 72, 230)),
+           ('Sprites/whiteSquare', (255, 255, 255, 255)), ('Sprites/blackSquare', (0, 0, 0, 255)), ('Sprites/red', (255, 0, 0, 255)),
+           ('greenpixel', (0, 255, 0, 255)), ('Sprites/fade', (0, 0, 0, 255))]
+for t in sorted(textures):
+    colour = next((c for p, c in COLOURS if t.startswith(p)), (0, 0, 0, 0))
+    size = 16 if t.startswith('Cursors/') else 1 if t in ('greenpixel', 'Sprites/whiteSquare', 'Sprites/blackSquare', 'Sprites/red') else 64
+    xnb.texture('Content/' + t + '.xnb', size, size, colour)
+
+def png(path, w=16, h=16, rgba=(0, 0, 0, 0)):
+    """A flat-colour RGBA PNG (the runtime art under Content/Runtime/Base/)."""
+    chunk = lambda t, d: struct.pack('>I', len(d)) + t + d + struct.pack('>I', zlib.crc32(t + d) & 0xFFFFFFFF)
+    raw = b''.join(b'\0' + bytes(rgba) * w for _ in range(h))
+    os.makedirs(os.path.dirname(path), exist_ok=True)
+    with open(path, 'wb') as f:
+        f.write(b'\x89PNG\r\n\x1a\n' + chunk(b'IHDR', struct.pack('>IIBBBBB', w, h, 8, 6, 0, 0, 0))
+                + chunk(b'IDAT', zlib.compress(raw)) + chunk(b'IEND', b''))
+
+MOB = 'idle walk death flinch '
+SCML = {  # .scml path under Content/ -> the animation names the code plays on it
+    'Spriter/Creatures/RuinsHound/ruinsHound': MOB + 'flash_core horn_attack prep_run rear_up run_attack_impact sleep',
+    'Spriter/Creatures/XenostoneColossus/xenostoneColossus': MOB + 'melee_atk0',
+    'Spriter/Creatures/SmallParasite/smallParasite': MOB + 'attack slither',
+    'Spriter/Creatures/SmallParasite/Tendril/parasiteTendril': 'idle slap whip',
+    'Spriter/Creatures/PodFruit/podFruit': MOB + 'death_natural deploy deployed retract retracted spit_downward spit_forward spit_upward',
+    'Spriter/Xenoid/XenoidTotem/xenoidTotem': MOB + 'emerge retract single_action',
+    'Spriter/GGTest/dingus': MOB,
+    'Spriter/BuffMechingtonMk2/buffMechingtonMk2': MOB + 'chargeUp charge_release close_vent_chest dead fire jump_jet land lay_egg '
+        'open_vent_chest open_vent_head open_vent_tail roost stagger_chest',
+    'Spriter/BuffMechingtonMk2/bmw_wingbeam_scml': 'idle fire',
+    'Spriter/Structures/Environmental/LivingXenostone/livingXenostone': 'idle homeward',
+    'Runtime/Base/Spriter/plant': 'idle stump disturb fall_left fall_right',
+    'Runtime/Base/Spriter/fx': 'play',
+}
+for path, anims in SCML.items():
+    full = 'Content/' + path + '.scml'
+    png(os.path.join(os.path.dirname(full), 'blank.png'))
+    a = ''.join('<animation id="%d" name="%s" length="500"><mainline><key id="0"><object_ref id="0" timeline="0" key="0" z_index="0"/></key></mainline>'
+                '<timeline id="0" name="body"><key id="0"><object folder="0" file="0"/></key></timeline></animation>\n' % (i, n) for i, n in enumerate(anims.split()))
+    with open(full, 'w') as f:
+        f.write('<spriter_data><folder id="0"><file id="0" name="blank.png" width="16" height="16"/></folder><tag_list/><atlas/>\n'
+                '<entity id="0" name="%s">\n%s</entity></spriter_data>\n' % (os.path.basename(path), a))
+
+# Every PNG a runtime texture dictionary or JSON content file names.
+for path in glob.glob('Content/Runtime/**/*.tdict', recursive=True):
+    for name in re.findall(r'<TexturePath>([^<]+)<', open(path).read()):
+        png(os.path.join(os.path.dirname(path), name))
+for path in glob.glob('Content/Runtime/Base/**/*.json', recursive=True):
+    for name in re.findall(r'"([\w/\-]+\.png)"', open(path).read()):
+        png(os.path.join('Content/Runtime/Base', name), 64, 64, (150, 150, 150, 255))

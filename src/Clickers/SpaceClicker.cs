@@ -37,16 +37,6 @@ namespace SignsOfLife.Clicker
             _displayString = displayString;
         }
 
-        public string GetDisplayString()
-        {
-            return _displayString;
-        }
-
-        public void SetState(ClickerState state)
-        {
-            _curState = state;
-        }
-
         public void Update(GameTime gameTime)
         {
             if (_curState == null && ContentHandler.SpriteFontSmall != null)

@@ -11,6 +11,7 @@ using SignsOfLife.Entities.Bosses;
 using SignsOfLife.Entities.Enemies;
 using SignsOfLife.Entities.Items;
 using SignsOfLife.Entities.Items.Weapons.Melee;
+using SignsOfLife.Entities.Items.Weapons.Guns.Projectiles;
 using SignsOfLife.Entities.Mobs;
 using SignsOfLife.Entities.Mobs.Golems;
 using SignsOfLife.Entities.Mobs.TestBots;
@@ -96,7 +97,7 @@ namespace SignsOfLife.Entities
 
         // AI
         public DynamicEntity Target;
-        public AIState AIState = AIState.IDLE;
+        protected AIState _aiState = AIState.IDLE;
         protected LivingEntityAction _curLivingEntityAction = LivingEntityAction.IDLE;
         protected float fn;
         protected float fm;
@@ -105,6 +106,41 @@ namespace SignsOfLife.Entities
         protected int _timeSinceSetOrClearAIState;
         protected List<DynamicEntity> _pissedOffBy = new List<DynamicEntity>();
         private float _calmTimeMS;
+        protected int _curCheckForTargetTime;
+        protected int _checkForTargetTime = 1000;
+
+        // Time in the current action, counted up each update for the AI loops that measure
+        // their own action lengths (each is compared with its end value by the creature).
+        protected float completedActionTimer;
+        protected float completeActionTimerEnd = 1000f;
+        protected float actionDurationMin;
+        protected float actionDurationMax = 1000f;
+        protected float actionRemainingDelay;
+        protected float basicActionDelay = 1000f;
+        protected float _curUpdateDelayAccumulatorMS;
+        protected float _curUpdateDelayMS = 1000f;
+        protected float _timeTillResumeInAction;
+        protected float _desiredTimeTillResumeInAction = 1000f;
+        protected float _curActionTime;
+        protected float _maxActionTime = 1000f;
+        protected float _curActionDelay;
+        protected float LongRandomActionDelay = 5000f;
+        protected float _timeTillDeath;
+
+        // Movement speeds the creatures pick from
+        protected float walkSpeed = 0.35f;
+        protected float runSpeed = 1f;
+        protected float _walkSpeed = 0.35f;
+        protected float _runSpeed = 1f;
+        protected float _moveSpeed = 0.35f;
+        protected float _baseSpeed = 0.35f;
+
+        protected float _alpha = 1f;
+        protected float _simulationSpeed = 1f;
+        protected float _deathAnimationSpeed = 1f;
+        protected const float ANIM_TO_SECS = 1f;
+        protected bool _showDamageNumbers = true;
+        protected bool _bloodSpray = true;
 
         // Drops
         public List<InventoryItemType> DropsTypes = new List<InventoryItemType>();
@@ -174,6 +210,17 @@ namespace SignsOfLife.Entities
         public LivingEntityAction CurLivingEntityAction
         {
             get { return _curLivingEntityAction; }
+        }
+
+        public AIState AIState
+        {
+            get { return _aiState; }
+            set
+            {
+                if (_aiState != value)
+                    _timeSinceSetOrClearAIState = 0;
+                _aiState = value;
+            }
         }
 
         public bool IsCalm
@@ -252,7 +299,7 @@ namespace SignsOfLife.Entities
                 case LivingEntityType.MECHINGTON_BROOD: return new MechingtonBrood();
                 case LivingEntityType.BUFFMECHINGTON_MK2: return new BuffMechingtonMk2();
                 case LivingEntityType.MECHINGTON_EGG: return new MechingtonEgg();
-                case LivingEntityType.XENOID: return new Xenoid();
+                case LivingEntityType.XENOID: return new Xenoid("Xenoid", 32, 91, 12);
                 case LivingEntityType.POD_FRUIT: return new PodFruit();
                 case LivingEntityType.RUINS_HOUND: return new RuinsHound();
                 case LivingEntityType.BEE_SWARM: return new BeeSwarm();
@@ -311,6 +358,12 @@ namespace SignsOfLife.Entities
 
             float elapsedMS = (float)gameTime.ElapsedGameTime.TotalMilliseconds;
             fn += elapsedMS;
+            completedActionTimer += elapsedMS;
+            actionDurationMin += elapsedMS;
+            actionRemainingDelay += elapsedMS;
+            _curUpdateDelayAccumulatorMS += elapsedMS;
+            _timeTillResumeInAction += elapsedMS;
+            _curActionTime += elapsedMS;
             _timeSinceSetOrClearAIState += (int)elapsedMS;
             if (_timeSinceLastStep > 0f)
                 _timeSinceLastStep -= elapsedMS;
@@ -380,6 +433,44 @@ namespace SignsOfLife.Entities
             {
                 Target = null;
             }
+        }
+
+        /// <summary>
+        /// Per-frame work that runs on every peer, host or not: counts the time to the next
+        /// target check.
+        /// </summary>
+        protected virtual void UpdateAll(GameTime gameTime, Map map)
+        {
+            _curCheckForTargetTime += gameTime.ElapsedGameTime.Milliseconds;
+        }
+
+        /// <summary>
+        /// Takes the nearest player in sight within ViewRange as the target, for creatures hostile
+        /// to players; keeps the current target while it is still valid.
+        /// </summary>
+        protected void CheckForTarget(Map map)
+        {
+            if (Target != null && Target.IsValidTarget() && GeomUtils.isWithin(Target.CurGlobalCenter, CurGlobalCenter, ViewRange))
+                return;
+            Target = null;
+            if (!HostileToPlayer || map == null || IsCalm)
+                return;
+
+            float best = float.MaxValue;
+            PlayerEntity found = null;
+            foreach (PlayerEntity player in map.Players)
+            {
+                if (!player.IsValidTarget())
+                    continue;
+                float dist = GeomUtils.distance(player.CurGlobalCenter, CurGlobalCenter);
+                if (dist <= ViewRange && dist < best && map.IsLineOfSight(CurGlobalCenter, player.CurGlobalCenter, null, false))
+                {
+                    best = dist;
+                    found = player;
+                }
+            }
+            if (found != null)
+                FoundTarget(found);
         }
 
         protected void ClearAIState()
@@ -619,6 +710,10 @@ namespace SignsOfLife.Entities
 
             bool wasAlive = Health > 0f;
             Health -= damage;
+            if (_showDamageNumbers && _map != null)
+            {
+                SignsOfLife.UI.NewHUD.AddFloatingText(_map, collisionPoint, damage, this is PlayerEntity ? Color.Red : Color.White);
+            }
             Damaged(damage, collisionPoint, bone);
 
             if (wasAlive && Health <= 0f)
@@ -632,10 +727,21 @@ namespace SignsOfLife.Entities
             }
         }
 
-        /// <summary>Hook run after health was taken: sounds, blood, flinches.</summary>
+        /// <summary>Run after health was taken: the hurt sound and a spray of blood.</summary>
         public virtual void Damaged(float damage, Vector2 collisionPoint, Bone bone)
         {
             PlayDamageSound(collisionPoint);
+
+            if (CanBleed && _bloodSpray && _map != null)
+            {
+                int count = Math.Min(2 + (int)(damage / 5f), 12);
+                for (int i = 0; i < count; i++)
+                {
+                    float angle = (float)(MathUtils.random.NextDouble() * Math.PI * 2);
+                    float speed = 1f + (float)MathUtils.random.NextDouble() * 3f;
+                    _map.BelowLightingManualParticles.Add(new BloodParticle(this, collisionPoint, GeomUtils.angleRadToVector(angle) * speed, BloodColor));
+                }
+            }
         }
 
         protected virtual void PlayDamageSound(Vector2 collisionPoint)

@@ -602,6 +602,30 @@ namespace SignsOfLife.Entities
                 IsRigMirrored(), false, _rotation, _drawColor, Vector2.One, SpaceGame.GetCamera().get_transformation());
         }
 
+        /// <summary>
+        /// Draws one sprite of the animation's texture dictionary on a bone, in rig space (the
+        /// caller's matrix places the rig), with the current keyframe's flips. Hidden bones and
+        /// null sprites are skipped.
+        /// </summary>
+        protected void DrawBone(ref SpriteBatch spriteBatch, ref AnimationPlayer animationPlayer, ref Animation animation, ref string boneName, ref string spriteName, Color color)
+        {
+            if (spriteName == null || animation.TDict == null || !animation.TDict.TextureCollection.ContainsKey(spriteName))
+                return;
+            int boneIndex = animationPlayer.GetBoneTransformIndex(boneName);
+            if (boneIndex < 0 || animationPlayer.CurrentKeyframeIndex >= animation.Keyframes.Count)
+                return;
+            Bone bone = animation.Keyframes[animationPlayer.CurrentKeyframeIndex].Bones[boneIndex];
+            if (bone.Hidden)
+                return;
+
+            Vector2 scale = animationPlayer.BoneTransformations[boneIndex].Scale;
+            if (bone.TextureFlipHorizontal) scale.X *= -1;
+            if (bone.TextureFlipVertical) scale.Y *= -1;
+            TextureBounds bounds = animation.TDict.TextureCollection[spriteName];
+            spriteBatch.Draw(animation.TDict.Texture, animationPlayer.BoneTransformations[boneIndex].Position, bounds.Location,
+                color, animationPlayer.BoneTransformations[boneIndex].Rotation, bounds.Origin, scale, SpriteEffects.None, 0f);
+        }
+
         /// <summary>Draws what status effects put on the body, such as strands of ant goo.</summary>
         public virtual void DrawSpriteEffects(SpriteBatch spriteBatch)
         {

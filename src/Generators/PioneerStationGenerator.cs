@@ -5,7 +5,6 @@ using SignsOfLife.Entities;
 using SignsOfLife.Maps;
 using SignsOfLife.Tiles;
 using SignsOfLife.Types;
-using SignsOfLife.UserInterface;
 using SignsOfLife.Utils;
 using SignsOfLife.XML;
 

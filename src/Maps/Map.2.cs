@@ -7,7 +7,6 @@ using SignsOfLife.Containers;
 using SignsOfLife.Entities;
 using SignsOfLife.Entities.Items;
 using SignsOfLife.Flora;
-using SignsOfLife.Input.MouseUtils;
 using SignsOfLife.IO;
 using SignsOfLife.Lighting;
 using SignsOfLife.Metadata;

@@ -475,7 +475,7 @@ namespace SignsOfLife.Maps
 
                 newPlant.Position = new Vector2(posX, posY);
                 newPlant.StartGrowing(growthPercent);
-                AddSpriterPlantToWorld(newPlant, notifyNetwork: true);
+                AddSpriterPlantToWorld(newPlant, true);
 
                 SteamNetworkServer.SendFloraToPeers(newPlant);
             }

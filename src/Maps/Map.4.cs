@@ -381,7 +381,7 @@ namespace SignsOfLife.Maps
 		{
 			int tileID = this.GetTileID(tileX, tileY);
 			// IDs 300 to 325 are accepted in addition to the configured set.
-			return this._tilesMobCanSpawnOn.Contains(tileID) || (tileID >= 300 && tileID <= 325);
+			return _tilesMobCanSpawnOn.Contains(tileID) || (tileID >= 300 && tileID <= 325);
 		}
 		
 		public bool IsTileAllowSpawnMobOnXenoid(int tileX, int tileY)
@@ -512,7 +512,7 @@ namespace SignsOfLife.Maps
                 return;
             }
             this.UpdateGravLifts(gameTime);
-            this.UpdateLightingQuality();
+            UpdateLightingQuality();
             this.UpdateWorldRotation(gameTime);
             this.UpdateTime(gameTime);
             this._sleepingItems = 0;
@@ -594,9 +594,9 @@ namespace SignsOfLife.Maps
         /// </summary>
         public bool IsPowered()
         {
-            if (this.OverridePowerOn)
+            if (OverridePowerOn)
                 return true;
-            if (this.OverridePowerOff)
+            if (OverridePowerOff)
                 return false;
             if (this.MapGenType == MapGenType.STARTING_ASTEROID)
                 return true;
@@ -666,7 +666,7 @@ namespace SignsOfLife.Maps
                                 if (r2.Width > 0 && r2.Height > 0)
                                 {
                                     int num2 = r2.Width * r2.Height;
-                                    int num3 = Map._defaultGravRect.Width * Map._defaultGravRect.Height;
+                                    int num3 = this._defaultGravRect.Width * this._defaultGravRect.Height;
                                     // Particle count scales with visible area relative to the
                                     // default lift rect, and the fraction becomes a random extra
                                     // one; for ratio 2.3, two particles plus one more 30% of the

@@ -524,7 +524,7 @@ namespace SignsOfLife.Maps
 
             // tempTileX is the wrapped column, so breaking at a negative or past-the-edge X
             // changes the tile on the opposite side of the looping world.
-            SetTile(tempTileX, tileY, SpaceGame.DummyTile, updateEntities: true);
+            SetTile(tempTileX, tileY, SpaceGame.DummyTile, true);
 
             // before leaving - drop anything touching this block that breaks when it breaks
             if (tileY + 1 < GetNumRows())

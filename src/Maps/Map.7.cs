@@ -7,6 +7,7 @@ using System.Linq;
 using SignsOfLife.Shaders;
 using SignsOfLife.XML;
 using SignsOfLife.Tiles;
+using TileType = SignsOfLife.Tiles.TileType;
 using SignsOfLife.Utils;
 using SignsOfLife.GameStates;
 using SignsOfLife.Comm;

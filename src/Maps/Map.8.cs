@@ -6,7 +6,6 @@ using Microsoft.Xna.Framework.Graphics;
 using SignsOfLife.Tiles;
 using System.Collections.Generic;
 using SignsOfLife.Prefabs.StaticPrefabs;
-using SignsOfLife.Physics;
 using SignsOfLife.PlayerData.PlayerProfiles;
 using SignsOfLife.XML;
 using SignsOfLife.Network;
@@ -746,14 +745,14 @@ namespace SignsOfLife.Maps
 				{
 					if (!playerEntity.GhostModeEnabled && !playerEntity.IgnoreGravityThisUpdate)
 					{
-						Physics.Physics.ApplyGravity(playerEntity, playerEntity._gravityMod);
+						Physics.ApplyGravity(playerEntity, playerEntity._gravityMod);
 					}
 					playerEntity.IgnoreGravityThisUpdate = false;
 				}
 
 				playerEntity.Update(gameTime, this);
 
-				Physics.Physics.ApplyFriction(playerEntity);
+				Physics.ApplyFriction(playerEntity);
 
 				//Respawn dead
 				if (NetworkUtils.IsHost && playerEntity.IsDead)

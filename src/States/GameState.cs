@@ -1,7 +1,9 @@
 using System.Collections.Generic;
+using FontStashSharp;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
+using SignsOfLife.Audio;
 using SignsOfLife.Camera;
 using SignsOfLife.Cutscenes;
 using SignsOfLife.Dialogue;
@@ -11,6 +13,7 @@ using SignsOfLife.IO;
 using SignsOfLife.Maps;
 using SignsOfLife.Network;
 using SignsOfLife.Particles;
+using SignsOfLife.Prefabs.StaticPrefabs;
 using SignsOfLife.Steam;
 using SignsOfLife.UI;
 using SignsOfLife.UI.Menus;
@@ -96,8 +99,9 @@ namespace SignsOfLife.States
             _camera.Pos = _playerEntity.CurGlobalCenter;
             CameraHandler.CenterCamera();
 
-            if (_newMap)
+            if (_newMap && !_playerEntity._hasDoneIntro)
             {
+                _playerEntity._hasDoneIntro = true;
                 switch (_map.MapGenType)
                 {
                     case MapGenType.NEW_EARTH:
@@ -222,8 +226,6 @@ namespace SignsOfLife.States
                 return;
             }
 
-            _input.Update(gameTime, _playerEntity, SpaceGame._hud, _map);
-
             for (int i = _promptMenus.Count - 1; i >= 0; i--)
             {
                 if (_promptMenus[i]._isDead)
@@ -233,13 +235,22 @@ namespace SignsOfLife.States
             }
             if (_promptMenus.Count > 0)
             {
+                GameInput.UpdateStates();
                 _promptMenus[_promptMenus.Count - 1].Update(gameTime);
+            }
+            else
+            {
+                _input.Update(gameTime, _playerEntity, SpaceGame._hud, _map);
+                if (_ended)
+                {
+                    return;
+                }
             }
 
             if (SpaceGame._inGameMenuOpen)
             {
                 UpdateInGameMenu();
-                if (!NetworkUtils.IsConnectedToRemoteServer && NetworkUtils.GetPlayers().Count <= 1)
+                if (_ended || (!NetworkUtils.IsConnectedToRemoteServer && NetworkUtils.GetPlayers().Count <= 1))
                 {
                     return;
                 }
@@ -251,6 +262,7 @@ namespace SignsOfLife.States
             }
 
             _map.Update(gameTime, _playerEntity);
+            AudioHandler.Update(gameTime, _map);
             SpaceGame._hud.Update(gameTime, _playerEntity);
             DialogueHandler.Update(gameTime);
             ParticleHandler.Update(gameTime);
@@ -304,7 +316,7 @@ namespace SignsOfLife.States
                 {
                     continue;
                 }
-                Audio.AudioHandler.PlaySoundFX("ui_click");
+                AudioHandler.PlaySoundFX("ui_click");
                 switch (button._label)
                 {
                     case "Resume":
@@ -362,6 +374,7 @@ namespace SignsOfLife.States
             _map.DrawPlayers(_spriteBatch, gameTime, false);
             _spriteBatch.End();
 
+            DrawPlacingPrefab();
             _map.DrawForegroundTiles(_spriteBatch, camPos, width, height);
             _map.DrawEffects(_spriteBatch);
             ParticleHandler.Draw(_spriteBatch);
@@ -403,6 +416,28 @@ namespace SignsOfLife.States
             if (_promptMenus.Count > 0)
             {
                 _promptMenus[_promptMenus.Count - 1].Draw(_spriteBatch);
+            }
+        }
+
+        /// <summary>
+        /// The prefab being placed is drawn where it would go, following the cursor.
+        /// </summary>
+        private void DrawPlacingPrefab()
+        {
+            StaticPrefab prefab = GameInput.GetPlacingPrefab();
+            if (prefab == null)
+            {
+                return;
+            }
+            if (prefab.DrawsInSpriteBatch)
+            {
+                _spriteBatch.Begin(SpriteSortMode.Immediate, BlendState.AlphaBlend, null, null, StaticPrefab._scissorRasterizerState, null, _camera.get_transformation());
+                prefab.DrawInSpriteBatch(_spriteBatch, Matrix.Identity);
+                _spriteBatch.End();
+            }
+            else
+            {
+                prefab.Draw(_spriteBatch, _camera.get_transformation());
             }
         }
 

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Threading;
+using FontStashSharp;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using SignsOfLife.Entities;
@@ -115,12 +116,7 @@ namespace SignsOfLife.States
                 Map map = SpaceGame.CreateNewMap(worldName, mapSize, mapGenType, hostility, universeName, save);
                 map.Name = worldName;
                 FinishTextLine("generating");
-                PlayerEntity player = SpaceGame._playerEntity;
-                if (player != null)
-                {
-                    player.X = map._spawnPoint.X - player.Width / 2f;
-                    player.Y = map._spawnPoint.Y - player.Height;
-                }
+                PlaceAtSpawn(SpaceGame._playerEntity, map);
                 return map;
             });
         }
@@ -140,11 +136,34 @@ namespace SignsOfLife.States
                 PlayerEntity player = SpaceGame._playerEntity;
                 if (player != null && player.LastMapName != map.Name)
                 {
-                    player.X = map._spawnPoint.X - player.Width / 2f;
-                    player.Y = map._spawnPoint.Y - player.Height;
+                    PlaceAtSpawn(player, map);
                 }
                 return map;
             });
+        }
+
+        /// <summary>
+        /// Puts the player's feet on the map's spawn point; a map without one spawns on the first
+        /// solid tile below the sky in the middle column.
+        /// </summary>
+        private static void PlaceAtSpawn(PlayerEntity player, Map map)
+        {
+            if (player == null)
+            {
+                return;
+            }
+            if (map._spawnPoint == Vector2.Zero)
+            {
+                int tileX = map.GetNumCols() / 2;
+                int tileY = 0;
+                while (tileY < map.GetNumRows() - 1 && map.GetTileUnsafe(tileX, tileY).IsAir())
+                {
+                    tileY++;
+                }
+                map._spawnPoint = new Vector2(tileX * 32 + 16, tileY * 32);
+            }
+            player.X = map._spawnPoint.X - player.Width / 2f;
+            player.Y = map._spawnPoint.Y - player.Height;
         }
 
         private void RunInBackground(Func<Map> work)

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using FontStashSharp;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
@@ -497,7 +498,7 @@ namespace SignsOfLife.States
                 AddOption("Facial Hair", Options("None", "Beard", "Goatee", "Mustache"), _facialHair, i => _facialHair = i);
                 AddOption("World Type", Options("Asteroid Campaign", "New Earth", "Hephaestus"), _worldType, i => _worldType = i);
                 AddOption("World Size", Options("Small", "Medium", "Large", "Small and Deep"), _worldSize, i => _worldSize = i);
-                AddOption("Hostility", Options("Peaceful", "Normal", "Hostile", "Brutal"), _hostility, i => _hostility = i);
+                AddOption("Hostility", Options("None", "Light", "Medium", "Heavy"), _hostility, i => _hostility = i);
                 AddBottomButtons("Back", "Create");
             }
 
@@ -667,8 +668,8 @@ namespace SignsOfLife.States
         }
 
         /// <summary>
-        /// Co-op runs over Steam: friends playing the game are listed with a Join button once
-        /// their rich presence reaches us.
+        /// Co-op runs over Steam: a friend's invite or Steam's Join Game reaches
+        /// SteamNetworkClient.RichPresenceJoinRequested, which joins the host.
         /// </summary>
         private class JoinGameMenu : SubMenu
         {
@@ -679,7 +680,6 @@ namespace SignsOfLife.States
             public override void Build()
             {
                 base.Build();
-                _panelBox.PanelHeight = 74;
                 if (!SteamHandler.Initialized)
                 {
                     _message = "Co-op games are joined through Steam, and Steam is not running.";
@@ -689,12 +689,6 @@ namespace SignsOfLife.States
                     _message = "Accept a friend's invite in Steam, or use Join Game in the Steam friends list, to join their world.";
                 }
                 AddBottomButtons("Back");
-            }
-
-            public void AddFriend(string friendName, Texture2D avatar, string versionString, Steamworks.CSteamID steamID)
-            {
-                _message = null;
-                _panelBox.AddPanel(friendName, ContentHandler.SpriteFont, avatar, versionString, steamID);
             }
 
             protected override void ButtonPressed(string label)
@@ -774,7 +768,6 @@ namespace SignsOfLife.States
                 AddOption("Simple Parallax", OffOn(), Settings.SimpleParallax, i => { Settings.SimpleParallax = i; Save(); });
                 AddOption("Automatic Hotbar", OffOn(), Settings.AutomaticSlots, i => { Settings.AutomaticSlots = i; Save(); });
                 AddOption("Instant Block Placement", OffOn(), Settings.InstantBlockPlacement, i => { Settings.InstantBlockPlacement = i; Save(); });
-                AddOption("Attack in Menus", OffOn(), Settings.AllowAttackInMenu, i => { Settings.AllowAttackInMenu = i; Save(); });
                 AddOption("Friendly Fire", Options("On", "Off"), Settings.PreventFriendlyFire, i => { Settings.PreventFriendlyFire = i; Save(); });
                 AddOption("Energy Weapons Break Blocks", OffOn(), Settings.EnergyWeaponsBreakBlocks, i => { Settings.EnergyWeaponsBreakBlocks = i; Save(); });
                 AddOption("New Recipe Notifications", OffOn(), Settings.NewRecipeNotifications, i => { Settings.NewRecipeNotifications = i; Save(); });

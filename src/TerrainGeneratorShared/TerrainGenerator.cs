@@ -5,7 +5,6 @@ using System.Threading;
 using System.Threading.Tasks;
 using TerrainGeneratorShared.Prefabs;
 using TerrainGeneratorShared.TerrainFeatures;
-using TerrainGeneratorShared.Utils;
 using SignsOfLife.Utils;
 using TerrainGeneratorShared.WorldGenPasses;
 

@@ -29,7 +29,7 @@ namespace SignsOfLife.UI
 
         private List<SubContainer> _itemSubContainers = new List<SubContainer>();
 
-        private SpriteFont _spriteFont;
+        private FontStashSharp.SpriteFontBase _spriteFont;
         private int _textLineHeight;
 
         public TextBox _blueprintTextBox;
@@ -292,7 +292,7 @@ namespace SignsOfLife.UI
                     }
 
                     //draw the counts of each material
-                    SpriteFont fontToUse = ContentHandler.SpriteFont;
+                    FontStashSharp.SpriteFontBase fontToUse = ContentHandler.SpriteFont;
                     // The large font is swapped for the medium one here, presumably so counts fit
                     // under 36px-wide slots.
                     if(fontToUse == ContentHandler.SpriteFontLarge)

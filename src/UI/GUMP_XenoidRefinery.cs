@@ -484,7 +484,7 @@ namespace SignsOfLife.UI {
 						// socket.
 						item.LocalX = _itemSubContainers[0].X + _itemSubContainers[0].Width / 2 - item.Width / 2;
 						item.LocalY = _itemSubContainers[0].Y + _itemSubContainers[0].Height / 2 - item.Height / 2;
-						moveItem(item, item.LocalX, item.LocalY, true, -1);
+						moveItem(item, (int)item.LocalX, (int)item.LocalY, true, -1);
 					}
 				}
 

@@ -30,7 +30,6 @@ using SignsOfLife.Entities.Items.StaticItems.Weapons;
 using SignsOfLife.Entities.Items.StaticItems.Weapons.Guns;
 using SignsOfLife.Entities.Items.StaticItems.Weapons.Swords;
 using SignsOfLife.Exceptions;
-using SignsOfLife.Graphics;
 using SignsOfLife.Prefabs.StaticPrefabs.AlienStructures.Gravestones;
 using SignsOfLife.UI;
 using SignsOfLife.Utils;

@@ -409,7 +409,7 @@ namespace SignsOfLife.UI
 			// This must run after CalculateScrollSlotPositions, because it fills slots that
 			// already exist and are placed. The manual slots must be created above before it reads
 			// the CSV.
-			ParseManualScrollSlotCSV(Player.Serializer.ManualSlotCSV);
+			ParseManualScrollSlotCSV(_activePlayerEntity.Serializer.ManualSlotCSV);
 
 			CalculateQuickSlotPositions();
 			CalculateTooltipRegions();

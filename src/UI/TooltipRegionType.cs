@@ -3,7 +3,6 @@ using Microsoft.Xna.Framework;
 
 using SignsOfLife.Containers;
 using SignsOfLife.Framework;
-using SignsOfLife.Utils.MathUtils;
 
 namespace SignsOfLife.UI
 {

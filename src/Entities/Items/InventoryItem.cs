@@ -11,6 +11,7 @@ using SignsOfLife.Entities.Items.Equipment;
 using SignsOfLife.Entities.Items.Weapons.Melee;
 using SignsOfLife.Maps;
 using SignsOfLife.Network;
+using SignsOfLife.Particles.Gibs;
 using Demina;
 using SignsOfLife.UI;
 using SignsOfLife.UI.Containers;
@@ -49,6 +50,8 @@ namespace SignsOfLife.Entities.Items
         public int _skipTicks;
         public bool _onObject;
         public string _smallAmmoString;
+        protected long _lastUpdateTicks;
+        protected long _extendedTicksThresholdTicks = TimeSpan.TicksPerSecond * 10;
         public bool _shot;
 
         /// <summary>
@@ -116,6 +119,7 @@ namespace SignsOfLife.Entities.Items
         public string UniqueIdentifier { get; set; }
         public string UniqueModPrefix { get; set; }
         public string ModDirectoryPath { get; set; }
+        public System.IO.Compression.ZipArchive ModZipArchive { get; set; }
         public string LuaScriptPath { get; set; }
         public LuaTable LuaTable { get; set; }
 
@@ -451,6 +455,23 @@ namespace SignsOfLife.Entities.Items
         }
 
         /// <summary>
+        /// Throws one gib per name from the item's centre, upward within gibAngleRange (radians).
+        /// </summary>
+        protected virtual void EmitGibs(List<string> gibNames, float gibAngleRange, float minGibVelocity, float maxGibVelocity)
+        {
+            if (_map == null || gibNames == null)
+            {
+                return;
+            }
+            foreach (string gibName in gibNames)
+            {
+                double angle = -Math.PI / 2 + (MathUtils.random.NextDouble() - 0.5) * gibAngleRange;
+                float speed = MathUtils.RandomFloat(minGibVelocity, maxGibVelocity);
+                _map.AboveLightingManualParticles.Add(new Gib(this, CurGlobalCenter, GeomUtils.angleRadToVector(angle) * speed, gibName));
+            }
+        }
+
+        /// <summary>
         /// Blades cut grass and similar things that blunt weapons only push.
         /// </summary>
         public static bool IsSharp(MeleeWeapon meleeWeapon)
@@ -466,7 +487,10 @@ namespace SignsOfLife.Entities.Items
         {
         }
 
-        public virtual void ExtendedTimePassed(long passedTimeTicks)
+        /// <summary>
+        /// Items that handle time away are told how long (in ticks) nobody updated them.
+        /// </summary>
+        protected virtual void ExtendedTimePassed(long passedTimeTicks)
         {
         }
 
@@ -538,6 +562,16 @@ namespace SignsOfLife.Entities.Items
         #endregion
 
         #region World physics
+
+        protected float _lastVelX
+        {
+            get { return _lastVel.X; }
+        }
+
+        protected float _lastVelY
+        {
+            get { return _lastVel.Y; }
+        }
 
         public override void Update(GameTime gameTime, Map map)
         {

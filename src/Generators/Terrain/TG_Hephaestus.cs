@@ -46,7 +46,7 @@ namespace SignsOfLife.Generators.Terrain
             return tileArray;
         }
 
-        public void GeneratePrefabs(IMap map)
+        public void GeneratePrefabs(Map map)
         {
             int middleX = map.GetNumCols()/2;
             int middleY = map.GetNumRows()/2;

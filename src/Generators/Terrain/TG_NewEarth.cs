@@ -68,7 +68,7 @@ namespace SignsOfLife.Generators.Terrain
             // The +2 matches the +2 overlap on the top Y, so the bottom row sits inside the
             // ground.
             escapePodBottomY = escapePodBottomY + step + 2;
-            map.ClearBounds(new Vector2(escapePodLeftX * GameProperties.TILE_SIZE, escapePodTopPrefabY * GameProperties.TILE_SIZE), new Vector2(escapePodRightX * GameProperties.TILE_SIZE + GameProperties.TILE_SIZE, escapePodBottomY * GameProperties.TILE_SIZE + GameProperties.TILE_SIZE));
+            map.ClearBounds(new Vector2(escapePodLeftX * EnumUtils.TILE_SIZE, escapePodTopPrefabY * EnumUtils.TILE_SIZE), new Vector2(escapePodRightX * EnumUtils.TILE_SIZE + EnumUtils.TILE_SIZE, escapePodBottomY * EnumUtils.TILE_SIZE + EnumUtils.TILE_SIZE));
             map.AddStaticPrefab(prefab, new IntPoint(escapePodLeftX, escapePodTopPrefabY));
 
             prefab.SetState("destroyed", true, 0);
@@ -78,7 +78,7 @@ namespace SignsOfLife.Generators.Terrain
                 Tile matToMatchForEarth = map.GetTileSafe(prefabX, prefabBottomTileY + 1);
                 // Copies the tile below so the pod rests on ground of the same material. The
                 // prefab is added before this, so the row is filled after the clear.
-                map.SetTile(prefabX, prefabBottomTileY, matToMatchForEarth);
+                map.SetTile(prefabX, prefabBottomTileY, matToMatchForEarth, false);
             }
         }
 
@@ -126,7 +126,7 @@ namespace SignsOfLife.Generators.Terrain
                 TallGrass grassEntity = new TallGrass();
                 // X centres the grass on the middle of the three columns, one tile past the start;
                 // Y rests its bottom on the surface.
-                grassEntity.Pos = new Vector2(randomStartingX * GameProperties.TILE_SIZE + GameProperties.TILE_SIZE / 2 + GameProperties.TILE_SIZE - grassEntity.Width / 2, topTileY * GameProperties.TILE_SIZE - grassEntity.Height);
+                grassEntity.Pos = new Vector2(randomStartingX * EnumUtils.TILE_SIZE + EnumUtils.TILE_SIZE / 2 + EnumUtils.TILE_SIZE - grassEntity.Width / 2, topTileY * EnumUtils.TILE_SIZE - grassEntity.Height);
                 map.AddMobToWorld(grassEntity, true, false);
             }
         }

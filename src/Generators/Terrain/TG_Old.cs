@@ -11,7 +11,6 @@ using SignsOfLife.Entities.Plants;
 using SignsOfLife.Flora;
 using SignsOfLife.IO;
 using SignsOfLife.Maps;
-using SignsOfLife.Maze;
 using SignsOfLife.Tiles;
 using SignsOfLife.Types;
 using SignsOfLife.Utils;
@@ -287,7 +286,7 @@ namespace SignsOfLife.Generators.Terrain
                                 if (item is Deposit)
                                 {
                                     Vector2 testLocation = new Vector2(randomStartingX * 32 + 32, randomStartingY * 32 - 32);
-                                    if (GeomUtils.isWithin(item.CurGlobalCenter.X, item.CurGlobalCenter.Y, testLocation.X, testLocation.Y, GameProperties.TILE_SIZE * 2))
+                                    if (GeomUtils.isWithin(item.CurGlobalCenter.X, item.CurGlobalCenter.Y, testLocation.X, testLocation.Y, EnumUtils.TILE_SIZE * 2))
                                     {
                                         spawnItemHere = false;
                                     }
@@ -347,10 +346,10 @@ namespace SignsOfLife.Generators.Terrain
                                 }
                             }
 
-                            prefab.X = randomStartingX * GameProperties.TILE_SIZE;
+                            prefab.X = randomStartingX * EnumUtils.TILE_SIZE;
                             // The deposit item sits two tiles above the probed tile, in the air
                             // gap the checks above required.
-                            prefab.Y = (randomStartingY - 2) * GameProperties.TILE_SIZE;
+                            prefab.Y = (randomStartingY - 2) * EnumUtils.TILE_SIZE;
                             map.ForceAddItem(prefab);
                             result = true;
                         }
@@ -428,7 +427,7 @@ namespace SignsOfLife.Generators.Terrain
 
                     // The item is centred on the tile horizontally and rests with its bottom on
                     // the tile's top edge.
-                    Vector2 testLocation = new Vector2(tileX * GameProperties.TILE_SIZE + GameProperties.TILE_SIZE / 2 - item.Width / 2, tileY * GameProperties.TILE_SIZE - item.Height);
+                    Vector2 testLocation = new Vector2(tileX * EnumUtils.TILE_SIZE + EnumUtils.TILE_SIZE / 2 - item.Width / 2, tileY * EnumUtils.TILE_SIZE - item.Height);
                     Vector2 testCenter = new Vector2(testLocation.X + item.Width / 2, testLocation.Y + item.Height / 2);
 
                     List<Chunk> nearbyChunks = map.GetChunkAndSurroundingChunks(testCenter);
@@ -567,7 +566,7 @@ namespace SignsOfLife.Generators.Terrain
 
                                         foreach (InventoryItem item in chunk.InventoryItems)
                                         {
-                                            if (item is Deposit && GeomUtils.isWithin(item.CurGlobalCenter.X, item.CurGlobalCenter.Y, testLocation.X, testLocation.Y, GameProperties.TILE_SIZE * 8))
+                                            if (item is Deposit && GeomUtils.isWithin(item.CurGlobalCenter.X, item.CurGlobalCenter.Y, testLocation.X, testLocation.Y, EnumUtils.TILE_SIZE * 8))
                                             {
                                                 State.Break();
                                                 return 1;
@@ -578,7 +577,7 @@ namespace SignsOfLife.Generators.Terrain
 
                                         foreach (NewTree tree in chunk.NewTrees)
                                         {
-                                            if (GeomUtils.isWithin(tree._trunkBase.Center.X, tree._trunkBase.Center.Y, testLocation.X, testLocation.Y, GameProperties.TILE_SIZE * 8))
+                                            if (GeomUtils.isWithin(tree._trunkBase.Center.X, tree._trunkBase.Center.Y, testLocation.X, testLocation.Y, EnumUtils.TILE_SIZE * 8))
                                             {
                                                 State.Break();
                                                 return 1;
@@ -589,7 +588,7 @@ namespace SignsOfLife.Generators.Terrain
 
                                         foreach (Bush bush in chunk.Bushes)
                                         {
-                                            if (GeomUtils.isWithin(bush.BaseCenter.X, bush.BaseCenter.Y, testLocation.X, testLocation.Y, GameProperties.TILE_SIZE * 8))
+                                            if (GeomUtils.isWithin(bush.BaseCenter.X, bush.BaseCenter.Y, testLocation.X, testLocation.Y, EnumUtils.TILE_SIZE * 8))
                                             {
                                                 State.Break();
                                                 return 1;

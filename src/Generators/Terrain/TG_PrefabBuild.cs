@@ -2,19 +2,13 @@ using LibNoise;
 using Microsoft.Xna.Framework;
 using SignsOfLife.Flora;
 using SignsOfLife.Maps;
-using SignsOfLife.Maze;
 using SignsOfLife.Tiles;
 using SignsOfLife.Utils;
 using SignsOfLife.IO;
 using SignsOfLife.Entities;
 using SignsOfLife.XML;
 using SignsOfLife.Types;
-using SignsOfLife.Entities.AI;
 using System.Collections.Concurrent;
-using SignsOfLife.Entities.Dropships;
-using SignsOfLife.Entities.Environment;
-using SignsOfLife.Entities.Environment.Structures;
-using SignsOfLife.Entities.Items.Drops;
 
 namespace SignsOfLife.Generators.Terrain
 {

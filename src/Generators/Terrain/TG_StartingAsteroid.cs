@@ -1,8 +1,6 @@
 using LibNoise;
 using SignsOfLife.Maps;
-using SignsOfLife.Maze;
 using SignsOfLife.Tiles;
-using SignsOfLife.Tiles.Alloy;
 using SignsOfLife.Types;
 using SignsOfLife.Utils;
 using SignsOfLife.Entities;

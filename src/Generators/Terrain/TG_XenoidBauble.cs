@@ -1,6 +1,5 @@
 using LibNoise;
 using SignsOfLife.Maps;
-using SignsOfLife.Maze;
 using SignsOfLife.Tiles;
 using SignsOfLife.Utils;
 using Microsoft.Xna.Framework;

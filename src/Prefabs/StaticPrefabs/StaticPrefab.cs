@@ -105,8 +105,8 @@ namespace SignsOfLife.Prefabs.StaticPrefabs {
     internal abstract partial class StaticPrefab {
         protected const int TILE_TYPE_FLOOR = 0;
         protected const int TILE_TYPE_SOLID = 999;
-        // Entries from 995 to 999 are the dummy tiles that only a structure places.
-        private const int FIRST_DUMMY_TILE_ID = 995;
+        // Entries from 993 to 999 are the dummy tiles that only a structure places.
+        private const int FIRST_DUMMY_TILE_ID = 993;
         private const int EXTENDED_TIME_AWAY_MS = 5000;
         private const float PRINT_TIME_MS = 3000f;
 

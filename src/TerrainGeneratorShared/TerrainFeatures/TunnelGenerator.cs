@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Microsoft.Xna.Framework;
 using TerrainGeneratorShared.Prefabs;
-using TerrainGeneratorShared.Utils;
 using TerrainGeneratorShared.WorldGenPasses;
 using SignsOfLife.Utils;
 
@@ -736,7 +735,7 @@ namespace TerrainGeneratorShared.TerrainFeatures
         public static void DecorateHole(int tileX, int tileY, int tileRadius, float pixelRadius, int mapWidth, int mapHeight, WorldGenDetails worldGenDetails, TunnelDetail tunnelDetail, double percentComplete)
         {
             Vector2 center = new Vector2(tileX * TerrainGenerator.TILE_WIDTH + TerrainGenerator.HALF_TILE_WIDTH, tileY * TerrainGenerator.TILE_HEIGHT + TerrainGenerator.HALF_TILE_HEIGHT);
-            if (tunnelDetail != null && tunnelDetail.TunnelDecoration != TunnelDecoration.NONE)
+            if (tunnelDetail != null && tunnelDetail.TunnelDecoration != TunnelDecoration.NULL)
             {
                 short decoration = -1;
                 switch (tunnelDetail.TunnelDecoration)

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using LibNoise;
-using TerrainGeneratorShared.Utils;
 using TerrainGeneratorShared.Prefabs;
 using TerrainGeneratorShared;
 using TerrainGeneratorShared.Simplex;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using LibNoise;
 using Microsoft.Xna.Framework;
-using TerrainGeneratorShared.Utils;
 using SignsOfLife.Utils;
 using TerrainGeneratorShared.Prefabs;
 using TerrainGeneratorShared;

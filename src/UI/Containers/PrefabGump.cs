@@ -27,7 +27,7 @@ namespace SignsOfLife.UI.Containers
         //*************************************
         //  Methods
         //*************************************
-        public virtual bool CanDropAt(InventoryItem item, float mouseX, float mouseY)
+        public override bool CanDropAt(InventoryItem item, float mouseX, float mouseY)
         {
             // Refuses every drop by default; subclasses that accept items must override this.
             return false;

@@ -92,7 +92,7 @@ namespace SignsOfLife.UI.Gumps
             // The expand and collapse buttons sit 8 pixels right of the "Codex" heading,
             // vertically centred on the title box. Each later button advances by the previous
             // button's width plus 8.
-            Vector2 vector = new Vector2(this._titleBoxStart.X + (float)headingWidth + 8f, this._titleBoxStart.Y + (float)(Bestiary._titleBoxMidBounds.Height / 2));
+            Vector2 vector = new Vector2(this._titleBoxStart.X + (float)headingWidth + 8f, this._titleBoxStart.Y + (float)(this._titleBoxMidBounds.Height / 2));
             this._collapseAllButton = new GraphicalButton(new Vector2(vector.X, vector.Y - (float)(compiledRectangle.Height / 2)), Bestiary._spriteSheetPath, Bestiary._spriteSheetMapPath, "collapseAll", "collapseAll_press", "collapseAll_hover", "collapseAll", "collapseAll_press", "collapseAll_hover");
             this._collapseAllButton.Pressed += new ButtonPressedHandler(this.CollapseAllButtonPressed);
             this._tooltipRegions.Add(new TooltipRegion(new Rectangle((int)this._collapseAllButton.X, (int)this._collapseAllButton.Y, this._collapseAllButton.Width, this._collapseAllButton.Height), TooltipRegionType.COLLAPSE_ALL));

@@ -128,7 +128,7 @@ namespace SignsOfLife.UI.Gumps
                 // holds nothing valid.
                 if (_fuelRemaining > 0 || IsFuelValid())
                 {
-                    TakeButtonActions();
+                    TakeButtonActions(true);
 
                     // When connected to a remote server, the press is also sent there.
                     if (NetworkUtils.IsConnectedToRemoteServer)

@@ -30,7 +30,7 @@ namespace SignsOfLife.UI.Gumps
         public GUMP_SmeltingFurnace() : base("Sprites/Gumps/gump_refinement_smelt")
         {
             _primaryMaterialSC = new SubContainer(new Rectangle(92, 51, 82, 50));
-            fc = new SubContainer(new Rectangle(210, 51, 82, 50));
+            _additiveSC = new SubContainer(new Rectangle(210, 51, 82, 50));
             _fuelSC = new SubContainer(new Rectangle(278, 149, 82, 50));
             // The fuel slot accepts only items that count as fuel.
             _fuelSC.CurRestrictionType = SubContainer.RestrictionType.FUEL;
@@ -43,13 +43,13 @@ namespace SignsOfLife.UI.Gumps
 
             //for redirecting dropped items to the subcontainer they hit
             _itemSubContainers.Add(_primaryMaterialSC);
-            _itemSubContainers.Add(fc);
+            _itemSubContainers.Add(_additiveSC);
             _itemSubContainers.Add(_firestarterSC);
             _itemSubContainers.Add(_fuelSC);
             _itemSubContainers.Add(_resultSC);
 
             _tooltipRegions.Add(new TooltipRegion(_primaryMaterialSC.Bounds, TooltipRegionType.INPUT_ITEMS));
-            _tooltipRegions.Add(new TooltipRegion(fc.Bounds, TooltipRegionType.INPUT_ADDITIVE));
+            _tooltipRegions.Add(new TooltipRegion(_additiveSC.Bounds, TooltipRegionType.INPUT_ADDITIVE));
             _tooltipRegions.Add(new TooltipRegion(_fuelSC.Bounds, TooltipRegionType.INPUT_FUEL));
             _tooltipRegions.Add(new TooltipRegion(_resultSC.Bounds, TooltipRegionType.OUTPUT_ITEMS));
             _tooltipRegions.Add(new TooltipRegion(_firestarterSC.Bounds, TooltipRegionType.INPUT_FIRESTARTER));
@@ -73,11 +73,11 @@ namespace SignsOfLife.UI.Gumps
 
             // Shares a position with the light button. Only one of the two is updated and drawn at
             // a time, chosen by _burningFuel.
-            fd = new GraphicalButton(new Vector2(160, 175),
+            _dowseButton = new GraphicalButton(new Vector2(160, 175),
                 _smeltingFurnaceSpriteSheetPath, _smeltingFurnaceSpriteSheetMapPath,
                 "putOut_up", "putOut_down",
                 "putOut_up", "putOut_down");
-            fd.Pressed += DowseButtonPressed;
+            _dowseButton.Pressed += DowseButtonPressed;
 
             _minimizeButton = new GraphicalButton(new Vector2(336, 27),
                 _smeltingFurnaceSpriteSheetPath, _smeltingFurnaceSpriteSheetMapPath,
@@ -96,7 +96,7 @@ namespace SignsOfLife.UI.Gumps
                 if (!_burningFuel)
                     _refineButton.UpdateNew(gameTime, X, Y);
                 else
-                    fd.UpdateNew(gameTime, X, Y);
+                    _dowseButton.UpdateNew(gameTime, X, Y);
             }
         }
 
@@ -105,7 +105,7 @@ namespace SignsOfLife.UI.Gumps
             if (!_burningFuel)
                 _refineButton.Draw(spriteBatch, X, Y, 1);
             else
-                fd.Draw(spriteBatch, X, Y, 1);
+                _dowseButton.Draw(spriteBatch, X, Y, 1);
         }
 
         public override void Update(GameTime gameTime, Hud hud)
@@ -191,11 +191,11 @@ namespace SignsOfLife.UI.Gumps
             base.RemoveItem(item, transmitOverNetwork, itemIndex, removingMany);
             // The additive slot is not the main container, so the item is also removed from it
             // here. The loop runs backward so RemoveAt does not skip any duplicates.
-            for (int i= fc.Contents.Count - 1; i >= 0; --i)
+            for (int i= _additiveSC.Contents.Count - 1; i >= 0; --i)
             {
-                if (fc.Contents[i] == item)
+                if (_additiveSC.Contents[i] == item)
                 {
-                    fc.Contents.RemoveAt(i);
+                    _additiveSC.Contents.RemoveAt(i);
                 }
             }
         }

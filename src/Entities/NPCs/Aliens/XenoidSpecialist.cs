@@ -170,7 +170,7 @@ namespace SignsOfLife.Entities.NPCs.Aliens
             {
                 // The target can be lost between starting the cast action and reaching this
                 // keyframe.
-                if (_target == null)
+                if (Target == null)
                 {
                     return;
                 }
@@ -179,7 +179,7 @@ namespace SignsOfLife.Entities.NPCs.Aliens
                 Vector2 spellOrigin = GetGlobalBonePosition("xenoid_specialist_organ_front");
 
                 //Offset spell origin slightly in forward direction
-                if (_flipped)
+                if (IsFlipped)
                 {
                     spellOrigin.X += 25;
                 }
@@ -191,10 +191,10 @@ namespace SignsOfLife.Entities.NPCs.Aliens
                 Spell newSpell = Spell.GetNewSpellBySpellType(SpellType.FIREBALL);
 
 
-                float lobbedAimAngleRad = GeomUtils.getAimAngleRad(spellOrigin, _target.CurGlobalCenter);
+                float lobbedAimAngleRad = GeomUtils.getAimAngleRad(spellOrigin, Target.CurGlobalCenter);
                 // Aims a lobbed shot at the target, using half of normal gravity and a launch
                 // speed of 10. The result is NaN when no arc at that speed can reach the target.
-                _castAngle = GeomUtils.GetLobbedAimAngleRad(spellOrigin, _target.CurGlobalCenter, Physics.NORMAL_GRAVITY * 0.5f, 10f);
+                _castAngle = GeomUtils.GetLobbedAimAngleRad(spellOrigin, Target.CurGlobalCenter, Physics.NORMAL_GRAVITY * 0.5f, 10f);
 
                 // If the target is out of reach for a lob, no spell is cast, but the cast
                 // animation keeps playing.
@@ -209,7 +209,7 @@ namespace SignsOfLife.Entities.NPCs.Aliens
 
                 // The angle is worked out for a shot to the left. Negating it mirrors the arc when
                 // the target is to the right of the origin.
-                if (_target.CurGlobalCenter.X > spellOrigin.X)
+                if (Target.CurGlobalCenter.X > spellOrigin.X)
                 {
                     _castAngle *= -1;
                 }
@@ -381,16 +381,16 @@ namespace SignsOfLife.Entities.NPCs.Aliens
             _timeSinceLastSeenTarget = lastSeenTarget.TotalMilliseconds;
 
             // #1 check for target
-            if (_target == null || !_target.IsValidTarget())
+            if (Target == null || !Target.IsValidTarget())
             {
                 AIState = AIState.IDLE;
                 return;
             }
 
             // #2 check if player is aggroing us
-            if (_target != null)
+            if (Target != null)
             {
-                PissedOffBy(_target);
+                PissedOffBy(Target);
             }
 
             // While a teleport effect is active, the animation is held on frame 0 and no other
@@ -402,13 +402,13 @@ namespace SignsOfLife.Entities.NPCs.Aliens
             }
 
             // #3 check to see if we are in line-of-sight with player
-            if (_map.IsLineOfSight(CurGlobalCenter, _target.CurGlobalCenter, null))
+            if (_map.IsLineOfSight(CurGlobalCenter, Target.CurGlobalCenter, null))
             {
                 _timeAtLastSeenTarget = DateTime.Now;
                 _timeSinceLastSeenTarget = 0.0f;
             }
 
-            if (_target == null)
+            if (Target == null)
             {
                 if (_animationPlayer.isCurrentAnimationFinished())
                 {
@@ -427,7 +427,7 @@ namespace SignsOfLife.Entities.NPCs.Aliens
 
             // Melee is used when the two centres are within MELEE_ENGAGE_RANGE. It takes priority
             // over teleport and spells and does not wait for a finished animation.
-            if (!Attacking && GeomUtils.isWithin(CurGlobalCenter.X, CurGlobalCenter.Y, this._target.CurGlobalCenter.X, this._target.CurGlobalCenter.Y, MELEE_ENGAGE_RANGE))
+            if (!Attacking && GeomUtils.isWithin(CurGlobalCenter.X, CurGlobalCenter.Y, this.Target.CurGlobalCenter.X, this.Target.CurGlobalCenter.Y, MELEE_ENGAGE_RANGE))
             {
                 _animationPlayer.Frame = _animationPlayer.Animations[_animationPlayer.CurrentAnimation].FrameCount;
                 DoMeleeAttack();
@@ -439,7 +439,7 @@ namespace SignsOfLife.Entities.NPCs.Aliens
                 if (_animationPlayer.isCurrentAnimationFinished())
                 {
                     bool doTeleportInterrupt = false; //Teleportation for aggressive when player is far away
-                    float distanceFromTarget = GeomUtils.distance(CurGlobalCenter, _target.CurGlobalCenter);
+                    float distanceFromTarget = GeomUtils.distance(CurGlobalCenter, Target.CurGlobalCenter);
 
                     // A teleport needs at least 4000 ms since the last attempt. It also needs the
                     // target unseen for over 2000 ms or more than 500 units away, plus the base
@@ -456,7 +456,7 @@ namespace SignsOfLife.Entities.NPCs.Aliens
                         }
                     }
 
-                    _map.IsLineOfSight(CurGlobalCenter + new Vector2(0, -Height / 2), _target.CurGlobalCenter);
+                    _map.IsLineOfSight(CurGlobalCenter + new Vector2(0, -Height / 2), Target.CurGlobalCenter);
 
                     if (doTeleportInterrupt)
                     {
@@ -485,7 +485,7 @@ namespace SignsOfLife.Entities.NPCs.Aliens
         /// </summary>
         protected bool CanCastSpellAtTarget()
         {
-            if (_map.IsLineOfSight(CurGlobalCenter + EyeOffset, _target.CurGlobalCenter))
+            if (_map.IsLineOfSight(CurGlobalCenter + EyeOffset, Target.CurGlobalCenter))
             {
                 return true;
             }
@@ -498,7 +498,7 @@ namespace SignsOfLife.Entities.NPCs.Aliens
         /// </summary>
         protected void DoCastSpellAtTarget()
         {
-            if (_target.CurGlobalCenter.X < CurGlobalCenter.X)
+            if (Target.CurGlobalCenter.X < CurGlobalCenter.X)
             {
                 this.PerformAction(LivingEntityAction.RANGED_LEFT, 3500, 3500);
             }
@@ -510,7 +510,7 @@ namespace SignsOfLife.Entities.NPCs.Aliens
 
         private void DoApproachTarget()
         {
-            if (_target.CurGlobalCenter.X < CurGlobalCenter.X)
+            if (Target.CurGlobalCenter.X < CurGlobalCenter.X)
             {
                 this.PerformAction(LivingEntityAction.WALK_LEFT, 250, 500);
             }
@@ -525,7 +525,7 @@ namespace SignsOfLife.Entities.NPCs.Aliens
         /// </summary>
         protected virtual void DoMeleeAttack()
         {
-            if (_target.CurGlobalCenter.X < CurGlobalCenter.X)
+            if (Target.CurGlobalCenter.X < CurGlobalCenter.X)
             {
                 this.PerformAction(LivingEntityAction.LIGHT_MELEE_LEFT, (int)900, (int)900);
             }
@@ -680,12 +680,12 @@ namespace SignsOfLife.Entities.NPCs.Aliens
             if (_deathSpriteFadeIn)
             {
                 Vector2 deathSpriteOffset = _deathSpriteOffset;
-                if (_flipped)
+                if (IsFlipped)
                 {
                     deathSpriteOffset = _flippedDeathSpriteOffset;
                 }
 
-                Vector2 deathSpriteFinalPos = new Vector2(extra_offset_x + _displayX + deathSpriteOffset.X, _displayY + deathSpriteOffset.Y);
+                Vector2 deathSpriteFinalPos = new Vector2(extra_offset_x + DisplayX + deathSpriteOffset.X, DisplayY + deathSpriteOffset.Y);
                 //Record scissor rectangle
                 Rectangle oldScissorRectangle = spriteBatch.GraphicsDevice.ScissorRectangle;
 
@@ -708,7 +708,7 @@ namespace SignsOfLife.Entities.NPCs.Aliens
                     // this draw before the old rectangle is restored.
                     spriteBatch.Begin(SpriteSortMode.Immediate, BlendState.AlphaBlend, null, null, Graphics._scissorRasterizerState, null, SpaceGame.GetCamera().get_transformation());
                     SpriteEffects spriteEffect = SpriteEffects.None;
-                    if (_flipped)
+                    if (IsFlipped)
                     {
                         spriteEffect = SpriteEffects.FlipHorizontally;
                     }
@@ -723,16 +723,16 @@ namespace SignsOfLife.Entities.NPCs.Aliens
 
             // The skeleton is drawn only while alive. After death only the static death sprite
             // shows.
-            if (!_dead)
+            if (!IsDead)
             {
-                Vector2 animationFinalPos = new Vector2(extra_offset_x + _displayX + _animationOffsetX, _displayY + _animationOffsetY);
+                Vector2 animationFinalPos = new Vector2(extra_offset_x + DisplayX + _animationOffsetX, DisplayY + _animationOffsetY);
                 Animation activeAnim = _animationPlayer.Animations[_animationPlayer.CurrentAnimation];
 
                 Vector2 scale = Vector2.One;
                 // A scale of -1 in X mirrors the whole skeleton when flipped. Scale comes before
                 // translation so the mirror is about the animation origin, then the camera
                 // transform applies.
-                spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.AlphaBlend, SamplerState.LinearClamp, DepthStencilState.Default, RasterizerState.CullNone, null, Matrix.CreateScale(scale.X * (_flipped ? -1 : 1), scale.Y, 1) *
+                spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.AlphaBlend, SamplerState.LinearClamp, DepthStencilState.Default, RasterizerState.CullNone, null, Matrix.CreateScale(scale.X * (IsFlipped ? -1 : 1), scale.Y, 1) *
                                                                                                                                                                                Matrix.CreateTranslation(animationFinalPos.X, animationFinalPos.Y, 0.0f)
                                                                                                                                                                                * SpaceGame.GetCamera().get_transformation());
 

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using Microsoft.Xna.Framework;
 using SignsOfLife.Audio;
+using SignsOfLife.Entities.HeldItems;
 using SignsOfLife.Flora;
 using SignsOfLife.Maps;
 
