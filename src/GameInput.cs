@@ -404,21 +404,33 @@ namespace SignsOfLife
             SetTargetType(TargetType.NULL);
         }
 
-        private void GrabItem(Container container, float localX, float localY)
+        /// <summary>
+        /// The topmost item of the container under a point local to the container.
+        /// </summary>
+        private static InventoryItem GetItemAt(Container container, float localX, float localY)
         {
             for (int i = container.Contents.Count - 1; i >= 0; i--)
             {
                 InventoryItem item = container.Contents[i];
                 if (localX >= item.LocalX && localX < item.LocalX + item.Width && localY >= item.LocalY && localY < item.LocalY + item.Height)
                 {
-                    _grabbedItem = item;
-                    _grabbedItemContainer = container;
-                    _grabbedItemStartLocal = new Vector2(item.LocalX, item.LocalY);
-                    _originLocalGrabPosition = new Vector2(localX - item.LocalX, localY - item.LocalY);
-                    _selectedContainer = container;
-                    container.GrabbedItem(item);
-                    return;
+                    return item;
                 }
+            }
+            return null;
+        }
+
+        private void GrabItem(Container container, float localX, float localY)
+        {
+            InventoryItem item = GetItemAt(container, localX, localY);
+            if (item != null && container.CanPickUp(item))
+            {
+                _grabbedItem = item;
+                _grabbedItemContainer = container;
+                _grabbedItemStartLocal = new Vector2(item.LocalX, item.LocalY);
+                _originLocalGrabPosition = new Vector2(localX - item.LocalX, localY - item.LocalY);
+                _selectedContainer = container;
+                container.GrabbedItem(item);
             }
         }
 
@@ -570,6 +582,15 @@ namespace SignsOfLife
                             }
                         }
                     }
+                }
+            }
+
+            if (ui is Container && _grabbedItem == null && _currentMouseState.RightButton == ButtonState.Pressed && _oldMouseState.RightButton == ButtonState.Released)
+            {
+                InventoryItem item = GetItemAt((Container)ui, mx - ui.X, my - ui.Y);
+                if (item != null)
+                {
+                    item.Use(player);
                 }
             }
 

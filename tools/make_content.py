@@ -1,7 +1,7 @@
 """Makes the binary placeholders of Content/ (see README): run from the repo root.
 Textures and sprite-sheet maps are named by the string literals of src/: every texture path the code
 loads gets a blank texture, and every sprite-sheet map holds every sprite-like literal of the code
-(plus the names the data files use), all pointing at the sheet's top-left 16x16 cell."""
+(plus the names the data files use), all pointing at the sheet's top-left 32x32 cell."""
 import glob, os, re, struct, sys, zlib
 sys.path.insert(0, 'tools')
 import xnb
@@ -32,14 +32,14 @@ for path in glob.glob('Content/XML/*.xml') + glob.glob('Content/Runtime/**/*.jso
         data_names.update(re.findall(r'(?:[Ii]mage[A-Za-z]*|[Tt]exture[A-Za-z]*|[Ss]prite[A-Za-z]*|fringe[A-Za-z]*)"?\s*[=:>]\s*"?([A-Za-z][\w\-]*)', f.read()))
 
 keys = sorted(n for n in literals | data_names if re.fullmatch(r'[A-Za-z][\w\-]*', n) and re.search('[a-z]', n))
-cell = (0, 0, 16, 16)
-maps = {n for n in literals if re.fullmatch(r'SpriteSheets/[\w/]+(Map|Dict)', n)}
+cell = (0, 0, 32, 32)
+maps = {n for n in literals if re.fullmatch(r'SpriteSheets/(?!Animations/)[\w/]+(Map|Dict)', n)}
 maps |= {'SpriteSheets/Biomes/bgDefaultTextureMap', 'SpriteSheets/Biomes/woodlandBackgroundMap'}
 for m in sorted(maps):
     xnb.sprite_map('Content/' + m + '.xnb', {k: cell for k in keys})
 
 CONTAINER_GUMPS = re.findall(r'<textureName>([^<]+)<', open('Content/XML/ContainerGumpData.xml').read())
-textures = {n for n in literals if re.fullmatch(r'(Sprites|SpriteSheets|Cursors|Decals)/[\w/]+', n) and n not in maps}
+textures = {n for n in literals if re.fullmatch(r'(Sprites|SpriteSheets|Cursors|Decals)/[\w/]+', n) and not re.search('(Map|Dict)$', n)}
 textures |= {'UISpriteSheet', 'circularGradient', 'entitySpriteSheet', 'gradient', 'greenpixel', 'tilesheet',
              'water_anim_sheet', 'FX/perlin', 'SpriteSheets/Biomes/woodlandBackground'}
 textures |= {'Sprites/ContainerGumps/' + n for n in CONTAINER_GUMPS + ['simple_inventory_primary_clean', 'simple_inventory_secondary_clean']}
@@ -87,6 +87,57 @@ for path, anims in SCML.items():
     with open(full, 'w') as f:
         f.write('<spriter_data><folder id="0"><file id="0" name="blank.png" width="16" height="16"/></folder><tag_list/><atlas/>\n'
                 '<entity id="0" name="%s">\n%s</entity></spriter_data>\n' % (os.path.basename(path), a))
+
+# Demina animations (.anim) and texture dictionaries (.tdict) under Content/Runtime/Base/, for every path the
+# code names (string constants of the same file resolved): one blank-textured bone per animation.
+sources, anims, tdicts = {}, set(), {}
+for path in glob.glob('src/**/*.cs', recursive=True):
+    with open(path, encoding='utf-8-sig', errors='replace') as f:
+        sources[path] = f.read()
+for path, text in sources.items():
+    consts = dict(re.findall(r'(\w+)\s*=\s*@?"([^"]*)"', text))
+    for arg in re.findall(r'GetAnimation\(([^()]*?)\)', text):
+        parts = [p.strip() for p in arg.split('+')]
+        vals = [p.lstrip('@')[1:-1] if p.lstrip('@').startswith('"') else consts.get(p.split('.')[-1]) for p in parts]
+        if all(v is not None for v in vals) and ''.join(vals).strip():
+            anims.add(''.join(vals).replace('\\', '/'))
+names_in = lambda t: set(re.findall(r'"([A-Za-z][\w\-]*)"', t))
+for path in {n for n in literals if re.fullmatch(r'[\w/ ]+(Dict|Map)', n) and '/' in n and not re.match('SpriteSheets/(?!Animations/)', n)}:
+    tdicts[path] = {n for t in sources.values() if '"' + path + '"' in t for n in names_in(t)}
+for text in sources.values():  # paths built as constant + "...Dict"
+    consts = dict(re.findall(r'(\w+)\s*=\s*@?"([^"]*)"', text))
+    for var, tail in re.findall(r'(\w+)\s*\+\s*@?"(\w*(?:Dict|Map))"', text):
+        if var in consts and '/' in consts[var]:
+            tdicts.setdefault(consts[var] + tail, set()).update(names_in(text))
+melee = set().union(*(names_in(t) for p, t in sources.items() if 'Weapons/Melee' in p.replace(os.sep, '/')))
+for folder, prefix in (('Sword', 'sword'), ('Spear', 'spear'), ('Axe', 'axe')):
+    base = 'Animations/Weapons/Melee/%s/%s' % (folder, prefix)
+    anims.update(base + s for s in ('_hold', '_idle', '_combo_1', '_combo_2'))
+    tdicts[base + 'Dict'] = melee
+SKIN = 'brown dark fair ochre pale pink tan yellow'.split()
+tdicts.setdefault('Animations/HumanMale/humanMale_Dict', set()).update(
+    '%s_%s_%s' % (g, p, c) for g in ('male', 'female') for c in SKIN
+    for p in 'neck foot forearm hand lowerleg thigh thighNude torso upperarm pelvis ribcage stomach'.split())
+BASE = 'Content/Runtime/Base/'
+def tdict(path, names):
+    png(os.path.join(os.path.dirname(path), 'blank.png'))
+    with open(path, 'w') as f:
+        f.write('<TextureDictionary><TexturePath>blank.png</TexturePath>\n' + ''.join(
+            '<Texture name="%s"><X>0</X><Y>0</Y><Width>16</Width><Height>16</Height><OriginX>8</OriginX><OriginY>8</OriginY></Texture>\n' % n
+            for n in sorted(names | {'blank'})) + '</TextureDictionary>\n')
+for path, names in tdicts.items():
+    tdict(BASE + path + '.tdict', names)
+tdict(BASE + 'blank.tdict', set())
+LOOPING = ('idle', 'walk', 'run', 'hold', 'default', 'loop', 'fly', 'float', 'crawl', 'sleep')
+for path in sorted(anims):
+    full = BASE + path + '.anim'
+    os.makedirs(os.path.dirname(full), exist_ok=True)
+    rel = os.path.relpath(BASE + 'blank.tdict', os.path.dirname(full)).replace(os.sep, '/')
+    key = ('<Keyframe frame="%d" trigger="" hflip="False" vflip="False"><Bone name="root"><ParentIndex>-1</ParentIndex><TextureIndex>0</TextureIndex>'
+           '<Position><X>0</X><Y>0</Y></Position><Rotation>0</Rotation><Scale><X>1</X><Y>1</Y></Scale></Bone></Keyframe>')
+    with open(full, 'w') as f:
+        f.write('<Animation><FrameRate>12</FrameRate><LoopFrame>%d</LoopFrame>%s%s<Texture dictionary="%s" name="blank"/></Animation>\n'
+                % (0 if any(w in path.lower() for w in LOOPING) else -1, key % 0, key % 6, rel))
 
 # Every PNG a runtime texture dictionary or JSON content file names.
 for path in glob.glob('Content/Runtime/**/*.tdict', recursive=True):

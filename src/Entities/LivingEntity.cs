@@ -5,7 +5,9 @@ using System.IO;
 using System.Xml;
 using System.Xml.Linq;
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Graphics;
+using SignsOfLife.Audio;
 using Demina;
 using SignsOfLife.Entities.Bosses;
 using SignsOfLife.Entities.Enemies;
@@ -71,6 +73,8 @@ namespace SignsOfLife.Entities
         public bool HasFallDamage = true;
         public bool HostileToPlayer;
         public bool HostileToDecoyIfAngry;
+        /// <summary>On the xenoid side: xenoid-side creatures are not angered by each other.</summary>
+        public bool _isXenoid;
         public bool _canShoveAround = true;
         public bool IgnoreGravityThisUpdate;
         public float _gravityMod = 1f;
@@ -751,6 +755,9 @@ namespace SignsOfLife.Entities
         /// <summary>Hook run when something hurts this creature: it is angered by the source.</summary>
         public virtual void DamagedByEntity(DynamicEntity entityDamager)
         {
+            LivingEntity livingDamager = entityDamager as LivingEntity;
+            if (livingDamager != null && livingDamager._isXenoid && _isXenoid)
+                return;
             if (entityDamager != null && entityDamager != this && entityDamager != World && !NetworkUtils.IsConnectedToRemoteServer)
             {
                 PissedOffBy(entityDamager);
@@ -1010,6 +1017,84 @@ namespace SignsOfLife.Entities
             Vector2 pos = new Vector2(CurGlobalCenter.X - barWidth / 2, Y - 10);
             spriteBatch.Draw(pixel, new Rectangle((int)pos.X, (int)pos.Y, barWidth, 4), Color.Black * 0.6f);
             spriteBatch.Draw(pixel, new Rectangle((int)pos.X, (int)pos.Y, (int)(barWidth * MathHelper.Clamp(Health / MaxHealth, 0f, 1f)), 4), Color.Red);
+        }
+
+        #endregion
+
+        #region Sounds
+
+        private Dictionary<string, SoundEffect> _soundEffectsByName = new Dictionary<string, SoundEffect>();
+
+        /// <summary>Loads a sound under a label; a sound that is not there is left out.</summary>
+        protected void LoadSoundEffect(string label, string path)
+        {
+            if (_soundEffectsByName.ContainsKey(label))
+                return;
+            try
+            {
+                _soundEffectsByName.Add(label, ContentHandler.GetSoundEffect(path));
+            }
+            catch (Exception e)
+            {
+                Logger.WriteLine("Sound not loaded: " + path + " " + e.Message);
+            }
+        }
+
+        /// <summary>The volume falls off with the distance to the local player, to nothing at minDist.</summary>
+        protected float GetDistanceVolume(float volume, float minDist)
+        {
+            if (SpaceGame._playerEntity == null || SpaceGame._playerEntity == this)
+                return volume;
+            float distance = GeomUtils.distance(SpaceGame._playerEntity.CurGlobalCenter, CurGlobalCenter);
+            return MathHelper.Clamp(volume * (1f - distance / minDist), 0f, 1f);
+        }
+
+        protected void PlaySoundEffect(string label, float volume = 1f, float pitch = 0f, float minDist = 1500f)
+        {
+            SoundEffect effect;
+            if (_soundEffectsByName.TryGetValue(label, out effect) && effect != null)
+            {
+                float trueVolume = GetDistanceVolume(volume, minDist);
+                if (trueVolume > 0f)
+                    effect.Play(trueVolume, pitch, 0f);
+            }
+        }
+
+        /// <summary>Starts a looping sound; null when the label was never loaded.</summary>
+        protected SoundEffectInstance PlayLoopingSoundEffect(string label, float volume = 1f, float pitch = 0f)
+        {
+            SoundEffect effect;
+            if (!_soundEffectsByName.TryGetValue(label, out effect) || effect == null)
+                return null;
+            SoundEffectInstance instance = effect.CreateInstance();
+            instance.IsLooped = true;
+            instance.Volume = GetDistanceVolume(volume, 1500f);
+            instance.Pitch = pitch;
+            instance.Play();
+            _loopingVolumes[instance] = volume;
+            AudioHandler.AddLoopingInstance(instance);
+            return instance;
+        }
+
+        private Dictionary<SoundEffectInstance, float> _loopingVolumes = new Dictionary<SoundEffectInstance, float>();
+
+        /// <summary>Keeps a looping sound's volume in step with the distance to the local player.</summary>
+        protected void UpdateSFXPosition(SoundEffectInstance instance)
+        {
+            float volume;
+            if (instance != null && _loopingVolumes.TryGetValue(instance, out volume))
+            {
+                instance.Volume = GetDistanceVolume(volume, 1500f);
+            }
+        }
+
+        protected void CleanUpSFXInstance(SoundEffectInstance instance)
+        {
+            if (instance == null)
+                return;
+            _loopingVolumes.Remove(instance);
+            instance.Stop();
+            instance.Dispose();
         }
 
         #endregion

@@ -449,7 +449,7 @@ namespace SignsOfLife.Entities
         public void SetSkinColor(SkinColor skinColor)
         {
             SkinColor = skinColor;
-            if (_playerGender == PlayerGender.Male)
+            if (_playerGender == PlayerGender.MALE)
             {
                 switch (skinColor)
                 {
@@ -629,7 +629,7 @@ namespace SignsOfLife.Entities
         public void  CompileStomachTexturename()
         {
             var stomachTexName = new StringBuilder();
-            if (_playerGender == PlayerGender.Male)
+            if (_playerGender == PlayerGender.MALE)
             {
                 stomachTexName.Append("male_stomach_");
             }
@@ -669,7 +669,7 @@ namespace SignsOfLife.Entities
         public void CompileRibcageTexturename()
         {
             var ribcageTexName = new StringBuilder();
-            if (_playerGender == PlayerGender.Male)
+            if (_playerGender == PlayerGender.MALE)
             {
                 ribcageTexName.Append("male_ribcage_");
             }

@@ -47,7 +47,7 @@ namespace SignsOfLife.Entities
                 StringBuilder sb = new StringBuilder();
 
                 // if the player is male, append a "male pelvis" string
-                if (_playerGender == Gender.MALE)
+                if (_playerGender == PlayerGender.MALE)
                 {
                     // Both genders take the head's colour component, so CompileHeadTextureName's
                     // colour must already be set for the suffix to match the head.
@@ -78,7 +78,7 @@ namespace SignsOfLife.Entities
             else
             {
                 // set the current pelvis to be male
-                if (_playerGender == Gender.MALE)
+                if (_playerGender == PlayerGender.MALE)
                 {
                     // set the pelvis as the default one
                     _curPelvisTextureName = "male_pelvis";
@@ -200,7 +200,7 @@ namespace SignsOfLife.Entities
         public void CompileHeadTextureName()
         {
             // if the player is male, set the head accordingly
-            if (_playerGender == Gender.MALE)
+            if (_playerGender == PlayerGender.MALE)
             {
                 // The head name is base, colour and variation joined by underscores, e.g. base
                 // "h", colour "c", variation "v" gives "h_c_v".

@@ -15,6 +15,7 @@ using SignsOfLife.UI;
 using SignsOfLife.Audio;
 using SignsOfLife.Core;
 using SignsOfLife.Utils;
+using SignsOfLife.Entities.Items;
 using System;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
@@ -23,6 +24,308 @@ namespace SignsOfLife.Entities
 {
     partial class PlayerEntity : RiggedEntity, IDisposable
     {
+        public const float HOLD_ANGLE_UPDATE_THRESHHOLD_DEG = 2f;
+        public const float CROUCH_WALK_SPEED = 2f, COMBAT_WALK_SPEED = 3f;
+        public const double NETWORK_RELEVANCE_SECONDS = 5.0;
+        public const int NETWORK_SPATIAL_UPDATE_TIME = 50;
+        public static bool DEFAULT_NUDE = false;
+
+        private const string _defaultIdleString = "idle", _defaultIdleExhaustedString = "idleExhausted";
+
+        private const string
+            _maleHeadBoneName = "man_head", _maleNeckBoneName = "man_neck", _maleRibcageBoneName = "man_ribcage",
+            _maleStomachBoneName = "man_stomach", _malePelvisBoneName = "man_pelvis", _maleBackBoneName = "man_back",
+            _maleBackThighBoneName = "man_thigh_back", _maleFrontThighBoneName = "man_thigh_front",
+            _maleBackLowerLegBoneName = "man_lowerleg_back", _maleFrontLowerLegBoneName = "man_lowerleg_front",
+            _maleBackFootBoneName = "man_foot_back", _maleFrontFootBoneName = "man_foot_front",
+            _maleBackUpperArmBoneName = "man_upperarm_back", _maleFrontUpperArmBoneName = "man_upperarm_front",
+            _maleBackForearmBoneName = "man_forearm_back", _maleFrontForearmBoneName = "man_forearm_front",
+            _maleBackHandBoneName = "man_hand_back", _maleFrontHandBoneName = "man_hand_front";
+
+        private const string
+            _femaleHeadBoneName = "female_head", _femaleNeckBoneName = "female_neck", _femaleRibcageBoneName = "female_ribcage",
+            _femaleStomachBoneName = "female_stomach", _femalePelvisBoneName = "female_pelvis",
+            _femaleBackThighBoneName = "female_thigh_back", _femaleFrontThighBoneName = "female_thigh_front",
+            _femaleBackLowerLegBoneName = "female_lowerleg_back", _femaleFrontLowerLegBoneName = "female_lowerleg_front",
+            _femaleBackFootBoneName = "female_foot_back", _femaleFrontFootBoneName = "female_foot_front",
+            _femaleBackUpperArmBoneName = "female_upperarm_back", _femaleFrontUpperArmBoneName = "female_upperarm_front",
+            _femaleBackForearmBoneName = "female_forearm_back", _femaleFrontForearmBoneName = "female_forearm_front",
+            _femaleBackHandBoneName = "female_hand_back", _femaleFrontHandBoneName = "female_hand_front";
+
+        private string _effectTexturePath = "SpriteSheets/EffectsSpriteSheet";
+
+        // Identity and network.
+        public Guid PlayerUUID = Guid.NewGuid();
+        public string MachineName = Environment.MachineName;
+        public string LastMapName;
+        public bool IsRelevantNetworked = true;
+        public long LastSpatialUpdateFromServerTicks;
+        private int _curNetworkSpatialUpdateTime;
+        private int _playerId, _localPlayerId;
+        private Steamworks.CSteamID _steamID;
+        public HeldItem[] _remoteQuickSlotItems = new HeldItem[2];
+        private bool[] _inputStatebooleanArray1 = new bool[8], _inputStatebooleanArray2 = new bool[8];
+
+        // Vitals.
+        public float Energy, MaxEnergy;
+        public int AlienEnergy, MaxAlienEnergy, EarnedAlienEnergy;
+        public float AlienEnergyCharge;
+        public float MaxStamina;
+        private float _curStamina;
+        public float BaseEnergyRegenRatePerSecond, BaseStaminaRegenRatePerSecond, BaseShieldStaminaRegenRatePerSecond;
+        private float _staminaExhaustTimeMS, _staminaRegenDelayTimeMS;
+        private float _fullnessPercent = 1f;
+        public float fullnessPercentLossPerSecond = 0.0005f;
+
+        public float Stamina
+        {
+            get { return _curStamina; }
+            set { _curStamina = value; }
+        }
+
+        // Appearance.
+        public PlayerGender _playerGender = PlayerGender.MALE;
+        private SkinColor _skinColor;
+        private HairColor _hairColor;
+        public static Demina.TextureDictionary _playerTextureDictionary;
+        private Texture2D _manCompiledTexture, _effectsTexture, _itemTexture;
+        private RenderTarget2D _myRenderTarget;
+        private int _renderTargetWidth = 256, _renderTargetHeight = 256;
+        public Effect _curEffect;
+        private bool _missingHead, _stomachBurst;
+        private float _stomachBurstPercent;
+        private SpriterDotNet.MonoGame.MonoGameDebugAnimator _tendrilAnimator;
+        public bool HasRatTail;
+        private Rectangle _glowHeadBounds, _glowNeckBounds, _glowRibcageBounds, _glowStomachBounds, _glowPelvisBounds,
+            _glowUpperArmBounds, _glowForearmBounds, _glowHandBounds, _glowThighBounds, _glowLowerLegBounds, _glowFootBounds;
+        private Rectangle _circularGradientBounds, _trajectoryPointBounds, _whiteTriangleFadeBounds, _lastLaserBounds;
+        private float _xenolithDeathOverlayPercent, _overlayShowTimeMS, _respawnParticleTimeMS;
+        private int _pIDXenolithPlayerDeath0, _pIDXenolithPlayerDeath1, _pIDXenolithPlayerDeath2, _pIDXenolithRespawned, _pIDRecall, _pIDRecallEntry;
+
+        // Bandages.
+        private InventoryItemType _bandageType;
+        private bool _torsoBandaged, _thighBandaged, _upperArmBandaged;
+        private float _bandageAlpha;
+        private double _curBandageTime, _maxBandageTime = 60000;
+
+        // Inventory, equipment and held items.
+        public Inventory _inventory;
+        private Equipment _equipment;
+        public CraftingSatchel _craftingPouch;
+        public BlockSatchel _blockPouch;
+        public KeyItemSatchel _keyItemPouch;
+        public TrashSatchel _trashPouch;
+        private HeldItem _heldItem, _nextHeldItem, _quickSlotHeldItem, _nextQuickSlotHeldItem;
+        public HeldItem _displayingHeldItem;
+        private List<HeldItem> _derivedWeapons = new List<HeldItem>();
+        private List<HeldItem> _activeQuickSlotHeldItems = new List<HeldItem>();
+        public bool holstered;
+        private float _forceSwitchTimeout;
+        public Items.HeldItems.Gadgets.WristLaser _wristLaser;
+        public Items.HeldItems.Gadgets.GrabLaser _grabLaser;
+        public Items.HeldItems.Gadgets.WristScanner _wristScanner;
+        public Items.HeldItems.Gadgets.GrappleLaser _grappleLaser;
+        public Items.HeldItems.Gadgets.WristLight _wristLight;
+        public bool HasMEGTool;
+        public List<Items.Armor.SetBonuses.ArmorSetBonus> ArmorSetBonuses = new List<Items.Armor.SetBonuses.ArmorSetBonus>();
+        private List<InventoryItemType> _organTypes = new List<InventoryItemType>();
+        private Dictionary<string, ResearchProgress> _researchProgress = new Dictionary<string, ResearchProgress>();
+        public bool ResearchChanged;
+        private Dictionary<Guid, Guid> _mapGUIDToLastXenolithGUIDDict = new Dictionary<Guid, Guid>();
+        private Serializer _serializer;
+        private bool _hasAlienDevice;
+        public bool DummyHasAlienDevice;
+        public List<LivingEntity> Pets = new List<LivingEntity>();
+        public List<PlayerChatLine> ChatLines = new List<PlayerChatLine>();
+
+        public HeldItem HeldItem
+        {
+            get { return _heldItem; }
+            set { _heldItem = value; }
+        }
+
+        public HeldItem NextHeldItem
+        {
+            get { return _nextHeldItem; }
+            set { _nextHeldItem = value; }
+        }
+
+        public bool HasAlienDevice()
+        {
+            return _hasAlienDevice || DummyHasAlienDevice;
+        }
+
+        // Aiming and lasers.
+        private float _holdRotation, _headRotation, _destHoldRotation, _pointRotation, _destPointRotation, _overrideDestHoldRotation, _destHeadRotation;
+        private float _limitedAimAngle, _limitedAimAngleTime, _curLaserRot;
+        public float CenteringHeadMS, CenteringHoldMS;
+        private float _headMatchAnimationTime;
+        public Vector2 _laserGlobalCenter;
+        public List<LaserTarget> _laserGlobalTargets = new List<LaserTarget>();
+        private Vector2 _trajectoryPoint;
+        public List<Vector2> _previewTrajectoryPoints = new List<Vector2>();
+        public int GlobalMouseX, GlobalMouseY;
+        private int _lastMouseX, _lastMouseY;
+
+        public float HoldRotation
+        {
+            get { return _holdRotation; }
+            set { _holdRotation = value; }
+        }
+
+        // Input state.
+        public bool HoldingReload, HoldingOreScan, IsMenuOpen, GhostModeEnabled, BlockStand, DoingIntroFlags;
+        private bool _wasHoldingLight, _wasHoldingMap, _wasHoldingSpace, _wasGrappleButtonDown, _wasMiddleMouseButtonDown;
+        private double _holdingLightTime, _holdingScannerTime;
+        public bool _lightToggledOn, _mapToggledOn, _scanning;
+        private int _lightTicks, _maxLightTicks = 10;
+        private int _curCheckLightTime, _maxCheckLightTime = 250;
+        public float GrabRange = 256;
+        public DateTime LastMobilitySpecialActivatedTime = DateTime.MinValue;
+
+        // Screen.
+        public Rectangle ScreenBounds, ScreenBoundsWithBuffer;
+
+        // Movement, ladders and mounting.
+        private IntPoint _ladderTile;
+        private bool _attachedToLadder, _ladderFlipped, _reachedTileDest, _steppingUp, _steppingDown;
+        private string _steppingUpAnim;
+        public Vector2 _gravLiftVel;
+        private Vector2 _lastVelocity, _lastPosition, _recallLocation;
+        public Vector2 curOffsetFromCenter;
+        private bool _turned, _switchedSides, _justFlipped, _facingLeft, _canJump, _landed, _doJumpTimer, _ignoringCollisions;
+        private int _jumpTimer, _jumpTimeout = 150;
+        private bool _rolling, _dodgeright;
+        private int _rolltimer, _rollTime = 400;
+        private float _bounceImmuneTime, _anchorTimeMS;
+        private float _ghostVerticalSpeed = 600f;
+        private float _freefallVelocityCutoff = 18f, _veryHeavyFallVelocityCutoff = 26f, _heavyFallVelocityCutoff = 22f,
+            _mediumFallVelocityCutoff = 18f, _landSoftCutoff = 10f;
+        private int _freezeInPlaceTime;
+        public bool IsMounted;
+        private Entity _entityMountedOn;
+        private StaticPrefab _prefabMountedOn;
+        private string _mountAnimation;
+        private int _recallEntryTimeRemaining, _recallExitTimeRemaining;
+        private List<IntPoint> _extendedBottomPoints = new List<IntPoint>();
+
+        public string MountAnimation
+        {
+            get { return _mountAnimation; }
+            set { _mountAnimation = value; }
+        }
+
+        // Animation and combat.
+        private string _idleString = _defaultIdleString;
+        private bool _playingOverrideAnimation, _newAnimationSystem = true, _doingMelee, _meleeCollisions;
+        private int _overrideTimeout;
+        public bool _attacking, _attackingAlternate;
+        private int _comboFailureTime, _warTime;
+        private float _jiggleDelayMS;
+
+        // World interaction.
+        public bool _hidden, IsHiding, VisibleToMobs = true;
+        private int _curCheckHidingTimeMS, _maxCheckHidingTimeMS = 500;
+        private int _curDamageTileCooldownTime, _maxDamageTileCooldownTime = 500;
+        private DateTime _lastRadDamageTime = DateTime.MinValue;
+        private double _floorRadDamageDelayMS = 1000;
+        private List<Items.HeldItems.Gadgets.LitTile> _litTiles = new List<Items.HeldItems.Gadgets.LitTile>();
+        private int _curTutorialPopupCheckTimeMS, _maxTutorialPopupCheckTimeMS = 1000;
+        private bool _currentlyRespawning, _respawningXenolith, _downed;
+        public bool _hasDoneIntro;
+        private AIEntity _aiEntity;
+        private bool _isDisplayingAIThisFrame;
+
+        public Map Map
+        {
+            get { return _map; }
+        }
+
+        public Minimap Minimap { get; set; }
+
+        public Inventory GetInventory()
+        {
+            return _inventory;
+        }
+
+        /// <summary>
+        /// The point the camera follows: the body centre plus the current look-ahead offset.
+        /// </summary>
+        public Vector2 GetCameraCenter()
+        {
+            return CurGlobalCenter + curOffsetFromCenter;
+        }
+
+        /// <summary>
+        /// Queues the item to be taken in hand; the swap happens in the update once the arm has
+        /// lowered (or at once when nothing is held). Null puts the held item away.
+        /// </summary>
+        public void EquipHeldItem(HeldItem heldItem, bool notifyNetwork)
+        {
+            _nextHeldItem = heldItem;
+            holstered = heldItem == null;
+            _forceSwitchTimeout = 500f;
+            if (notifyNetwork && IsLocalPlayer)
+            {
+                SendStateUpdate = true;
+            }
+        }
+
+        public void holster()
+        {
+            EquipHeldItem(null, true);
+        }
+
+        /// <summary>
+        /// Drops whatever is in hand at once, without the lowering animation.
+        /// </summary>
+        public void ResetHeldItem()
+        {
+            _heldItem = null;
+            _nextHeldItem = null;
+        }
+
+        /// <summary>
+        /// The item of this type in the key item pouch, or null.
+        /// </summary>
+        public InventoryItem GetKeyItemIfExists(InventoryItemType itemType)
+        {
+            if (_keyItemPouch == null)
+            {
+                return null;
+            }
+            foreach (InventoryItem item in _keyItemPouch.GetContainerUI().Contents)
+            {
+                if (item.NewInventoryItemType == itemType)
+                {
+                    return item;
+                }
+            }
+            return null;
+        }
+
+        public List<HeldItem> getDerivedWeapons()
+        {
+            return _derivedWeapons;
+        }
+
+        public void AddDerivedHeldItem(HeldItem heldItem)
+        {
+            if (heldItem != null && !_derivedWeapons.Contains(heldItem))
+            {
+                _derivedWeapons.Add(heldItem);
+            }
+        }
+
+        public void RemoveDerivedHeldItem(HeldItem heldItem)
+        {
+            _derivedWeapons.Remove(heldItem);
+            if (_heldItem == heldItem || _nextHeldItem == heldItem)
+            {
+                holster();
+            }
+        }
+
         public ResearchProgress GetResearchProgress(String key)
         {
             if (this._researchProgress.ContainsKey(key))

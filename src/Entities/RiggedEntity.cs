@@ -216,7 +216,7 @@ namespace SignsOfLife.Entities
         /// World position of a point given in the bone's own frame (textureOffsetPosition), or
         /// of the bone itself for Vector2.Zero. Unknown bones give the rig origin.
         /// </summary>
-        public Vector2 GetGlobalBonePosition(string boneName, Vector2 textureOffsetPosition)
+        public virtual Vector2 GetGlobalBonePosition(string boneName, Vector2 textureOffsetPosition)
         {
             int boneIndex = _animationPlayer.GetBoneTransformIndex(boneName);
             if (boneIndex < 0 || _animationPlayer.BoneTransformations == null || boneIndex >= _animationPlayer.BoneTransformations.Length)

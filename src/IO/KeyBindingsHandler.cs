@@ -35,6 +35,9 @@ namespace SignsOfLife.IO
     internal static class KeyBindingsHandler
     {
         private const string BINDINGS_FILE = "KeyBindings.txt";
+        private const double DOUBLE_TAP_MS = 250;
+        private static double _lastLeftTapMS = double.MinValue / 2;
+        private static double _lastRightTapMS = double.MinValue / 2;
         private static Dictionary<BindableAction, KeyBinding> _bindings = new Dictionary<BindableAction, KeyBinding>();
 
         public static void Initialize()
@@ -286,6 +289,23 @@ namespace SignsOfLife.IO
         }
 
         /// <summary>
+        /// True when this press of LEFT or RIGHT follows a press of the same direction within
+        /// DOUBLE_TAP_MS.
+        /// </summary>
+        private static bool IsDoubleTap(bool right, GameTime gameTime)
+        {
+            double now = gameTime.TotalGameTime.TotalMilliseconds;
+            double last = right ? _lastRightTapMS : _lastLeftTapMS;
+            if (right) _lastRightTapMS = now; else _lastLeftTapMS = now;
+            if (now - last <= DOUBLE_TAP_MS)
+            {
+                _lastLeftTapMS = _lastRightTapMS = double.MinValue / 2;
+                return true;
+            }
+            return false;
+        }
+
+        /// <summary>
         /// Applies one action in the given state. DOWN repeats every frame while the input is held;
         /// PRESSED and RELEASED come once. input is null outside the game state.
         /// </summary>
@@ -329,10 +349,26 @@ namespace SignsOfLife.IO
                     player.HoldingKick = held;
                     break;
                 case BindableAction.LEFT:
-                    player.MovingLeft = held;
-                    break;
                 case BindableAction.RIGHT:
-                    player.MovingRight = held;
+                    bool right = action == BindableAction.RIGHT;
+                    if (right) player.MovingRight = held; else player.MovingLeft = held;
+                    if (pressed && IsDoubleTap(right, gameTime) && (Settings.DodgeType == 0 || (Settings.DodgeType == 1 && player.HoldingRun)))
+                    {
+                        player.Dodge(right);
+                    }
+                    break;
+                case BindableAction.DODGE:
+                    if (pressed)
+                    {
+                        player.Dodge(player.MovingRight || (!player.MovingLeft && !player.FacingLeft));
+                    }
+                    break;
+                case BindableAction.DODGE_LEFT:
+                case BindableAction.DODGE_RIGHT:
+                    if (pressed)
+                    {
+                        player.Dodge(action == BindableAction.DODGE_RIGHT);
+                    }
                     break;
                 case BindableAction.CLIMB:
                     player.HoldingClimb = held;

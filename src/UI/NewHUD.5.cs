@@ -68,7 +68,7 @@ namespace SignsOfLife.UI
 
         private static bool drawAlienEnergy
         {
-            get { return _activePlayerEntity != null && _activePlayerEntity.HasAlienDevice; }
+            get { return _activePlayerEntity != null && _activePlayerEntity.HasAlienDevice(); }
         }
 
         public static NewScrollSlot SelectedSlot

@@ -365,12 +365,12 @@ namespace SignsOfLife.Entities.HeldItems
             {
                 // Equipped arms always take priority. A shirt only supplies the arm texture when
                 // it has one for the player's gender. Otherwise the skin texture is used.
-                if (playerEntity._playerGender == PlayerEntity.PlayerGender.MALE) return PlayerEntity._playerTextureDictionary.TextureCollection[playerEntity.Equipment.Arms.FrontUpperArmTextureName];
+                if (playerEntity._playerGender == PlayerGender.MALE) return PlayerEntity._playerTextureDictionary.TextureCollection[playerEntity.Equipment.Arms.FrontUpperArmTextureName];
                 else return PlayerEntity._playerTextureDictionary.TextureCollection[playerEntity.Equipment.Arms.FemaleFrontUpperArmTextureName];
             }
             if (playerEntity.Equipment.Shirt != null)
             {
-                if (playerEntity._playerGender == PlayerEntity.PlayerGender.MALE)
+                if (playerEntity._playerGender == PlayerGender.MALE)
                 {
                     if (playerEntity.Equipment.Shirt.FrontUpperArmTextureName != null) return PlayerEntity._playerTextureDictionary.TextureCollection[playerEntity.Equipment.Shirt.FrontUpperArmTextureName];
                 }
@@ -386,7 +386,7 @@ namespace SignsOfLife.Entities.HeldItems
         {
             if (playerEntity.Equipment.Gloves != null)
             {
-                if (playerEntity._playerGender == PlayerEntity.PlayerGender.MALE) return PlayerEntity._playerTextureDictionary.TextureCollection[playerEntity.Equipment.Gloves.FrontLowerArmTextureName];
+                if (playerEntity._playerGender == PlayerGender.MALE) return PlayerEntity._playerTextureDictionary.TextureCollection[playerEntity.Equipment.Gloves.FrontLowerArmTextureName];
                 else return PlayerEntity._playerTextureDictionary.TextureCollection[playerEntity.Equipment.Gloves.FemaleFrontLowerArmTextureName];
             }
             if (playerEntity.Equipment.Shirt != null && playerEntity.Equipment.Shirt.FrontForearmTextureName != null) return PlayerEntity._playerTextureDictionary.TextureCollection[playerEntity.Equipment.Shirt.FrontForearmTextureName];

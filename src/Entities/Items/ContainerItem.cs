@@ -1,7 +1,6 @@
 using Microsoft.Xna.Framework;
 using SignsOfLife.Entities.Items.Containers;
 using SignsOfLife.UI.Containers;
-using SignsOfLife.Audio;
 
 namespace SignsOfLife.Entities.Items
 {
@@ -81,10 +80,7 @@ namespace SignsOfLife.Entities.Items
             {
                 return;
             }
-            _containerUI.X = openLocation.X - _containerUI.Width / 2;
-            _containerUI.Y = openLocation.Y - _containerUI.Height / 2;
-            SpaceGame._hud.AddTempUIElement(_containerUI);
-            AudioHandler.PlaySoundFX("inventory_open");
+            _containerUI.Open(openLocation);
             Opened();
         }
 

@@ -455,6 +455,14 @@ namespace SignsOfLife.Entities.Items
         }
 
         /// <summary>
+        /// Where the local mouse points in the world.
+        /// </summary>
+        protected static Vector2 GetMouseGlobalPosition(Map map)
+        {
+            return new Vector2(GameInput._currentMouseState.X, GameInput._currentMouseState.Y) + map._screenGameFieldPosition;
+        }
+
+        /// <summary>
         /// Throws one gib per name from the item's centre, upward within gibAngleRange (radians).
         /// </summary>
         protected virtual void EmitGibs(List<string> gibNames, float gibAngleRange, float minGibVelocity, float maxGibVelocity)

@@ -719,5 +719,13 @@ namespace SignsOfLife.Entities.Items
         XENOPLATE = 712,
         XENOSTONE_WALL_COMPARTMENT = 713,
         ZZZ_INVALID = 714,
+        SEED_PUMPKIN = 715,
+        PUMPKIN_RIND = 716,
+        XENOID_LOCATION_MARKER = 717,
+        FLARE_ARROW = 718,
+        TURRET_STEEL = 719,
+        SATCHEL = 720,
+        KEY_ITEM_SATCHEL = 721,
+        TRASH_SATCHEL = 722,
     }
 }

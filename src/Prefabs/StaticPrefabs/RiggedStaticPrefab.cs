@@ -22,6 +22,29 @@ namespace SignsOfLife.Prefabs.StaticPrefabs
             UpdateAnimationPlayer = true;
         }
 
+        /// <summary>
+        /// Loads each named animation from pathPrefix + name and starts the first one.
+        /// </summary>
+        protected void AddAnimations(string pathPrefix, params string[] animationNames)
+        {
+            foreach (string animationName in animationNames)
+            {
+                _animationPlayer.AddAnimation(animationName, ContentHandler.GetAnimation(pathPrefix + animationName));
+            }
+            _animationPlayer.StartAnimation(animationNames[0], false);
+        }
+
+        /// <summary>
+        /// Plays the state's animation when the rig has one.
+        /// </summary>
+        protected void StartStateAnimation(string state)
+        {
+            if (state != null && _animationPlayer.Animations.ContainsKey(state))
+            {
+                _animationPlayer.StartAnimation(state, false);
+            }
+        }
+
         public AnimationPlayer AnimationPlayer
         {
             get { return _animationPlayer; }

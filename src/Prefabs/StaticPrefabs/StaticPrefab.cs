@@ -304,12 +304,16 @@ namespace SignsOfLife.Prefabs.StaticPrefabs {
         }
 
         /// <summary>
-        /// Runs once the chunk has taken the prefab: the footprint goes into the map, and time spent
-        /// away since the save is handed to prefabs that simulate it.
+        /// Runs once the chunk has taken the prefab: the footprint goes into the map, the state is
+        /// restored, and time spent away since the save goes to prefabs that simulate it.
         /// </summary>
         public virtual void AddedToMap() {
             SetTileData();
             Initialize();
+            // A loaded state is applied again so its animation and footprint come back.
+            if (State != null) {
+                SetState(State, false);
+            }
             if (HandlesExtendedTimeAway && _lastUpdateTicks > 0 && SpaceGame._curTime > _lastUpdateTicks) {
                 ExtendedTimePassed(SpaceGame._curTime - _lastUpdateTicks);
             }

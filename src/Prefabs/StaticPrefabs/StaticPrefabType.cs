@@ -1,8 +1,6 @@
 using Microsoft.Xna.Framework;
 using System.Diagnostics.CodeAnalysis;
 
-using SignsOfLife.World;
-using SignsOfLife.Framework;
 
 namespace SignsOfLife.Prefabs.StaticPrefabs
 {

@@ -267,7 +267,7 @@ namespace SignsOfLife.UI.Gumps
         /// </summary>
         public static string GetStatsDisplayString()
         {
-            EquipmentInventory equipment = SpaceGame._playerEntity.Equipment;
+            Equipment equipment = SpaceGame._playerEntity.Equipment;
             LivingEntityStatusEffects statusEffects = SpaceGame._playerEntity.LivingEntityStatusEffects;
             StringBuilder sb = new StringBuilder();
 

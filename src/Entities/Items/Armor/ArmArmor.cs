@@ -84,7 +84,7 @@ namespace SignsOfLife.Entities.Items.Armor
             }
 
             // Every gender other than MALE uses the female textures.
-            if(playerEntity._playerGender == Gender.MALE)
+            if(playerEntity._playerGender == PlayerGender.MALE)
             {   
                 DrawBone(ref spriteBatch, ref animationPlayer, ref animation, playerEntity._backUpperArmBoneName, ref _backUpperArmTextureName, ref playerEntity);
             }
@@ -109,7 +109,7 @@ namespace SignsOfLife.Entities.Items.Armor
                 Graphics.ColorShader.Parameters["desaturation"].SetValue(1.0f);
             }
 
-            if (playerEntity._playerGender == Gender.MALE)
+            if (playerEntity._playerGender == PlayerGender.MALE)
             {
                 DrawBone(ref spriteBatch, ref animationPlayer, ref animation, playerEntity._frontUpperArmBoneName, ref _frontUpperArmTextureName, ref playerEntity);
             }
@@ -128,7 +128,7 @@ namespace SignsOfLife.Entities.Items.Armor
         /// </summary>
         public void DrawBackArm(SpriteBatch spriteBatch, NPCEntity npcEntity, AnimationPlayer animationPlayer, Animation animation)
         {
-            if(npcEntity.PlayerGender == Gender.MALE)
+            if(npcEntity.PlayerGender == PlayerGender.MALE)
             {
                 DrawBone(ref spriteBatch, ref animationPlayer, ref animation, npcEntity._backUpperArmBoneName, ref _backUpperArmTextureName, ref npcEntity);
             }
@@ -142,7 +142,7 @@ namespace SignsOfLife.Entities.Items.Armor
         /// </summary>
         public void DrawFrontArm(SpriteBatch spriteBatch, NPCEntity npcEntity, AnimationPlayer animationPlayer, Animation animation, bool forceMaleTextureNames)
         {
-            if (npcEntity.PlayerGender == Gender.MALE)
+            if (npcEntity.PlayerGender == PlayerGender.MALE)
             {
                 DrawBone(ref spriteBatch, ref animationPlayer, ref animation, npcEntity._frontUpperArmBoneName, ref _frontUpperArmTextureName, ref npcEntity);
             }

@@ -65,7 +65,7 @@ namespace SignsOfLife.Entities.Items.Armor
                 Graphics.ColorShader.Parameters["blend"].SetValue(Graphics.GetColorTexture(HueColor));
                 Graphics.ColorShader.Parameters["desaturation"].SetValue(1f);
             }
-            if (playerEntity._playerGender == Gender.MALE)
+            if (playerEntity._playerGender == PlayerGender.MALE)
             {
                 DrawBone(ref spriteBatch, ref playerEntity._animationPlayer, ref animation, playerEntity._backBoneName, ref _textureName, ref playerEntity);
             }
@@ -82,7 +82,7 @@ namespace SignsOfLife.Entities.Items.Armor
         /// </summary>
         public virtual void DrawBack(SpriteBatch spriteBatch, NPCEntity npcEntity, Animation animation)
         {
-            if (npcEntity.PlayerGender == Gender.MALE)
+            if (npcEntity.PlayerGender == PlayerGender.MALE)
             {
                 DrawBone(ref spriteBatch, ref npcEntity._animationPlayer, ref animation, npcEntity._backBoneName, ref _textureName, ref npcEntity);
             }

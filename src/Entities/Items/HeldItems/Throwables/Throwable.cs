@@ -118,7 +118,7 @@ namespace SignsOfLife.Entities.Items.HeldItems.Throwables
             {
                 spawnPos = playerEntity.CurGlobalCenter;
             }
-            Vector2 mouseGlobal = new Vector2(GameInput._currentMouseState.X, GameInput._currentMouseState.Y) + map._screenGameFieldPosition;
+            Vector2 mouseGlobal = GetMouseGlobalPosition(map);
             Vector2 aim = mouseGlobal - spawnPos;
             if (aim == Vector2.Zero)
             {

@@ -1,0 +1,14 @@
+namespace SignsOfLife.Particles
+{
+    /// <summary>
+    /// A particle effect hooked to modded content: Key names the trigger, PFXPath is the effect
+    /// under ParticleEffects/, PointName the animation point it is emitted from.
+    /// </summary>
+    class PFXData
+    {
+        public string Key { get; set; }
+        public string PFXPath { get; set; }
+        public ParticleDepth ParticleDepth { get; set; }
+        public string PointName { get; set; }
+    }
+}
