@@ -12,7 +12,6 @@ using Microsoft.Xna.Framework.Audio;
 using log4net;
 using SignsOfLife.States;
 using SignsOfLife.Entities;
-using SignsOfLife.Items;
 using SignsOfLife.Entities.Items;
 using SignsOfLife.Entities.Items.Materials;
 using SignsOfLife.Entities.Items.HeldItems.Guns;
@@ -23,66 +22,40 @@ using SignsOfLife.Crafting;
 using SignsOfLife.UI;
 using SignsOfLife.Maps;
 using SignsOfLife.IO;
-using SignsOfLife.UI.Inventory;
-using SignsOfLife.Statistics;
 using SignsOfLife.Background;
 using SignsOfLife.Tiles;
-using SignsOfLife.Entities.Items.Prefabs;
-using SignsOfLife.Entities.Items.HeldItems.Healing;
 using SignsOfLife.UI.Gumps;
 using SignsOfLife.Flora;
 using SignsOfLife.Entities.Items.HeldItems.BuildUtilityTools;
 using SignsOfLife.Entities.Items.HeldItems.Consumables;
-using SignsOfLife.UI.Shops;
 using SignsOfLife.UI.Containers;
 using SignsOfLife.Particles;
-using SignsOfLife.UI.Buttons;
 using SignsOfLife.Steam;
 using SignsOfLife.Network;
 using SignsOfLife.Generators;
 using SignsOfLife.Entities.Items.HeldItems;
-using SignsOfLife.Entities.Items.Fuel;
 using SignsOfLife.Entities.Items.Armor;
 using SignsOfLife.Prefabs;
 using SignsOfLife.Entities.Items.Containers;
-using SignsOfLife.Entities.Items.HeldItems.Firearms.Ammo;
 using SignsOfLife.Entities.Items.Weapons;
-using SignsOfLife.Entities.Items.Storage;
-using SignsOfLife.Weather;
-using SignsOfLife.Entities.NPCs.TeleportationServices;
 using SignsOfLife.Entities.Items.HeldItems.Xenoid;
 using SignsOfLife.Prefabs.StaticPrefabs;
 using SignsOfLife.Entities.Vehicles;
 using SignsOfLife.Types;
 using SignsOfLife.Entities.Items.HeldItems.Xenoid.Spells;
-using SignsOfLife.Helpers;
 using SignsOfLife.Entities.Items.Furniture;
-using SignsOfLife.Entities.Items.Furniture.Lighting;
 using FontStashSharp;
 using SignsOfLife.Entities.NPCs.Aliens;
 using SignsOfLife.Entities.NPCs;
 using SignsOfLife.Entities.Items.Furniture.Tech;
 using SignsOfLife.Entities.Items.Blueprints;
-using SignsOfLife.UI.Containers.Prefabs;
-using SignsOfLife.Entities.NPCs.PioneerMaintenanceWorker;
-using SignsOfLife.Entities.Items.Containers.Items;
 using SignsOfLife.Entities.Items.HeldItems.Gadgets;
-using SignsOfLife.Entities.NPCs.Humans.Recruits;
 using SignsOfLife.Audio;
 using SignsOfLife.Entities.HeldItems;
-using SignsOfLife.Maps.AdmittanceControlTypes;
 using SignsOfLife.Entities.HeldItems.Guns;
 using TiledSharp;
 using SignsOfLife.Entities.Items.Materials.Ores;
-using SignsOfLife.Entities.Items.Furniture.Alien;
-using SignsOfLife.Entities.Items.Materials.Materials.Processing;
-using SignsOfLife.IO.PacketHandlers;
-using SignsOfLife.Prefabs.StaticPrefabs.TractorTunnel;
-using SignsOfLife.Flora.FloraTypes;
 using SignsOfLife.Entities.Plants;
-using SignsOfLife.Entities.NPCs.Humans.Recruits.Prefabs;
-using SignsOfLife.Gaggables.Gaggs;
-using SignsOfLife.Graphics;
 
 namespace SignsOfLife
 {
@@ -1513,11 +1486,11 @@ namespace SignsOfLife
                             // selection is cleared to the dummy tile instead.
                             if (tileData != null)
                             {
-                                map.SetTileByID(x, y, tileData.ID);
+                                map.SetTileByID(x, y, tileData.ID, true);
                             }
                             else
                             {
-                                map.SetTile(x, y, SpaceGame.DummyTile);
+                                map.SetTile(x, y, SpaceGame.DummyTile, true);
                             }
                         }
                     }
@@ -1552,7 +1525,7 @@ namespace SignsOfLife
                 tile.OverlayType = OverlayType.IRON_ORE;
                 // This SetTile call leaves out the boolean argument that the other SetTile calls
                 // pass.
-                map.SetTile(tileLocAtPoint.X, tileLocAtPoint.Y, tile);
+                map.SetTile(tileLocAtPoint.X, tileLocAtPoint.Y, tile, true);
             }
             else if (firstCommand == "/PRUNE")
             {
@@ -1798,7 +1771,7 @@ namespace SignsOfLife
                     {
                         if (SpaceGame._playerEntity._map.GetTileUnsafe(x, y).IsDummy)
                         {
-                            SpaceGame._playerEntity._map.SetTile(x, y, SpaceGame.DummyTile);
+                            SpaceGame._playerEntity._map.SetTile(x, y, SpaceGame.DummyTile, true);
                         }
                     }
                 }

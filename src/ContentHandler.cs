@@ -24,7 +24,6 @@ using SignsOfLife.Utils;
 using System.Linq;
 using SignsOfLife.Entities.HeldItems;
 using SignsOfLife.Entities;
-using SignsOfLife.Multiplayer.Messages;
 using SignsOfLife.XML.Animations;
 using System.Xml.Linq;
 
@@ -205,7 +204,7 @@ namespace SignsOfLife
         {
             // Builds the stroked Courier system with a 1024x1024 atlas. The graphics device must
             // already exist when this runs.
-            CourierFontSystem = new FontSystem(new FontSystemSettings { Effect = FontSystemEffect.Stroked, EffectAmount = 1, TextureWidth = 1024, TextureHeight = 1024, PremultiplyAlpha = true });
+            CourierFontSystem = new FontSystem(new FontSystemSettings { TextureWidth = 1024, TextureHeight = 1024, PremultiplyAlpha = true });
             CourierFontSystem.AddFont(File.ReadAllBytes("Content/Fonts/courbd.ttf"));
             // Each callback ignores the page name the BMFont parser passes in and always opens the
             // single _0 page, so these fonts must fit on one texture page. The opened stream is

@@ -11,18 +11,13 @@ using SignsOfLife.Entities.Items.HeldItems;
 using SignsOfLife.Entities.Items.Weapons.Guns;
 using SignsOfLife.Entities.Items.Weapons;
 using SignsOfLife.Entities.Items.Weapons.Melee;
-using SignsOfLife.Entities.Items.Shields;
-using SignsOfLife.Entities.Items.Weapons.Melee.Punches;
-using SignsOfLife.Entities.Items.Weapons.Ammo;
 using SignsOfLife.UI.Menus;
 using SignsOfLife.UI.Containers;
 using SignsOfLife.Utils;
 using SignsOfLife.Entities.Items.Weapons.Guns.Projectiles;
 using SignsOfLife.Entities.Items.HeldItems.Throwables.Grenades;
 using SignsOfLife.Entities.HeldItems;
-using SignsOfLife.Entities.Items.Weapons.Consumables;
 using SignsOfLife.Entities.Items.HeldItems.Throwables;
-using SignsOfLife.Entities.Items.Consumables.Food;
 using SignsOfLife.Entities.Items.Containers;
 using SignsOfLife.Entities.Items.HeldItems.Guns.EnergyWeapons;
 

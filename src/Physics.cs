@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Microsoft.Xna.Framework;
 using SignsOfLife.Entities;
 using SignsOfLife.Maps;
-using SignsOfLife.Projectiles;
 using SignsOfLife.Tiles;
 using SignsOfLife.Utils;
 using SignsOfLife.XML;

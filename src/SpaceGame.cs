@@ -15,7 +15,6 @@ using SignsOfLife.Entities;
 using SignsOfLife.IO;
 using SignsOfLife.Maps;
 using SignsOfLife.Particles;
-using SignsOfLife.MyGameEvent;
 using SignsOfLife.States;
 using SignsOfLife.Steam;
 using SignsOfLife.UI;
@@ -24,8 +23,6 @@ using SignsOfLife.Utils;
 using SignsOfLife.XML;
 using NLua;
 using SignsOfLife.Tiles;
-using SignsOfLife.Entities.ComponentSystem;
-using SignsOfLife.Noise.Image;
 
 namespace SignsOfLife
 {

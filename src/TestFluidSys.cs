@@ -1,6 +1,5 @@
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using SignsOfLife.Game;
 using SignsOfLife.Maps;
 using SignsOfLife.Utils;
 using System;

@@ -1,7 +1,8 @@
-"""Makes the binary placeholders of Content/ (see README): run from the repo root.
+"""Makes the generated placeholders of Content/ (see README): run from the repo root.
 Textures and sprite-sheet maps are named by the string literals of src/: every texture path the code
 loads gets a blank texture, and every sprite-sheet map holds every sprite-like literal of the code
-(plus the names the data files use), all pointing at the sheet's top-left 32x32 cell."""
+(plus the names the data files use), all pointing at the sheet's top-left 32x32 cell. Spriter .scml,
+Demina .anim and .tdict files get the animation and sprite names the code plays and looks up."""
 import glob, os, re, struct, sys, zlib
 sys.path.insert(0, 'tools')
 import xnb
@@ -20,10 +21,11 @@ EFFECTS = {
 for name, params in EFFECTS.items():
     xnb.effect('Content/' + name + '.xnb', params)
 
-literals = set()
+sources = {}
 for path in glob.glob('src/**/*.cs', recursive=True):
     with open(path, encoding='utf-8-sig', errors='replace') as f:
-        literals.update(re.findall(r'"([^"\\\n]*)"', f.read()))
+        sources[path] = f.read()
+literals = {n for t in sources.values() for n in re.findall(r'"([^"\\\n]*)"', t)}
 
 # Sprite names the data files (Content/XML, Content/Runtime) use.
 data_names = set()
@@ -90,11 +92,8 @@ for path, anims in SCML.items():
 
 # Demina animations (.anim) and texture dictionaries (.tdict) under Content/Runtime/Base/, for every path the
 # code names (string constants of the same file resolved): one blank-textured bone per animation.
-sources, anims, tdicts = {}, set(), {}
-for path in glob.glob('src/**/*.cs', recursive=True):
-    with open(path, encoding='utf-8-sig', errors='replace') as f:
-        sources[path] = f.read()
-for path, text in sources.items():
+anims, tdicts = set(), {}
+for text in sources.values():
     consts = dict(re.findall(r'(\w+)\s*=\s*@?"([^"]*)"', text))
     for arg in re.findall(r'GetAnimation\(([^()]*?)\)', text):
         parts = [p.strip() for p in arg.split('+')]
@@ -114,10 +113,15 @@ for folder, prefix in (('Sword', 'sword'), ('Spear', 'spear'), ('Axe', 'axe')):
     base = 'Animations/Weapons/Melee/%s/%s' % (folder, prefix)
     anims.update(base + s for s in ('_hold', '_idle', '_combo_1', '_combo_2'))
     tdicts[base + 'Dict'] = melee
-SKIN = 'brown dark fair ochre pale pink tan yellow'.split()
+# The player rig: one animation per name PlayerEntity plays or compares, under Animations/HumanMale/.
+player = ''.join(t for p, t in sources.items() if 'PlayerEntity' in os.path.basename(p))
+anims.update('Animations/HumanMale/' + n for n in re.findall(
+    r'(?:(?:TransitionToAnimation|StartAnimation|PlayAnimation\w*|Mount\w*)\(|CurrentAnimation\s*[!=]=\s*)"(\w+)"', player))
+# Its body-part sprites: the player's part names, those built as prefix + colour with every skin and hair colour.
+TINTS = 'brown dark fair ochre pale pink tan yellow auburn black blonde darkbrown grey red white'.split()
+parts = set(re.findall(r'"((?:male|female|hair|man)_\w*)"', player))
 tdicts.setdefault('Animations/HumanMale/humanMale_Dict', set()).update(
-    '%s_%s_%s' % (g, p, c) for g in ('male', 'female') for c in SKIN
-    for p in 'neck foot forearm hand lowerleg thigh thighNude torso upperarm pelvis ribcage stomach'.split())
+    {p for p in parts if not p.endswith('_')} | {p + c for p in parts if p.endswith('_') for c in TINTS})
 BASE = 'Content/Runtime/Base/'
 def tdict(path, names):
     png(os.path.join(os.path.dirname(path), 'blank.png'))
@@ -139,10 +143,7 @@ for path in sorted(anims):
         f.write('<Animation><FrameRate>12</FrameRate><LoopFrame>%d</LoopFrame>%s%s<Texture dictionary="%s" name="blank"/></Animation>\n'
                 % (0 if any(w in path.lower() for w in LOOPING) else -1, key % 0, key % 6, rel))
 
-# Every PNG a runtime texture dictionary or JSON content file names.
-for path in glob.glob('Content/Runtime/**/*.tdict', recursive=True):
-    for name in re.findall(r'<TexturePath>([^<]+)<', open(path).read()):
-        png(os.path.join(os.path.dirname(path), name))
+# Every PNG a JSON content file names.
 for path in glob.glob('Content/Runtime/Base/**/*.json', recursive=True):
     for name in re.findall(r'"([\w/\-]+\.png)"', open(path).read()):
         png(os.path.join('Content/Runtime/Base', name), 64, 64, (150, 150, 150, 255))

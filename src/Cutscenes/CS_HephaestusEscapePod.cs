@@ -1,6 +1,5 @@
 using Microsoft.Xna.Framework;
 using SignsOfLife.Entities.Vehicles;
-using SignsOfLife.GBC;
 
 namespace SignsOfLife.Cutscenes
 {

@@ -4,8 +4,6 @@ using SignsOfLife.Entities;
 using SignsOfLife.Entities.Items;
 using SignsOfLife.Entities.Items.Furniture;
 using SignsOfLife.Entities.Items.Materials;
-using SignsOfLife.Graphics.Animations;
-using SignsOfLife.Graphics.Particles;
 using SignsOfLife.Maps;
 using SignsOfLife.Prefabs.StaticPrefabs;
 using SignsOfLife.States;

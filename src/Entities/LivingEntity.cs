@@ -503,6 +503,8 @@ namespace SignsOfLife.Entities
             _calmTimeMS = 0f;
             if (!_pissedOffBy.Contains(entity))
                 _pissedOffBy.Add(entity);
+            if (Target == null)
+                Target = entity;
             if (AIState != AIState.ANGRY)
                 AIState = AIState.ANGRY;
         }
@@ -850,7 +852,7 @@ namespace SignsOfLife.Entities
         {
         }
 
-        protected void AddDrop(InventoryItemType itemType, int min, int max, float chance)
+        protected void AddDrop(InventoryItemType itemType, int min, int max, float chance = 1f)
         {
             DropsTypes.Add(itemType);
             DropsMinMax.Add(new IntPoint(min, max));

@@ -16,8 +16,11 @@ using SignsOfLife.Audio;
 using SignsOfLife.Core;
 using SignsOfLife.Utils;
 using SignsOfLife.Entities.Items;
+using SignsOfLife.Entities.Player;
+using SignsOfLife.Maps;
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Runtime.InteropServices;
 
 namespace SignsOfLife.Entities
@@ -236,6 +239,64 @@ namespace SignsOfLife.Entities
         private AIEntity _aiEntity;
         private bool _isDisplayingAIThisFrame;
 
+        private const string PLAYER_ANIMATION_PATH = "Animations/HumanMale/humanMale_";
+        private const string PLAYER_TEXTURE_DICTIONARY_PATH = "Animations/HumanMale/humanMale_Dict";
+
+        private static readonly string[] PLAYER_ANIMATION_NAMES =
+        {
+            _defaultIdleString, _defaultIdleExhaustedString, "walk", "walkBack", "walkExhausted", "run", "runBack", "runHeavy",
+            "turn", "skid", "skidReverse", "decelerate", "jump", "jumpBegin", "jumpKick", "leap", "fall", "freefall", "land",
+            "landHard", "landSoft", "faceplant", "standUp", "crouch", "crouchTurn", "crouchWalk", "crouchWalkBack", "lookUp",
+            "lookDown", "kick", "highKick", "stomp", "flinch", "blowBack", "salute", "bow", "rollbegin", "rollend",
+            "combatIdle", "combatWalk", "combatBackpedal", "combatAttackFwd", "manAttackHeavy", "manCrouchAttack",
+            "shieldBash", "shieldFlinch", "shieldTransition", "backpack", "backpackEnter", "backpackExit", "recall",
+            "recallEntry", "recallExit", "respawnerStepUp", "respawnerStepDown", "dieStomachBurst", "grappleAnchorWall",
+            "suspend", "suspendAscend", "suspendDescend", "getInBed", "inBed", "getOutBed", "getInChair", "getOutChair",
+            "getInMedBay", "cStationMount", "cStationIncline", "cStationDismount", "ladderIdle", "ladderUp", "ladderDown",
+            "ladderSlideDown", "ladderMidairSnap", "ladderDismountBelow", "ladderStandingMountAbove",
+            "ladderStandingMountAbove_fast", "ladderStandingMountBelow", "ladderStandingDismountAbove",
+            "ladderStandingDismountAbove_fast", "ladderStandingDismountAbovePlatform", "ladderCrouchingDismountAbove"
+        };
+
+        public PlayerEntity(float x, float y, int width, int height)
+            : base(x, y, width, height)
+        {
+            _inventory = new Inventory(this, 0, 0);
+            _equipment = new Equipment(this);
+            _itemTexture = ContentHandler.GetTexture("SpriteSheets/InventorySpriteSheet");
+            _effectsTexture = ContentHandler.GetTexture(_effectTexturePath);
+            LoadAnimations(_playerGender);
+            UpdateConfigValues();
+            Energy = MaxEnergy;
+            Stamina = MaxStamina;
+            AlienEnergy = MaxAlienEnergy;
+            CreateKeyItemsPouch();
+            CreateBlockPouch();
+            CreateCraftingPouch();
+            CreateTrashPouch();
+        }
+
+        /// <summary>
+        /// Loads the player's rig animations and skin texture dictionary. Both genders share the
+        /// male skeleton (see UpdateBoneNames).
+        /// </summary>
+        public void LoadAnimations(PlayerGender gender)
+        {
+            if (_playerTextureDictionary == null)
+            {
+                _playerTextureDictionary = ContentHandler.getTextureDictionary(PLAYER_TEXTURE_DICTIONARY_PATH);
+            }
+            UpdateBoneNames(gender);
+            foreach (string animationName in PLAYER_ANIMATION_NAMES)
+            {
+                if (!_animationPlayer.Animations.ContainsKey(animationName))
+                {
+                    AddAnimation(animationName, ContentHandler.GetAnimation(PLAYER_ANIMATION_PATH + animationName));
+                }
+            }
+            _animationPlayer.StartAnimation(_idleString, true);
+        }
+
         public Map Map
         {
             get { return _map; }
@@ -324,6 +385,217 @@ namespace SignsOfLife.Entities
             {
                 holster();
             }
+        }
+
+        private const float DODGE_STAMINA_COST = 20f;
+
+        /// <summary>
+        /// Starts a roll to the given side; the update drives the roll's speed while the timer
+        /// runs.
+        /// </summary>
+        public void Dodge(bool right)
+        {
+            if (_rolling || Stamina <= 0f || IsMounted || _attachedToLadder || _playingOverrideAnimation)
+            {
+                return;
+            }
+            _rolling = true;
+            _dodgeright = right;
+            _rolltimer = _rollTime;
+            AdjustStamina(-DODGE_STAMINA_COST);
+            _animationPlayer.StartAnimation("rollbegin", true);
+            SendStateUpdate = true;
+        }
+
+        private void ActuallyEquipNextHeldItem()
+        {
+            if (_heldItem != null)
+            {
+                _heldItem.Unequipped();
+            }
+            _heldItem = _nextHeldItem;
+            _displayingHeldItem = _heldItem;
+            holstered = _heldItem == null;
+            if (_heldItem != null)
+            {
+                _heldItem.CurPlayerEntity = this;
+                _heldItem.Equipped(this);
+            }
+        }
+
+        private void ActuallyEquipNextQuickSlotHeldItem()
+        {
+            if (_quickSlotHeldItem != null)
+            {
+                _quickSlotHeldItem.QuickUnequip();
+            }
+            _quickSlotHeldItem = _nextQuickSlotHeldItem;
+            if (_quickSlotHeldItem != null)
+            {
+                _quickSlotHeldItem.CurPlayerEntity = this;
+                _quickSlotHeldItem.QuickEquipped();
+            }
+        }
+
+        private const float AIM_TURN_RATE_PER_MS = 0.015f, MAX_HEAD_TILT_RAD = 0.6f;
+
+        /// <summary>
+        /// The local player faces the mouse, the arm aims at it (rotation 0 points up) and the
+        /// head tilts toward it; both ease toward their targets, and snap when the player turns.
+        /// While an unequip animation plays the arm is left to the animation.
+        /// </summary>
+        private void HandleRotation(GameTime gameTime, bool animTransition)
+        {
+            if (!IsLocalPlayer || Dying || IsMounted || _playingOverrideAnimation)
+            {
+                return;
+            }
+
+            bool oldTurned = _turned;
+            Vector2 mousePos = new Vector2(GlobalMouseX, GlobalMouseY);
+            FacingLeft = mousePos.X < CurGlobalCenter.X;
+            _turned = (FacingLeft && _direction == 1) || (!FacingLeft && _direction == -1);
+            IsFlipped = FacingLeft;
+
+            Vector2 shoulder = GetGlobalBonePosition(_frontUpperArmBoneName, Vector2.Zero);
+            Vector2 toMouse = mousePos - shoulder;
+            float aim = (float)Math.Atan2(toMouse.Y, toMouse.X) + MathHelper.PiOver2;
+            if (_limitedAimAngleTime > 0f)
+            {
+                aim = MathHelper.Clamp(aim, -_limitedAimAngle, _limitedAimAngle);
+            }
+            if (!animTransition)
+            {
+                DestHoldRotation = aim;
+            }
+            float headTilt = MathHelper.Clamp((float)Math.Atan2(toMouse.Y, Math.Abs(toMouse.X)), -MAX_HEAD_TILT_RAD, MAX_HEAD_TILT_RAD);
+            DestHeadRotation = FacingLeft ? -headTilt : headTilt;
+
+            if (oldTurned != _turned)
+            {
+                HoldRotation = DestHoldRotation;
+                HeadRotation = DestHeadRotation;
+                return;
+            }
+            float step = Math.Min(1f, AIM_TURN_RATE_PER_MS * (float)gameTime.ElapsedGameTime.TotalMilliseconds);
+            HoldRotation += MathHelper.WrapAngle(DestHoldRotation - HoldRotation) * step;
+            HeadRotation += (DestHeadRotation - HeadRotation) * step;
+        }
+
+        private void HandleHeldItem(GameTime gameTime)
+        {
+            if (_heldItem != null)
+            {
+                _heldItem.Update(gameTime, _map, this);
+            }
+        }
+
+        private void HandleQuickSlots(GameTime gameTime)
+        {
+            if (_quickSlotHeldItem != null)
+            {
+                _quickSlotHeldItem.UpdateQuickSlot(gameTime, _map, this);
+            }
+        }
+
+        /// <summary>
+        /// Ability items granted by equipment keep ticking while they are not in hand.
+        /// </summary>
+        private void HandleTemporaryHelditems(GameTime gameTime)
+        {
+            foreach (HeldItem derivedWeapon in _derivedWeapons)
+            {
+                if (derivedWeapon != _heldItem)
+                {
+                    derivedWeapon.AbilityUpdate(gameTime);
+                }
+            }
+        }
+
+        /// <summary>
+        /// The wrist laser sits on the front hand, or the back hand when asked.
+        /// </summary>
+        private Vector2 CalculateLaserGlobalPos(HeldItem heldItem, bool backHand)
+        {
+            return GetGlobalBonePosition(backHand ? _backHandBoneName : _frontHandBoneName, Vector2.Zero);
+        }
+
+        /// <summary>
+        /// Clears last frame's laser targets (items add theirs each frame) and turns the laser
+        /// toward the mouse.
+        /// </summary>
+        private void UpdateLasers()
+        {
+            _laserGlobalTargets.Clear();
+            _curLaserRot = (float)Math.Atan2(GlobalMouseY - _laserGlobalCenter.Y, GlobalMouseX - _laserGlobalCenter.X);
+        }
+
+        public List<InventoryItem> GetAllEquipment()
+        {
+            List<InventoryItem> items = new List<InventoryItem>();
+            foreach (EquipSlot equipSlot in Enum.GetValues(typeof(EquipSlot)))
+            {
+                InventoryItem item = _equipment.GetItemEquippedInSlot(equipSlot);
+                if (item != null && !items.Contains(item))
+                {
+                    items.Add(item);
+                }
+            }
+            return items;
+        }
+
+        /// <summary>
+        /// Every equipment slot in EquipSlot order; an empty slot is written as no item.
+        /// </summary>
+        public void NetworkSerializeEquipment(BinaryWriter outmsg)
+        {
+            foreach (EquipSlot equipSlot in Enum.GetValues(typeof(EquipSlot)))
+            {
+                InventoryItemHandler.NetworkSerializeInventoryItem(outmsg, _equipment.GetItemEquippedInSlot(equipSlot));
+            }
+        }
+
+        public void NetworkDeserializeEquipment(BinaryReader inmsg)
+        {
+            foreach (EquipSlot equipSlot in Enum.GetValues(typeof(EquipSlot)))
+            {
+                InventoryItem item = InventoryItemHandler.NetworkDeSerializeInventoryItem(inmsg);
+                _equipment.EquipNewOrUnequip(item, equipSlot);
+            }
+        }
+
+        public void UnHideAll()
+        {
+            foreach (string boneName in new[] { _maleHeadBoneName, _maleNeckBoneName, _maleRibcageBoneName, _maleStomachBoneName,
+                _malePelvisBoneName, _maleBackBoneName, _maleBackThighBoneName, _maleFrontThighBoneName, _maleBackLowerLegBoneName,
+                _maleFrontLowerLegBoneName, _maleBackFootBoneName, _maleFrontFootBoneName, _maleBackUpperArmBoneName,
+                _maleFrontUpperArmBoneName, _maleBackForearmBoneName, _maleFrontForearmBoneName, _maleBackHandBoneName, _maleFrontHandBoneName })
+            {
+                Unhide(boneName);
+            }
+        }
+
+        /// <summary>
+        /// Throws the item out of the player into the world.
+        /// </summary>
+        public void PopItem(InventoryItem item)
+        {
+            _map.PopItemAt(CurGlobalCenter.X - item.Width / 2f, CurGlobalCenter.Y - item.Height / 2f, item, 3f, 6f);
+        }
+
+        /// <summary>
+        /// Whether the bag holds anything that drops on death (key items stay with the player).
+        /// </summary>
+        private bool DoesContainerContainDroppableItem(ContainerItem containerItem)
+        {
+            foreach (InventoryItem item in containerItem.GetContainerUI().Contents)
+            {
+                if (!item.IsKeyItem)
+                {
+                    return true;
+                }
+            }
+            return false;
         }
 
         public ResearchProgress GetResearchProgress(String key)

@@ -143,6 +143,16 @@ namespace SignsOfLife.Entities
             }
         }
 
+        /// <summary>Blends into an animation that plays once.</summary>
+        protected void PlayAnimationOnce(string animationName)
+        {
+            if (_animationPlayer.Animations.ContainsKey(animationName))
+            {
+                _animationPlayer.PlaySpeedMultiplier = 1f;
+                _animationPlayer.TransitionToAnimation(animationName, 0.25f);
+            }
+        }
+
         /// <summary>Hook for the rig's keyframe triggers; subclasses react to their own.</summary>
         protected virtual void KeyframeTriggerEvent(object sender, KeyframeTriggerEventArgs e)
         {

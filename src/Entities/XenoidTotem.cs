@@ -38,6 +38,9 @@ namespace SignsOfLife.Entities {
         PlayerEntity _playerOwner;
         //how long unpowered before totem auto-removes
         double _timeWithoutOwner = 0;
+        float t;
+        int _aiStepCount;
+        int _aiStepLimit;
         #endregion
         #region Elements
         XeniteSymbol _totemElement;

@@ -32,7 +32,6 @@ using SignsOfLife.UI.Gumps;
 using SignsOfLife.Tiles;
 using SignsOfLife.Audio;
 using SignsOfLife.Types;
-using SignsOfLife.Resistances;
 
 namespace SignsOfLife.XML
 {
@@ -699,8 +698,8 @@ namespace SignsOfLife.XML
             SlatePrefabs = new List<TilePrefab>();
             LimestonePrefabs = new List<TilePrefab>();
 
-            SlatePrefabs = LoadTilePrefabs(contentManager, "XML\\TilePrefabs\\Slate");
-            LimestonePrefabs = LoadTilePrefabs(contentManager, "XML\\TilePrefabs\\Limestone");
+            SlatePrefabs = LoadTilePrefabs(contentManager, "XML/TilePrefabs/Slate");
+            LimestonePrefabs = LoadTilePrefabs(contentManager, "XML/TilePrefabs/Limestone");
         }
 
         public static TilePrefab LoadTilePrefabFromPath(string path)
@@ -1135,7 +1134,7 @@ namespace SignsOfLife.XML
                         // whole armor load.
                         StatusEffectType effectType = StatusEffect.GetStatusEffectTypeByName(bonus.Attribute("effect").Value);
 
-                        if(effectType != StatusEffectType.Unknown)
+                        if(effectType != StatusEffectType.NULL)
                         {
                             int numPieces = int.Parse(bonus.Attribute("numPieces").Value, CultureInfo.InvariantCulture);
                             float effectIntensity = Convert.ToSingle(bonus.Attribute("effectIntensity").Value, CultureInfo.InvariantCulture);
@@ -3987,6 +3986,6 @@ namespace SignsOfLife.XML
         public static List<string> _recentUpdates = new List<string>();
 
         //BlueprintPath
-        private const string BlueprintFolderPath = @"XML\Blueprints";
+        private const string BlueprintFolderPath = "XML/Blueprints";
     }
 }

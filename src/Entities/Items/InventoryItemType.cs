@@ -727,5 +727,9 @@ namespace SignsOfLife.Entities.Items
         SATCHEL = 720,
         KEY_ITEM_SATCHEL = 721,
         TRASH_SATCHEL = 722,
+        SELECT_UTILITY_TOOL = 723,
+        HOLOGRAM_DECOY = 724,
+        WORK_TABLE = 725,
+        MATERIAL_GRINDER = 726,
     }
 }

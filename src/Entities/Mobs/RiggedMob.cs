@@ -927,6 +927,17 @@ namespace SignsOfLife.Entities.Mobs {
                         Jump();
                         break;
                     }
+                case LivingEntityAction.ATTACK_LEFT:
+                case LivingEntityAction.ATTACK_RIGHT: {
+                    Direction = livingEntityAction == LivingEntityAction.ATTACK_RIGHT ? 1 : -1;
+                    IsFlipped = Direction == 1;
+                    isMoving = false;
+                    if (_animationPlayer.Animations.ContainsKey("attack")) {
+                        CollisionsEnabled = true;
+                        _animationPlayer.TransitionToAnimation("attack", _defaultTransitionTime);
+                    }
+                    break;
+                }
                 case LivingEntityAction.STUN: {
                     isMoving = false;
                     if (!Dying && _animationPlayer.Animations.ContainsKey("idle")) {
@@ -947,6 +958,58 @@ namespace SignsOfLife.Entities.Mobs {
         }
 
         protected virtual void PlayDeathEffects() {
+        }
+
+        /// <summary>
+        /// The plain creature AI, for creatures with none of their own: wander while there is no
+        /// target; look for one (players when hostile, creatures when a player owns it, which
+        /// otherwise follows its owner); walk up to the target and attack within attackRange.
+        /// </summary>
+        protected void UpdateWanderAndAttack(GameTime gameTime, float attackRange) {
+            if (PooBrain || DisruptTime > 0 || Dying) {
+                return;
+            }
+
+            PlayerEntity owner = Owner as PlayerEntity;
+            _curCheckForTargetTime += gameTime.ElapsedGameTime.Milliseconds;
+            if (_curCheckForTargetTime >= _checkForTargetTime) {
+                _curCheckForTargetTime = 0;
+                if (!TargetStillValid(Target) || Target == owner) {
+                    Target = null;
+                }
+                if (Target == null && !IsCalm && (HostileToPlayer || owner != null)) {
+                    Target = FindTarget(ViewRange, owner == null, owner != null);
+                }
+                AIState = Target != null ? AIState.ANGRY : AIState.IDLE;
+            }
+
+            if (fn < fm || !_isOnGround) {
+                return;
+            }
+
+            DynamicEntity goal = Target ?? (owner != null && !GeomUtils.isWithin(owner.CurGlobalCenter, CurGlobalCenter, 150f) ? owner : null);
+            if (goal != null) {
+                float dx = goal.CurGlobalCenter.X - CurGlobalCenter.X;
+                if (goal == Target && Math.Abs(dx) <= attackRange + Width / 2) {
+                    PerformAction(dx > 0 ? LivingEntityAction.ATTACK_RIGHT : LivingEntityAction.ATTACK_LEFT, 1000, 1000);
+                } else if (dx > 0 && _canMoveRight) {
+                    PerformAction(LivingEntityAction.WALK_RIGHT, 500, 1000);
+                } else if (dx < 0 && _canMoveLeft) {
+                    PerformAction(LivingEntityAction.WALK_LEFT, 500, 1000);
+                } else {
+                    PerformAction(LivingEntityAction.IDLE, 500, 1000);
+                }
+                return;
+            }
+
+            double roll = MathUtils.random.NextDouble();
+            if (roll < 0.4 || (IsOnEdge && !IsOnCliff)) {
+                PerformAction(LivingEntityAction.IDLE, 1000, 3000);
+            } else if (roll < 0.7 && _canMoveLeft) {
+                PerformAction(LivingEntityAction.WALK_LEFT, 1000, 3000);
+            } else if (_canMoveRight) {
+                PerformAction(LivingEntityAction.WALK_RIGHT, 1000, 3000);
+            }
         }
 
         public void AddRandomAction(LivingEntityAction action, float weighting, int minDurationMS, int maxDurationMS, string category) {

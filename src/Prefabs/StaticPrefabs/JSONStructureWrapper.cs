@@ -1,6 +1,5 @@
 using log4net;
 using SignsOfLife.Entities;
-using SignsOfLife.Entities.Projectiles;
 
 namespace SignsOfLife.Prefabs.StaticPrefabs
 {

@@ -19,7 +19,6 @@ using SignsOfLife.Entities;
 using SignsOfLife.Entities.Items;
 using SignsOfLife.Entities.Items.Weapons.Melee;
 using SignsOfLife.Maps;
-using SignsOfLife.Maps.TiledMap;
 using SignsOfLife.Network;
 using SignsOfLife.Particles;
 using SignsOfLife.Spriter;

@@ -13,6 +13,8 @@ namespace SignsOfLife.Prefabs.StaticPrefabs
     abstract class RiggedStaticPrefab : StaticPrefab
     {
         protected AnimationPlayer _animationPlayer;
+        // Set by AddAnimations: the rig has one animation per state, played by SetState.
+        protected bool _playStateAnimations;
         protected List<string> _hiddenBoneNames = new List<string>();
 
         public RiggedStaticPrefab(string prefabName, int[,] tileData, StaticPrefabType staticPrefabType) : base(prefabName, tileData, staticPrefabType)
@@ -23,7 +25,7 @@ namespace SignsOfLife.Prefabs.StaticPrefabs
         }
 
         /// <summary>
-        /// Loads each named animation from pathPrefix + name and starts the first one.
+        /// Loads each state's animation from pathPrefix + state and starts the first one.
         /// </summary>
         protected void AddAnimations(string pathPrefix, params string[] animationNames)
         {
@@ -32,6 +34,7 @@ namespace SignsOfLife.Prefabs.StaticPrefabs
                 _animationPlayer.AddAnimation(animationName, ContentHandler.GetAnimation(pathPrefix + animationName));
             }
             _animationPlayer.StartAnimation(animationNames[0], false);
+            _playStateAnimations = true;
         }
 
         /// <summary>
@@ -58,6 +61,15 @@ namespace SignsOfLife.Prefabs.StaticPrefabs
         protected Vector2 AnimationPosition
         {
             get { return new Vector2((int)Position.X + _animationOffset.X, (int)Position.Y + _animationOffset.Y); }
+        }
+
+        public override void SetState(string state, bool networkUpdate, int alternateID = 0)
+        {
+            if (_playStateAnimations && _animationPlayer.CurrentAnimation != state)
+            {
+                StartStateAnimation(state);
+            }
+            base.SetState(state, networkUpdate, alternateID);
         }
 
         public override void Update(GameTime gameTime)

@@ -5,7 +5,6 @@ using Microsoft.Xna.Framework.Graphics;
 using Newtonsoft.Json;
 using ProjectMercury;
 using SignsOfLife.Entities;
-using SignsOfLife.Memory;
 using SignsOfLife.Network;
 using SignsOfLife.Particles;
 using SignsOfLife.Prefabs.StaticPrefabs;

@@ -1,7 +1,6 @@
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using SignsOfLife.Entities;
-using SignsOfLife.Lighting;
 using SignsOfLife.Particles;
 using SignsOfLife.Utils;
 using System;

@@ -8,11 +8,8 @@ using SignsOfLife.Entities;
 using SignsOfLife.Entities.Items;
 using SignsOfLife.Maps;
 using SignsOfLife.Particles;
-using SignsOfLife.Logging;
 using SignsOfLife.Tiles;
 using SignsOfLife.Utils;
-using SignsOfLife.Net;
-using SignsOfLife.Prefabs.StaticPrefabs.Hephaestus;
 
 namespace SignsOfLife.Prefabs.StaticPrefabs
 {

@@ -14,14 +14,10 @@ using SignsOfLife.Entities.Enemies;
 using SignsOfLife.Entities.HeldItems;
 using SignsOfLife.Entities.HeldItems.Guns;
 using SignsOfLife.Entities.Items;
-using SignsOfLife.Entities.Particles;
-using SignsOfLife.Entities.Projectiles;
 using SignsOfLife.Entities.Projectiles.Guns;
 using SignsOfLife.Network;
 using SignsOfLife.Prefabs;
-using SignsOfLife.PrefabWrappers;
 using SignsOfLife.UI;
-using SignsOfLife.UI.Windows;
 using SignsOfLife.Utils;
 
 namespace SignsOfLife.Prefabs.StaticPrefabs

@@ -620,6 +620,12 @@ namespace SignsOfLife.Prefabs.StaticPrefabs {
         public virtual void Reached(Entity entity) {
         }
 
+        /// <summary>
+        /// A player seated on this structure got up.
+        /// </summary>
+        public virtual void PlayerStood(PlayerEntity playerEntity) {
+        }
+
         protected virtual void KeyframeTriggerEvent(object sender, KeyframeTriggerEventArgs e) {
         }
 

@@ -1,4 +1,3 @@
-using SignsOfLife.Containers;
 
 namespace SignsOfLife.Prefabs.StaticPrefabs
 {

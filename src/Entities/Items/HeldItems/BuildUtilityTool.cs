@@ -45,7 +45,7 @@ namespace SignsOfLife.Entities.Items.HeldItems
 
             // Only SelectUtilityTool is mapped, so any other ThirdType value makes this method
             // return null, and callers must handle that.
-            if(buildUtilityType == (int)BuildUtilityToolType.SelectUtilityTool)
+            if(buildUtilityType == (int)BuildUtilityToolType.SELECT_UTILITY_TOOL)
             {
                 buildUtility = new SelectUtilityTool();
             }

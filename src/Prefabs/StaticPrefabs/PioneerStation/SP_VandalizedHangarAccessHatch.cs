@@ -2,8 +2,6 @@ using Demina;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using SignsOfLife.Entities;
-using SignsOfLife.Game;
-using SignsOfLife.Managers;
 
 namespace SignsOfLife.Prefabs.StaticPrefabs.PioneerStation
 {

@@ -1,0 +1,65 @@
+using Microsoft.Xna.Framework;
+using SignsOfLife.Particles;
+using SignsOfLife.UI.Gumps;
+
+namespace SignsOfLife.Prefabs.StaticPrefabs
+{
+    /// <summary>
+    /// Campfire that cooks through its gump. "unlit", "lit" and "expired" (burned out) are its
+    /// states; while lit it lights the area and smokes.
+    /// </summary>
+    class SP_Campfire : RiggedStaticPrefab
+    {
+        private const float LIGHT_RANGE_TILES = 6f;
+        private const int EMBER_INTERVAL_MS = 200;
+
+        private static int[,] _tileData = new int[1, 2] { { 0, 0 } };
+
+        public GUMP_Campfire _campfireGump;
+        public bool _lit;
+        private float _emberTimerMS;
+
+        public SP_Campfire() : base("Campfire", _tileData, StaticPrefabType.CAMPFIRE)
+        {
+            AddAnimations("Animations/Prefabs/StaticPrefabs/Campfire/campfire_", "unlit", "lit", "expired");
+            _campfireGump = new GUMP_Campfire(this);
+            HasCursorOverride = true;
+            State = "unlit";
+            Description = "A ring of stones to burn wood in. Food can be cooked over it.";
+            CodexCategory = "Human Technology";
+        }
+
+        public override void SetState(string state, bool networkUpdate, int alternateID = 0)
+        {
+            State = state;
+            _lit = state == "lit";
+            base.SetState(state, networkUpdate, alternateID);
+        }
+
+        public override void RightClicked(float globalMouseX, float globalMouseY)
+        {
+            base.RightClicked(globalMouseX, globalMouseY);
+            if (!SpaceGame._playerEntity.IsMenuOpen)
+            {
+                SpaceGame._playerEntity.IsMenuOpen = true;
+            }
+            SpaceGame._hud.AddTempUIElement(_campfireGump);
+        }
+
+        public override void Update(GameTime gameTime)
+        {
+            base.Update(gameTime);
+            if (!_lit || Map == null)
+            {
+                return;
+            }
+            Map.LightRadiusSimple(GlobalCenter, LIGHT_RANGE_TILES);
+            _emberTimerMS -= (float)gameTime.ElapsedGameTime.TotalMilliseconds;
+            if (_emberTimerMS <= 0)
+            {
+                _emberTimerMS = EMBER_INTERVAL_MS;
+                ParticleHandler.TriggerManagedOnce("ParticleEffects/iron_grill_fire", new Vector2(GlobalCenter.X, Y + Height / 2), ParticleDepth.OVER_LIGHTING, 0f);
+            }
+        }
+    }
+}
