@@ -202,7 +202,7 @@ namespace SignsOfLife
 
         public static void BakeFonts(ContentManager contentManager)
         {
-            // Builds the stroked Courier system with a 1024x1024 atlas. The graphics device must
+            // Builds the Courier system with a 1024x1024 atlas (FontStashSharp 1.3 strokes at DrawText). The graphics device must
             // already exist when this runs.
             CourierFontSystem = new FontSystem(new FontSystemSettings { TextureWidth = 1024, TextureHeight = 1024, PremultiplyAlpha = true });
             CourierFontSystem.AddFont(File.ReadAllBytes("Content/Fonts/courbd.ttf"));

@@ -53,6 +53,7 @@ namespace SignsOfLife
         public static Texture2D _circularGradient;
 
         public static Texture2D _whiteSquare;
+        public const int _halfTile = SignsOfLife.Tiles.Tile.WIDTH / 2;
         public static Texture2D _whiteIris;
         public static Texture2D _entitySpriteSheet;
         public static Texture2D _circleSprite;

@@ -61,6 +61,7 @@ namespace SignsOfLife
         public static bool WaterEnabled = false;
         public static CargoHoldContainer _bank;
         public static CreativeContainer _creativeContainer;
+        public static DepthStencilState _gumpDepthState = DepthStencilState.None;
         private static TimingProfiler _timingProfiler = new TimingProfiler();
 
         public static GameTime _curGameTime;

@@ -345,7 +345,7 @@ namespace SignsOfLife
             }
 
             {
-                TileMap.Tile t = map.GetTileSafe(tileLocX, tileLocY);
+                Tiles.Tile t = map.GetTileSafe(tileLocX, tileLocY);
 
                 if (map.IsTileWalkable(tileLocX, tileLocY))
                 {

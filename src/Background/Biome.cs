@@ -11,11 +11,9 @@ using SignsOfLife.Entities.Plants;
 using SignsOfLife.Types;
 using SignsOfLife.Tiles;
 using SignsOfLife.Entities.Items;
-using SignsOfLife.Texts;
 using SignsOfLife.Flora;
 using SignsOfLife.Generators.Terrain;
 using SignsOfLife.Prefabs.StaticPrefabs;
-using SignsOfLife.KeyboardStuff;
 using SignsOfLife.Network;
 using SignsOfLife.Entities.Items.Armor;
 

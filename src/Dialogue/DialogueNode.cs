@@ -21,7 +21,7 @@ namespace SignsOfLife.Dialogue
         private AIEmotionalStateType _aiEmotionalStateType;
 
         public List<DialogueOption> _dialogueOptions = new List<DialogueOption>();
-        public SpecialAction CurSpecialAction = SpecialAction.NONE;
+        public SpecialAction CurSpecialAction = SpecialAction.NULL;
 
         public bool AGIS_Targetting = false;
 

@@ -8,6 +8,7 @@ using SignsOfLife.Entities.Items;
 using SignsOfLife.Entities.Items.Armor;
 using SignsOfLife.Entities.Items.Armor.Clothing;
 using SignsOfLife.Entities.Items.Armor.SetBonuses;
+using ArmorMods = SignsOfLife.Entities.Items.Armor.ArmorMods;
 using SignsOfLife.Entities.Items.Equipment;
 using SignsOfLife.Entities.Items.Accessories;
 using SignsOfLife.Entities.Items.HeldItems.Melee.Shields;

@@ -19,6 +19,7 @@ using SignsOfLife.Entities.Mobs.Golems;
 using SignsOfLife.Entities.Mobs.TestBots;
 using SignsOfLife.Entities.NPCs;
 using SignsOfLife.Entities.NPCs.Aliens;
+using SignsOfLife.Entities.NPCs.Dog;
 using SignsOfLife.Entities.StatusEffects;
 using SignsOfLife.Maps;
 using SignsOfLife.Network;

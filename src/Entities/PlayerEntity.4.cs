@@ -1,20 +1,8 @@
 using System;
-using SignsOfLife.Bullets;
-using SignsOfLife.Bullets.Special;
-using SignsOfLife.Core;
-using SignsOfLife.Core.Networking;
-using SignsOfLife.Data;
-using SignsOfLife.Data.Model;
-using SignsOfLife.Entities.Drops;
 using SignsOfLife.Entities.Items.HeldItems;
 using SignsOfLife.Entities.Items.HeldItems.Gadgets;
-using SignsOfLife.Entities.Items.HeldItems.Weapons;
-using SignsOfLife.Entities.Items.HeldItems.Weapons.Guns;
 using SignsOfLife.Maps;
 using SignsOfLife.Particles;
-using SignsOfLife.Particles.Layer0;
-using SignsOfLife.Particles.Layer1;
-using SignsOfLife.Scripting;
 using SignsOfLife.Tiles;
 using SignsOfLife.Utils;
 using Microsoft.Xna.Framework;
@@ -22,12 +10,8 @@ using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using SignsOfLife.Audio;
 using SignsOfLife.Entities.Items;
-using SignsOfLife.Particles.Layer2;
-using SignsOfLife.Render;
-using SignsOfLife.Screens;
 using SignsOfLife.Effects;
 using SignsOfLife.Entities;
-using SignsOfLife.AI;
 
 namespace SignsOfLife.Entities
 {

@@ -7,12 +7,8 @@ using ProjectMercury;
 using ProjectMercury.Emitters;
 using SignsOfLife;
 using SignsOfLife.Entities;
-using SignsOfLife.Entities.Effects;
 using SignsOfLife.Entities.HeldItems;
-using SignsOfLife.Entities.HeldItems.Torpedoes;
 using SignsOfLife.Entities.Items;
-using SignsOfLife.Entities.StatusIcons;
-using SignsOfLife.GameScreens;
 using System;
 using System.Text;
 

@@ -6,25 +6,11 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
-using SignsOfLife.Activities;
-using SignsOfLife.Activities.SocialActivities;
-using SignsOfLife.Activities.SocialActivities.BlankSpeechBubbleActivities;
-using SignsOfLife.Absorbables;
 using SignsOfLife.Entities.Items;
-using SignsOfLife.Entities.Items.EquipmentItems;
-using SignsOfLife.Entities.Items.EquipmentItems.Cybernetics;
-using SignsOfLife.Entities.Items.InventoryItems.Consumables.Foods;
-using SignsOfLife.Entities.Items.InventoryItems.Consumables.Pills;
-using SignsOfLife.Entities.Items.InventoryItems.Quickness;
-using SignsOfLife.Global;
-using SignsOfLife.Other;
-using SignsOfLife.Prefabs.DynamicPrefabs;
 using SignsOfLife.Prefabs.StaticPrefabs;
 using SignsOfLife.Utils;
-using SignsOfLife.Utils.Rigidbodies;
 using SignsOfLife.UI.Gumps;
 using SignsOfLife.Tiles;
-using SignsOfLife.Other.Sound;
 using System.Linq;
 
 namespace SignsOfLife.Entities

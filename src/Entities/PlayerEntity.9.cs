@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using Microsoft.Xna.Framework;
 using SignsOfLife.Entities.HeldItems;
 using SignsOfLife.Entities.Player;
-using SignsOfLife.Old;
 using SignsOfLife.Utils;
 using Steamworks;
 using System;

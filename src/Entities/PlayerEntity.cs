@@ -2,18 +2,12 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using ProjectMercury.Emitters;
 using ProjectMercury.Renderers;
-using SignsOfLife.Core.DataPersistence.Handlers;
-using SignsOfLife.Entities.Carryables;
 using SignsOfLife.Entities.HeldItems;
 using SignsOfLife.Entities.Items.Containers;
-using SignsOfLife.Entities.Items.Recipes;
-using SignsOfLife.Leveling;
 using SignsOfLife.Prefabs.StaticPrefabs;
 using SignsOfLife.Prefabs.StaticPrefabs.PioneerStation.ComputerScreens;
-using SignsOfLife.Rendering;
 using SignsOfLife.UI;
 using SignsOfLife.Audio;
-using SignsOfLife.Core;
 using SignsOfLife.Utils;
 using SignsOfLife.Entities.Items;
 using SignsOfLife.Entities.Player;
@@ -95,11 +89,12 @@ namespace SignsOfLife.Entities
         private RenderTarget2D _myRenderTarget;
         private int _renderTargetWidth = 256, _renderTargetHeight = 256;
         public Effect _curEffect;
+        public BlendState BlendState = BlendState.AlphaBlend;
         private bool _missingHead, _stomachBurst;
         private float _stomachBurstPercent;
         private SpriterDotNet.MonoGame.MonoGameDebugAnimator _tendrilAnimator;
         public bool HasRatTail;
-        private Rectangle _glowHeadBounds, _glowNeckBounds, _glowRibcageBounds, _glowStomachBounds, _glowPelvisBounds,
+        private Demina.TextureBounds _glowHeadBounds, _glowNeckBounds, _glowRibcageBounds, _glowStomachBounds, _glowPelvisBounds,
             _glowUpperArmBounds, _glowForearmBounds, _glowHandBounds, _glowThighBounds, _glowLowerLegBounds, _glowFootBounds;
         private Rectangle _circularGradientBounds, _trajectoryPointBounds, _whiteTriangleFadeBounds, _lastLaserBounds;
         private float _xenolithDeathOverlayPercent, _overlayShowTimeMS, _respawnParticleTimeMS;
@@ -224,7 +219,7 @@ namespace SignsOfLife.Entities
         private int _overrideTimeout;
         public bool _attacking, _attackingAlternate;
         private int _comboFailureTime, _warTime;
-        private float _jiggleDelayMS;
+        private double _jiggleDelayMS;
 
         // World interaction.
         public bool _hidden, IsHiding, VisibleToMobs = true;
@@ -286,6 +281,19 @@ namespace SignsOfLife.Entities
             {
                 _playerTextureDictionary = ContentHandler.getTextureDictionary(PLAYER_TEXTURE_DICTIONARY_PATH);
             }
+            // The xenolith death overlay draws a glow sprite, "<bone>_glow", over each body part.
+            _manCompiledTexture = _playerTextureDictionary.Texture;
+            _glowHeadBounds = GetGlowBounds(_maleHeadBoneName);
+            _glowNeckBounds = GetGlowBounds(_maleNeckBoneName);
+            _glowRibcageBounds = GetGlowBounds(_maleRibcageBoneName);
+            _glowStomachBounds = GetGlowBounds(_maleStomachBoneName);
+            _glowPelvisBounds = GetGlowBounds(_malePelvisBoneName);
+            _glowUpperArmBounds = GetGlowBounds("man_upperarm");
+            _glowForearmBounds = GetGlowBounds("man_forearm");
+            _glowHandBounds = GetGlowBounds("man_hand");
+            _glowThighBounds = GetGlowBounds("man_thigh");
+            _glowLowerLegBounds = GetGlowBounds("man_lowerleg");
+            _glowFootBounds = GetGlowBounds("man_foot");
             UpdateBoneNames(gender);
             foreach (string animationName in PLAYER_ANIMATION_NAMES)
             {
@@ -295,6 +303,16 @@ namespace SignsOfLife.Entities
                 }
             }
             _animationPlayer.StartAnimation(_idleString, true);
+        }
+
+        private static Demina.TextureBounds GetGlowBounds(string boneName)
+        {
+            Demina.TextureBounds bounds;
+            if (_playerTextureDictionary.TextureCollection.TryGetValue(boneName + "_glow", out bounds))
+            {
+                return bounds;
+            }
+            return new Demina.TextureBounds(Rectangle.Empty, Vector2.Zero);
         }
 
         public Map Map
@@ -482,6 +500,76 @@ namespace SignsOfLife.Entities
             HeadRotation += (DestHeadRotation - HeadRotation) * step;
         }
 
+        private const float STOMP_BOUNCE_VELOCITY = 8f, STOMP_BOUNCE_IMMUNE_MS = 250f;
+
+        public AdditionalRig _heldItemRig;
+
+        public List<Chunk> NearbyChunks
+        {
+            get { return CurChunk != null ? CurChunk.NearbyChunks : new List<Chunk>(); }
+        }
+
+        public bool TransitioningToAnimation(string animationName)
+        {
+            return _animationPlayer.Transitioning && _animationPlayer.TransitionAnimation == animationName;
+        }
+
+        /// <summary>
+        /// Lands the falling player on top of items that can be stood on, when the feet crossed
+        /// the item's top since lastPos.
+        /// </summary>
+        private void HandleItemCollisions(Vector2 lastPos)
+        {
+            if (CurChunk == null || VelY < 0f)
+            {
+                return;
+            }
+            float lastBottom = lastPos.Y + Height;
+            foreach (InventoryItem item in CurChunk.NearbyItems)
+            {
+                if (!item.StandOn || item.IsDead || !item.IsInWorld)
+                {
+                    continue;
+                }
+                if (lastBottom <= item.Y + 1f && Y + Height >= item.Y && X + Width > item.X && X < item.X + item.Width)
+                {
+                    Y = item.Y - Height;
+                    VelY = 0f;
+                    SetOnGround(true);
+                    break;
+                }
+            }
+        }
+
+        /// <summary>
+        /// Falling onto a stompable creature hurts it and bounces the player up; a short
+        /// immunity stops one landing from counting twice.
+        /// </summary>
+        private void HandleEntityCollisions()
+        {
+            if (CurChunk == null || VelY <= 0f || _bounceImmuneTime > 0f)
+            {
+                return;
+            }
+            float feetY = Y + Height;
+            foreach (LivingEntity mob in CurChunk.NearbyMobs)
+            {
+                if (!mob.CanStomp || mob.IsDead || mob == this)
+                {
+                    continue;
+                }
+                bool overlapsX = X + Width > mob.X && X < mob.X + mob.Width;
+                bool onTop = feetY >= mob.Y && feetY <= mob.Y + mob.Height / 3f;
+                if (overlapsX && onTop)
+                {
+                    mob.DamagedByEntity(this);
+                    VelY = -STOMP_BOUNCE_VELOCITY;
+                    _bounceImmuneTime = STOMP_BOUNCE_IMMUNE_MS;
+                    break;
+                }
+            }
+        }
+
         private void HandleHeldItem(GameTime gameTime)
         {
             if (_heldItem != null)
@@ -656,7 +744,7 @@ namespace SignsOfLife.Entities
         {
             // Writes to the per-map dictionary are made under the inventory lock, while the
             // readers below read it without taking that lock.
-            lock (this._inventory.LockObject())
+            lock (this._inventory.LockObject)
             {
                 // Remove before Add because Add throws on a duplicate key; this keeps at most one
                 // remembered crystal per map, the newest replacing the older.
@@ -670,7 +758,7 @@ namespace SignsOfLife.Entities
 
         public void SetLastXenolithGUID(Guid xenolithGuid)
         {
-            lock (this._inventory.LockObject())
+            lock (this._inventory.LockObject)
             {
                 if (this._mapGUIDToLastXenolithGUIDDict.ContainsKey(this._map.MapGuid))
                 {

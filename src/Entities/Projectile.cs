@@ -964,35 +964,43 @@ namespace SignsOfLife.Entities
             }
             else
             {
-                Tile collidedTile = _map.GetTileUnsafe(collidedTileLoc.X, collidedTileLoc.Y);
-                if (!collidedTile.IsAir())
+                HitGround(collidedTileLoc, collisionPoint);
+            }
+            if (_diesOnCollision)
+            {
+                IsDead = true;
+            }
+        }
+
+        /// <summary>
+        /// A non-bouncing projectile struck a solid tile: impact sound and particles by the
+        /// tile's density and the projectile's material.
+        /// </summary>
+        protected virtual void HitGround(IntPoint tileLoc, Vector2 collisionPoint)
+        {
+            Tile collidedTile = _map.GetTileUnsafe(tileLoc.X, tileLoc.Y);
+            if (!collidedTile.IsAir())
+            {
+                // Dense tiles play a material-based impact. Organic and rock shots always use
+                // the dirt effects.
+                if (collidedTile.GetDensity() > 32)
                 {
-                    // Dense tiles play a material-based impact. Organic and rock shots always use
-                    // the dirt effects.
-                    if (collidedTile.GetDensity() > 32)
-                    {
-                        if (this.ProjectileMaterial == ProjectileMaterial.ORGANIC || this.ProjectileMaterial == ProjectileMaterial.ROCK)
-                        {
-                            AudioHandler.PlayPositionalSoundFX("ImpactDirt", collisionPoint);
-                            TileHandler.PlaySprayTileParticle(collidedTile, collisionPoint);
-                        }
-                        else
-                        {
-                            AudioHandler.PlayPositionalSoundFX("ImpactMetal", collisionPoint);
-                            ParticleHandler.TriggerManagedOnce("ParticleEffects/bullet_collision_metal", collisionPoint);
-                        }
-                    }
-                    else
+                    if (this.ProjectileMaterial == ProjectileMaterial.ORGANIC || this.ProjectileMaterial == ProjectileMaterial.ROCK)
                     {
                         AudioHandler.PlayPositionalSoundFX("ImpactDirt", collisionPoint);
                         TileHandler.PlaySprayTileParticle(collidedTile, collisionPoint);
                     }
+                    else
+                    {
+                        AudioHandler.PlayPositionalSoundFX("ImpactMetal", collisionPoint);
+                        ParticleHandler.TriggerManagedOnce("ParticleEffects/bullet_collision_metal", collisionPoint);
+                    }
                 }
-            }
-            // A bouncing shot still dies here unless _diesOnCollision is cleared.
-            if (_diesOnCollision)
-            {
-                IsDead = true;
+                else
+                {
+                    AudioHandler.PlayPositionalSoundFX("ImpactDirt", collisionPoint);
+                    TileHandler.PlaySprayTileParticle(collidedTile, collisionPoint);
+                }
             }
         }
 

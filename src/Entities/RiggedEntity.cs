@@ -127,6 +127,15 @@ namespace SignsOfLife.Entities
             }
         }
 
+        /// <summary>Adds each named animation from pathPrefix + name.</summary>
+        protected void AddAnimationSet(string pathPrefix, params string[] names)
+        {
+            foreach (string name in names)
+            {
+                AddAnimation(name, ContentHandler.GetAnimation(pathPrefix + name));
+            }
+        }
+
         public void StartAnimation(string name)
         {
             if (_animationPlayer.Animations.ContainsKey(name))
@@ -428,10 +437,9 @@ namespace SignsOfLife.Entities
             _attachedDynamicEntities.Add(dynamicEntity);
         }
 
-        /// <summary>Sticks a particle to whichever bone lies under the point.</summary>
-        public void AttachParticleToBone(CollisionParticle collisionParticle, Vector2 point)
+        /// <summary>Sticks a particle to the bone it hit, keeping its offset in that bone's frame.</summary>
+        public void AttachParticleToBone(CollisionParticle collisionParticle, Bone bone)
         {
-            Bone bone = GetBoneAtPoint(point, false, null);
             if (bone == null)
                 return;
             collisionParticle._attachOffset = GetBoneLocalOffset(bone.Name, new Vector2(collisionParticle.X, collisionParticle.Y));
@@ -454,6 +462,10 @@ namespace SignsOfLife.Entities
 
         public override void UpdateAttachedParticlePositions()
         {
+            foreach (CollisionParticle dead in _attachedParticleBoneDict.Keys.Where(p => p.IsDead).ToList())
+            {
+                DetachParticle(dead);
+            }
             foreach (KeyValuePair<CollisionParticle, string> attached in _attachedParticleBoneDict)
             {
                 Vector2 pos = GetGlobalBonePosition(attached.Value, attached.Key._attachOffset);
@@ -548,11 +560,6 @@ namespace SignsOfLife.Entities
 
         /// <summary>Hook for rigs with parts of their own (turrets) that react to being hit.</summary>
         public virtual void HitAdditionalRig(AdditionalRig addRig, float damage)
-        {
-        }
-
-        /// <summary>Melee from a rigged creature (bone hit boxes); scales its damage.</summary>
-        protected virtual void HitLivingEntity(LivingEntity livingEntity, float damageModifier)
         {
         }
 

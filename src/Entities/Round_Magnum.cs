@@ -22,7 +22,7 @@ namespace SignsOfLife.Entities
             Vector2 unitVec = GeomUtils.angleDegToVector(GeomUtils.RadianToDegree(rotation) - 90);
             Velocity += unitVec * _speed;
 
-            ProjectileType = ProjectileType.ROUND_MAGNUM;
+            ProjectileType = ProjectileType.ROUND_357;
 
             ProjectileMaterial = ProjectileMaterial.METAL;
         }

@@ -23,7 +23,6 @@ using System.Xml.Linq;
 using System.Globalization;
 using SignsOfLife.XML;
 using SignsOfLife.Entities.Items.Placeables.RiggedPlaceables;
-using SignsOfLife.Entities.Items.HeldItems.RiggedHeldItems.RiggedTools.RiggedHoes;
 using SignsOfLife.Prefabs.StaticPrefabs;
 using SignsOfLife.Modding;
 using SignsOfLife.Entities.HeldItems;
@@ -400,7 +399,7 @@ namespace SignsOfLife.Flora
 
         private Vector2 GetDrawPosition()
         {
-            return new Vector2(Map.DetermineEntityLoopOffsetX(this) + this.X, this.Y);
+            return new Vector2(Map.DetermineLoopOffsetX(this.Position) + this.X, this.Y);
         }
 
         public Vector2 GetGlobalBonePosition(string boneName)

@@ -61,6 +61,16 @@ namespace SignsOfLife.IO
             Directory.CreateDirectory(FullModsPath);
             Directory.CreateDirectory(FullSchematicsPath);
             EnsureWorkshopDirectoryExists();
+            try
+            {
+                using (SqliteConnection cn = SaveHandler.OpenPlayers())
+                {
+                }
+            }
+            catch (Exception e)
+            {
+                Logger.WriteLine("Players database could not be opened: " + e.Message);
+            }
 
             string settingsPath = Path.Combine(_userDataPath, SETTINGS_FILE);
             if (File.Exists(settingsPath))
@@ -196,7 +206,7 @@ namespace SignsOfLife.IO
                 }
                 try
                 {
-                    using (SqliteConnection cn = new SqliteConnection("Data Source=" + file))
+                    using (SqliteConnection cn = new SqliteConnection(SaveHandler.ConnectionString(file)))
                     {
                         cn.Open();
                         using (SqliteCommand cmd = cn.CreateCommand())

@@ -1,10 +1,17 @@
 namespace SignsOfLife.IO
 {
     /// <summary>
-    /// Declares no members, so it carries no data or behavior.
+    /// One named value for a parameterised SQL command, e.g. ("@mapId", 3).
     /// </summary>
     class SQLiteParameter
     {
+        public string Name;
+        public object Value;
 
+        public SQLiteParameter(string name, object value)
+        {
+            Name = name;
+            Value = value;
+        }
     }
 }

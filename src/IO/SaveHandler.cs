@@ -12,6 +12,7 @@ using SignsOfLife.Entities.Items.HeldItems;
 using SignsOfLife.Flora;
 using SignsOfLife.Maps;
 using SignsOfLife.Network;
+using SignsOfLife.Tiles;
 using SignsOfLife.States;
 using SignsOfLife.Utils;
 
@@ -35,11 +36,12 @@ namespace SignsOfLife.IO
         private static Dictionary<int, ulong> _savedChunkHashes = new Dictionary<int, ulong>();
         private static int _hashesMapId = -1;
 
+        // inventoryItems gets its CustomName column from SQLiteHandler's step to DB version 1.
         private const string CREATE_UNIVERSE_TABLES =
             "CREATE TABLE IF NOT EXISTS maps(MapId INTEGER PRIMARY KEY AUTOINCREMENT, MapName TEXT NOT NULL UNIQUE, UniverseName TEXT, MapGUID TEXT, " +
             "MapGenType INTEGER, MapSize INTEGER, Hostility INTEGER, Seed INTEGER, NumChunksWidth INTEGER, NumChunksHeight INTEGER, TimeMS INTEGER, " +
             "SpawnX REAL, SpawnY REAL, GroundLevelTileY INTEGER, BooleanFlags TEXT, CelestialObjectsRotCSV TEXT, PlayerToRespawnerGuidString TEXT, " +
-            "WorldEventState BLOB, WorldGenDetails BLOB, NextEntityID INTEGER);" +
+            "WorldEventState BLOB, WorldGenDetails BLOB, NumXenoidNatives INTEGER, NextEntityID INTEGER);" +
             "CREATE TABLE IF NOT EXISTS chunks(ChunkId INTEGER PRIMARY KEY AUTOINCREMENT, MapId INTEGER NOT NULL, X INTEGER, Y INTEGER, TileData BLOB, " +
             "Flora BLOB, Trees BLOB, Bushes BLOB, StaticPrefabs BLOB, LivingEntities BLOB, BackgroundObjects TEXT, GroundScatter TEXT, Decals TEXT);" +
             "CREATE INDEX IF NOT EXISTS chunksByMap ON chunks(MapId);" +
@@ -57,7 +59,7 @@ namespace SignsOfLife.IO
         public static SqliteConnection OpenUniverse(string universeName)
         {
             Directory.CreateDirectory(IOHandler._saveDirectoryPath);
-            SqliteConnection cn = new SqliteConnection("Data Source=" + IOHandler.GetUniverseDBPath(SafeFileName(universeName)));
+            SqliteConnection cn = new SqliteConnection(ConnectionString(IOHandler.GetUniverseDBPath(SafeFileName(universeName))));
             cn.Open();
             Execute(cn, null, CREATE_UNIVERSE_TABLES);
             SQLiteHandler.UpdateDB(cn, DBType.UNIVERSE);
@@ -67,10 +69,15 @@ namespace SignsOfLife.IO
         public static SqliteConnection OpenPlayers()
         {
             Directory.CreateDirectory(IOHandler._saveDirectoryPath);
-            SqliteConnection cn = new SqliteConnection("Data Source=" + IOHandler.GetPlayersDBPath());
+            SqliteConnection cn = new SqliteConnection(ConnectionString(IOHandler.GetPlayersDBPath()));
             cn.Open();
             Execute(cn, null, CREATE_PLAYER_TABLES);
             return cn;
+        }
+
+        public static string ConnectionString(string path)
+        {
+            return new SqliteConnectionStringBuilder { DataSource = path }.ToString();
         }
 
         private static string SafeFileName(string name)
@@ -86,22 +93,22 @@ namespace SignsOfLife.IO
             return name;
         }
 
-        private static int Execute(SqliteConnection cn, SqliteTransaction transaction, string sql, params object[] nameValuePairs)
+        private static int Execute(SqliteConnection cn, SqliteTransaction transaction, string sql, params SQLiteParameter[] parameters)
         {
-            using (SqliteCommand cmd = CreateCommand(cn, transaction, sql, nameValuePairs))
+            using (SqliteCommand cmd = CreateCommand(cn, transaction, sql, parameters))
             {
                 return cmd.ExecuteNonQuery();
             }
         }
 
-        private static SqliteCommand CreateCommand(SqliteConnection cn, SqliteTransaction transaction, string sql, params object[] nameValuePairs)
+        private static SqliteCommand CreateCommand(SqliteConnection cn, SqliteTransaction transaction, string sql, params SQLiteParameter[] parameters)
         {
             SqliteCommand cmd = cn.CreateCommand();
             cmd.Transaction = transaction;
             cmd.CommandText = sql;
-            for (int i = 0; i + 1 < nameValuePairs.Length; i += 2)
+            foreach (SQLiteParameter parameter in parameters)
             {
-                cmd.Parameters.AddWithValue((string)nameValuePairs[i], nameValuePairs[i + 1] ?? DBNull.Value);
+                cmd.Parameters.AddWithValue(parameter.Name, parameter.Value ?? DBNull.Value);
             }
             return cmd;
         }
@@ -191,24 +198,28 @@ namespace SignsOfLife.IO
                 using (SqliteTransaction transaction = cn.BeginTransaction())
                 {
                     object oldMapId;
-                    using (SqliteCommand cmd = CreateCommand(cn, transaction, "SELECT MapId FROM maps WHERE MapName=@mapName;", "@mapName", worldName))
+                    using (SqliteCommand cmd = CreateCommand(cn, transaction, "SELECT MapId FROM maps WHERE MapName=@mapName;", new SQLiteParameter("@mapName", worldName)))
                     {
                         oldMapId = cmd.ExecuteScalar();
                     }
                     if (oldMapId != null)
                     {
-                        Execute(cn, transaction, "DELETE FROM inventoryItems WHERE MapId=@mapId;", "@mapId", oldMapId);
-                        Execute(cn, transaction, "DELETE FROM chunks WHERE MapId=@mapId;", "@mapId", oldMapId);
-                        Execute(cn, transaction, "DELETE FROM maps WHERE MapId=@mapId;", "@mapId", oldMapId);
+                        Execute(cn, transaction, "DELETE FROM inventoryItems WHERE MapId=@mapId;", new SQLiteParameter("@mapId", oldMapId));
+                        Execute(cn, transaction, "DELETE FROM chunks WHERE MapId=@mapId;", new SQLiteParameter("@mapId", oldMapId));
+                        Execute(cn, transaction, "DELETE FROM maps WHERE MapId=@mapId;", new SQLiteParameter("@mapId", oldMapId));
                     }
 
                     byte[] worldGenDetails = map.WorldGenDetails != null ? map.WorldGenDetails.SerializeToByteArray() : null;
                     Execute(cn, transaction,
                         "INSERT INTO maps(MapName, UniverseName, MapGUID, MapGenType, MapSize, Hostility, Seed, NumChunksWidth, NumChunksHeight, WorldGenDetails) " +
                         "VALUES(@mapName, @universeName, @mapGuid, @mapGenType, @mapSize, @hostility, @seed, @width, @height, @worldGenDetails);",
-                        "@mapName", worldName, "@universeName", universeName, "@mapGuid", map.MapGuid.ToString(),
-                        "@mapGenType", (int)map.MapGenType, "@mapSize", (int)GetMapSize(map), "@hostility", map.Hostility, "@seed", map.Seed,
-                        "@width", map.NumChunksWidth, "@height", map.NumChunksHeight, "@worldGenDetails", worldGenDetails);
+                        new SQLiteParameter("@mapName", worldName), new SQLiteParameter("@universeName", universeName),
+                        new SQLiteParameter("@mapGuid", map.MapGuid.ToString()),
+                        new SQLiteParameter("@mapGenType", (int)map.MapGenType),
+                        new SQLiteParameter("@mapSize", (int)GetMapSize(map)), new SQLiteParameter("@hostility", map.Hostility),
+                        new SQLiteParameter("@seed", map.Seed),
+                        new SQLiteParameter("@width", map.NumChunksWidth), new SQLiteParameter("@height", map.NumChunksHeight),
+                        new SQLiteParameter("@worldGenDetails", worldGenDetails));
                     map.MapId = (int)LastInsertRowId(cn, transaction);
                     _savedChunkHashes.Clear();
                     _hashesMapId = map.MapId;
@@ -218,7 +229,8 @@ namespace SignsOfLife.IO
                     foreach (Chunk chunk in map._chunks)
                     {
                         chunk.MapId = map.MapId;
-                        Execute(cn, transaction, "INSERT INTO chunks(MapId, X, Y) VALUES(@mapId, @x, @y);", "@mapId", map.MapId, "@x", chunk.X, "@y", chunk.Y);
+                        Execute(cn, transaction, "INSERT INTO chunks(MapId, X, Y) VALUES(@mapId, @x, @y);",
+                            new SQLiteParameter("@mapId", map.MapId), new SQLiteParameter("@x", chunk.X), new SQLiteParameter("@y", chunk.Y));
                         chunk.ChunkId = (int)LastInsertRowId(cn, transaction);
                         SaveChunk(cn, transaction, map, chunk);
                         done++;
@@ -227,7 +239,7 @@ namespace SignsOfLife.IO
                             MapLoadingState.SetLoadingTextLinePercent("savingmap", done * 100 / numChunks);
                         }
                     }
-                    SaveMapRow(cn, transaction, map);
+                    SaveMapRow(cn, transaction, map, CreateSaveState(map));
                     transaction.Commit();
                 }
             }
@@ -246,7 +258,32 @@ namespace SignsOfLife.IO
             return MapSize.SMALL;
         }
 
-        private static void SaveMapRow(SqliteConnection cn, SqliteTransaction transaction, Map map)
+        /// <summary>
+        /// The map-level values of a save, taken at once so the row is consistent.
+        /// </summary>
+        private static SaveState CreateSaveState(Map map)
+        {
+            SaveState saveState = new SaveState();
+            saveState.MapName = map.Name;
+            saveState.UniverseName = map.UniverseName;
+            saveState.TimeMS = map.TimeMS;
+            saveState.MapGUID = map.MapGuid;
+            saveState.BooleanFlags = map.SerializeBooleanFlags();
+            saveState.CelestialObjectsRotCSV = map.CelestialObjectsRotCSV ?? "";
+            saveState.PlayerToRespawnerGuidString = map.PlayerToRespawnerGuidString;
+            saveState.WorldEventState = map.GetWorldEventState();
+            saveState.NumXenoidNatives = map.NumXenoidNatives;
+            saveState.SurfaceTileY = map._groundLevelTileY;
+            saveState.ChunksToUpdateContents = new List<Chunk>(map._chunks.Cast<Chunk>());
+            saveState.UpdatePlayers = new List<PlayerEntity>();
+            if (SpaceGame._playerEntity != null)
+            {
+                saveState.UpdatePlayers.Add(SpaceGame._playerEntity);
+            }
+            return saveState;
+        }
+
+        private static void SaveMapRow(SqliteConnection cn, SqliteTransaction transaction, Map map, SaveState saveState)
         {
             int nextEntityID;
             lock (_idLock)
@@ -255,11 +292,15 @@ namespace SignsOfLife.IO
             }
             Execute(cn, transaction,
                 "UPDATE maps SET TimeMS=@timeMS, SpawnX=@spawnX, SpawnY=@spawnY, GroundLevelTileY=@groundLevel, BooleanFlags=@flags, " +
-                "CelestialObjectsRotCSV=@celestial, PlayerToRespawnerGuidString=@respawners, WorldEventState=@worldEvents, NextEntityID=@nextEntityID " +
-                "WHERE MapId=@mapId;",
-                "@timeMS", map.TimeMS, "@spawnX", map._spawnPoint.X, "@spawnY", map._spawnPoint.Y, "@groundLevel", map._groundLevelTileY,
-                "@flags", map.SerializeBooleanFlags(), "@celestial", map.CelestialObjectsRotCSV, "@respawners", map.PlayerToRespawnerGuidString,
-                "@worldEvents", map.GetWorldEventState(), "@nextEntityID", nextEntityID, "@mapId", map.MapId);
+                "CelestialObjectsRotCSV=@celestial, PlayerToRespawnerGuidString=@respawners, WorldEventState=@worldEvents, " +
+                "NumXenoidNatives=@natives, NextEntityID=@nextEntityID WHERE MapId=@mapId;",
+                new SQLiteParameter("@timeMS", saveState.TimeMS), new SQLiteParameter("@spawnX", map._spawnPoint.X),
+                new SQLiteParameter("@spawnY", map._spawnPoint.Y), new SQLiteParameter("@groundLevel", saveState.SurfaceTileY),
+                new SQLiteParameter("@flags", saveState.BooleanFlags),
+                new SQLiteParameter("@celestial", saveState.CelestialObjectsRotCSV),
+                new SQLiteParameter("@respawners", saveState.PlayerToRespawnerGuidString),
+                new SQLiteParameter("@worldEvents", saveState.WorldEventState), new SQLiteParameter("@natives", saveState.NumXenoidNatives),
+                new SQLiteParameter("@nextEntityID", nextEntityID), new SQLiteParameter("@mapId", map.MapId));
         }
 
         /// <summary>
@@ -305,17 +346,22 @@ namespace SignsOfLife.IO
             Execute(cn, transaction,
                 "UPDATE chunks SET TileData=@tiles, Flora=@flora, Trees=@trees, Bushes=@bushes, StaticPrefabs=@prefabs, LivingEntities=@mobs, " +
                 "BackgroundObjects=@bg, GroundScatter=@scatter, Decals=@decals WHERE ChunkId=@chunkId;",
-                "@tiles", tiles, "@flora", flora, "@trees", trees, "@bushes", bushes, "@prefabs", staticPrefabs, "@mobs", livingEntities,
-                "@bg", backgroundObjects, "@scatter", groundScatter, "@decals", decals, "@chunkId", chunk.ChunkId);
+                new SQLiteParameter("@tiles", tiles), new SQLiteParameter("@flora", flora), new SQLiteParameter("@trees", trees),
+                new SQLiteParameter("@bushes", bushes), new SQLiteParameter("@prefabs", staticPrefabs),
+                new SQLiteParameter("@mobs", livingEntities),
+                new SQLiteParameter("@bg", backgroundObjects), new SQLiteParameter("@scatter", groundScatter),
+                new SQLiteParameter("@decals", decals), new SQLiteParameter("@chunkId", chunk.ChunkId));
 
-            Execute(cn, transaction, "DELETE FROM inventoryItems WHERE ChunkId=@chunkId;", "@chunkId", chunk.ChunkId);
+            Execute(cn, transaction, "DELETE FROM inventoryItems WHERE ChunkId=@chunkId;", new SQLiteParameter("@chunkId", chunk.ChunkId));
             foreach (object[] row in itemRows)
             {
                 Execute(cn, transaction,
                     "INSERT INTO inventoryItems(MapId, ChunkId, ContainerId, NewInventoryItemType, ThirdType, ItemData, CustomName) " +
                     "VALUES(@mapId, @chunkId, @containerId, @type, @thirdType, @itemData, @customName);",
-                    "@mapId", map.MapId, "@chunkId", chunk.ChunkId, "@containerId", row[0], "@type", row[1], "@thirdType", row[2],
-                    "@itemData", row[4], "@customName", row[5]);
+                    new SQLiteParameter("@mapId", map.MapId), new SQLiteParameter("@chunkId", chunk.ChunkId),
+                    new SQLiteParameter("@containerId", row[0]), new SQLiteParameter("@type", row[1]),
+                    new SQLiteParameter("@thirdType", row[2]),
+                    new SQLiteParameter("@itemData", row[4]), new SQLiteParameter("@customName", row[5]));
             }
             _savedChunkHashes[chunk.ChunkId] = hash;
         }
@@ -398,7 +444,7 @@ namespace SignsOfLife.IO
                 {
                     Map map = new Map();
                     int numChunksWidth, numChunksHeight;
-                    using (SqliteCommand cmd = CreateCommand(cn, null, "SELECT * FROM maps WHERE MapName=@mapName;", "@mapName", worldName))
+                    using (SqliteCommand cmd = CreateCommand(cn, null, "SELECT * FROM maps WHERE MapName=@mapName;", new SQLiteParameter("@mapName", worldName)))
                     using (SqliteDataReader reader = cmd.ExecuteReader())
                     {
                         if (!reader.Read())
@@ -443,6 +489,10 @@ namespace SignsOfLife.IO
                         {
                             map.SetWorldEventState(worldEvents);
                         }
+                        if (reader["NumXenoidNatives"] != DBNull.Value)
+                        {
+                            map.NumXenoidNatives = Convert.ToInt32(reader["NumXenoidNatives"]);
+                        }
                         byte[] worldGenDetails = reader["WorldGenDetails"] as byte[];
                         if (worldGenDetails != null)
                         {
@@ -460,7 +510,7 @@ namespace SignsOfLife.IO
                     _hashesMapId = map.MapId;
 
                     List<KeyValuePair<Chunk, object[]>> chunkData = new List<KeyValuePair<Chunk, object[]>>();
-                    using (SqliteCommand cmd = CreateCommand(cn, null, "SELECT * FROM chunks WHERE MapId=@mapId;", "@mapId", map.MapId))
+                    using (SqliteCommand cmd = CreateCommand(cn, null, "SELECT * FROM chunks WHERE MapId=@mapId;", new SQLiteParameter("@mapId", map.MapId)))
                     using (SqliteDataReader reader = cmd.ExecuteReader())
                     {
                         while (reader.Read())
@@ -475,7 +525,7 @@ namespace SignsOfLife.IO
                             byte[] tiles = reader["TileData"] as byte[];
                             if (tiles != null)
                             {
-                                chunk.DecodeCompressed(tiles, true);
+                                chunk.DecodeCompressed(tiles, false);
                                 chunk.SetLatestCompressedByteArray(tiles);
                             }
                             chunkData.Add(new KeyValuePair<Chunk, object[]>(chunk, new object[]
@@ -486,6 +536,9 @@ namespace SignsOfLife.IO
                         }
                     }
 
+                    map.CalculateHighestBlocks();
+                    map.CalculateHighestPermanentBlocks();
+
                     int done = 0;
                     foreach (KeyValuePair<Chunk, object[]> entry in chunkData)
                     {
@@ -495,11 +548,6 @@ namespace SignsOfLife.IO
                         {
                             MapLoadingState.SetLoadingTextLinePercent("loadingchunks", done * 100 / chunkData.Count);
                         }
-                    }
-                    // The first save after loading compares against the loaded state.
-                    foreach (KeyValuePair<Chunk, object[]> entry in chunkData)
-                    {
-                        _savedChunkHashes.Remove(entry.Key.ChunkId);
                     }
                     return map;
                 }
@@ -570,7 +618,7 @@ namespace SignsOfLife.IO
             }
             List<InventoryItem> contents = new List<InventoryItem>();
             using (SqliteCommand cmd = CreateCommand(cn, null, "SELECT * FROM inventoryItems WHERE ContainerId=@containerId ORDER BY Id;",
-                "@containerId", containerItem.InventoryItemGuid.ToString()))
+                new SQLiteParameter("@containerId", containerItem.InventoryItemGuid.ToString())))
             using (SqliteDataReader reader = cmd.ExecuteReader())
             {
                 while (reader.Read())
@@ -627,19 +675,20 @@ namespace SignsOfLife.IO
                     _savedChunkHashes.Clear();
                     _hashesMapId = map.MapId;
                 }
-                using (SqliteConnection cn = OpenUniverse(map.UniverseName ?? UniverseName))
+                SaveState saveState = CreateSaveState(map);
+                using (SqliteConnection cn = OpenUniverse(saveState.UniverseName ?? UniverseName))
                 using (SqliteTransaction transaction = cn.BeginTransaction())
                 {
-                    SaveMapRow(cn, transaction, map);
-                    foreach (Chunk chunk in map._chunks)
+                    SaveMapRow(cn, transaction, map, saveState);
+                    foreach (Chunk chunk in saveState.ChunksToUpdateContents)
                     {
                         SaveChunk(cn, transaction, map, chunk);
                     }
                     transaction.Commit();
                 }
-                if (SpaceGame._playerEntity != null)
+                foreach (PlayerEntity player in saveState.UpdatePlayers)
                 {
-                    SavePlayerEntity(SpaceGame._playerEntity, map);
+                    SavePlayerEntity(player, map);
                 }
                 return true;
             }
@@ -687,12 +736,16 @@ namespace SignsOfLife.IO
                 Execute(cn, null,
                     "INSERT OR REPLACE INTO players(PlayerId, PlayerUUID, Name, UniverseName, MapName, PlayerData, ExtraData) " +
                     "VALUES(@playerId, @uuid, @name, @universeName, @mapName, @playerData, @extraData);",
-                    "@playerId", player.PlayerId, "@uuid", player.PlayerUUID.ToString(), "@name", player.Name, "@universeName", UniverseName,
-                    "@mapName", player.LastMapName, "@playerData", playerData, "@extraData", extraData);
+                    new SQLiteParameter("@playerId", player.PlayerId),
+                    new SQLiteParameter("@uuid", player.PlayerUUID.ToString()), new SQLiteParameter("@name", player.Name),
+                    new SQLiteParameter("@universeName", UniverseName),
+                    new SQLiteParameter("@mapName", player.LastMapName), new SQLiteParameter("@playerData", playerData),
+                    new SQLiteParameter("@extraData", extraData));
                 if (map != null && player.Minimap != null)
                 {
                     Execute(cn, null, "INSERT OR REPLACE INTO maps(MapGUID, MinimapData) VALUES(@mapGuid, @minimap);",
-                        "@mapGuid", map.MapGuid.ToString(), "@minimap", Zip.Compress(player.Minimap.SerializeToByteArray()));
+                        new SQLiteParameter("@mapGuid", map.MapGuid.ToString()),
+                        new SQLiteParameter("@minimap", Zip.Compress(player.Minimap.SerializeToByteArray())));
                 }
             }
         }
@@ -703,7 +756,7 @@ namespace SignsOfLife.IO
         public static PlayerEntity RetrievePlayerEntity(int playerId)
         {
             using (SqliteConnection cn = OpenPlayers())
-            using (SqliteCommand cmd = CreateCommand(cn, null, "SELECT * FROM players WHERE PlayerId=@playerId;", "@playerId", playerId))
+            using (SqliteCommand cmd = CreateCommand(cn, null, "SELECT * FROM players WHERE PlayerId=@playerId;", new SQLiteParameter("@playerId", playerId)))
             using (SqliteDataReader reader = cmd.ExecuteReader())
             {
                 if (!reader.Read())
@@ -823,7 +876,7 @@ namespace SignsOfLife.IO
                     {
                         int tileX = MathUtils.LoopInt(map.GetNumCols(), x);
                         Tile tile = map.GetTileSafe(tileX, y);
-                        Tile background = y >= 0 && y < map.GetNumRows() ? map.GetModifiableBackgroundTileUnsafe(tileX, y) : null;
+                        Tile background = y >= 0 && y < map.GetNumRows() ? map.GetModifiableBackgroundTileUnsafe(tileX, y) : SpaceGame.DummyTile;
                         cells.Add(TileToString(tile, true) + "@" + TileToString(background, false));
                     }
                     xmlWriter.WriteElementString("Row", string.Join(",", cells));
@@ -863,6 +916,18 @@ namespace SignsOfLife.IO
                                 xmlWriter.WriteEndElement();
                             }
                         }
+                        foreach (LivingEntity livingEntity in chunk.Mobs)
+                        {
+                            if (!(livingEntity is PlayerEntity) && !livingEntity.IsDead && pixelBounds.Contains((int)livingEntity.X, (int)livingEntity.Y))
+                            {
+                                xmlWriter.WriteStartElement("livingEntity");
+                                xmlWriter.WriteAttributeString("LivingEntityType", "" + (int)livingEntity.LivingEntityType);
+                                xmlWriter.WriteAttributeString("X", (livingEntity.X - pixelBounds.X).ToString(CultureInfo.InvariantCulture));
+                                xmlWriter.WriteAttributeString("Y", (livingEntity.Y - pixelBounds.Y).ToString(CultureInfo.InvariantCulture));
+                                livingEntity.WriteXMLAttributes(xmlWriter);
+                                xmlWriter.WriteEndElement();
+                            }
+                        }
                     }
                 }
                 xmlWriter.WriteEndElement();
@@ -889,7 +954,7 @@ namespace SignsOfLife.IO
 
         private static string TileToString(Tile tile, bool withCovering)
         {
-            if (tile == null || tile.IsAir())
+            if (tile.IsAir())
             {
                 return withCovering ? "0|0|False|0" : "0|0|False";
             }
@@ -910,8 +975,40 @@ namespace SignsOfLife.IO
             }
             TilePrefab tilePrefab = SignsOfLife.XML.Config.LoadTilePrefabFromPath(path);
             IntPoint pasteTile = GetPasteTile();
-            NewSaveHandler.PasteSchematic(SpaceGame._playerEntity._map, pasteTile.X, pasteTile.Y, tilePrefab, true, true);
+            Map map = SpaceGame._playerEntity._map;
+            NewSaveHandler.PasteSchematic(map, pasteTile.X, pasteTile.Y, tilePrefab, true, true);
+            PasteItemsAndCreatures(map, pasteTile, tilePrefab);
             Chat("Schematic loaded from " + path);
+        }
+
+        /// <summary>
+        /// The schematic's items and creatures, whose X/Y are pixels from its top-left corner.
+        /// </summary>
+        private static void PasteItemsAndCreatures(Map map, IntPoint pasteTile, TilePrefab tilePrefab)
+        {
+            Vector2 offset = new Vector2(pasteTile.X * 32, pasteTile.Y * 32);
+            foreach (System.Xml.Linq.XElement itemElement in tilePrefab._itemsXMLData ?? Enumerable.Empty<System.Xml.Linq.XElement>())
+            {
+                InventoryItem item = Serializer.ReadItem(itemElement);
+                if (item != null)
+                {
+                    item.InventoryItemGuid = Guid.NewGuid();
+                    item.X += offset.X;
+                    item.Y += offset.Y;
+                    map.ManagedAddItem(item);
+                }
+            }
+            foreach (System.Xml.Linq.XElement entityElement in tilePrefab._livingEntitiesXMLData ?? Enumerable.Empty<System.Xml.Linq.XElement>())
+            {
+                LivingEntity livingEntity = LivingEntity.CreateNew((LivingEntityType)int.Parse(entityElement.Attribute("LivingEntityType").Value, CultureInfo.InvariantCulture));
+                if (livingEntity != null)
+                {
+                    livingEntity.ReadXMLAttributes(entityElement);
+                    livingEntity.X = offset.X + float.Parse(entityElement.Attribute("X").Value, CultureInfo.InvariantCulture);
+                    livingEntity.Y = offset.Y + float.Parse(entityElement.Attribute("Y").Value, CultureInfo.InvariantCulture);
+                    map.AddMobToWorld(livingEntity, true, false);
+                }
+            }
         }
 
         /// <summary>

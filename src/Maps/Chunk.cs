@@ -1416,7 +1416,7 @@ namespace SignsOfLife.Maps
                     livingEntity.X = tileLoc.X*EnumUtils.TILE_SIZE + EnumUtils.TILE_SIZE/2 - livingEntity.Width/2;
                     livingEntity.Y = tileLoc.Y*EnumUtils.TILE_SIZE - livingEntity.Height;
 
-                    if (livingEntity._livingEntityType == LivingEntityType.CRYSTAL_NUG)
+                    if (livingEntity.LivingEntityType == LivingEntityType.CRYSTAL_NUG)
                     {
                         Deposit nearestDeposit = null;
                         float nearestDepositSquareDist = float.MaxValue;
@@ -1481,7 +1481,7 @@ namespace SignsOfLife.Maps
                     {
                         continue;
                     }
-                    else if (livingEntity._livingEntityType == LivingEntityType.IMPALER || livingEntity._livingEntityType == LivingEntityType.PINDLEBAG)
+                    else if (livingEntity.LivingEntityType == LivingEntityType.IMPALER || livingEntity.LivingEntityType == LivingEntityType.PINDLEBAG)
                     {
                         // This loop stops at Y < 0 when no ceiling is found, and that case rejects
                         // the spot.
@@ -1505,7 +1505,7 @@ namespace SignsOfLife.Maps
                             continue;
                         }
                     }
-                    else if ((livingEntity._livingEntityType == LivingEntityType.PUPA) || (livingEntity._livingEntityType == LivingEntityType.LARVAL_EGG))
+                    else if ((livingEntity.LivingEntityType == LivingEntityType.PUPA) || (livingEntity.LivingEntityType == LivingEntityType.LARVAL_EGG))
                     {
                         Pupa pup = null;
                         LarvalEgg larvalEgg = null;

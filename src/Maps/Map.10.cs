@@ -9,7 +9,6 @@ using Microsoft.Xna.Framework.Graphics;
 using SignsOfLife.Prefabs.StaticPrefabs;
 using SignsOfLife.Tiles;
 using SignsOfLife.Audio;
-using SignsOfLife.Prefabs.DynamicPrefabs;
 using SignsOfLife.Generators.Terrain;
 using SignsOfLife.Utils;
 using System.Runtime.CompilerServices;

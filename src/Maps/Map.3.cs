@@ -11,7 +11,6 @@ using SignsOfLife;
 using SignsOfLife.Generators.Terrain;
 using SignsOfLife.Particles;
 using SignsOfLife.Flora;
-using SignsOfLife.FloraStructure;
 using SignsOfLife.Prefabs.StaticPrefabs;
 using SignsOfLife.XML;
 using SignsOfLife.Types;
@@ -825,7 +824,7 @@ namespace SignsOfLife.Maps
 
                 if (notifyNetwork)
                 {
-                    SteamNetworkServer.SendTileChangeToPeers(SpaceGame._playerEntity, tileX, y, newTile, notifyNetwork: true);
+                    SteamNetworkServer.SendTileChangeToPeers(SpaceGame._playerEntity, tileX, y, newTile, true);
                 }
 
                 TileHandler.ClientChangedBlock(this, tileX, y, oldTile, newTile);

@@ -6,7 +6,6 @@ using Microsoft.Xna.Framework.Graphics;
 using SignsOfLife.Tiles;
 using System.Collections.Generic;
 using SignsOfLife.Prefabs.StaticPrefabs;
-using SignsOfLife.PlayerData.PlayerProfiles;
 using SignsOfLife.XML;
 using SignsOfLife.Network;
 using SignsOfLife.Utils;

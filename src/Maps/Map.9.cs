@@ -9,7 +9,6 @@ using SignsOfLife.Tiles;
 using System.Xml;
 using System.IO;
 using SignsOfLife.XML;
-using SignsOfLife.Items;
 using System.Globalization;
 
 namespace SignsOfLife.Maps

@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using SignsOfLife.Maps;
 using SignsOfLife.Utils;
-using SignsOfLife.Utils.IoC;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using SignsOfLife.Prefabs.StaticPrefabs;

@@ -1,6 +1,5 @@
 using SignsOfLife.Maps;
 using SignsOfLife.Utils;
-using SignsOfLife.Utils.IoC;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 

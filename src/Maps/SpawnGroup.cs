@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using SignsOfLife.Utils;
-using SignsOfLife.Scripting;
 using SignsOfLife.Types;
 using SignsOfLife.Entities;
 

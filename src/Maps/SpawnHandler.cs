@@ -5,7 +5,6 @@ using SignsOfLife.Entities;
 using SignsOfLife.Network;
 using SignsOfLife.Tiles;
 using SignsOfLife.Utils;
-using SignsOfLife.Utils.IoC;
 using Microsoft.Xna.Framework;
 using TerrainGeneratorShared;
 using TerrainGeneratorShared.WorldGenPasses;

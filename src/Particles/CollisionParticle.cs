@@ -320,7 +320,7 @@ namespace SignsOfLife.Particles
         {
             if (_ignites)
             {
-                if (livingEntity is Entities.Sheep)
+                if (livingEntity.LivingEntityType == Entities.LivingEntityType.SHEEP)
                 {
                     // Sheep are given a fire status effect (2000, 2 passed through) in addition to
                     // the heat damage every living entity takes.

@@ -81,10 +81,11 @@ namespace SignsOfLife.UI
 		/// BLOCK_ITEM.
 		/// </summary>
 		List<int> _validBlockIDs = new List<int>() { 13, 22, 3, 14, 20, 17 };
+		Rectangle _iconDisplayBounds;
 
 		public GumpMEG(int posX, int posY) : base(posX, posY, ContentHandler.GetTexture("Sprites/Gumps/gump_meg_tool_tweaked_test"), new Rectangle(0, 0, 306, 320))
 		{
-			ff = ContentHandler.GetCompiledRectangle(UIElement._simpleSpriteSheetMapPath, "meg_tool_HUD_red");
+			_iconDisplayBounds = ContentHandler.GetCompiledRectangle(UIElement._simpleSpriteSheetMapPath, "meg_tool_HUD_red");
 			// Tooltip regions are a little larger than the socket rectangles they cover, so
 			// hovering near a socket still shows its tooltip.
 			_tooltipRegions.Add(new TooltipRegion(new Rectangle(73, 140, 50, 44), TooltipRegionType.GUMP_MEG_EXTRACT));
@@ -360,7 +361,7 @@ namespace SignsOfLife.UI
 				_mapZoomInButton.Draw(spriteBatch, X, Y, 1f);
 				_mapZoomOutButton.Draw(spriteBatch, X, Y, 1f);
 			}
-			DrawHeading(spriteBatch, "MEG Tool", null, ff);
+			DrawHeading(spriteBatch, "MEG Tool", null, _iconDisplayBounds);
 			spriteBatch.End();
 		}
 

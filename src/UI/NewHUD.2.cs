@@ -4,37 +4,17 @@ using SignsOfLife.Entities.Items;
 using SignsOfLife.Entities.HeldItems;
 using SignsOfLife.Prefabs;
 using SignsOfLife.Prefabs.StaticPrefabs;
-using SignsOfLife.Prefabs.StaticPrefabs.AlienStructures;
 using SignsOfLife.Maps;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
-using SignsOfLife.Entities.HeldItems.Axes;
-using SignsOfLife.Entities.HeldItems.Bows;
-using SignsOfLife.Entities.HeldItems.Buckets;
-using SignsOfLife.Levels;
 using SignsOfLife.Entities.HeldItems.Guns;
-using SignsOfLife.Entities.HeldItems.Guns.GunMods;
-using SignsOfLife.Entities.HeldItems.HeldEffects;
-using SignsOfLife.Entities.HeldItems.Shovels;
-using SignsOfLife.Entities.HeldItems.Staffs;
-using SignsOfLife.Entities.HeldItems.Swords;
-using SignsOfLife.Entities.HeldItems.Wands;
-using SignsOfLife.Entities.HeldItems.Zappers;
-using SignsOfLife.Entities.InventoryHat;
 using SignsOfLife.Entities.Items.HeldItems;
-using SignsOfLife.Entities.Items.HeldItems.Armor;
 using SignsOfLife.Entities.Items.HeldItems.Consumables.Potions;
-using SignsOfLife.Entities.Items.StaticItems;
-using SignsOfLife.Entities.Items.StaticItems.Weapons;
-using SignsOfLife.Entities.Items.StaticItems.Weapons.Guns;
-using SignsOfLife.Entities.Items.StaticItems.Weapons.Swords;
 using SignsOfLife.Exceptions;
-using SignsOfLife.Prefabs.StaticPrefabs.AlienStructures.Gravestones;
 using SignsOfLife.UI;
 using SignsOfLife.Utils;
 using FontStashSharp;
-using SignsOfLife.Controllers;
 
 namespace SignsOfLife.UI
 {

@@ -4,12 +4,10 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Content;
 using SignsOfLife.Entities; using SignsOfLife.Entities.Items.Armor;
-using SignsOfLife.GameControl;
 using Lidgren.Network;
 using SignsOfLife.Entities.Items;
 using SignsOfLife.Entities.Player;
 using SignsOfLife.Utils;
-using SignsOfLife.UI.DialogTree;
 
 namespace SignsOfLife.UI
 {

@@ -165,7 +165,7 @@ namespace SignsOfLife.UI
 
                 // The running Y advances for every panel, visible or not, so the panels after it
                 // stay in place.
-                startPosY = startPosY + panel.Height + _buffer;
+                startPosY = (int)(startPosY + panel.Height + _buffer);
             }
         }
 
@@ -238,7 +238,7 @@ namespace SignsOfLife.UI
                         panel.Draw(spriteBatch, panel.DrawPosition, Color.Cyan, LocalX, LocalY);
                     }
 
-                    startPosY = startPosY + panel.Height + _buffer;
+                    startPosY = (int)(startPosY + panel.Height + _buffer);
                 }
 
                 // Restore Old Scissor BEFORE scrollbar

@@ -455,7 +455,7 @@ namespace SignsOfLife.UI
             DetermineValues();          
         }
 
-        public virtual void AddChatLine(string chatString, bool isCategory, bool hidden, SpriteFontBase spriteFontBase = null)
+        public virtual void AddChatLine(string chatString, bool isCategory, bool hidden = false, SpriteFontBase spriteFontBase = null)
         {
             ChatLine chatLine;
 

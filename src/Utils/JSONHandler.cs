@@ -1,6 +1,5 @@
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using SignsOfLife.Consumables;
 using SignsOfLife.ConfigFiles;
 using SignsOfLife.Crafting;
 using SignsOfLife.Entities.Items;
@@ -12,25 +11,11 @@ using SignsOfLife.Entities.Items.HeldItems.Melee;
 using SignsOfLife.Entities.Items.HeldItems.Throwables;
 using SignsOfLife.Entities.Items.Containers;
 using SignsOfLife.Entities.StatusEffects;
-using SignsOfLife.Entities.StatusEffects.Buffs;
-using SignsOfLife.Entities.StatusEffects.Buffs.HeightenedAwareness;
-using SignsOfLife.Entities.StatusEffects.Buffs.Regeneration;
-using SignsOfLife.Entities.StatusEffects.Debuffs;
-using SignsOfLife.Entities.StatusEffects.Debuffs.Bleeding;
-using SignsOfLife.Entities.StatusEffects.Debuffs.Burning;
-using SignsOfLife.Entities.StatusEffects.Debuffs.Poison;
-using SignsOfLife.Entities.Vessels;
 using SignsOfLife.Flora;
 using SignsOfLife.Modding;
 using SignsOfLife.Particles;
 using SignsOfLife.Spriter;
-using SignsOfLife.Texturing;
-using SignsOfLife.Tiled;
 using SignsOfLife.UI.Containers;
-using SignsOfLife.World;
-using SignsOfLife.World.Tiles;
-using SignsOfLife.World.Tiles.Metal;
-using SignsOfLife.World.Tiles.Wood;
 using SignsOfLife.XML;
 using SignsOfLife.XML.Animations;
 using SignsOfLife.Prefabs.StaticPrefabs;
@@ -45,7 +30,6 @@ using System.Linq;
 using Newtonsoft.Json;
 using NLua;
 using TerrainGeneratorShared.WorldGenPasses;
-using TerrainGeneratorShared.JSON;
 
 namespace SignsOfLife.Utils
 {

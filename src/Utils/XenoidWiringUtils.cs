@@ -5,50 +5,14 @@ using System.Linq;
 using SignsOfLife;
 using SignsOfLife.Maps;
 using SignsOfLife.Entities;
-using SignsOfLife.Entities.Characters;
-using SignsOfLife.Abilities;
-using SignsOfLife.Animations;
-using SignsOfLife.AssetManagers;
 using SignsOfLife.Audio;
-using SignsOfLife.Controllers;
-using SignsOfLife.DevelopmentTools;
 using SignsOfLife.Effects;
-using SignsOfLife.FlyerTexts;
-using SignsOfLife.Framework.Assets.Content;
-using SignsOfLife.Framework.Assets.FontSystem;
-using SignsOfLife.GameMessageSystem;
-using SignsOfLife.HUDs;
-using SignsOfLife.Inputs;
-using SignsOfLife.Items;
-using SignsOfLife.ItemSlots;
-using SignsOfLife.LevelGeneration;
 using SignsOfLife.Particles;
-using SignsOfLife.Pickups;
 using SignsOfLife.Prefabs;
-using SignsOfLife.Prefabs.PrefabSpawns;
-using SignsOfLife.Prefabs.RuinPrefabs;
 using SignsOfLife.Prefabs.StaticPrefabs;
-using SignsOfLife.Projectiles;
-using SignsOfLife.Stats;
-using SignsOfLife.Quests;
-using SignsOfLife.Quests.DialogTrees;
-using SignsOfLife.Quests.QuestOverseers;
-using SignsOfLife.Quests.Tasks;
-using SignsOfLife.RenderAssets.LocAssets;
-using SignsOfLife.Saving;
-using SignsOfLife.Screens;
-using SignsOfLife.Skills;
-using SignsOfLife.SkillSlots;
 using SignsOfLife.Tiles;
 using SignsOfLife.UI;
-using SignsOfLife.UI.ItemPrompts;
 using SignsOfLife.Utils;
-using SignsOfLife.Utils.Geom;
-using SignsOfLife.Emitters;
-using SignsOfLife.Prefabs.DynamicPrefabs;
-using SignsOfLife.World;
-using SignsOfLife.Components;
-using SignsOfLife.Gui;
 
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
@@ -136,7 +100,7 @@ namespace SignsOfLife.Utils
         /// doors next to open conduit ends are added to powerablePrefabs.
         /// </summary>
         public static List<IntPoint> GetConnectedTiles(Map map, Chunk curChunk, IntPoint curTileLoc, List<IntPoint> tilesSoFar, 
-                                    ref List<StaticPrefabs.StaticPrefab> powerablePrefabs)
+                                    ref List<StaticPrefab> powerablePrefabs)
         {
             iterationCount++;
 

@@ -78,6 +78,7 @@ namespace SignsOfLife.XML
         private static Dictionary<string, ProjectileData> _projectileConfigDictionary = new Dictionary<string, ProjectileData>();
         private static Dictionary<string, BackgroundObjectType> _backgroundObjectConfigDictionary = new Dictionary<string, BackgroundObjectType>();
         private static List<Recipe> _recipes = new List<Recipe>();
+        private static List<Blueprint> _blueprints;
         private static Dictionary<int, DialogueData> _dialogueDataDictionary = new Dictionary<int, DialogueData>();
         private static Dictionary<int, BushTrunkData> _bushTrunkDataDictionary = new Dictionary<int, BushTrunkData>();
         private static Dictionary<int, BushLeafClusterData> _bushLeafClusterDataDictionary = new Dictionary<int, BushLeafClusterData>();
@@ -3930,6 +3931,30 @@ namespace SignsOfLife.XML
                 return _bushLeafClusterDataDictionary[bushLeafClusterDataID];
             }
             return null;
+        }
+
+        public static List<Blueprint> GetBlueprints()
+        {
+            // BlueprintData.xml is read on first use; without the file there are no blueprints.
+            if (_blueprints == null)
+            {
+                _blueprints = new List<Blueprint>();
+                if (File.Exists(Path.GetFullPath(BlueprintDataPath)))
+                {
+                    XDocument xDocument = XDocument.Load(Path.GetFullPath(BlueprintDataPath));
+                    foreach (var element in xDocument.Descendants("blueprint"))
+                    {
+                        Blueprint blueprint = new Blueprint();
+                        blueprint.Name = element.Attribute("name").Value;
+                        blueprint.Description = element.Attribute("description")?.Value;
+                        blueprint.Hidden = element.Attribute("hidden") != null && bool.Parse(element.Attribute("hidden").Value);
+                        blueprint.ResultStaticPrefab = new ResultBlueprintStaticPrefab(StaticPrefab.GetPrefabType(element.Attribute("staticPrefabType").Value));
+                        blueprint.RequiredMaterials = ParseRequiredRecipeMaterials(element.Descendants("requiredOptionMaterials"), element.Descendants("requiredMaterial"));
+                        _blueprints.Add(blueprint);
+                    }
+                }
+            }
+            return _blueprints;
         }
 
         public static List<Recipe> GetRecipes()

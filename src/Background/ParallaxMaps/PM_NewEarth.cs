@@ -10,8 +10,6 @@ using SignsOfLife.Entities;
 using SignsOfLife.Generators.Terrain;
 using SignsOfLife.Maps;
 using SignsOfLife.Network;
-using SignsOfLife.Rendering;
-using SignsOfLife.Sprites;
 using SignsOfLife.States;
 using SignsOfLife.States.StartMenuStuff;
 using SignsOfLife.Utils;

@@ -7,14 +7,10 @@ using Microsoft.Xna.Framework.Input;
 using Demina;
 using System.Security.Cryptography;
 using Steamworks;
-using SignsOfLife.Entities.Projectiles;
 using SignsOfLife.Utils;
 using SignsOfLife.Entities.Items;
-using SignsOfLife.XML.Maps;
 using SignsOfLife.Prefabs.StaticPrefabs;
 using SignsOfLife.Maps;
-using SignsOfLife.Items;
-using SignsOfLife.XML.ModManifests;
 using SignsOfLife.Network;
 using SignsOfLife.XML.Animations;
 using ProjectMercury;
@@ -22,7 +18,6 @@ using Newtonsoft.Json;
 using System.IO;
 using System.Text;
 using SignsOfLife.UI;
-using SignsOfLife.UI.QuickSlots;
 
 namespace SignsOfLife.Entities.HeldItems
 {
@@ -283,7 +278,7 @@ namespace SignsOfLife.Entities.HeldItems
             return _stringBuilder.ToString();
         }
 
-        public Vector2 GetGlobalBonePosition(PlayerEntity playerEntity, String boneName, Vector2 offset)
+        public Vector2 GetGlobalBonePosition(PlayerEntity playerEntity, String boneName, Vector2 offset = default(Vector2))
         {
             int transformIndex = playerEntity._animationPlayer.GetBoneTransformIndex(playerEntity._frontUpperArmBoneName);
             Vector2 upperArmTranslation = playerEntity._animationPlayer.BoneTransformations[transformIndex].Position;

@@ -32,7 +32,7 @@ namespace SignsOfLife.Entities.Items
         static Dictionary<Guid, InventoryItem> _inventoryItemsByGuid = new Dictionary<Guid, InventoryItem>();
 
         protected Rectangle _spriteBounds;
-        Texture2D _texture;
+        protected Texture2D _texture;
         protected int _amount = 1;
         protected float _localPosX;
         protected float _localPosY;
@@ -138,6 +138,11 @@ namespace SignsOfLife.Entities.Items
         public string AutoOrganizeString { get; set; }
 
         public bool IsKeyItem { get; set; }
+
+        /// <summary>
+        /// In a network game, picking this up gives every peer one as well (story items).
+        /// </summary>
+        public bool AutoGrantToPeers { get; set; }
         public bool IsAmmo { get; set; }
         public bool Stealable { get; set; }
         public bool CanDelete { get; set; }

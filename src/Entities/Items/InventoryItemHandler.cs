@@ -51,9 +51,12 @@ namespace SignsOfLife.Entities.Items
                     InventoryItemType itemType;
                     if (TryReadItemTypeFromConstructor(constructor, out itemType))
                     {
-                        if (!_constructorByItemType.ContainsKey(itemType))
+                        // A subclass that keeps its parent's type is a variant; the parent is
+                        // the item of that type.
+                        ConstructorInfo existing;
+                        if (!_constructorByItemType.TryGetValue(itemType, out existing) || type.IsAssignableFrom(existing.DeclaringType))
                         {
-                            _constructorByItemType.Add(itemType, constructor);
+                            _constructorByItemType[itemType] = constructor;
                         }
                     }
                     else

@@ -731,5 +731,10 @@ namespace SignsOfLife.Entities.Items
         HOLOGRAM_DECOY = 724,
         WORK_TABLE = 725,
         MATERIAL_GRINDER = 726,
+        XENOID_DOUBLE_JUMP_BACKPACK = 727,
+        XENOID_MOMENTUM_PRESERVER = 728,
+        ENERGY_CHARGE_WEAPON = 729,
+        SUSPENSION_SPHERE = 730,
+        TORCH = 731,
     }
 }

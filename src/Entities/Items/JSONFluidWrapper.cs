@@ -1,7 +1,6 @@
 using Microsoft.Xna.Framework;
 using Newtonsoft.Json;
 using SignsOfLife.Entities.Items.Consumables.Potions;
-using SignsOfLife.XNAGame;
 
 namespace SignsOfLife.Entities.Items
 {

@@ -5,7 +5,6 @@ using SignsOfLife.Entities.Items.HeldItems.Consumables.Potions;
 using SignsOfLife.Entities.Items.HeldItems.Throwables;
 using SignsOfLife.Entities.Items.Armor;
 using SignsOfLife.Entities.Items.Containers;
-using SignsOfLife.Entities.Constructors;
 using SignsOfLife.Entities.Player;
 
 namespace SignsOfLife.Entities.Items

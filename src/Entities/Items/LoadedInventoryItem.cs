@@ -7,7 +7,6 @@ using System.Xml.Linq;
 using SignsOfLife.Audio;
 using SignsOfLife.Network;
 using SignsOfLife.Utils;
-using SignsOfLife.Entities.Constructors;
 using SignsOfLife.UI.Containers;
 using SignsOfLife.Entities.Player;
 using SignsOfLife.Particles;

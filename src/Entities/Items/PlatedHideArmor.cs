@@ -1,5 +1,4 @@
 using SignsOfLife.Entities.Items.Armor;
-using SignsOfLife.Entities.Entity_Components.Stats;
 
 namespace SignsOfLife.Entities.Items
 {

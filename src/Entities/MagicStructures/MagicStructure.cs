@@ -18,7 +18,7 @@ namespace SignsOfLife.Entities.MagicStructures
         public bool IsDead = false;
         public MagicStructureType MagicStructureType;
         public bool CanRightClick = false;
-        public CursorType CursorOverrideType = CursorType.NORMAL;
+        public CursorType CursorOverrideType = CursorType.DEFAULT;
 
         protected Map _map;
 

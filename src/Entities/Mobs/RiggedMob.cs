@@ -17,6 +17,7 @@ using SignsOfLife.Entities.Items.HeldItems.Throwables.Grenades;
 using SignsOfLife.Entities.Mobs.Actions;
 using SignsOfLife.IO;
 using SignsOfLife.Maps;
+using SignsOfLife.Network;
 using SignsOfLife.Particles;
 using SignsOfLife.Utils;
 using SignsOfLife.XML;
@@ -60,6 +61,7 @@ namespace SignsOfLife.Entities.Mobs {
         private List<LivingEntityType> _ignoreCollisionBoneEntities = new List<LivingEntityType>();
         protected float KnockbackMultiplier = 1f;
         public bool MeleeHitsMobs = true;
+        protected float _wanderAttackRange = -1f;
 
         protected List<LivingEntityType> _blacklistTargetTypes = new List<LivingEntityType>();
         protected bool HasOverrideKnockback;
@@ -261,6 +263,11 @@ namespace SignsOfLife.Entities.Mobs {
                         }
                     }
                 }
+            }
+
+            // Creatures with no AI of their own run the plain one.
+            if (_wanderAttackRange >= 0f) {
+                UpdateCreature(gameTime);
             }
 
             // Update flinch timer
@@ -958,6 +965,37 @@ namespace SignsOfLife.Entities.Mobs {
         }
 
         protected virtual void PlayDeathEffects() {
+        }
+
+        /// <summary>Adds a melee hit point at the origin of the named bone.</summary>
+        protected void AddBoneCollisionPoint(string boneName) {
+            BoneCollisionPoint point = new BoneCollisionPoint();
+            point.BoneName = boneName;
+            point.CollisionPointTextureOffset = Vector2.Zero;
+            _boneCollisionPoints.Add(point);
+        }
+
+        /// <summary>True for a valid target within range that can be seen from fromPoint.</summary>
+        protected bool CanShootAt(DynamicEntity target, Vector2 fromPoint, float range) {
+            return TargetStillValid(target) && GeomUtils.isWithin(fromPoint, target.CurGlobalCenter, range)
+                && _map.IsLineOfSight(fromPoint, target.CurGlobalCenter, null, false);
+        }
+
+        /// <summary>
+        /// The per-frame work of a creature run by UpdateWanderAndAttack (those that set
+        /// _wanderAttackRange): its senses, its melee
+        /// hit boxes, and on the host its AI.
+        /// </summary>
+        protected void UpdateCreature(GameTime gameTime) {
+            if (Dying) {
+                return;
+            }
+            UpdateAwareness(gameTime);
+            UpdateMelee(gameTime);
+            if (NetworkUtils.IsHost && !PooBrain) {
+                UpdateWithAI(gameTime);
+                UpdateWanderAndAttack(gameTime, _wanderAttackRange);
+            }
         }
 
         /// <summary>

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Demina;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
@@ -464,6 +465,10 @@ namespace SignsOfLife.Entities.Mobs
         public override void UpdateAttachedParticlePositions()
         {
             base.UpdateAttachedParticlePositions();
+            foreach (CollisionParticle dead in _spriterAttachedParticles.Keys.Where(p => p.IsDead).ToList())
+            {
+                DetachParticle(dead);
+            }
             foreach (KeyValuePair<CollisionParticle, string> attached in _spriterAttachedParticles)
             {
                 float boneRotation = GetSpriterGlobalBoneRotation(attached.Value);

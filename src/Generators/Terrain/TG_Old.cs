@@ -340,7 +340,7 @@ namespace SignsOfLife.Generators.Terrain
                                         Tile blockToPlace = tiles[i, j];
                                         if (!blockToPlace.IsAir() && blockToPlace.TileID != 1001)
                                         {
-                                            map.SetTile(x + j, y + i, TileHandler.GetNewTileByID(blockToPlace.TileID));
+                                            map.SetTile(x + j, y + i, TileHandler.GetNewTileByID(blockToPlace.TileID), true);
                                         }
                                     }
                                 }

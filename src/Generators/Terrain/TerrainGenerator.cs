@@ -95,12 +95,12 @@ namespace SignsOfLife.Generators.Terrain
 
         /// <summary>
         /// Fills the background only where the foreground is non-zero, using the same tile ID; zero
-        /// cells stay null.
+        /// cells stay default (air) tiles.
         /// </summary>
-        public virtual ITile[,] GenerateBackground(int[,] tileArray)
+        public virtual Tile[,] GenerateBackground(int[,] tileArray)
         {
             // The background uses the same data array.
-            ITile[,] background = new ITile[_mapHeight, _mapWidth];
+            Tile[,] background = new Tile[_mapHeight, _mapWidth];
             // Always overwritten before use, so this starting value is never placed.
             int backgroundTileID = 2;
 
@@ -174,8 +174,8 @@ namespace SignsOfLife.Generators.Terrain
                 {
                     int x = MathUtils.random.Next(1, map.GetNumCols() - 1);
                     int y = MathUtils.random.Next(50, map.GetNumRows() - 1); // Don't place them near the surface
-                    ITile tileHorz = map.GetTileUnsafe(x, y);
-                    if (tileHorz != null)
+                    Tile tileHorz = map.GetTileUnsafe(x, y);
+                    if (!tileHorz.IsAir())
                     {
                         // Grass-covered tiles and IDs 300 to 310 are rejected, so deposit tiles
                         // are never overwritten.
@@ -187,9 +187,9 @@ namespace SignsOfLife.Generators.Terrain
 
                         // Needs two empty tiles above (x, y), a solid tile to the right and two
                         // empty tiles above that.
-                        if (map.GetTileUnsafe(x, y - 1) == null && map.GetTileUnsafe(x, y - 2) == null &&
-                            map.GetTileUnsafe(x + 1, y) != null && map.GetTileUnsafe(x + 1, y - 1) == null &&
-                            map.GetTileUnsafe(x + 1, y - 2) == null)
+                        if (map.GetTileUnsafe(x, y - 1).IsAir() && map.GetTileUnsafe(x, y - 2).IsAir() &&
+                            !map.GetTileUnsafe(x + 1, y).IsAir() && map.GetTileUnsafe(x + 1, y - 1).IsAir() &&
+                            map.GetTileUnsafe(x + 1, y - 2).IsAir())
                         {
                             /*
                              * #|
@@ -218,14 +218,14 @@ namespace SignsOfLife.Generators.Terrain
                             {
                                 TilePrefab depositTilePrefab = Config.LimestonePrefabs[
                                     MathUtils.random.Next(Config.LimestonePrefabs.Count)];
-                                ITile[,] tiles = depositTilePrefab.GetForegroundTiles();
+                                Tile[,] tiles = depositTilePrefab.GetForegroundTiles();
                                 int prefabWidth = depositTilePrefab.GetWidth();
                                 int prefabHeight = depositTilePrefab.GetHeight();
 
                                 // Calculate leftmost column that isn't empty space.
                                 int left = 0;
                                 for (int j = 0; j < prefabWidth; j++)
-                                    if (tiles[0, j] != null)
+                                    if (!tiles[0, j].IsAir())
                                     {
                                         left = j;
                                         break;
@@ -237,17 +237,17 @@ namespace SignsOfLife.Generators.Terrain
                                 for (int j = 0; j < prefabHeight; j++)
                                     for (int k = 0; k < prefabWidth; k++)
                                     {
-                                        ITile mapTile = map.GetTileUnsafe(prefabStartX + k, prefabStartY + j);
+                                        Tile mapTile = map.GetTileUnsafe(prefabStartX + k, prefabStartY + j);
 
                                         // Only replace existing tiles, and don't overwrite other deposits
-                                        if (mapTile == null ||
+                                        if (mapTile.IsAir() ||
                                             (mapTile.TileID >= 300 && mapTile.TileID <= 310)) continue;
 
-                                        ITile tile = tiles[j, k];
+                                        Tile tile = tiles[j, k];
 
                                         // Tile 1001 in the prefab marks a cell that keeps the
                                         // existing map tile.
-                                        if (tile != null && tile.TileID != 1001)
+                                        if (!tile.IsAir() && tile.TileID != 1001)
                                             map.SetTile(prefabStartX + k, prefabStartY + j,
                                                 TileHandler.GetNewTileByID(tile.TileID),
                                                 true);
@@ -322,13 +322,13 @@ namespace SignsOfLife.Generators.Terrain
                     int y = MathUtils.random.Next(map.GetNumRows());
                     int yPrev = y - 1;
 
-                    ITile tile = map.GetTileUnsafe(x, y);
-                    ITile tilePrev = null;
+                    Tile tile = map.GetTileUnsafe(x, y);
+                    Tile tilePrev = SpaceGame.DummyTile;
                     if (yPrev >= 0)
                         tilePrev = map.GetTileUnsafe(x, yPrev);
 
                     // Make sure we have a tile.
-                    if (tile == null || tile.IsSlope || tilePrev != null) continue;
+                    if (tile.IsAir() || tile.IsSlope || !tilePrev.IsAir()) continue;
 
                     // Centers the item on the tile horizontally and rests its bottom on the tile
                     // top.
@@ -424,10 +424,10 @@ namespace SignsOfLife.Generators.Terrain
                                 for (int k = x - 1; k <= x + 1; k++)
                                 {
                                     // Check if bottom is underground.
-                                    ITile horz1 = map.GetTileUnsafe(k, y);
+                                    Tile horz1 = map.GetTileUnsafe(k, y);
                                     // All three tiles in the row must be solid, non-slope and,
                                     // when _blockItemID is not -1, of that tile ID.
-                                    if (horz1 == null || horz1.IsSlope ||
+                                    if (horz1.IsAir() || horz1.IsSlope ||
                                         (newAddition._blockItemID != -1 && horz1.TileID != newAddition._blockItemID))
                                     {
                                         possibleSpot = false;
@@ -445,7 +445,7 @@ namespace SignsOfLife.Generators.Terrain
                                         {
                                             // This makes sure it goes to a minimum of 0.
                                             int tileRow = Math.Max(l, 0);
-                                            if (map.GetTileUnsafe(k, tileRow) != null)
+                                            if (!map.GetTileUnsafe(k, tileRow).IsAir())
                                             {
                                                 aboveSurfaceOK = false;
                                                 break;

@@ -181,6 +181,7 @@ namespace SignsOfLife.Prefabs.StaticPrefabs {
 		/// </summary>
 		public LoadedPrefab Clone() {
 			LoadedPrefab clonedPrefab = MemberwiseClone() as LoadedPrefab;
+			clonedPrefab.Guid = Guid.NewGuid();
 
 			if (clonedPrefab.AnimationType==PrefabAnimationType.DEMINA) {
 				clonedPrefab.AnimationPlayer=new AnimationPlayer();

@@ -152,7 +152,7 @@ namespace SignsOfLife.Prefabs.StaticPrefabs
             if (battery != null)
             {
                 PowerSocketGUMP.RemoveItem(battery);
-                map.PopItemAt(position.X, position.Y, battery);
+                map.PopItemAt(position.X, position.Y, battery, 3f, 6f);
             }
         }
 

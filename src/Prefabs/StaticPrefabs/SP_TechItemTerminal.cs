@@ -59,7 +59,7 @@ namespace SignsOfLife.Prefabs.StaticPrefabs
             {
                 return;
             }
-            Map.PopItemAt(GlobalCenter.X, GlobalCenter.Y, _containedItem);
+            Map.PopItemAt(GlobalCenter.X, GlobalCenter.Y, _containedItem, 3f, 6f);
             _containedItem = null;
             _containedItemType = InventoryItemType.NULL;
             SetState("empty", true);

@@ -14,7 +14,6 @@ using SignsOfLife.Entities.Enemies;
 using SignsOfLife.Entities.HeldItems;
 using SignsOfLife.Entities.HeldItems.Guns;
 using SignsOfLife.Entities.Items;
-using SignsOfLife.Entities.Projectiles.Guns;
 using SignsOfLife.Network;
 using SignsOfLife.Prefabs;
 using SignsOfLife.UI;

@@ -23,7 +23,7 @@ namespace SignsOfLife.Prefabs.StaticPrefabs
 
         protected SP_Xenolith(string prefabName, int[,] tileData, StaticPrefabType staticPrefabType, string animationPathPrefix) : base(prefabName, tileData, staticPrefabType)
         {
-            AddAnimations(animationPathPrefix, "inactive", "activating", "active");
+            AddAnimations(animationPathPrefix, "inactive", "activating", "active", "respawn");
             HasCursorOverride = true;
             State = "inactive";
             Description = "A large crystal humming with alien energy. It seems to remember those who touch it.";
@@ -68,9 +68,18 @@ namespace SignsOfLife.Prefabs.StaticPrefabs
             }
         }
 
+        /// <summary>
+        /// A player brought back here by homeward magic; the crystal flares.
+        /// </summary>
+        public void RespawnedPlayer(PlayerEntity playerEntity)
+        {
+            playerEntity.SetLastXenolithGUID(this);
+            SetState("respawn", true);
+        }
+
         protected override void KeyframeTriggerEvent(object sender, Demina.KeyframeTriggerEventArgs e)
         {
-            if (e.TriggerString == "animationComplete" && _animationPlayer.CurrentAnimation == "activating")
+            if (e.TriggerString == "animationComplete" && (_animationPlayer.CurrentAnimation == "activating" || _animationPlayer.CurrentAnimation == "respawn"))
             {
                 SetState("active", false);
             }

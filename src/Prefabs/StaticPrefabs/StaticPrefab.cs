@@ -122,7 +122,6 @@ namespace SignsOfLife.Prefabs.StaticPrefabs {
         protected float _rotation;
         protected int fi;
         protected bool _printing;
-        protected PlayerEntity _printingPlayer;
         protected List<Vector2> _collisionPointOffsets = new List<Vector2>();
 
         public PinnedPowerSocket _pinnedPowerSocket;
@@ -130,6 +129,7 @@ namespace SignsOfLife.Prefabs.StaticPrefabs {
         public long _lastUpdateTicks;
 
         private Vector2 _position;
+        private Dictionary<IntPoint, int> _triggerIDByCell = new Dictionary<IntPoint, int>();
         private int _startTileX;
         private int _startTileY;
         private float _printTimeMS;
@@ -183,6 +183,10 @@ namespace SignsOfLife.Prefabs.StaticPrefabs {
 
         public bool RequiresFloor {
             get { return _requiresFloor; }
+        }
+
+        public bool AttachedToCeiling {
+            get { return _attachedToCeiling; }
         }
 
         public Vector2 Position {
@@ -259,6 +263,7 @@ namespace SignsOfLife.Prefabs.StaticPrefabs {
         public bool HasCursorOverride { get; set; }
         public bool ShowTooltip { get; set; }
         public bool HasButtons { get; set; }
+        public bool CanAcceptItem { get; set; }
         public bool HasCustomCollisionBounds { get; set; }
         public bool HandlesExtendedTimeAway { get; set; }
         public bool Scanned { get; set; }
@@ -370,6 +375,55 @@ namespace SignsOfLife.Prefabs.StaticPrefabs {
                     }
                 }
             }
+        }
+
+        /// <summary>
+        /// A footprint of free tiles covering the given pixel size, for structures whose data
+        /// gives none.
+        /// </summary>
+        public void AutoGenerateTileData(int pixelWidth, int pixelHeight) {
+            int cols = Math.Max(1, (int)Math.Ceiling(pixelWidth / (float)EnumUtils.TILE_SIZE));
+            int rows = Math.Max(1, (int)Math.Ceiling(pixelHeight / (float)EnumUtils.TILE_SIZE));
+            _tileData = new int[rows, cols];
+        }
+
+        /// <summary>
+        /// Negative footprint entries mark trigger tiles rather than tiles to place; they are
+        /// remembered by local cell and left out of the footprint.
+        /// </summary>
+        public void CacheTriggerIDs() {
+            _triggerIDByCell.Clear();
+            if (_tileData == null) {
+                return;
+            }
+            int[,] tileData = (int[,])_tileData.Clone();
+            for (int row = 0; row < TileHeight; row++) {
+                for (int col = 0; col < TileWidth; col++) {
+                    if (tileData[row, col] < 0) {
+                        _triggerIDByCell[new IntPoint(col, row)] = -tileData[row, col];
+                        tileData[row, col] = 0;
+                    }
+                }
+            }
+            _tileData = tileData;
+        }
+
+        /// <summary>
+        /// The trigger ID on a world tile of the footprint, or 0.
+        /// </summary>
+        public int GetTriggerIDAtTile(int tileX, int tileY) {
+            if (!IsTileOccupied(tileX, tileY)) {
+                return 0;
+            }
+            int col = tileX - StartTileX;
+            if (Map != null) {
+                col = MathUtils.LoopInt(Map.WORLD_GEN_WIDTH, col);
+            }
+            if (Flipped) {
+                col = TileWidth - 1 - col;
+            }
+            int triggerID;
+            return _triggerIDByCell.TryGetValue(new IntPoint(col, tileY - StartTileY), out triggerID) ? triggerID : 0;
         }
 
         private bool IsDummyTile(int tileX, int tileY) {
@@ -487,7 +541,6 @@ namespace SignsOfLife.Prefabs.StaticPrefabs {
         /// </summary>
         public virtual void Print(PlayerEntity playerEntity) {
             _printing = true;
-            _printingPlayer = playerEntity;
             _printTimeMS = 0;
         }
 
@@ -507,7 +560,6 @@ namespace SignsOfLife.Prefabs.StaticPrefabs {
                 _printTimeMS += (float)gameTime.ElapsedGameTime.TotalMilliseconds;
                 if (_printTimeMS >= PRINT_TIME_MS) {
                     _printing = false;
-                    _printingPlayer = null;
                 }
             }
             _lastUpdateTicks = SpaceGame._curTime;

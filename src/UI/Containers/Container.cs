@@ -27,6 +27,7 @@ namespace SignsOfLife.UI.Containers
         protected static string _spriteSheetMapPath = "SpriteSheets/hudSpriteSheetMap";
 
         protected string _configName;
+        private ContainerConfigData _config;
         protected List<InventoryItem> _contents = new List<InventoryItem>();
         //Order of the items in the simple (grid) view.
         protected List<InventoryItem> _gridContents = new List<InventoryItem>();
@@ -112,7 +113,17 @@ namespace SignsOfLife.UI.Containers
         {
             _configName = configName;
             _name = configName;
-            ContainerConfigData config = Config.GetContainerConfigData(configName);
+            ContainerConfigData config;
+            try
+            {
+                config = Config.GetContainerConfigData(configName);
+            }
+            catch (KeyNotFoundException)
+            {
+                Logger.Warn("No container layout named \"{0}\" in the container data; using the plain layout", configName);
+                config = new ContainerConfigData("simple_inventory_secondary_clean", new Rectangle(12, 54, 265, 212), new Vector2(270, 20), 16, null, 100);
+            }
+            _config = config;
             _texture = ContentHandler.GetTexture(_containerRootTexturePath + config.TextureName);
             _spriteBounds = _texture.Bounds;
             _width = _spriteBounds.Width;
@@ -263,14 +274,13 @@ namespace SignsOfLife.UI.Containers
             }
             else
             {
-                if (_configName != null)
+                if (_config != null)
                 {
-                    ContainerConfigData config = Config.GetContainerConfigData(_configName);
-                    _texture = ContentHandler.GetTexture(_containerRootTexturePath + config.TextureName);
+                    _texture = ContentHandler.GetTexture(_containerRootTexturePath + _config.TextureName);
                     _spriteBounds = _texture.Bounds;
                     _width = _spriteBounds.Width;
                     _height = _spriteBounds.Height;
-                    _itemBounds = config.ItemBounds;
+                    _itemBounds = _config.ItemBounds;
                 }
             }
             if (!simple)
@@ -481,7 +491,6 @@ namespace SignsOfLife.UI.Containers
                 if (previous != null)
                     previous.RemoveItem(item, false);
                 stack.Amount += item.Amount;
-                item.IsDead = true;
                 ItemAdded(stack, addingMany);
                 return;
             }
@@ -588,13 +597,22 @@ namespace SignsOfLife.UI.Containers
         public virtual void ItemAdded(InventoryItem item, bool addingMany = false)
         {
             MarkDirty();
+            item.DroppedInBag();
             Inventory root = GetRootContainer() as Inventory;
             if (root != null)
             {
                 root.HandleAddAmmo(item);
+                RefreshAmmoCount(root, item.NewInventoryItemType);
                 if (SpaceGame._hud != null && SpaceGame._hud._craftingWindow != null && root == SpaceGame._playerEntity?.GetInventory())
                     SpaceGame._hud._craftingWindow.AddRecipesUnlockedBy(item);
             }
+        }
+
+        private static void RefreshAmmoCount(Inventory root, InventoryItemType itemType)
+        {
+            CombinedAmmo ammo = root.GetCombinedAmmo(itemType);
+            if (ammo != null)
+                ammo.CalculateTotalQuantity();
         }
 
         public virtual void ItemRemoved(InventoryItem item, Container previousRootContainer, bool removingMany = false)
@@ -783,6 +801,9 @@ namespace SignsOfLife.UI.Containers
                     {
                         item.Amount -= take;
                         MarkDirty();
+                        Inventory root = GetRootContainer() as Inventory;
+                        if (root != null)
+                            RefreshAmmoCount(root, itemType);
                     }
                 }
                 else
@@ -971,8 +992,6 @@ namespace SignsOfLife.UI.Containers
                 UnDirty();
             if (DisplayingSimple)
                 LayOutSimpleCells();
-            foreach (InventoryItem item in _contents.ToList())
-                item.UpdateInInventory(gameTime);
         }
 
         /// <summary>

@@ -18,6 +18,8 @@ namespace SignsOfLife.UI.Gumps
 
         private bool _horizCentered;
         private bool _vertCentered;
+        private bool _shadow;
+        private bool _boldShadow;
 
         //Optimization stuff
         private bool _needsMeasuring = true;
@@ -34,8 +36,10 @@ namespace SignsOfLife.UI.Gumps
             TextColor = textColor;
         }
 
-        public SimpleText(string text, Vector2 position, SpriteFontBase spriteFont, Color textColor, bool horizCentered, bool vertCentered)
+        public SimpleText(string text, Vector2 position, SpriteFontBase spriteFont, Color textColor, bool horizCentered = false, bool vertCentered = false, bool shadow = false, bool boldShadow = false)
         {
+            _shadow = shadow;
+            _boldShadow = boldShadow;
             _text = text;
             Position = position;
             _spriteFont = spriteFont;
@@ -121,6 +125,15 @@ namespace SignsOfLife.UI.Gumps
 
             // Coordinates are truncated to whole pixels so text does not land on fractional
             // positions; negative values truncate toward zero.
+            if (_shadow)
+            {
+                spriteBatch.DrawString(_spriteFont, _text, new Vector2((int)x + 1, (int)y + 1), Color.Black * (TextColor.A / 255f));
+                if (_boldShadow)
+                {
+                    spriteBatch.DrawString(_spriteFont, _text, new Vector2((int)x + 1, (int)y), Color.Black * (TextColor.A / 255f));
+                    spriteBatch.DrawString(_spriteFont, _text, new Vector2((int)x, (int)y + 1), Color.Black * (TextColor.A / 255f));
+                }
+            }
             spriteBatch.DrawString(_spriteFont, _text, new Vector2((int)x, (int)y), TextColor);
         }
     }

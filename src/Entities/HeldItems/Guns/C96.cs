@@ -3,7 +3,6 @@ using Microsoft.Xna.Framework.Graphics;
 using SignsOfLife.Entities.Items;
 using SignsOfLife.Maps;
 using SignsOfLife.Audio;
-using SignsOfLife.Entities.Items.Weapons.Guns.ThrownProjectiles;
 using SignsOfLife.Utils;
 using SignsOfLife.Particles;
 

@@ -232,7 +232,7 @@ namespace SignsOfLife.Entities.HeldItems.Guns
         }
 
         public override void Fire(PlayerEntity playerEntity, Map map, Vector2 bulletSpawnLocation,
-            float bulletRotation)
+            float bulletRotation, int shotType = 0)
         {
             AudioHandler.PlayPositionalSoundFX("gun_rifle_fire", playerEntity.CurGlobalCenter, 0f);
             // Adds a uniform offset in [-Spread, Spread) radians; with Spread 0.05 that is about

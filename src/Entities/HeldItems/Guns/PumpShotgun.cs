@@ -4,18 +4,11 @@ using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Demina;
 using SignsOfLife.Utils;
-using SignsOfLife.Gui;
 using SignsOfLife.Entities.Items;
-using SignsOfLife.Settings;
-using SignsOfLife.Landscape;
 using SignsOfLife.Maps;
-using SignsOfLife.Shadows;
 using SignsOfLife.Audio;
-using SignsOfLife.Bullets;
 using SignsOfLife.Particles;
 using SignsOfLife.Network;
-using SignsOfLife.GameModes.DeathMatch;
-using SignsOfLife.GameModes.Siege;
 
 namespace SignsOfLife.Entities.HeldItems.Guns
 {

@@ -3,9 +3,6 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using SignsOfLife.Audio;
 using SignsOfLife.Maps;
-using SignsOfLife.Networking.Client;
-using SignsOfLife.Networking.Messages;
-using SignsOfLife.XNAGame;
 
 namespace SignsOfLife.Entities.HeldItems.Guns
 {

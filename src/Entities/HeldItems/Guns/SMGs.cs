@@ -4,14 +4,9 @@ using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Demina;
 using SignsOfLife.Utils;
-using SignsOfLife.Gui;
 using SignsOfLife.Entities.Items;
-using SignsOfLife.Settings;
-using SignsOfLife.Landscape;
 using SignsOfLife.Maps;
 using SignsOfLife.Audio;
-using SignsOfLife.Shadows;
-using SignsOfLife.Bullets;
 using SignsOfLife.Particles;
 
 namespace SignsOfLife.Entities.HeldItems.Guns

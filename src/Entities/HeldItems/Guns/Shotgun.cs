@@ -6,14 +6,9 @@ using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Demina;
 using SignsOfLife.Utils;
-using SignsOfLife.Gui;
 using SignsOfLife.Entities.Items;
-using SignsOfLife.Settings;
-using SignsOfLife.Landscape;
 using SignsOfLife.Maps;
 using SignsOfLife.Audio;
-using SignsOfLife.GameModes.Siege;
-using SignsOfLife.GameModes.DeathMatch;
 
 namespace SignsOfLife.Entities.HeldItems.Guns
 {

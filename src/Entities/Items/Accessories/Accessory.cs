@@ -18,7 +18,7 @@ namespace SignsOfLife.Entities.Items.Accessories
         public override void Use(PlayerEntity playerEntity)
         {
             base.Use(playerEntity);
-            Equipment equipment = playerEntity.Equipment;
+            Entities.Equipment equipment = playerEntity.Equipment;
             if (equipment.Accessory1 == this || equipment.Accessory2 == this || equipment.Accessory3 == this || equipment.Accessory4 == this || equipment.Accessory5 == this)
             {
                 return;

@@ -15,11 +15,9 @@ using SignsOfLife.Maps;
 using SignsOfLife.UI;
 using Demina;
 using SignsOfLife.Entities.Player;
-using SignsOfLife.UI.Inventories;
 using SignsOfLife.Particles;
 using SignsOfLife.Audio;
 using SignsOfLife.Entities.NPCs.Aliens;
-using SignsOfLife.Entities.Items.Tools.Weapons.Projectiles;
 
 namespace SignsOfLife.Entities.Items.Armor
 {

@@ -1,6 +1,5 @@
 using Microsoft.Xna.Framework.Graphics;
 using SignsOfLife.Entities.Items.Armor.Clothing;
-using SignsOfLife.XML.Item;
 
 namespace SignsOfLife.Entities.Items.Armor
 {

@@ -7,12 +7,7 @@ using SignsOfLife.UI;
 using SignsOfLife.Particles;
 using SignsOfLife.Network;
 using SignsOfLife.Entities.NPCs.Aliens;
-using SignsOfLife.Entities.HumansNPCS;
-using SignsOfLife.XML.Item;
 using SignsOfLife.Entities.Player;
-using SignsOfLife.Entities.Interactible;
-using SignsOfLife.Entities.Items.Tools.Weapons.Projectiles;
-using SignsOfLife.XML.Armor;
 
 namespace SignsOfLife.Entities.Items.Armor
 {

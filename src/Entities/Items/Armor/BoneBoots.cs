@@ -1,8 +1,6 @@
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using SignsOfLife.Entities.Items.Armor.Clothing;
-using SignsOfLife.XML.Item;
-using SignsOfLife.UI.Inventories;
 
 namespace SignsOfLife.Entities.Items.Armor
 {

@@ -1,8 +1,6 @@
 using Demina;
 using SignsOfLife.Entities.Player;
 using Microsoft.Xna.Framework.Graphics;
-using SignsOfLife.XML.Item;
-using SignsOfLife.UI.Inventories;
 
 namespace SignsOfLife.Entities.Items.Armor
 {

@@ -3,10 +3,7 @@ using Microsoft.Xna.Framework.Graphics;
 using SignsOfLife.Network;
 using SignsOfLife.Entities.NPCs.Aliens;
 using Demina;
-using SignsOfLife.UI.Inventories;
-using SignsOfLife.XML.Item;
 using SignsOfLife.Entities.Player;
-using SignsOfLife.Entities.Items.Tools.Weapons.Projectiles;
 
 namespace SignsOfLife.Entities.Items.Armor
 {

@@ -3,10 +3,6 @@ using Microsoft.Xna.Framework.Graphics;
 using Demina;
 using SignsOfLife.UI.Containers;
 using SignsOfLife.Entities.NPCs.Aliens;
-using SignsOfLife.Entities.HumansNPCS;
-using SignsOfLife.UI.Inventories;
-using SignsOfLife.XML.Item;
-using SignsOfLife.XML.Armor;
 
 namespace SignsOfLife.Entities.Items.Armor
 {

@@ -86,7 +86,7 @@ namespace SignsOfLife.Entities.Items.Armor
                 Graphics.ColorShader.Parameters["desaturation"].SetValue(1f);
             }
             // Any gender other than MALE uses the female art.
-            if (playerEntity._playerGender == PlayerEntity.PlayerGender.MALE)
+            if (playerEntity._playerGender == PlayerGender.MALE)
             {
                 if (this._backLowerlegTextureName != null)
                 {
@@ -118,7 +118,7 @@ namespace SignsOfLife.Entities.Items.Armor
                 Graphics.ColorShader.Parameters["blend"].SetValue(Graphics.GetColorTexture(HueColor));
                 Graphics.ColorShader.Parameters["desaturation"].SetValue(1f);
             }
-            if (playerEntity._playerGender == PlayerEntity.PlayerGender.MALE)
+            if (playerEntity._playerGender == PlayerGender.MALE)
             {
                 if (this._frontLowerlegTextureName != null)
                 {

@@ -1,10 +1,5 @@
-using SignsOfLife.Entities.CollisionBoxes;
-using SignsOfLife.Entities.Destructibles;
 using SignsOfLife.Entities.NPCs.Aliens;
-using SignsOfLife.Entities.NPCs.Humans;
 using SignsOfLife.Entities.Player;
-using SignsOfLife.GameInformation;
-using SignsOfLife.GameWorld.Tiles;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Demina;

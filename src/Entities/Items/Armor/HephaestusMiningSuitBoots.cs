@@ -10,7 +10,7 @@ namespace SignsOfLife.Entities.Items.Armor
     class HephaestusMiningSuitBoots : BootArmor
     {
         private static string _itemName = "Hephaestus Mining Boots";
-        private static SignsOfLife.Entities.InventoryItemType _itemType = SignsOfLife.Entities.InventoryItemType.HEPHAESTUS_MINING_SUIT_BOOTS;
+        private static InventoryItemType _itemType = InventoryItemType.HEPHAESTUS_MINING_SUIT_BOOTS;
         
         private static string _itemTextureName = "mining_boots";
         private static string _textureName = "h_mining_boot";

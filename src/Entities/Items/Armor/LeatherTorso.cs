@@ -1,7 +1,6 @@
 using SignsOfLife.Entities;
 using SignsOfLife.Entities.Player;
 using Demina;
-using SignsOfLife.RoomEntities;
 using SignsOfLife.Entities.Items.Armor;
 
 namespace SignsOfLife.Entities.Items.Armor

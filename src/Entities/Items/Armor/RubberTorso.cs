@@ -1,6 +1,4 @@
 using SignsOfLife.Entities.Items.HeldItems.Guns;
-using SignsOfLife.Entities.Items.HeldItems.Guns.Bows;
-using SignsOfLife.Entities.Items.Useables.Consumables;
 using SignsOfLife.Entities.NPCs.Aliens;
 using Demina;
 using Microsoft.Xna.Framework;

@@ -2,8 +2,6 @@ using Demina;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using SignsOfLife.Entities.HeldItems;
-using SignsOfLife.Entities.Projectiles;
-using SignsOfLife.Entities.Specialty;
 using SignsOfLife.Maps;
 using SignsOfLife.Utils;
 using System;

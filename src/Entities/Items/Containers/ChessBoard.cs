@@ -1,8 +1,6 @@
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using SignsOfLife.Ai;
 using SignsOfLife.Entities.Items.GamePieces;
-using SignsOfLife.Entities.StaticEntities;
 using SignsOfLife.Maps;
 using SignsOfLife.UI;
 using SignsOfLife.UI.Containers;

@@ -2,7 +2,6 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Demina;
 using SignsOfLife.Entities.Items.RiggedItems;
-using SignsOfLife.Entities.StaticEntities;
 using SignsOfLife.Maps;
 using SignsOfLife.UI;
 using SignsOfLife.UI.Containers;

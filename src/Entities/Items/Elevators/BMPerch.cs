@@ -1,7 +1,6 @@
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
-using SignsOfLife.Entities.Items.Hull;
 using SignsOfLife.Audio;
 using SignsOfLife.Particles;
 using SignsOfLife.Entities.Player;

@@ -7,7 +7,6 @@ using SignsOfLife.Network;
 using SignsOfLife.Particles;
 using SignsOfLife.Prefabs.StaticPrefabs;
 using SignsOfLife.Tiles;
-using SignsOfLife.UI.HUD;
 using SignsOfLife.Utils;
 using System;
 

@@ -1,25 +1,15 @@
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using SignsOfLife.Entities.Mobs;
-using SignsOfLife.Gooey;
 using SignsOfLife.Maps;
 using SignsOfLife.Network;
-using SignsOfLife.Network.Packets;
 using SignsOfLife.Particles;
-using SignsOfLife.Serialization;
 using SignsOfLife.Utils;
-using SignsOfLife.Sessions;
-using SignsOfLife.Timing;
 
 using ProjectMercury.Emitters;
 using SignsOfLife.Tiles;
 using Microsoft.Xna.Framework.Audio;
 using SignsOfLife.Audio;
-using SignsOfLife.Splatters.Stains;
-using SignsOfLife.Entities.Mobs.NPCs.Xenos.Drones;
-using SignsOfLife.Entities.Zones;
-using SignsOfLife.Entities.Mobs.NPCs.Plants;
-using SignsOfLife.Entities.Mobs.NPCs.Xenos.Walker;
 
 namespace SignsOfLife.Entities.Items.Explosives
 {

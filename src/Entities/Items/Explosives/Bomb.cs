@@ -2,11 +2,9 @@ using System;
 using System.Linq;
 using Microsoft.Xna.Framework;
 using SignsOfLife.Entities.Items;
-using SignsOfLife.Gooey;
 using SignsOfLife.Maps;
 using SignsOfLife.Particles;
 using ProjectMercury.Emitters;
-using SignsOfLife.Timing;
 using SignsOfLife.Network;
 
 namespace SignsOfLife.Entities.Items.Explosives

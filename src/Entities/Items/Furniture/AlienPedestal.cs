@@ -1,7 +1,6 @@
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using SignsOfLife.Entities.Items;
-using SignsOfLife.Item;
 using SignsOfLife.Maps;
 
 namespace SignsOfLife.Entities.Items.Furniture

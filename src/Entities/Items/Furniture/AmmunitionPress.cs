@@ -1,4 +1,3 @@
-using SignsOfLife.Core;
 
 namespace SignsOfLife.Entities.Items.Furniture
 {

@@ -1,5 +1,4 @@
 using SignsOfLife.Entities.Items;
-using SignsOfLife.Item;
 
 namespace SignsOfLife.Entities.Items.Furniture
 {

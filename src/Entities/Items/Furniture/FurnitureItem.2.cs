@@ -4,28 +4,10 @@ using System.Xml.Linq;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Steamworks;
-using SignsOfLife.Entities.AI;
-using SignsOfLife.Entities.Items.Abilities;
 using SignsOfLife.Entities.Items.Armor;
-using SignsOfLife.Entities.Items.Behaviors;
-using SignsOfLife.Entities.Items.Bullets;
-using SignsOfLife.Entities.Items.Combat;
 using SignsOfLife.Entities.Items.Containers;
-using SignsOfLife.Entities.Items.Food;
-using SignsOfLife.Entities.Items.Food.CookedProducts;
-using SignsOfLife.Entities.Items.Food.Fruits;
-using SignsOfLife.Entities.Items.Food.Meat;
-using SignsOfLife.Entities.Items.Food.Vegetables;
-using SignsOfLife.Entities.Items.Gun;
-using SignsOfLife.Entities.Items.Material;
 using SignsOfLife.Entities.Plants;
-using SignsOfLife.Entities.Plants.Fruits;
-using SignsOfLife.Entities.Plants.Other_Trees;
-using SignsOfLife.Entities.Plants.Oxygen_Plants;
-using SignsOfLife.Entities.Plants.Survival_Plants;
-using SignsOfLife.Entities.Plants.Vegetables;
 using SignsOfLife.Entities.Player;
-using SignsOfLife.Game.Core;
 using SignsOfLife.Maps;
 using SignsOfLife.Network;
 using SignsOfLife.UI.Containers;
@@ -84,7 +66,7 @@ namespace SignsOfLife.Entities.Items.Furniture {
 
             UseAnimationOffset = new Vector2(-3, 0);
 
-            WorldCursorOverrideType = UI.Cursor.CursorType.USE;
+            WorldCursorOverrideType = CursorType.USE;
         }
 
         public override void Use(PlayerEntity playerEntity) {

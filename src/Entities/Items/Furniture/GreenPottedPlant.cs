@@ -5,7 +5,6 @@ using SignsOfLife.Utils;
 using SignsOfLife.Maps;
 using SignsOfLife.Network;
 using SignsOfLife.Particles;
-using SignsOfLife.XNAExtensions;
 using Lidgren.Network;
 
 namespace SignsOfLife.Entities.Items.Furniture

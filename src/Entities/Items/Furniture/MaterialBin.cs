@@ -6,11 +6,7 @@ using System.IO;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework;
 using SignsOfLife.Maps;
-using SignsOfLife.Input;
-using SignsOfLife.Util;
 using SignsOfLife.Entities.Items;
-using SignsOfLife.Item;
-using SignsOfLife.GameScreen;
 
 namespace SignsOfLife.Entities.Items.Furniture
 {

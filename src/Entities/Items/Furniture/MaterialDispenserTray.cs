@@ -6,10 +6,8 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using MonoGame;
 using Microsoft.Xna.Framework.Input;
-using SignsOfLife.Input;
 using SignsOfLife.Maps;
 using SignsOfLife.Particles;
-using Log = SignsOfLife.DebugLogger;
 using SignsOfLife.Network;
 using SignsOfLife.UI;
 

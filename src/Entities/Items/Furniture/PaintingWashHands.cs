@@ -4,9 +4,7 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using MonoGame;
 using Microsoft.Xna.Framework.Input;
-using SignsOfLife.Input;
 using SignsOfLife.Maps;
-using Log = SignsOfLife.DebugLogger;
 using SignsOfLife.UI.Containers;
 using SignsOfLife.Network;
 

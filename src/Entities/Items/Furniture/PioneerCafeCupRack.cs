@@ -1,6 +1,5 @@
 using Microsoft.Xna.Framework;
 using SignsOfLife.Entities.Items;
-using SignsOfLife.Item;
 
 namespace SignsOfLife.Entities.Items.Furniture
 {

@@ -1,4 +1,3 @@
-using SignsOfLife.Events;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 

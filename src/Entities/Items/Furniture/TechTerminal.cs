@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using SignsOfLife.Events;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using SignsOfLife.Prefabs.StaticPrefabs;

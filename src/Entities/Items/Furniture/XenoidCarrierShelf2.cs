@@ -1,6 +1,4 @@
 using Microsoft.Xna.Framework;
-using SignsOfLife.Core;
-using SignsOfLife.Utility;
 
 namespace SignsOfLife.Entities.Items.Furniture
 {

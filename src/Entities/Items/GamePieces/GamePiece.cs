@@ -1,5 +1,4 @@
 using Microsoft.Xna.Framework;
-using SignsOfLife.Graphics_Engine;
 using SignsOfLife.Maps;
 
 namespace SignsOfLife.Entities.Items.GamePieces

@@ -43,6 +43,19 @@ namespace SignsOfLife.Entities.Items.HeldItems
         public bool DoesOverrideAmmoValid { get; set; }
         public bool OverrideAmmoValid { get; set; }
 
+        /// <summary>
+        /// Aim crosshair on the HUD; it spreads as HandlingPercent drops (a script lowers it on
+        /// firing) and closes again at HandlingRecoveryPerSecond.
+        /// </summary>
+        public bool UsesCrosshair { get; set; }
+        public float HandlingPercent { get; set; } = 1f;
+        public float HandlingRecoveryPerSecond { get; set; } = 1f;
+
+        public bool IsAiming()
+        {
+            return _secondaryActive;
+        }
+
         public LoadedHeldItem()
         {
             Category = "weapons";
@@ -206,6 +219,7 @@ namespace SignsOfLife.Entities.Items.HeldItems
         public override void Update(GameTime gameTime, Map map, PlayerEntity playerEntity)
         {
             base.Update(gameTime, map, playerEntity);
+            HandlingPercent = MathHelper.Clamp(HandlingPercent + (float)gameTime.ElapsedGameTime.TotalSeconds * HandlingRecoveryPerSecond, 0f, 1f);
             if (_equipped)
             {
                 CallHook(Func_UpdateWhileEquipped, _heldItemLuaTable);

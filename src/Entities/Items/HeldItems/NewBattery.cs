@@ -4,7 +4,6 @@ using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework;
 using SignsOfLife.UI;
 using SignsOfLife.UI.Containers;
-using SignsOfLife.CanvasEffects;
 using System.Xml.Linq;
 using System.Xml;
 

@@ -67,7 +67,7 @@ namespace SignsOfLife.Entities.Items.Materials
             IsKeyItem = true;
             AutoGrantToPeers = true;
             GetContainerUI().SetPhysicalItem(this);
-            WorldCursorOverrideType = Enumerations.CursorType.NULL;
+            WorldCursorOverrideType = CursorType.NULL;
 
             // Spell types for which GetNewSpellBySpellType returns null are left out of the cache.
             if (_allSpells == null)

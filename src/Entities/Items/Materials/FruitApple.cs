@@ -5,8 +5,6 @@ using SignsOfLife.Network;
 using SignsOfLife.Particles;
 using SignsOfLife.Utils;
 using SignsOfLife.Entities.Items.HeldItems.Consumables;
-using SignsOfLife.Entities.Items.HeldItems.Effects;
-using SignsOfLife.Prefabs.DynamicPrefabs;
 
 namespace SignsOfLife.Entities.Items.Materials
 {

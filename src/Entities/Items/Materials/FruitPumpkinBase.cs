@@ -8,8 +8,6 @@ using System;
 using System.Collections.Generic;
 using SignsOfLife.Entities.Items.HeldItems.Consumables;
 using SignsOfLife.Entities.Items.HeldItems.Misc.Seeds;
-using SignsOfLife.Prefabs.DynamicPrefabs;
-using SignsOfLife.Entities.Items.HeldItems.Effects;
 
 namespace SignsOfLife.Entities.Items.Materials
 {

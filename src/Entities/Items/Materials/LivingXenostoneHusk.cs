@@ -1,7 +1,6 @@
 using System.Linq;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using SignsOfLife.Entities.Buildables.BuildablePieces.SolarPanels;
 using SignsOfLife.Maps;
 using SignsOfLife.Particles;
 using SignsOfLife.UI.Containers;

@@ -6,7 +6,7 @@ namespace SignsOfLife.Entities.Items.Materials
     /// </summary>
     class Material : InventoryItem
     {
-        public Material(string name) : base(0, 0, Utils.ContentHandler.GetItemTextureBounds(name))
+        public Material(string name) : base(0, 0, ContentHandler.GetItemTextureBounds(name))
         {
             this.Category = "materials";
             this.Stealable = true;

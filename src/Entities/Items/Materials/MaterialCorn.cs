@@ -1,4 +1,3 @@
-using SignsOfLife.Other;
 using SignsOfLife.UI.Containers;
 using SignsOfLife.Utils;
 

@@ -3,8 +3,6 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using SignsOfLife.Entities.Items.HeldItems;
 using SignsOfLife.Network;
-using SignsOfLife.Entities.Items.HeldItems.Construction;
-using SignsOfLife.Chunks;
 using SignsOfLife.Prefabs.StaticPrefabs;
 using SignsOfLife.Utils;
 

@@ -78,7 +78,7 @@ namespace SignsOfLife.Entities.Items.Materials
 
                 // Drawn with the item's rotation around its centre, so the overlay turns with it.
                 spriteBatch.Draw(ga, new Vector2(loopOffsetX + this.DisplayPos.X + this.Width / 2, this.DisplayPos.Y + this.Height / 2),
-                new Rectangle(_fullBounds.X, _fullBounds.Y, _fullBounds.Width, fillHeight), Color.White * this.alpha, this._rotation, new Vector2(this.Width / 2, this.Height / 2), 1f,
+                new Rectangle(_fullBounds.X, _fullBounds.Y, _fullBounds.Width, fillHeight), Color.White * this.ObjAlpha, this._rotation, new Vector2(this.Width / 2, this.Height / 2), 1f,
                              SpriteEffects.None, 0);
             }
         }

@@ -1,9 +1,7 @@
 using Demina;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using SignsOfLife.Entities.Weapons;
 using SignsOfLife.Maps;
-using SignsOfLife.Menus;
 
 namespace SignsOfLife.Entities.Items.RiggedItems
 {

@@ -1,6 +1,5 @@
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using SignsOfLife.Entities.Frame_Of_References;
 using SignsOfLife.UI;
 using SignsOfLife.UI.Containers;
 using SignsOfLife.UI.Gumps;

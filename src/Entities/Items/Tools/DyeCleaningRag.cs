@@ -2,7 +2,6 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using SignsOfLife.Entities.Items;
-using SignsOfLife.UI.Dialogs;
 using SignsOfLife.Audio;
 using SignsOfLife.UI;
 using SignsOfLife.Utils;

@@ -222,7 +222,7 @@ namespace SignsOfLife.Entities.Items.Armor.Clothing
             }
 
             // Any gender other than Male draws with the female texture names.
-            if (playerEntity._playerGender == Gender.Male)
+            if (playerEntity._playerGender == PlayerGender.MALE)
                 DrawBone(ref spriteBatch, ref playerEntity._animationPlayer, ref animation, playerEntity._pelvisBoneName, ref _pelvisTextureName, ref playerEntity);
             else
                 DrawBone(ref spriteBatch, ref playerEntity._animationPlayer, ref animation, playerEntity._pelvisBoneName, ref _femalePelvisTextureName, ref playerEntity);
@@ -249,7 +249,7 @@ namespace SignsOfLife.Entities.Items.Armor.Clothing
                 Graphics.ColorShader.Parameters["desaturation"].SetValue(1.0f);
             }
 
-            if (playerEntity._playerGender == Gender.Male)
+            if (playerEntity._playerGender == PlayerGender.MALE)
             {
                 // The back thigh is always drawn for the male set.
                 DrawBone(ref spriteBatch, ref playerEntity._animationPlayer, ref animation, playerEntity._backThighBoneName, ref _backUpperlegTextureName, ref playerEntity);
@@ -288,7 +288,7 @@ namespace SignsOfLife.Entities.Items.Armor.Clothing
                 Graphics.ColorShader.Parameters["desaturation"].SetValue(1.0f);
             }
 
-            if (playerEntity._playerGender == Gender.Male)
+            if (playerEntity._playerGender == PlayerGender.MALE)
             {
                 // The front thigh comes from the male or female set by gender, the same way as the
                 // back leg.
@@ -315,7 +315,7 @@ namespace SignsOfLife.Entities.Items.Armor.Clothing
         {
             // NPC overloads read gender through PlayerGender and never touch the colour shader, so
             // NPC pants are drawn untinted by this code.
-            if (npcEntity.PlayerGender == Gender.Male)
+            if (npcEntity.PlayerGender == PlayerGender.MALE)
                 DrawBone(ref spriteBatch, ref npcEntity._animationPlayer, ref animation, npcEntity._pelvisBoneName, ref _pelvisTextureName, ref npcEntity);
             else
                 DrawBone(ref spriteBatch, ref npcEntity._animationPlayer, ref animation, npcEntity._pelvisBoneName, ref _femalePelvisTextureName, ref npcEntity);
@@ -323,7 +323,7 @@ namespace SignsOfLife.Entities.Items.Armor.Clothing
 
         public void DrawBackLeg(SpriteBatch spriteBatch, NPCEntity npcEntity, Demina.Animation animation)
         {
-            if (npcEntity.PlayerGender == Gender.Male)
+            if (npcEntity.PlayerGender == PlayerGender.MALE)
             {
                 // The back thigh is always drawn. The lower leg follows only when its name is not
                 // null.
@@ -343,7 +343,7 @@ namespace SignsOfLife.Entities.Items.Armor.Clothing
 
         public void DrawFrontLeg(SpriteBatch spriteBatch, NPCEntity npcEntity, Demina.Animation animation)
         {
-            if (npcEntity.PlayerGender == Gender.Male)
+            if (npcEntity.PlayerGender == PlayerGender.MALE)
             {
                 // The front thigh is always drawn for male NPCs.
                 DrawBone(ref spriteBatch, ref npcEntity._animationPlayer, ref animation, npcEntity._frontThighBoneName, ref _frontUpperlegTextureName, ref npcEntity);

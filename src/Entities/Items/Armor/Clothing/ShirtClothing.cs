@@ -112,7 +112,7 @@ namespace SignsOfLife.Entities.Items.Armor.Clothing
             }
 
             // Any gender other than Male uses the female textures.
-            if (playerEntity._playerGender == PlayerEntity.Gender.Male)
+            if (playerEntity._playerGender == PlayerGender.MALE)
             {
                 if (_neckTextureName != null)
                 {
@@ -169,7 +169,7 @@ namespace SignsOfLife.Entities.Items.Armor.Clothing
             }
 
             // The upper arm is drawn before the forearm.
-            if (playerEntity._playerGender == PlayerEntity.Gender.Male)
+            if (playerEntity._playerGender == PlayerGender.MALE)
             {
                 if (_backUpperArmTextureName != null)
                 {
@@ -209,7 +209,7 @@ namespace SignsOfLife.Entities.Items.Armor.Clothing
                 Graphics.ColorShader.Parameters["desaturation"].SetValue(1f);
             }
 
-            if (playerEntity._playerGender == PlayerEntity.Gender.Male)
+            if (playerEntity._playerGender == PlayerGender.MALE)
             {
                 if (_frontUpperArmTextureName != null)
                 {
@@ -244,7 +244,7 @@ namespace SignsOfLife.Entities.Items.Armor.Clothing
         /// </summary>
         public void DrawTorso(SpriteBatch spriteBatch, NPCEntity npcEntity, Animation animation)
         {
-            if (npcEntity.PlayerGender == PlayerEntity.Gender.Male)
+            if (npcEntity.PlayerGender == PlayerGender.MALE)
             {
                 if(_neckTextureName != null)
                 {
@@ -286,7 +286,7 @@ namespace SignsOfLife.Entities.Items.Armor.Clothing
         /// </summary>
         public void DrawBackArm(SpriteBatch spriteBatch, NPCEntity npcEntity, AnimationPlayer animationPlayer, Animation animation)
         {
-            if (npcEntity.PlayerGender == PlayerEntity.Gender.Male)
+            if (npcEntity.PlayerGender == PlayerGender.MALE)
             {
                 if (_backUpperArmTextureName != null)
                 {
@@ -317,7 +317,7 @@ namespace SignsOfLife.Entities.Items.Armor.Clothing
         /// </summary>
         public void DrawFrontArm(SpriteBatch spriteBatch, NPCEntity npcEntity, AnimationPlayer animationPlayer, Animation animation)
         {
-            if (npcEntity.PlayerGender == PlayerEntity.Gender.Male)
+            if (npcEntity.PlayerGender == PlayerGender.MALE)
             {
                 if (_frontUpperArmTextureName != null)
                 {

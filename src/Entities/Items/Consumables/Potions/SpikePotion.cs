@@ -1,13 +1,11 @@
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
-using SignsOfLife.Inventories;
 using SignsOfLife.Maps;
 using SignsOfLife.Prefabs.StaticPrefabs;
 using Microsoft.Xna.Framework;
 using SignsOfLife.Utils;
 using SignsOfLife.Network;
 using SignsOfLife.Tiles;
-using SignsOfLife.Entities.RiggedEntities;
 using SignsOfLife.Entities.Mobs;
 using SignsOfLife.Effects;
 using SignsOfLife.Particles;

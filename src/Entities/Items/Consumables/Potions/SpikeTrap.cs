@@ -1,8 +1,6 @@
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using SignsOfLife.Entities.Mobs;
-using SignsOfLife.Entities.RiggedEntities;
-using SignsOfLife.Inventories;
 using SignsOfLife.Maps;
 using SignsOfLife.Tiles;
 using SignsOfLife.Utils;

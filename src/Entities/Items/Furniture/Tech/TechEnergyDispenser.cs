@@ -1,6 +1,5 @@
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using Timer = SignsOfLife.AI.Timer;
 using SignsOfLife.Maps;
 using SignsOfLife.Particles;
 

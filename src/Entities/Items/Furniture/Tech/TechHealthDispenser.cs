@@ -2,7 +2,6 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using SignsOfLife.Maps;
 using SignsOfLife.Particles;
-using Timer = SignsOfLife.AI.Timer;
 
 namespace SignsOfLife.Entities.Items.Furniture.Tech {
     /// <summary>

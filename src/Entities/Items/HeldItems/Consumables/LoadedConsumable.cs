@@ -6,7 +6,7 @@ namespace SignsOfLife.Entities.Items.HeldItems.Consumables
 {
     internal class LoadedConsumable : Consumable
     {
-        private StatusEffectType _statusEffectType = StatusEffectType.NONE;
+        private StatusEffectType _statusEffectType = StatusEffectType.NULL;
         private float _statusEffectDuration = 1000f;
         private float _statusEffectIntensity = 1f;
 
@@ -23,7 +23,7 @@ namespace SignsOfLife.Entities.Items.HeldItems.Consumables
             base.Consume();
             // NONE means the item applies no status effect. The configured duration, intensity and
             // stacking flag are used only here.
-            if (StatusEffectType != StatusEffectType.NONE)
+            if (StatusEffectType != StatusEffectType.NULL)
             {
                 _curPlayerEntity.AddStatusEffect(StatusEffect.GetStatusEffectByType(StatusEffectType,_curPlayerEntity,StatusEffectDuration,StatusEffectIntensity,StatusEffectStacks));
             }

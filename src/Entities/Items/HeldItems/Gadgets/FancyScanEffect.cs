@@ -1,4 +1,3 @@
-using SignsOfLife.DataStructures;
 using SignsOfLife.Prefabs.StaticPrefabs;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;

@@ -6,7 +6,6 @@ using SignsOfLife.Entities;
 using SignsOfLife.Entities.HeldItems;
 using SignsOfLife.Entities.Items.Weapons.Melee;
 using SignsOfLife.Maps;
-using SignsOfLife.Profiles;
 using SignsOfLife.Utils;
 using SignsOfLife.XML;
 

@@ -6,7 +6,6 @@ using SignsOfLife.Network;
 using SignsOfLife.Particles;
 using SignsOfLife.Tiles;
 using SignsOfLife.Utils;
-using SignsOfLife.Weather;
 using SignsOfLife.XML;
 using System.Collections.Generic;
 using SignsOfLife.Entities.HeldItems;

@@ -1,6 +1,5 @@
 namespace SignsOfLife.Entities.Items.HeldItems.Guns
 {
-    using SignsOfLife.Entities.Items.Chests;
     using SignsOfLife.Entities.Items.Weapons.Guns;
     using SignsOfLife.Entities.Items.Weapons.Guns.Projectiles;
     using SignsOfLife.Particles;

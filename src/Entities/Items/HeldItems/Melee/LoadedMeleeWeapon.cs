@@ -13,7 +13,6 @@ using SignsOfLife.Entities.Items.Weapons.Melee;
 using SignsOfLife.Maps;
 using SignsOfLife.Network;
 using SignsOfLife.Utils;
-using SignsOfLife.Utils.Serializables;
 using SignsOfLife.XML;
 
 namespace SignsOfLife.Entities.Items.HeldItems.Melee;

@@ -21,8 +21,10 @@ namespace SignsOfLife.Entities.Items.HeldItems.Throwables
 
         protected bool _pulling;
         protected float _pullTime;
-        protected bool _thrown;
-        protected bool _itsSpinnin;
+        public bool _thrown;
+        public bool _itsSpinnin;
+        public bool _isColliding;
+        public bool _isAttached;
         protected bool _hitsMobs;
         protected LuaTable _heldItemLuaTable;
 
@@ -157,6 +159,8 @@ namespace SignsOfLife.Entities.Items.HeldItems.Throwables
         /// </summary>
         public virtual void Thrown(InventoryItem parentStack)
         {
+            _isColliding = false;
+            _isAttached = false;
             _thrown = true;
             _shot = true;
             _itsSpinnin = true;

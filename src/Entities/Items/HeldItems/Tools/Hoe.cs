@@ -4,18 +4,15 @@ using log4net;
 
 using Microsoft.Xna.Framework;
 
-using SignsOfLife.Input;
 using SignsOfLife.Maps;
 using SignsOfLife.Network;
 using SignsOfLife.Tiles;
 using SignsOfLife.Types;
-using SignsOfLife.World.LightSourcing;
 using SignsOfLife.XML;
 using SignsOfLife.Entities.HeldItems;
 using SignsOfLife.Entities.Items.Consumables;
 using SignsOfLife.Entities.Items.Weapons;
 using SignsOfLife.Entities.Items.Weapons.Melee;
-using SignsOfLife.Entities.Items.Weapons.Ranged;
 using SignsOfLife.Utils;
 
 

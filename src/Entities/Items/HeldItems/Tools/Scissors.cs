@@ -5,15 +5,12 @@ using log4net;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 
-using SignsOfLife.Input;
 using SignsOfLife.Maps;
 using SignsOfLife.Network;
-using SignsOfLife.World.LightSourcing;
 using SignsOfLife.XML;
 using SignsOfLife.Entities.HeldItems;
 using SignsOfLife.Entities.Items.Weapons;
 using SignsOfLife.Entities.Items.Weapons.Melee;
-using SignsOfLife.Entities.Items.Weapons.Ranged;
 
 
 namespace SignsOfLife.Entities.Items.HeldItems.Tools

@@ -5,7 +5,6 @@ using SignsOfLife.Utils;
 using System;
 using Lidgren.Network;
 using SignsOfLife.Entities.HeldItems;
-using SignsOfLife.Entities.Items.Weapons.Claws.Projectiles;
 using SignsOfLife.Particles;
 using SignsOfLife.Network;
 using ProjectMercury;

@@ -10,7 +10,6 @@ using NLua;
 using SignsOfLife.Entities.HeldItems;
 using SignsOfLife.Entities.Items.HeldItems.Xenoid.Spells;
 using SignsOfLife.Entities.StatusEffects;
-using SignsOfLife.GameData;
 using SignsOfLife.Maps;
 using SignsOfLife.Network;
 using SignsOfLife.Particles;

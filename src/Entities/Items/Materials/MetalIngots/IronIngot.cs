@@ -1,6 +1,5 @@
 using Microsoft.Xna.Framework.Graphics;
 
-using SignsOfLife.Entities.Items.ItemTypes.Tools;
 using SignsOfLife.Utils;
 
 namespace SignsOfLife.Entities.Items.Materials.MetalIngots {

@@ -121,7 +121,7 @@ namespace SignsOfLife.Entities.Items.HeldItems.Consumables.Potions
 
                 // This is checked separately from Volatile, so an explosive fluid can also carry a
                 // status effect.
-                if (_fluidType.StatusEffectType != StatusEffectType.None) {
+                if (_fluidType.StatusEffectType != StatusEffectType.NULL) {
                     _curPlayerEntity.AddStatusEffect(StatusEffect.GetStatusEffectByType(_fluidType.StatusEffectType, _curPlayerEntity, _fluidType.StatusEffectDuration, _fluidType.StatusEffectIntensity, _fluidType.StatusEffectStacks));
                 }
             }

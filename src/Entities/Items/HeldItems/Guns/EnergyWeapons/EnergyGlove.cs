@@ -13,10 +13,6 @@ using SignsOfLife.Audio;
 using SignsOfLife.Maps;
 using SignsOfLife.Particles;
 using SignsOfLife.Entities.Mobs;
-using SignsOfLife.DebugTest;
-using SignsOfLife.Entities.Environment;
-using SignsOfLife.Entities.Mobs.NormalMobs;
-using SignsOfLife.Entities.Mobs.SpecialMobs;
 using SignsOfLife.Entities.HeldItems.Guns;
 
 using Demina;

@@ -8,8 +8,6 @@ namespace SignsOfLife.Entities.Items.HeldItems.Melee.Shields
     using SignsOfLife.Entities.HeldItems;
     using SignsOfLife.Entities.Items.Weapons.Guns;
     using SignsOfLife.Entities.Items.Weapons.Melee;
-    using SignsOfLife.Entities.Items.Weapons.Melee.Staffs;
-    using SignsOfLife.InputHandling;
     using SignsOfLife.Maps;
     using SignsOfLife.Network;
     using SignsOfLife.Particles;

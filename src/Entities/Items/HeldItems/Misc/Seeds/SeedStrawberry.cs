@@ -3,8 +3,6 @@ using SignsOfLife.Audio;
 using SignsOfLife.Entities;
 using SignsOfLife.Entities.Items;
 using SignsOfLife.Entities.Items.Consumables;
-using SignsOfLife.EntitySpawner;
-using SignsOfLife.Game_Info;
 using SignsOfLife.Maps;
 using SignsOfLife.Network;
 using SignsOfLife.Particles;

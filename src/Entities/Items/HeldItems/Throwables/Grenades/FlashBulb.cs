@@ -6,7 +6,6 @@ using Microsoft.Xna.Framework.Graphics;
 using SignsOfLife.Utils;
 using SignsOfLife.Maps;
 using SignsOfLife.Particles;
-using SignsOfLife.Drawing;
 
 namespace SignsOfLife.Entities.Items.HeldItems.Throwables.Grenades
 {

@@ -2,7 +2,6 @@ using Microsoft.Xna.Framework;
 using SignsOfLife.Audio;
 using SignsOfLife.Entities;
 using SignsOfLife.Entities.Items;
-using SignsOfLife.Game_Info;
 using SignsOfLife.Maps;
 using SignsOfLife.Network;
 using SignsOfLife.Particles;

@@ -5,9 +5,7 @@ using Microsoft.Xna.Framework.Input;
 using SignsOfLife.Audio;
 using SignsOfLife.Entities;
 using SignsOfLife.Particles;
-using SignsOfLife.Relationships;
 using SignsOfLife.UI;
-using SignsOfLife.UI.Graphs;
 using SignsOfLife.Utils;
 using SignsOfLife.Maps;
 

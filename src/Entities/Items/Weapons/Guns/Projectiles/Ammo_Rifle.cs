@@ -1,10 +1,5 @@
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using SignsOfLife.Engine;
-using SignsOfLife.Engine.Lighting;
-using SignsOfLife.Engine.Pathfinding;
-using SignsOfLife.GameContent;
-using SignsOfLife.Screens;
 
 namespace SignsOfLife.Entities.Items.Weapons.Guns.Projectiles
 {

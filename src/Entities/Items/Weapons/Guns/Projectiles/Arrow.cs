@@ -15,6 +15,13 @@ namespace SignsOfLife.Entities.Items.Weapons.Guns.Projectiles
         public bool _isColliding;
         public bool _isAttached;
 
+        /// <summary>
+        /// How fast this kind flies compared with a plain arrow, and how drawn the bow was when it
+        /// was shot (damage scales with it).
+        /// </summary>
+        public float _velocityModifier = 1f;
+        public float _chargePercent = 1f;
+
         public Arrow(string itemTextureName, string name) : base(itemTextureName, null)
         {
             Name = name;
@@ -24,6 +31,7 @@ namespace SignsOfLife.Entities.Items.Weapons.Guns.Projectiles
                 MinDamage = balanceSettings.MinDamage;
                 MaxDamage = balanceSettings.MaxDamage;
                 Description = balanceSettings.Description;
+                _velocityModifier = balanceSettings.VelocityModifier > 0 ? balanceSettings.VelocityModifier : 1f;
             }
         }
 
@@ -34,6 +42,17 @@ namespace SignsOfLife.Entities.Items.Weapons.Guns.Projectiles
                 return;
             }
             base.Update(gameTime, map);
+        }
+
+        public override void HitLivingEntity(LivingEntity lE, Vector2 collisionPoint)
+        {
+            float minDamage = MinDamage;
+            float maxDamage = MaxDamage;
+            MinDamage *= _chargePercent;
+            MaxDamage *= _chargePercent;
+            base.HitLivingEntity(lE, collisionPoint);
+            MinDamage = minDamage;
+            MaxDamage = maxDamage;
         }
 
         public override void Collided(BoxSide side, Map map)

@@ -6,7 +6,6 @@ using System.Collections.Generic;
 using System.Linq;
 using SignsOfLife.Maps;
 using SignsOfLife.Particles;
-using SignsOfLife.Timing;
 using SignsOfLife.UI;
 using SignsOfLife.Utils;
 

@@ -5,21 +5,11 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 
 using SignsOfLife.Entities.Items.HeldItems.Xenoid.Spells;
-using SignsOfLife.Entities.Item;
-using SignsOfLife.Network.Packets;
 using SignsOfLife.Network;
 using SignsOfLife.Audio;
-using SignsOfLife.Sessions;
 using Microsoft.Xna.Framework.Audio;
-using SignsOfLife.Serialization;
 using SignsOfLife.Tiles;
-using SignsOfLife.Splatters.Stains;
-using SignsOfLife.Splatters;
-using SignsOfLife.Entities.Mobs.NPCs.Xenos.Drones;
 using SignsOfLife.Entities.Mobs;
-using SignsOfLife.Entities.Zones;
-using SignsOfLife.Entities.Mobs.NPCs.Plants;
-using SignsOfLife.Entities.Mobs.NPCs.Xenos.Walker;
 using SignsOfLife.Maps;
 using SignsOfLife.Prefabs.StaticPrefabs;
 using SignsOfLife.Entities.Items.HeldItems.Gadgets;
@@ -28,7 +18,6 @@ using SignsOfLife.Entities.Items.Weapons.Guns;
 using SignsOfLife.Utils;
 using ProjectMercury.Emitters;
 using Demina;
-using SignsOfLife.Entities.Statuses;
 
 namespace SignsOfLife.Entities.Items.Weapons.Guns.Projectiles
 {

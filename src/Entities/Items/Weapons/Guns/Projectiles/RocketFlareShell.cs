@@ -17,7 +17,7 @@ namespace SignsOfLife.Entities.Items.Weapons.Guns.Projectiles
 
             this.Name = "Rocket Flare Shell";
             // Ties this ammo to the rocket shell inventory slot.
-            this.NewInventoryItemType = Maps.InventoryItemType.FLARE_GUN_ROCKET_SHELL;
+            this.NewInventoryItemType = InventoryItemType.FLARE_GUN_ROCKET_SHELL;
         }
     }
 }

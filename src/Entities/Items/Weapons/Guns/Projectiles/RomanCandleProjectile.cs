@@ -1,4 +1,3 @@
-using SignsOfLife.Entities.Sounds;
 using SignsOfLife.Maps;
 using SignsOfLife.Particles;
 using SignsOfLife.Utils;
@@ -8,7 +7,6 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Audio;
 using SignsOfLife.Audio;
-using SignsOfLife.Menu;
 using Demina;
 
 namespace SignsOfLife.Entities.Items.Weapons.Guns.Projectiles

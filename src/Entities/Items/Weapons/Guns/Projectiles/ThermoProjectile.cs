@@ -1,9 +1,7 @@
 using Microsoft.Xna.Framework;
 using Newtonsoft.Json;
-using SignsOfLife.Entities.Items.Weapons.Guns.Structures;
 using SignsOfLife.Entities.StatusEffects;
 using SignsOfLife.Maps;
-using SignsOfLife.Maps.BreakableOverlays;
 using SignsOfLife.Particles;
 using SignsOfLife.Prefabs;
 using SignsOfLife.Utils;
@@ -189,7 +187,7 @@ namespace SignsOfLife.Entities.Items.Weapons.Guns.Projectiles
         {
             // Only the hangar airlock door makes the glob stick to terrain; other tiles fall
             // through to the normal base collision.
-            if (_map.GetStaticPrefabAtTile(collidedTileLoc, StaticPrefabs.StaticPrefabType.HEPHAESTUS_HANGAR_AIRLOCK_DOOR) != null)
+            if (_map.GetStaticPrefabAtTile(collidedTileLoc, Prefabs.StaticPrefabs.StaticPrefabType.HEPHAESTUS_HANGAR_AIRLOCK_DOOR) != null)
             {
                 if (_isCryo)
                 {

@@ -1,5 +1,4 @@
 using SignsOfLife.Maps;
-using SignsOfLife.Maps.BreakableOverlays;
 using SignsOfLife.Utils;
 using System;
 using System.Collections.Generic;

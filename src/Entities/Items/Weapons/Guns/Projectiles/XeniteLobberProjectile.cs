@@ -1,10 +1,8 @@
 using Demina;
 using Microsoft.Xna.Framework;
 using Newtonsoft.Json;
-using SignsOfLife.Entities.Items.Weapons.Guns.Structures;
 using SignsOfLife.Entities.StatusEffects;
 using SignsOfLife.Maps;
-using SignsOfLife.Maps.BreakableOverlays;
 using SignsOfLife.Particles;
 using SignsOfLife.Prefabs;
 using SignsOfLife.Utils;
@@ -85,11 +83,11 @@ namespace SignsOfLife.Entities.Items.Weapons.Guns.Projectiles
         /// Puzzle interactions: each branch changes prefab state only on the host, where the lob is
         /// also consumed; other peers leave state alone.
         /// </summary>
-        protected override void HitStaticPrefab(StaticPrefabs.StaticPrefab staticPrefab, Vector2 collisionPoint)
+        protected override void HitStaticPrefab(Prefabs.StaticPrefabs.StaticPrefab staticPrefab, Vector2 collisionPoint)
         {
-            if (staticPrefab.StaticPrefabType == StaticPrefabs.StaticPrefabType.SPHERE_CAPACITOR)
+            if (staticPrefab.StaticPrefabType == Prefabs.StaticPrefabs.StaticPrefabType.SPHERE_CAPACITOR)
             {
-                StaticPrefabs.SP_XenoidCarrierSphereCapacitor sphereCapacitor = staticPrefab as StaticPrefabs.SP_XenoidCarrierSphereCapacitor;
+                Prefabs.StaticPrefabs.SP_XenoidCarrierSphereCapacitor sphereCapacitor = staticPrefab as Prefabs.StaticPrefabs.SP_XenoidCarrierSphereCapacitor;
                 // A wall-conduit capacitor is charged by a hit anywhere; otherwise only a hit on
                 // the sphere bone counts.
                 if (sphereCapacitor.IsWallConduit())
@@ -118,9 +116,9 @@ namespace SignsOfLife.Entities.Items.Weapons.Guns.Projectiles
                     }
                 }
             }
-            else if (staticPrefab.StaticPrefabType == StaticPrefabs.StaticPrefabType.XENOID_CARRIER_WALL_CONDUIT)
+            else if (staticPrefab.StaticPrefabType == Prefabs.StaticPrefabs.StaticPrefabType.XENOID_CARRIER_WALL_CONDUIT)
             {
-                StaticPrefabs.SP_XenoidCarrierWallConduit wallConduit = staticPrefab as StaticPrefabs.SP_XenoidCarrierWallConduit;
+                Prefabs.StaticPrefabs.SP_XenoidCarrierWallConduit wallConduit = staticPrefab as Prefabs.StaticPrefabs.SP_XenoidCarrierWallConduit;
                 if (Network.NetworkUtils.IsHost)
                 {
                     IsDead = true;
@@ -136,9 +134,9 @@ namespace SignsOfLife.Entities.Items.Weapons.Guns.Projectiles
                     ParticleHandler.TriggerManagedOnce("ParticleEffects/xenite_lobber_capacitor_impact", collisionPoint, ParticleDepth.OVER_LIGHTING);
                 }
             }
-            else if (staticPrefab.StaticPrefabType == StaticPrefabs.StaticPrefabType.XENOID_CARRIER_DERELICT_REFLECTOR_MOUNT)
+            else if (staticPrefab.StaticPrefabType == Prefabs.StaticPrefabs.StaticPrefabType.XENOID_CARRIER_DERELICT_REFLECTOR_MOUNT)
             {
-                StaticPrefabs.SP_XenoidCarrierDerelictReflectorMount otherPrefab = staticPrefab as StaticPrefabs.SP_XenoidCarrierDerelictReflectorMount;
+                Prefabs.StaticPrefabs.SP_XenoidCarrierDerelictReflectorMount otherPrefab = staticPrefab as Prefabs.StaticPrefabs.SP_XenoidCarrierDerelictReflectorMount;
                 // A reflector mount relaunches the lob from its shield centre along the shield
                 // rotation, just past its range so it does not hit the shield again, keeping its
                 // speed.
@@ -157,9 +155,9 @@ namespace SignsOfLife.Entities.Items.Weapons.Guns.Projectiles
                     }
                 }
             }
-            else if (staticPrefab.StaticPrefabType == StaticPrefabs.StaticPrefabType.XENOID_CARRIER_MANUFACTURER_SE)
+            else if (staticPrefab.StaticPrefabType == Prefabs.StaticPrefabs.StaticPrefabType.XENOID_CARRIER_MANUFACTURER_SE)
             {
-                StaticPrefabs.SP_XenoidCarrierManufacturerSE otherPrefab = staticPrefab as StaticPrefabs.SP_XenoidCarrierManufacturerSE;
+                Prefabs.StaticPrefabs.SP_XenoidCarrierManufacturerSE otherPrefab = staticPrefab as Prefabs.StaticPrefabs.SP_XenoidCarrierManufacturerSE;
                 Bone bone = otherPrefab.GetBoneAtPoint(collisionPoint, false);
                 if (bone != null)
                 {
@@ -188,9 +186,9 @@ namespace SignsOfLife.Entities.Items.Weapons.Guns.Projectiles
                     }
                 }
             }
-            else if (staticPrefab.StaticPrefabType == StaticPrefabs.StaticPrefabType.XENOID_CARRIER_MANUFACTURER_SW)
+            else if (staticPrefab.StaticPrefabType == Prefabs.StaticPrefabs.StaticPrefabType.XENOID_CARRIER_MANUFACTURER_SW)
             {
-                StaticPrefabs.SP_XenoidCarrierManufacturerSW otherPrefab = staticPrefab as StaticPrefabs.SP_XenoidCarrierManufacturerSW;
+                Prefabs.StaticPrefabs.SP_XenoidCarrierManufacturerSW otherPrefab = staticPrefab as Prefabs.StaticPrefabs.SP_XenoidCarrierManufacturerSW;
                 Bone bone = otherPrefab.GetBoneAtPoint(collisionPoint, false);
                 if (bone != null)
                 {
@@ -216,9 +214,9 @@ namespace SignsOfLife.Entities.Items.Weapons.Guns.Projectiles
                     }
                 }
             }
-            else if (staticPrefab.StaticPrefabType == StaticPrefabs.StaticPrefabType.XENOID_CARRIER_MANUFACTURER_NW)
+            else if (staticPrefab.StaticPrefabType == Prefabs.StaticPrefabs.StaticPrefabType.XENOID_CARRIER_MANUFACTURER_NW)
             {
-                StaticPrefabs.SP_XenoidCarrierManufacturerNW otherPrefab = staticPrefab as StaticPrefabs.SP_XenoidCarrierManufacturerNW;
+                Prefabs.StaticPrefabs.SP_XenoidCarrierManufacturerNW otherPrefab = staticPrefab as Prefabs.StaticPrefabs.SP_XenoidCarrierManufacturerNW;
                 Bone bone = otherPrefab.GetBoneAtPoint(collisionPoint, false);
                 if (bone != null)
                 {
@@ -245,9 +243,9 @@ namespace SignsOfLife.Entities.Items.Weapons.Guns.Projectiles
                     }
                 }
             }
-            else if (staticPrefab.StaticPrefabType == StaticPrefabs.StaticPrefabType.XENOID_CARRIER_MANUFACTURER_NE)
+            else if (staticPrefab.StaticPrefabType == Prefabs.StaticPrefabs.StaticPrefabType.XENOID_CARRIER_MANUFACTURER_NE)
             {
-                StaticPrefabs.SP_XenoidCarrierManufacturerNE otherPrefab = staticPrefab as StaticPrefabs.SP_XenoidCarrierManufacturerNE;
+                Prefabs.StaticPrefabs.SP_XenoidCarrierManufacturerNE otherPrefab = staticPrefab as Prefabs.StaticPrefabs.SP_XenoidCarrierManufacturerNE;
                 Bone bone = otherPrefab.GetBoneAtPoint(collisionPoint, false);
                 if (bone != null)
                 {

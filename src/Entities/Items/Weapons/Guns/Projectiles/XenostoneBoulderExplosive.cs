@@ -9,7 +9,6 @@ using SignsOfLife.Maps;
 using SignsOfLife.Network;
 using SignsOfLife.Particles;
 using SignsOfLife.Utils;
-using SignsOfLife.Timing;
 using Microsoft.Xna.Framework.Audio;
 using SignsOfLife.Entities.Items;
 using SignsOfLife.Entities.Items.HeldItems;
@@ -18,16 +17,11 @@ using SignsOfLife.Entities;
 using SignsOfLife.Prefabs;
 using SignsOfLife.Prefabs.StaticPrefabs;
 using SignsOfLife.Tiles;
-using SignsOfLife.Network.Packets;
-using SignsOfLife.Entities.Mobs.NPCs.Plants;
-using SignsOfLife.Entities.Item;
 using SignsOfLife.Entities.Items.HeldItems.Xenoid;
 using SignsOfLife.Entities.Items.HeldItems.Gadgets;
 using SignsOfLife.Entities.Items.HeldItems.Guns;
-using SignsOfLife.Entities.Scenary;
 using SignsOfLife.XML;
 using SignsOfLife.IO;
-using SignsOfLife.Splatters.Stains;
 
 namespace SignsOfLife.Entities.Items.Weapons.Guns.Projectiles
 {

@@ -1,0 +1,64 @@
+using System;
+using Microsoft.Xna.Framework;
+using SignsOfLife.Entities.Items;
+using SignsOfLife.Entities.Mobs;
+using SignsOfLife.Maps;
+using SignsOfLife.Network;
+using SignsOfLife.Utils;
+
+namespace SignsOfLife.Entities
+{
+    /// <summary>
+    /// The queen of an ant hive: huge and slow, she spits globs of goo at intruders and slashes
+    /// those close by.
+    /// </summary>
+    class AntQueen : RiggedMob
+    {
+        public AntQueen()
+            : base("Ant Queen", 140, 90, 4f)
+        {
+            _livingEntityType = LivingEntityType.ANT_QUEEN;
+            AddAnimationSet("Animations/Mobs/AntQueen/ant_queen_", "idle", "walk", "attack", "die");
+            StartAnimation("idle");
+            PlayPersistentAnimation("idle", _defaultTransitionTime);
+            _animationOffsetX += 140 / 2;
+            _animationOffsetY += 90;
+            _wanderAttackRange = 70f;
+            fp = 0.2f;
+            HostileToPlayer = true;
+            ViewRange = 1000f;
+            BoundingRadiusRough = 250;
+            AddBoneCollisionPoint("ant_queen_scythe");
+        }
+
+        private int _shotCooldownMS;
+
+        /// <summary>Spits a glob of goo at a target within 700 px that she can see.</summary>
+        protected override void UpdateWithAI(GameTime gameTime)
+        {
+            base.UpdateWithAI(gameTime);
+            _shotCooldownMS -= gameTime.ElapsedGameTime.Milliseconds;
+            Vector2 from = GetGlobalBonePosition("ant_queen_head", Vector2.Zero);
+            if (_shotCooldownMS <= 0 && fn >= fm && CanShootAt(Target, from, 700f))
+            {
+                _shotCooldownMS = 4000;
+                PerformAction(Target.CurGlobalCenter.X > CurGlobalCenter.X ? LivingEntityAction.ATTACK_RIGHT : LivingEntityAction.ATTACK_LEFT, 800, 800);
+                Vector2 direction = Vector2.Normalize(Target.CurGlobalCenter - from);
+                EntityHandler.AddBottomProjectile(_map, new AntQueenSpitGlob(from.X, from.Y, 5, 5, direction * 10f, this));
+            }
+        }
+
+        protected override void InitializeDrops()
+        {
+            AddDrop(InventoryItemType.ANT_QUEEN_SCYTHE, 0, 1, 0.5f);
+            AddDrop(InventoryItemType.ANT_QUEEN_CLAW_SECTION, 1, 2, 1f);
+            AddDrop(InventoryItemType.ANT_CHITIN, 2, 4, 1f);
+        }
+
+        protected override void StartDeath()
+        {
+            base.StartDeath();
+            PerformAction(LivingEntityAction.DIE, 0, 0);
+        }
+    }
+}

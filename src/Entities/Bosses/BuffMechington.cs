@@ -1,0 +1,51 @@
+using System;
+using Microsoft.Xna.Framework;
+using SignsOfLife.Entities.Items;
+using SignsOfLife.Entities.Mobs;
+using SignsOfLife.Maps;
+using SignsOfLife.Network;
+using SignsOfLife.Utils;
+
+namespace SignsOfLife.Entities.Bosses
+{
+    /// <summary>
+    /// The first Mechington: a hulking robot chicken that stomps after its target and pecks and
+    /// kicks it.
+    /// </summary>
+    class BuffMechington : RiggedMob
+    {
+        public BuffMechington()
+            : base("Buff Mechington", 120, 160, 12f)
+        {
+            _livingEntityType = LivingEntityType.BUFFMECHINGTON;
+            AddAnimationSet("Animations/Mobs/BuffMechington/buff_mechington_", "idle", "walk", "attack", "die");
+            StartAnimation("idle");
+            PlayPersistentAnimation("idle", _defaultTransitionTime);
+            _animationOffsetX += 120 / 2;
+            _animationOffsetY += 160;
+            _wanderAttackRange = 80f;
+            fp = 0.5f;
+            HostileToPlayer = true;
+            _important = true;
+            CanBeTeleported = false;
+            ViewRange = 1200f;
+            BoundingRadiusRough = 300;
+            KnockbackMultiplier = 2f;
+            DynamicEntityType = DynamicEntityType.ROBOT_CHICKEN;
+            AddBoneCollisionPoint("buff_mechington_head");
+            AddBoneCollisionPoint("buff_mechington_foot_front");
+        }
+
+        protected override void InitializeDrops()
+        {
+            AddDrop(InventoryItemType.MICROCHIP, 2, 4, 1f);
+            AddDrop(InventoryItemType.BALL_BEARING, 2, 6, 1f);
+        }
+
+        protected override void StartDeath()
+        {
+            base.StartDeath();
+            PerformAction(LivingEntityAction.DIE, 0, 0);
+        }
+    }
+}

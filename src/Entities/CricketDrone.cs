@@ -1,0 +1,51 @@
+using System;
+using Microsoft.Xna.Framework;
+using SignsOfLife.Entities.Items;
+using SignsOfLife.Entities.Mobs;
+using SignsOfLife.Maps;
+using SignsOfLife.Network;
+using SignsOfLife.Utils;
+
+namespace SignsOfLife.Entities
+{
+    /// <summary>
+    /// A small hopping maintenance drone; harmless, it hops about at random.
+    /// </summary>
+    class CricketDrone : RiggedMob
+    {
+        public CricketDrone()
+            : base("Cricket Drone", 24, 16, 9f)
+        {
+            _livingEntityType = LivingEntityType.CRICKET_DRONE;
+            AddAnimationSet("Animations/Mobs/CricketDrone/cricket_drone_", "idle", "walk", "die");
+            StartAnimation("idle");
+            PlayPersistentAnimation("idle", _defaultTransitionTime);
+            _animationOffsetX += 24 / 2;
+            _animationOffsetY += 16;
+            _wanderAttackRange = 0f;
+            fp = 0.5f;
+            HostileToPlayer = false;
+            _bloodSpray = false;
+            CanBleed = false;
+        }
+
+        /// <summary>Hops now and then while it wanders.</summary>
+        protected override void UpdateWithAI(GameTime gameTime)
+        {
+            base.UpdateWithAI(gameTime);
+            if (fn >= fm && IsOnGround() && MathUtils.random.NextDouble() < 0.3)
+                PerformAction(LivingEntityAction.JUMP, 500, 500);
+        }
+
+        protected override void InitializeDrops()
+        {
+            AddDrop(InventoryItemType.MICROCHIP, 0, 1, 0.5f);
+        }
+
+        protected override void StartDeath()
+        {
+            base.StartDeath();
+            PerformAction(LivingEntityAction.DIE, 0, 0);
+        }
+    }
+}

@@ -1,0 +1,43 @@
+using System;
+using Microsoft.Xna.Framework;
+using SignsOfLife.Entities.Items;
+using SignsOfLife.Entities.Mobs;
+using SignsOfLife.Maps;
+using SignsOfLife.Network;
+using SignsOfLife.Utils;
+
+namespace SignsOfLife.Entities.Enemies
+{
+    /// <summary>
+    /// A low crawler that scuttles back and forth along the ground and bites what it runs into.
+    /// </summary>
+    class CrawlMob : RiggedMob
+    {
+        public CrawlMob()
+            : base("Crawler", 50, 26, 6f)
+        {
+            _livingEntityType = LivingEntityType.CRAWLER;
+            AddAnimationSet("Animations/Mobs/Crawler/crawler_", "idle", "walk", "attack", "die");
+            StartAnimation("idle");
+            PlayPersistentAnimation("idle", _defaultTransitionTime);
+            _animationOffsetX += 50 / 2;
+            _animationOffsetY += 26;
+            _wanderAttackRange = 30f;
+            fp = 0.7f;
+            HostileToPlayer = true;
+            AddBoneCollisionPoint("crawler_head");
+        }
+
+        protected override void InitializeDrops()
+        {
+            AddDrop(InventoryItemType.RAW_CRAWLER_MEAT, 0, 1, 1f);
+            AddDrop(InventoryItemType.CRAWLER_SPINE, 0, 2, 0.5f);
+        }
+
+        protected override void StartDeath()
+        {
+            base.StartDeath();
+            PerformAction(LivingEntityAction.DIE, 0, 0);
+        }
+    }
+}

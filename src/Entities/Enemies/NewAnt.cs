@@ -1,0 +1,42 @@
+using System;
+using Microsoft.Xna.Framework;
+using SignsOfLife.Entities.Items;
+using SignsOfLife.Entities.Mobs;
+using SignsOfLife.Maps;
+using SignsOfLife.Network;
+using SignsOfLife.Utils;
+
+namespace SignsOfLife.Entities.Enemies
+{
+    /// <summary>
+    /// A worker ant: it minds its business, but bites back at whatever attacks it.
+    /// </summary>
+    class NewAnt : RiggedMob
+    {
+        public NewAnt()
+            : base("Ant", 40, 24, 6f)
+        {
+            _livingEntityType = LivingEntityType.ANT;
+            AddAnimationSet("Animations/Mobs/Ant/ant_", "idle", "walk", "attack", "die");
+            StartAnimation("idle");
+            PlayPersistentAnimation("idle", _defaultTransitionTime);
+            _animationOffsetX += 40 / 2;
+            _animationOffsetY += 24;
+            _wanderAttackRange = 25f;
+            fp = 0.6f;
+            HostileToPlayer = false;
+            AddBoneCollisionPoint("ant_mandible");
+        }
+
+        protected override void InitializeDrops()
+        {
+            AddDrop(InventoryItemType.ANT_CHITIN, 0, 1, 0.5f);
+        }
+
+        protected override void StartDeath()
+        {
+            base.StartDeath();
+            PerformAction(LivingEntityAction.DIE, 0, 0);
+        }
+    }
+}

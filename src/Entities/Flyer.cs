@@ -1,0 +1,73 @@
+using System;
+using Microsoft.Xna.Framework;
+using SignsOfLife.Entities.Items;
+using SignsOfLife.Entities.Mobs;
+using SignsOfLife.Maps;
+using SignsOfLife.Network;
+using SignsOfLife.Utils;
+
+namespace SignsOfLife.Entities
+{
+    /// <summary>
+    /// A flying creature: it hovers about and dives straight at its target.
+    /// </summary>
+    class Flyer : RiggedMob
+    {
+        public Flyer()
+            : base("Flyer", 40, 30, 0f)
+        {
+            _livingEntityType = LivingEntityType.FLYER;
+            AddAnimationSet("Animations/Mobs/Flyer/flyer_", "idle", "walk", "attack", "die");
+            StartAnimation("idle");
+            PlayPersistentAnimation("idle", _defaultTransitionTime);
+            _animationOffsetX += 40 / 2;
+            _animationOffsetY += 30;
+            _wanderAttackRange = 0f;
+            MovementState = MovementState.FLYING;
+            HasFallDamage = false;
+            HostileToPlayer = true;
+            ViewRange = 900f;
+            CollisionsEnabled = true;
+            AddBoneCollisionPoint("flyer_body");
+        }
+
+        /// <summary>Flies toward its target (or drifts about), steering its velocity.</summary>
+        protected override void UpdateWithAI(GameTime gameTime)
+        {
+            base.UpdateWithAI(gameTime);
+            if (!TargetStillValid(Target))
+                Target = FindTarget(ViewRange, true, false);
+
+            CollisionsEnabled = true;
+            Vector2 goal = Target != null ? Target.CurGlobalCenter : CurGlobalCenter + new Vector2(Direction * 100f, (float)System.Math.Sin(fn / 500f) * 40f);
+            Vector2 toGoal = goal - CurGlobalCenter;
+            if (toGoal != Vector2.Zero)
+                toGoal.Normalize();
+            Velocity = Vector2.Lerp(Velocity, toGoal * (Target != null ? 4f : 1.5f), 0.05f);
+            Direction = Velocity.X >= 0 ? 1 : -1;
+            IsFlipped = Direction == 1;
+            if (Target == null && fn >= fm)
+            {
+                PerformAction(MathUtils.random.NextDouble() < 0.5 ? LivingEntityAction.WALK_LEFT : LivingEntityAction.WALK_RIGHT, 1000, 3000);
+            }
+        }
+
+        protected override void PerformActionHelper(LivingEntityAction livingEntityAction)
+        {
+            base.PerformActionHelper(livingEntityAction);
+            if (livingEntityAction == LivingEntityAction.DIE)
+                MovementState = MovementState.NORMAL;
+        }
+
+        protected override void InitializeDrops()
+        {
+            AddDrop(InventoryItemType.CHITINOUS_PLATE, 0, 1, 0.3f);
+        }
+
+        protected override void StartDeath()
+        {
+            base.StartDeath();
+            PerformAction(LivingEntityAction.DIE, 0, 0);
+        }
+    }
+}

@@ -1,0 +1,45 @@
+using System;
+using Microsoft.Xna.Framework;
+using SignsOfLife.Entities.Items;
+using SignsOfLife.Entities.Mobs;
+using SignsOfLife.Maps;
+using SignsOfLife.Network;
+using SignsOfLife.Utils;
+
+namespace SignsOfLife.Entities
+{
+    /// <summary>
+    /// A buried spike beast that never moves: it impales whatever steps within its reach.
+    /// </summary>
+    class Impaler : RiggedMob
+    {
+        public Impaler()
+            : base("Impaler", 40, 40, 0f)
+        {
+            _livingEntityType = LivingEntityType.IMPALER;
+            AddAnimationSet("Animations/Mobs/Impaler/impaler_", "idle", "attack", "die");
+            StartAnimation("idle");
+            PlayPersistentAnimation("idle", _defaultTransitionTime);
+            _animationOffsetX += 40 / 2;
+            _animationOffsetY += 40;
+            _wanderAttackRange = 60f;
+            fp = 0f;
+            _canShoveAround = false;
+            CanBeTeleported = false;
+            HostileToPlayer = true;
+            ViewRange = 150f;
+            AddBoneCollisionPoint("impaler_spike");
+        }
+
+        protected override void InitializeDrops()
+        {
+            AddDrop(InventoryItemType.CHITINOUS_PLATE, 0, 1, 0.5f);
+        }
+
+        protected override void StartDeath()
+        {
+            base.StartDeath();
+            PerformAction(LivingEntityAction.DIE, 0, 0);
+        }
+    }
+}

@@ -1,0 +1,100 @@
+using System.Collections.Generic;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
+using SignsOfLife.Entities.HeldItems;
+using SignsOfLife.Maps;
+using SignsOfLife.Utils;
+
+namespace SignsOfLife.Entities.Items.HeldItems.Gadgets
+{
+    /// <summary>
+    /// The MEG grab laser: while held it catches loose items near the cursor (within reach) and
+    /// pulls them to the wrist, where the player picks them up.
+    /// </summary>
+    class GrabLaser : HeldItem
+    {
+        const float GRAB_RADIUS = 48f;
+        const float REACH = 10 * 32f;
+        const float PULL_SPEED = 9f;
+
+        List<InventoryItem> _suckingItems = new List<InventoryItem>();
+
+        public GrabLaser() : base("meg_grab_laser")
+        {
+            Name = "Grab Laser";
+            Description = "The MEG's tractor beam. Pulls loose items to you.";
+            Category = "tools";
+            NewInventoryItemType = InventoryItemType.WRIST_LASER_GRAB;
+            IsKeyItem = true;
+            CanDelete = false;
+        }
+
+        public int SuckingItemsCount
+        {
+            get { return _suckingItems.Count; }
+        }
+
+        public void StopSuckingOn(InventoryItem item)
+        {
+            _suckingItems.Remove(item);
+        }
+
+        public override void PrimaryAttackUpdate(GameTime gameTime, PlayerEntity playerEntity)
+        {
+            base.PrimaryAttackUpdate(gameTime, playerEntity);
+            Map map = playerEntity._map;
+            if (map == null || playerEntity.CurChunk == null)
+            {
+                return;
+            }
+            Vector2 wrist = playerEntity._laserGlobalCenter == Vector2.Zero ? playerEntity.CurGlobalCenter : playerEntity._laserGlobalCenter;
+            if (playerEntity == SpaceGame._playerEntity)
+            {
+                Vector2 mouse = GetMouseGlobalPosition(map);
+                if (GeomUtils.isWithin(wrist.X, wrist.Y, mouse.X, mouse.Y, REACH))
+                {
+                    foreach (InventoryItem item in playerEntity.CurChunk.NearbyItems)
+                    {
+                        if (!_suckingItems.Contains(item) && item.SuckableType == SuckableType.NORMAL && item.AllowManualPickup && item.IsInWorld && GeomUtils.isWithin(mouse.X, mouse.Y, item.CurGlobalCenter.X, item.CurGlobalCenter.Y, GRAB_RADIUS))
+                        {
+                            _suckingItems.Add(item);
+                        }
+                    }
+                }
+            }
+            for (int i = _suckingItems.Count - 1; i >= 0; i--)
+            {
+                InventoryItem item = _suckingItems[i];
+                if (item.IsDead || !item.IsInWorld)
+                {
+                    _suckingItems.RemoveAt(i);
+                    continue;
+                }
+                Vector2 pull = wrist - item.CurGlobalCenter;
+                if (pull != Vector2.Zero)
+                {
+                    pull.Normalize();
+                }
+                item.Velocity = pull * PULL_SPEED;
+                item._ignoreGravityThisUpdate = true;
+                playerEntity._laserGlobalTargets.Add(new LaserTarget(LaserType.CYAN, item.CurGlobalCenter));
+            }
+        }
+
+        public override void PrimaryAttackStop(PlayerEntity playerEntity)
+        {
+            base.PrimaryAttackStop(playerEntity);
+            _suckingItems.Clear();
+        }
+
+        public override void DrawEffect(SpriteBatch spriteBatch, PlayerEntity playerEntity)
+        {
+            base.DrawEffect(spriteBatch, playerEntity);
+            Vector2 wrist = playerEntity._laserGlobalCenter == Vector2.Zero ? playerEntity.CurGlobalCenter : playerEntity._laserGlobalCenter;
+            foreach (InventoryItem item in _suckingItems)
+            {
+                Graphics.DrawLaser(spriteBatch, wrist, item.CurGlobalCenter, Color.Cyan);
+            }
+        }
+    }
+}

@@ -1,0 +1,45 @@
+using System;
+using Microsoft.Xna.Framework;
+using SignsOfLife.Entities.Items;
+using SignsOfLife.Entities.Mobs;
+using SignsOfLife.Maps;
+using SignsOfLife.Network;
+using SignsOfLife.Utils;
+
+namespace SignsOfLife.Entities.Mobs
+{
+    /// <summary>
+    /// A rooted crawler pod: it does not move, and lashes out at anything that comes within reach.
+    /// </summary>
+    class CrawlerPod : RiggedMob
+    {
+        public CrawlerPod()
+            : base("Crawler Pod", 48, 48, 0f)
+        {
+            _livingEntityType = LivingEntityType.CRAWLER_POD;
+            AddAnimationSet("Animations/Mobs/CrawlerPod/crawler_pod_", "idle", "attack", "die");
+            StartAnimation("idle");
+            PlayPersistentAnimation("idle", _defaultTransitionTime);
+            _animationOffsetX += 48 / 2;
+            _animationOffsetY += 48;
+            _wanderAttackRange = 50f;
+            fp = 0f;
+            _canShoveAround = false;
+            CanBeTeleported = false;
+            HostileToPlayer = true;
+            ViewRange = 120f;
+            AddBoneCollisionPoint("crawler_pod_tendril");
+        }
+
+        protected override void InitializeDrops()
+        {
+            AddDrop(InventoryItemType.CRAWLER_MEDULLA, 0, 1, 0.5f);
+        }
+
+        protected override void StartDeath()
+        {
+            base.StartDeath();
+            PerformAction(LivingEntityAction.DIE, 0, 0);
+        }
+    }
+}

@@ -1,0 +1,55 @@
+using System;
+using Microsoft.Xna.Framework;
+using SignsOfLife.Entities.Items;
+using SignsOfLife.Entities.Mobs;
+using SignsOfLife.Maps;
+using SignsOfLife.Network;
+using SignsOfLife.Utils;
+
+namespace SignsOfLife.Entities.Mobs
+{
+    /// <summary>
+    /// A heavy beast that charges at full run once it has a target and gores what it reaches.
+    /// </summary>
+    class Hog : RiggedMob
+    {
+        public Hog()
+            : base("Hog", 70, 45, 6f)
+        {
+            _livingEntityType = LivingEntityType.HOG;
+            AddAnimationSet("Animations/Mobs/Hog/hog_", "idle", "walk", "run", "attack", "die");
+            StartAnimation("idle");
+            PlayPersistentAnimation("idle", _defaultTransitionTime);
+            _animationOffsetX += 70 / 2;
+            _animationOffsetY += 45;
+            _wanderAttackRange = 35f;
+            fp = 0.4f;
+            fo = 2.2f;
+            HostileToPlayer = true;
+            KnockbackMultiplier = 1.5f;
+            AddBoneCollisionPoint("hog_tusk");
+        }
+
+        /// <summary>Runs instead of walking while it has a target.</summary>
+        protected override void PerformActionHelper(LivingEntityAction livingEntityAction)
+        {
+            if (Target != null && livingEntityAction == LivingEntityAction.WALK_LEFT)
+                livingEntityAction = LivingEntityAction.RUN_LEFT;
+            else if (Target != null && livingEntityAction == LivingEntityAction.WALK_RIGHT)
+                livingEntityAction = LivingEntityAction.RUN_RIGHT;
+            base.PerformActionHelper(livingEntityAction);
+        }
+
+        protected override void InitializeDrops()
+        {
+            AddDrop(InventoryItemType.RAW_RED_MEAT, 1, 2, 1f);
+            AddDrop(InventoryItemType.HIDE, 0, 1, 1f);
+        }
+
+        protected override void StartDeath()
+        {
+            base.StartDeath();
+            PerformAction(LivingEntityAction.DIE, 0, 0);
+        }
+    }
+}

@@ -1,0 +1,43 @@
+using System;
+using Microsoft.Xna.Framework;
+using SignsOfLife.Entities.Items;
+using SignsOfLife.Entities.Mobs;
+using SignsOfLife.Maps;
+using SignsOfLife.Network;
+using SignsOfLife.Utils;
+
+namespace SignsOfLife.Entities.Mobs
+{
+    /// <summary>
+    /// An armoured brawler: it walks up to its target and punches hard.
+    /// </summary>
+    class Puncher : RiggedMob
+    {
+        public Puncher()
+            : base("Puncher", 48, 80, 10f)
+        {
+            _livingEntityType = LivingEntityType.PUNCHER;
+            AddAnimationSet("Animations/Mobs/Puncher/puncher_", "idle", "walk", "attack", "die");
+            StartAnimation("idle");
+            PlayPersistentAnimation("idle", _defaultTransitionTime);
+            _animationOffsetX += 48 / 2;
+            _animationOffsetY += 80;
+            _wanderAttackRange = 40f;
+            fp = 0.45f;
+            HostileToPlayer = true;
+            KnockbackMultiplier = 2f;
+            AddBoneCollisionPoint("puncher_fist_front");
+        }
+
+        protected override void InitializeDrops()
+        {
+            AddDrop(InventoryItemType.CHITINOUS_PLATE, 1, 2, 0.5f);
+        }
+
+        protected override void StartDeath()
+        {
+            base.StartDeath();
+            PerformAction(LivingEntityAction.DIE, 0, 0);
+        }
+    }
+}

@@ -1,0 +1,80 @@
+using System;
+using Microsoft.Xna.Framework;
+using SignsOfLife.Entities.Items;
+using SignsOfLife.Entities.Mobs;
+using SignsOfLife.Maps;
+using SignsOfLife.Network;
+using SignsOfLife.Utils;
+using Microsoft.Xna.Framework.Graphics;
+using SignsOfLife.Entities.NPCs.Dog.DogEquipment;
+
+namespace SignsOfLife.Entities.NPCs.Dog
+{
+    /// <summary>
+    /// A dog. It adopts the nearest player as its owner, follows them about and bites what they
+    /// fight; the equipment strapped to it (a DogEquipment) aims and fires at its target.
+    /// </summary>
+    class DogNPC : RiggedMob
+    {
+        public DogEquipment.DogEquipment Equipment;
+
+        public DogNPC()
+            : base("Dog", 50, 40, 8f)
+        {
+            _livingEntityType = LivingEntityType.DOG;
+            AddAnimationSet("Animations/Mobs/Dog/dog_", "idle", "walk", "run", "attack", "die");
+            StartAnimation("idle");
+            PlayPersistentAnimation("idle", _defaultTransitionTime);
+            _animationOffsetX += 50 / 2;
+            _animationOffsetY += 40;
+            _wanderAttackRange = 35f;
+            fp = 0.6f;
+            fo = 1.6f;
+            HostileToPlayer = false;
+            AddBoneCollisionPoint("dog_head");
+        }
+
+        /// <summary>Without an owner, it takes the nearest player within 300 px.</summary>
+        protected override void UpdateWithAI(GameTime gameTime)
+        {
+            base.UpdateWithAI(gameTime);
+            if (!(Owner is PlayerEntity))
+            {
+                foreach (PlayerEntity player in _map.Players)
+                {
+                    if (GeomUtils.isWithin(player.CurGlobalCenter, CurGlobalCenter, 300f))
+                    {
+                        Owner = player;
+                        OwnerUUID = player.PlayerUUID;
+                        break;
+                    }
+                }
+            }
+        }
+
+        public override void Update(GameTime gameTime, Map map)
+        {
+            base.Update(gameTime, map);
+            if (!Dying && Equipment != null)
+                Equipment.UpdateAttached(gameTime, this);
+        }
+
+        public override void DrawInWorld(SpriteBatch spriteBatch)
+        {
+            base.DrawInWorld(spriteBatch);
+            if (!IsDead && Equipment != null)
+                Equipment.DrawAttached(spriteBatch, Vector2.Zero, this);
+        }
+
+        protected override void InitializeDrops()
+        {
+            AddDrop(InventoryItemType.RAW_RED_MEAT, 1, 1, 1f);
+        }
+
+        protected override void StartDeath()
+        {
+            base.StartDeath();
+            PerformAction(LivingEntityAction.DIE, 0, 0);
+        }
+    }
+}

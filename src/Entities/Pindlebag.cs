@@ -1,0 +1,44 @@
+using System;
+using Microsoft.Xna.Framework;
+using SignsOfLife.Entities.Items;
+using SignsOfLife.Entities.Mobs;
+using SignsOfLife.Maps;
+using SignsOfLife.Network;
+using SignsOfLife.Utils;
+
+namespace SignsOfLife.Entities
+{
+    /// <summary>
+    /// A soft sac creature that hangs from the ceiling and sways; it does nothing but burst when
+    /// killed.
+    /// </summary>
+    class Pindlebag : RiggedMob
+    {
+        public Pindlebag()
+            : base("Pindlebag", 30, 40, 0f)
+        {
+            _livingEntityType = LivingEntityType.PINDLEBAG;
+            AddAnimationSet("Animations/Mobs/Pindlebag/pindlebag_", "idle", "die");
+            StartAnimation("idle");
+            PlayPersistentAnimation("idle", _defaultTransitionTime);
+            _animationOffsetX += 30 / 2;
+            _animationOffsetY += 40;
+            _wanderAttackRange = -1f;
+            fp = 0f;
+            _canShoveAround = false;
+            HasFallDamage = false;
+            BloodColor = new Color(204, 153, 153);
+        }
+
+        protected override void InitializeDrops()
+        {
+            AddDrop(InventoryItemType.PLANT_FIBER, 1, 3, 1f);
+        }
+
+        protected override void StartDeath()
+        {
+            base.StartDeath();
+            PerformAction(LivingEntityAction.DIE, 0, 0);
+        }
+    }
+}

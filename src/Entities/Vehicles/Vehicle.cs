@@ -1,0 +1,121 @@
+using System.Collections.Generic;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
+using SignsOfLife.Maps;
+
+namespace SignsOfLife.Entities.Vehicles
+{
+    /// <summary>
+    /// Something that carries passengers (the escape pods). Passengers ride at a fixed offset in
+    /// the vehicle; the vehicle falls and collides like any body, draws its sprite (with a front
+    /// layer drawn over its passengers) and reports its landing.
+    /// </summary>
+    abstract class Vehicle : DynamicEntity
+    {
+        protected const string _texturePath = "SpriteSheets/prefabSpriteSheet";
+        protected const string _textureMapPath = "SpriteSheets/prefabSpriteSheetMap";
+
+        protected Texture2D _texture;
+        protected Rectangle _spriteBounds;
+        protected Rectangle _frontSpriteBounds;
+        protected bool _landed;
+        private List<DynamicEntity> _passengers = new List<DynamicEntity>();
+        private List<Vector2> _passengerOffsets = new List<Vector2>();
+
+        public Vehicle(Map map, Vector2 position, int width, int height, string spriteName)
+            : base(position.X, position.Y, width, height)
+        {
+            _map = map;
+            _texture = ContentHandler.GetTexture(_texturePath);
+            _spriteBounds = ContentHandler.GetCompiledRectangle(_textureMapPath, spriteName);
+            _frontSpriteBounds = ContentHandler.GetCompiledRectangle(_textureMapPath, spriteName + "_front");
+        }
+
+        public bool HasPassengers
+        {
+            get { return _passengers.Count > 0; }
+        }
+
+        /// <summary>Seats an entity at the given offset from the vehicle's corner.</summary>
+        public void AddPassenger(DynamicEntity passenger, Vector2 offset)
+        {
+            _passengers.Add(passenger);
+            _passengerOffsets.Add(offset);
+            passenger.SetVehicle(this);
+            PlacePassengers();
+        }
+
+        /// <summary>Lets every passenger out where they sit.</summary>
+        public void RemovePassengers()
+        {
+            foreach (DynamicEntity passenger in _passengers)
+            {
+                passenger.SetVehicle(null);
+                passenger.VelX = VelX;
+                passenger.VelY = 0f;
+            }
+            _passengers.Clear();
+            _passengerOffsets.Clear();
+        }
+
+        private void PlacePassengers()
+        {
+            for (int i = 0; i < _passengers.Count; i++)
+            {
+                _passengers[i].X = X + _passengerOffsets[i].X;
+                _passengers[i].Y = Y + _passengerOffsets[i].Y;
+                _passengers[i].VelX = 0f;
+                _passengers[i].VelY = 0f;
+            }
+        }
+
+        public virtual void Update(GameTime gameTime)
+        {
+            Update(gameTime, _map);
+        }
+
+        /// <summary>Moves under its own physics, carries its passengers and notices its landing.</summary>
+        public override void Update(GameTime gameTime, Map map)
+        {
+            base.Update(gameTime, map);
+            PlacePassengers();
+            if (!_landed && IsOnGround())
+            {
+                _landed = true;
+                Landed();
+            }
+        }
+
+        /// <summary>Runs once, when the vehicle first comes to rest on the ground.</summary>
+        protected virtual void Landed()
+        {
+        }
+
+        public virtual void Draw(SpriteBatch spriteBatch)
+        {
+            DrawSprite(spriteBatch, _spriteBounds);
+        }
+
+        /// <summary>The front of the vehicle, over its passengers.</summary>
+        public override void DrawOver(SpriteBatch spriteBatch)
+        {
+            DrawSprite(spriteBatch, _frontSpriteBounds);
+        }
+
+        /// <summary>What shows behind the world's background layers (trails seen from afar).</summary>
+        public virtual void DrawBelowBackground(SpriteBatch spriteBatch)
+        {
+        }
+
+        protected void DrawSprite(SpriteBatch spriteBatch, Rectangle bounds)
+        {
+            if (IsDead || bounds.Width == 0)
+                return;
+            float offsetX = _map != null ? _map.DetermineEntityLoopOffsetX(this) : 0f;
+            spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.AlphaBlend, null, null, null, null, SpaceGame.GetCamera().get_transformation());
+            spriteBatch.Draw(_texture, new Vector2(offsetX + DisplayX + Width / 2, DisplayY + Height / 2), bounds, Color.White, _rotation,
+                new Vector2(bounds.Width / 2, bounds.Height / 2), 1f, SpriteEffects.None, 0f);
+            spriteBatch.End();
+        }
+    }
+}

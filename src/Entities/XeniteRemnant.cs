@@ -1,0 +1,44 @@
+using System;
+using Microsoft.Xna.Framework;
+using SignsOfLife.Entities.Items;
+using SignsOfLife.Entities.Mobs;
+using SignsOfLife.Maps;
+using SignsOfLife.Network;
+using SignsOfLife.Utils;
+
+namespace SignsOfLife.Entities
+{
+    /// <summary>
+    /// A shard of living xenite risen from a remnant deposit; its blows deal xenite damage.
+    /// </summary>
+    class XeniteRemnant : RiggedMob
+    {
+        public XeniteRemnant()
+            : base("Xenite Remnant", 40, 64, 8f)
+        {
+            _livingEntityType = LivingEntityType.XENITE_REMNANT;
+            AddAnimationSet("Animations/Mobs/XeniteRemnant/xenite_remnant_", "idle", "walk", "attack", "die");
+            StartAnimation("idle");
+            PlayPersistentAnimation("idle", _defaultTransitionTime);
+            _animationOffsetX += 40 / 2;
+            _animationOffsetY += 64;
+            _wanderAttackRange = 40f;
+            fp = 0.35f;
+            HostileToPlayer = true;
+            _isXenoid = true;
+            BloodColor = new Color(190, 255, 255);
+            AddBoneCollisionPoint("xenite_remnant_arm");
+        }
+
+        protected override void InitializeDrops()
+        {
+            AddDrop(InventoryItemType.XENITE_CRYSTALFORM, 1, 2, 0.75f);
+        }
+
+        protected override void StartDeath()
+        {
+            base.StartDeath();
+            PerformAction(LivingEntityAction.DIE, 0, 0);
+        }
+    }
+}
