@@ -49,6 +49,7 @@ using SignsOfLife.Entities.NPCs.Aliens;
 using SignsOfLife.Entities.NPCs;
 using SignsOfLife.Entities.Items.Furniture.Tech;
 using SignsOfLife.Entities.Items.Blueprints;
+using Blueprint = SignsOfLife.Entities.Items.Blueprints.Blueprint;
 using SignsOfLife.Entities.Items.HeldItems.Gadgets;
 using SignsOfLife.Audio;
 using SignsOfLife.Entities.HeldItems;

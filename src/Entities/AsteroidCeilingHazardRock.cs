@@ -30,7 +30,7 @@ namespace SignsOfLife.Entities
 
         public SP_AsteroidCeilingHazard _myOwner;
 
-        public AsteroidCeilingHazardRock(float x, float y, int width, int height, float rotation, DynamicEntity owner, StaticPrefab spOwner, float gunDamageModifier)
+        public AsteroidCeilingHazardRock(float x, float y, int width, int height, float rotation, DynamicEntity owner, StaticPrefab spOwner, float gunDamageModifier = 1.0f)
         : base(_name, x, y, width, height, owner, spOwner, gunDamageModifier)
         {
             _rotation = rotation;

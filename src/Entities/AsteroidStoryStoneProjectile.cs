@@ -22,7 +22,7 @@ namespace SignsOfLife.Entities
 
 
 
-        public AsteroidStoryStoneProjectile(float x, float y, int width, int height, float rotation, DynamicEntity owner, StaticPrefab spOwner, float gunDamageModifier)
+        public AsteroidStoryStoneProjectile(float x, float y, int width, int height, float rotation, DynamicEntity owner, StaticPrefab spOwner, float gunDamageModifier = 1.0f)
         : base(_name, x, y, width, height, owner, spOwner, gunDamageModifier)
         {
             // Starts at rest and only falls under gravity; it deals no damage.

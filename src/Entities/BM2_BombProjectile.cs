@@ -43,7 +43,7 @@ namespace SignsOfLife.Entities
         /// _speed is 0, so the rotation term adds nothing and the initial velocity is exactly the
         /// velocity argument.
         /// </summary>
-        public BM2_BombProjectile(float x, float y, int width, int height, float rotation, LivingEntity owner, Vector2 velocity, float gunDamageModifier)
+        public BM2_BombProjectile(float x, float y, int width, int height, float rotation, LivingEntity owner, Vector2 velocity, float gunDamageModifier = 1.0f)
             : base(_name, x, y, width, height, owner, null, gunDamageModifier)
         {
             _speed = 0;

@@ -39,7 +39,7 @@ namespace SignsOfLife.Entities
         private static float LIFETIME_AFTER_HIT = 3000;
         private static float LIFETIME = 20000;
         
-        public BM2_BounceProjectile(float x, float y, int width, int height, float rotation, LivingEntity owner, Vector2 velocity, float gunDamageModifier)
+        public BM2_BounceProjectile(float x, float y, int width, int height, float rotation, LivingEntity owner, Vector2 velocity, float gunDamageModifier = 1.0f)
             : base(_name, x, y, width, height, owner, null, gunDamageModifier)
         {
             _speed = 0;

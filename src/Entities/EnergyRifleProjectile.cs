@@ -31,7 +31,7 @@ namespace SignsOfLife.Entities {
         public int MaxNumHits = 3;
         public List<LivingEntity> HitSoFar = new List<LivingEntity>();
 
-        public EnergyRifleProjectile(float x, float y, int width, int height, float rotation, DynamicEntity owner, float gunDamageModifier, int shotType)
+        public EnergyRifleProjectile(float x, float y, int width, int height, float rotation, DynamicEntity owner, float gunDamageModifier, int shotType = 0)
         : base(_name, x, y, width, height, owner, null, gunDamageModifier) {
             _shotType = shotType;
 

@@ -755,7 +755,7 @@ namespace SignsOfLife.Entities
         {
             foreach (ArmorSetBonus bonus in _playerEntity.ArmorSetBonuses)
             {
-                StatusEffect status = StatusEffect.GetStatusEffectByType(bonus.EffectType, _playerEntity, 500f, bonus.Intensity, doParticle:false, addEquip: true);
+                StatusEffect status = StatusEffect.GetStatusEffectByType(bonus.EffectType, _playerEntity, 500f, bonus.Intensity, false, fromArmor: true);
                 if (status != null)
                 {
                     status.ShowParticles = false;

@@ -29,7 +29,7 @@ namespace SignsOfLife.Entities
         public int MaxNumHits = 3;
         public List<LivingEntity> HitSoFar = new List<LivingEntity>();
 
-        public GaussSlug(float x, float y, int width, int height, float rotation, DynamicEntity owner, float gunDamageModifier)
+        public GaussSlug(float x, float y, int width, int height, float rotation, DynamicEntity owner, float gunDamageModifier = 1.0f)
         : base(_name, x, y, width, height, owner, null, gunDamageModifier)
         {
             _projectileTexture = (Texture2D)ContentHandler.GetTexture(_texturePath);

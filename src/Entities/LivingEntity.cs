@@ -96,7 +96,7 @@ namespace SignsOfLife.Entities
         public Vector2 OverrideBestiaryOffset = Vector2.Zero;
 
         // Status effects
-        protected List<StatusEffect> _statusEffects = new List<StatusEffect>();
+        public List<StatusEffect> _statusEffects = new List<StatusEffect>();
         private LivingEntityStatusEffects _livingEntityStatusEffects = new LivingEntityStatusEffects();
         public List<StatusEffectType> DisplayingStatusEffectTypes = new List<StatusEffectType>();
 
@@ -739,20 +739,58 @@ namespace SignsOfLife.Entities
         {
             PlayDamageSound(collisionPoint);
 
-            if (CanBleed && _bloodSpray && _map != null)
+            if (CanBleed && _bloodSpray)
             {
-                int count = Math.Min(2 + (int)(damage / 5f), 12);
-                for (int i = 0; i < count; i++)
-                {
-                    float angle = (float)(MathUtils.random.NextDouble() * Math.PI * 2);
-                    float speed = 1f + (float)MathUtils.random.NextDouble() * 3f;
-                    _map.BelowLightingManualParticles.Add(new BloodParticle(this, collisionPoint, GeomUtils.angleRadToVector(angle) * speed, BloodColor));
-                }
+                Vector2 away = collisionPoint - CurGlobalCenter;
+                BloodSpray(collisionPoint, away == Vector2.Zero ? new Vector2(0f, -1f) : away, Math.Min(2f + damage / 5f, 12f));
+            }
+        }
+
+        /// <summary>
+        /// Sprays drops of blood from a point, fanned around the given direction; strength sets
+        /// how many drops and how fast they fly.
+        /// </summary>
+        public void BloodSpray(Vector2 origin, Vector2 direction, float strength)
+        {
+            if (_map == null || !CanBleed)
+                return;
+            float baseAngle = (float)Math.Atan2(direction.Y, direction.X);
+            int count = (int)Math.Max(strength, 1f);
+            for (int i = 0; i < count; i++)
+            {
+                float angle = baseAngle + (float)(MathUtils.random.NextDouble() - 0.5) * MathHelper.PiOver2;
+                float speed = 1f + (float)MathUtils.random.NextDouble() * strength * 0.4f;
+                _map.BelowLightingManualParticles.Add(new BloodParticle(this, origin, GeomUtils.angleRadToVector(angle) * speed, BloodColor));
             }
         }
 
         protected virtual void PlayDamageSound(Vector2 collisionPoint)
         {
+        }
+
+        /// <summary>Plays a hurt cue at the creature when the local player is within range.</summary>
+        protected void PlayDamageSound(string cueName, float range)
+        {
+            if (SpaceGame._playerEntity != null && GeomUtils.isWithin(SpaceGame._playerEntity.CurGlobalCenter, CurGlobalCenter, range))
+            {
+                AudioHandler.PlayPositionalSoundFX(cueName, CurGlobalCenter, 0f);
+            }
+        }
+
+        /// <summary>
+        /// Throws gibs of the named sprites up from the body, within angleRange either side of
+        /// straight up, at speeds between the two given.
+        /// </summary>
+        protected void EmitGibs(List<string> gibNames, float angleRange, float minVelocity, float maxVelocity)
+        {
+            if (_map == null)
+                return;
+            foreach (string gibName in gibNames)
+            {
+                double angle = -Math.PI / 2 + (MathUtils.random.NextDouble() * 2 - 1) * angleRange;
+                float speed = minVelocity + (float)MathUtils.random.NextDouble() * (maxVelocity - minVelocity);
+                _map.AboveLightingManualParticles.Add(new SignsOfLife.Particles.Gibs.Gib(this, CurGlobalCenter, GeomUtils.angleRadToVector(angle) * speed, gibName, 4000));
+            }
         }
 
         /// <summary>Hook run when something hurts this creature: it is angered by the source.</summary>
@@ -767,7 +805,7 @@ namespace SignsOfLife.Entities
             }
         }
 
-        public virtual void DamagedByTouch(DynamicEntity entityDamager, float damage, Vector2 collisionPoint, float criticalMultiplier, DamageType damageType, Bone bone = null, string boneName = null)
+        public virtual void DamagedByTouch(DynamicEntity entityDamager, float damage, Vector2 collisionPoint, float criticalMultiplier, DamageType damageType = DamageType.PHYSICAL, Bone bone = null, string boneName = null)
         {
             DealDamage(damage * criticalMultiplier, 0f, 0f, entityDamager, damageType, collisionPoint, bone, boneName);
             DamagedByEntity(entityDamager);
@@ -907,6 +945,17 @@ namespace SignsOfLife.Entities
                 }
             }
             _statusEffects.Add(statusEffect);
+        }
+
+        /// <summary>Ends every running effect except those that come from worn armour.</summary>
+        public void ClearStatusEffects()
+        {
+            foreach (StatusEffect statusEffect in _statusEffects)
+            {
+                if (!statusEffect.FromArmor)
+                    statusEffect.IsDead = true;
+            }
+            LivingEntityStatusEffects._parasiteGrowthLevel = 0f;
         }
 
         public bool HasStatusEffect(StatusEffectType statusEffectType)

@@ -235,6 +235,11 @@ namespace SignsOfLife.Entities
         /// World position of a point given in the bone's own frame (textureOffsetPosition), or
         /// of the bone itself for Vector2.Zero. Unknown bones give the rig origin.
         /// </summary>
+        public Vector2 GetGlobalBonePosition(string boneName)
+        {
+            return GetGlobalBonePosition(boneName, Vector2.Zero);
+        }
+
         public virtual Vector2 GetGlobalBonePosition(string boneName, Vector2 textureOffsetPosition)
         {
             int boneIndex = _animationPlayer.GetBoneTransformIndex(boneName);

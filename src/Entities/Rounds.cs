@@ -174,7 +174,7 @@ namespace SignsOfLife.Entities
         /// </summary>
         static string _projectileName = "9mm Round";
 
-        public Round_9mm( float x, float y, int width, int height, float rotation, DynamicEntity owner, float gunDamageModifier ) : base( _projectileName, x, y, width, height, rotation, owner, gunDamageModifier )
+        public Round_9mm( float x, float y, int width, int height, float rotation, DynamicEntity owner, float gunDamageModifier = 1.0f ) : base( _projectileName, x, y, width, height, rotation, owner, gunDamageModifier )
         {
             _speed = 80.0f;
 

@@ -464,7 +464,7 @@ namespace SignsOfLife.Entities {
             Vector2 aimVector = GeomUtils.angleRadToVector(rand);
             var speed = (float)MathUtils.random.NextDouble() * 4 + 5;
             var p = new ChaosBolt(_curSpell, _map, e.X, e.Y, aimVector * speed, this, null, 0, 
-                (float)MathUtils.random.NextDouble() * 4 + 15, MathUtils.random.NextDouble() < 0.5);
+                (float)MathUtils.random.NextDouble() * 4 + 15, MathUtils.random.NextDouble() < 0.5, 1f);
             EntityHandler.AddTopProjectile(_map, p);
         }
 
@@ -474,7 +474,7 @@ namespace SignsOfLife.Entities {
             if(lastTarget != null) {
                 Vector2 aimVector = GeomUtils.angleRadToVector(GeomUtils.getAimAngleRad(e, lastTarget.CurGlobalCenter));
                 var speed = (float)MathUtils.random.NextDouble() * 4 + 5;
-                var p = new CalmMindBolt(_curSpell, _map, e.X, e.Y, aimVector * speed, this, lastTarget);
+                var p = new CalmMindBolt(_curSpell, _map, e.X, e.Y, aimVector * speed, this, lastTarget, 0, 1f);
                 EntityHandler.AddTopProjectile(_map, p);
             }
         }

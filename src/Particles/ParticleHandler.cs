@@ -494,7 +494,7 @@ namespace SignsOfLife.Particles
 		//the rotation logic works as long as the emitter is a conical emitter only, **********
 		//If you want to have the effect last for a certain amount of time for various reasons then
 		//a) increase emitter timeout or b) set AlwaysLive="true" (recommended) 
-		public static void TriggerManagedOnce(string particleEffectPath, Vector2 position, ParticleDepth particleDepth, 
+		public static void TriggerManagedOnce(string particleEffectPath, Vector2 position, ParticleDepth particleDepth = ParticleDepth.OVER_LIGHTING, 
             float rotationRad = 0f, ParticleEffect pEffect = null, string overrideParticleDirectory = null, ZipArchive zipArchive = null)
         {
 			TimedParticleEffect tPfx = null;
@@ -533,7 +533,7 @@ namespace SignsOfLife.Particles
 		//BIG NOTE: the AddParticle function must be called with a single ID alone, in order for the cache lookup to happen properly
 		//BIG NOTE: this method cannot be used for rotation, please use TriggerManaged once if you want that
 		//BIG NOTE: This should autolook up texture based on particle path numbering convention always
-        public static void TriggerManagedPersistent(int managedID, string particleEffectPath, Vector2 position, ParticleDepth particleDepth,
+        public static void TriggerManagedPersistent(int managedID, string particleEffectPath, Vector2 position, ParticleDepth particleDepth = ParticleDepth.OVER_LIGHTING,
             float rotationRad = 0f, ParticleEffect pEffect = null, string overrideParticleDirectory = null, ZipArchive zipArchive = null)
         {
             TimedParticleEffect tPfx = null;

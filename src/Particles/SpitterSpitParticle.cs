@@ -12,6 +12,7 @@ namespace SignsOfLife.Particles
     {
         private const float DAMAGE = 4f;
         private readonly Entity _owner;
+        public float _damageScale = 1f;
 
         public SpitterSpitParticle(Entity owner, Vector2 position, Vector2 velocity, int lifeTime)
             : base(owner, position, velocity, "spitter_spit", lifeTime)
@@ -29,7 +30,7 @@ namespace SignsOfLife.Particles
             {
                 source = source.Owner;
             }
-            livingEntity.DamagedByDirectDamage(source, DAMAGE, Position, DamageType.CORROSIVE);
+            livingEntity.DamagedByDirectDamage(source, DAMAGE * _damageScale, Position, DamageType.CORROSIVE);
             livingEntity.AddStatusEffect(StatusEffect.GetStatusEffectByType(StatusEffectType.SPITTER_SPIT, livingEntity, 3000f, 1f, false));
         }
 

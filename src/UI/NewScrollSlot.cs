@@ -190,8 +190,8 @@ namespace SignsOfLife.UI
 
         public void Draw(SpriteBatch spriteBatch, Texture2D texture, NewScrollSlot selectedSlot)
         {
-            // The category icon is drawn only once the scroll bar has finished transitioning in.
-            if (NewHUD.ScrollSlotState == HUD.TransitionState.Shown)
+            // The category icon is drawn only while the slots are sorted automatically by category.
+            if (NewHUD.ScrollSlotState == ScrollSlotState.AUTOMATIC)
                 spriteBatch.Draw(texture, this.Position + new Vector2((float)(this._slotHolderBounds.Width / 2 - this._iconBounds.Width / 2), 55f), new Rectangle?(this._iconBounds), Color.White);
 
             spriteBatch.Draw(texture, this.Position, new Rectangle?(this._slotHolderBounds), Color.White);

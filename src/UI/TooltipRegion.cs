@@ -35,7 +35,7 @@ namespace SignsOfLife.UI
 				case TooltipRegionType.ENERGY:
 					// The pattern match is false both when no battery is equipped and when it is
 					// another type, and both lead to the no-battery text.
-					if (SpaceGame._playerEntity.Equipment.Battery is Entities.Items.HeldItems.Consumables.Potions.NewBattery battery)
+					if (SpaceGame._playerEntity.Equipment.Battery is Entities.Items.HeldItems.NewBattery battery)
 					{
 						if (battery.BatteryCharge > 0)
 						{

@@ -23,7 +23,7 @@ namespace SignsOfLife.Entities.Items
     /// Base of every item: a small physics entity while it lies in the world, a sprite in a
     /// container otherwise. Stacks share one instance whose Amount counts the pieces.
     /// </summary>
-    abstract class InventoryItem : DynamicEntity
+    abstract class InventoryItem : DynamicEntity, IAnchored
     {
         public const int MULTIPLE_QUANTITY_SHIFT = 4;
 
@@ -134,6 +134,11 @@ namespace SignsOfLife.Entities.Items
         }
 
         public float Weight { get; set; }
+
+        /// <summary>
+        /// The sound the item makes when crafted (wood unless set).
+        /// </summary>
+        public CraftSound CraftSound { get; set; }
         public int FuelValue { get; set; }
         public string AutoOrganizeString { get; set; }
 

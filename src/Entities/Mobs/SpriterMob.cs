@@ -410,9 +410,14 @@ namespace SignsOfLife.Entities.Mobs
             return data != null ? data.BoneName : null;
         }
 
+        public bool SpriterIsAtPoint(Vector2 point)
+        {
+            return GetSpriterBoneDataAtPoint(point) != null;
+        }
+
         public override bool IsAtPointSemiOptimized(Vector2 point)
         {
-            return IsWithinRoughBoundingRadius(point) && GetSpriterBoneDataAtPoint(point) != null;
+            return IsWithinRoughBoundingRadius(point) && SpriterIsAtPoint(point);
         }
 
         public override Bone GetBoneAtPoint(Vector2 globalPosition)

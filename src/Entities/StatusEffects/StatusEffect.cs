@@ -52,7 +52,7 @@ namespace SignsOfLife.Entities.StatusEffects
         /// <summary>Constructor for StatusEffect class. Represents an effect 
         ///          acting on an entity such as poison, heal, energy.
         /// </summary>
-        public StatusEffect(LivingEntity affectedLivingEntity, StatusEffectType effectType, float duration, float intensity, bool stacks, bool fromArmor = false)
+        public StatusEffect(LivingEntity affectedLivingEntity, StatusEffectType effectType, float duration, float intensity, bool stacks = false, bool fromArmor = false)
         {
             _affectedLivingEntity = affectedLivingEntity;
             _effectType = effectType;
@@ -716,7 +716,7 @@ namespace SignsOfLife.Entities.StatusEffects
         /// over the built-in classes below. Types that are neither configured nor listed give null,
         /// so callers must check.
         /// </summary>
-        public static StatusEffect GetStatusEffectByType(StatusEffectType effectType, LivingEntity affectedLivingEntity, float duration, float intensity, bool stacks, bool fromArmor = false)
+        public static StatusEffect GetStatusEffectByType(StatusEffectType effectType, LivingEntity affectedLivingEntity, float duration, float intensity = 1f, bool stacks = false, bool fromArmor = false)
         {
             if (Config._dataStatusEffectByType.ContainsKey(effectType))
             {

@@ -58,6 +58,18 @@ namespace SignsOfLife.Entities.Vehicles
             _passengerOffsets.Clear();
         }
 
+        public bool IsPassenger(DynamicEntity entity)
+        {
+            return _passengers.Contains(entity);
+        }
+
+        /// <summary>Where the passenger sits, from the vehicle's corner.</summary>
+        public Vector2 GetPassengerPositionOffset(DynamicEntity entity)
+        {
+            int index = _passengers.IndexOf(entity);
+            return index >= 0 ? _passengerOffsets[index] : Vector2.Zero;
+        }
+
         private void PlacePassengers()
         {
             for (int i = 0; i < _passengers.Count; i++)
@@ -74,11 +86,10 @@ namespace SignsOfLife.Entities.Vehicles
             Update(gameTime, _map);
         }
 
-        /// <summary>Moves under its own physics, carries its passengers and notices its landing.</summary>
+        /// <summary>Moves under its own physics and notices its landing; passengers follow it.</summary>
         public override void Update(GameTime gameTime, Map map)
         {
             base.Update(gameTime, map);
-            PlacePassengers();
             if (!_landed && IsOnGround())
             {
                 _landed = true;

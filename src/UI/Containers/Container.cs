@@ -6,6 +6,7 @@ using Microsoft.Xna.Framework.Graphics;
 using SignsOfLife.Audio;
 using SignsOfLife.Entities;
 using SignsOfLife.Entities.Items;
+using SignsOfLife.Entities.Items.HeldItems;
 using SignsOfLife.Entities.Items.Materials;
 using SignsOfLife.Network;
 using SignsOfLife.Prefabs.StaticPrefabs;
@@ -163,10 +164,18 @@ namespace SignsOfLife.UI.Containers
             set { _itemBounds = value; }
         }
 
+        /// <summary>
+        /// Setting it places the close, grid, organize and loot-all buttons around it again.
+        /// </summary>
         public Vector2 CloseButtonCenter
         {
             get { return _closeButtonCenter; }
-            set { _closeButtonCenter = value; }
+            set
+            {
+                _closeButtonCenter = value;
+                InitializeButtons();
+                InitializeTooltips();
+            }
         }
 
         public float CloseButtonRadius
@@ -604,7 +613,7 @@ namespace SignsOfLife.UI.Containers
                 root.HandleAddAmmo(item);
                 RefreshAmmoCount(root, item.NewInventoryItemType);
                 if (SpaceGame._hud != null && SpaceGame._hud._craftingWindow != null && root == SpaceGame._playerEntity?.GetInventory())
-                    SpaceGame._hud._craftingWindow.AddRecipesUnlockedBy(item);
+                    SpaceGame._hud._craftingWindow.AddRecipesUnlockedBy(item, true);
             }
         }
 
@@ -821,7 +830,7 @@ namespace SignsOfLife.UI.Containers
             if (SpaceGame._hud == null || SpaceGame._hud._craftingWindow == null)
                 return;
             foreach (InventoryItem item in AllItemsRecursive())
-                SpaceGame._hud._craftingWindow.AddRecipesUnlockedBy(item);
+                SpaceGame._hud._craftingWindow.AddRecipesUnlockedBy(item, false);
         }
 
         public void PrintCounted()
@@ -832,17 +841,15 @@ namespace SignsOfLife.UI.Containers
         }
 
         /// <summary>
-        /// Sorts the items by category and name and lines them up in rows from the top left of the
-        /// item area.
+        /// Sorts the items (those of the filter category first, then by category and name) and lines
+        /// them up in rows from the top left of the item area.
         /// </summary>
         public void Organize()
         {
             List<InventoryItem> sorted;
             lock (LockObject)
             {
-                sorted = _contents.Where(i => _filterString == null || i.Category == _filterString)
-                    .Concat(_contents.Where(i => _filterString != null && i.Category != _filterString))
-                    .OrderBy(i => _filterString != null && i.Category != _filterString)
+                sorted = _contents.OrderBy(i => _filterString != null && i.Category != _filterString)
                     .ThenBy(i => i.Category ?? "").ThenBy(i => i.Name ?? "").ToList();
                 _gridContents = new List<InventoryItem>(sorted);
             }

@@ -7,6 +7,7 @@ using Microsoft.Xna.Framework.Graphics;
 using SignsOfLife.Audio;
 using SignsOfLife.Crafting;
 using SignsOfLife.Entities.Items;
+using SignsOfLife.Entities.Items.HeldItems;
 using SignsOfLife.UI.Containers;
 using SignsOfLife.Utils;
 using SignsOfLife.XML;
@@ -119,16 +120,20 @@ namespace SignsOfLife.UI.Gumps
 
         /// <summary>
         /// Learns the recipes that are neither granted at start nor found by scanning and that
-        /// use this item as a material.
+        /// use this item as a material; announce marks them new.
         /// </summary>
-        public void AddRecipesUnlockedBy(InventoryItem item)
+        public void AddRecipesUnlockedBy(InventoryItem item, bool announce)
         {
             foreach (Recipe recipe in Config.GetRecipes())
             {
                 if (recipe.AutoGrant || recipe.AcquireThroughScan || !IsShown(recipe) || _recipes.Contains(recipe) || recipe.RequiredMaterials == null)
                     continue;
-                if (recipe.RequiredMaterials.Any(m => m.InventoryItemTypes != null && m.InventoryItemTypes.Contains(item.NewInventoryItemType)))
+                if (!recipe.RequiredMaterials.Any(m => m.InventoryItemTypes != null && m.InventoryItemTypes.Contains(item.NewInventoryItemType)))
+                    continue;
+                if (announce)
                     AddNewRecipe(recipe);
+                else
+                    AddRecipe(recipe);
             }
         }
 
@@ -340,6 +345,14 @@ namespace SignsOfLife.UI.Gumps
             return _recipeBox.IsAtPoint(new Vector2(localMouseX, localMouseY)) || _recipeBox.IsButtonAtPoint(localMouseX, localMouseY)
                 || _scrollUpButton.IsAtPoint(localMouseX, localMouseY) || _scrollDownButton.IsAtPoint(localMouseX, localMouseY)
                 || _craftButton.IsAtPoint(localMouseX, localMouseY) || base.IsButtonAtPoint(localMouseX, localMouseY);
+        }
+
+        /// <summary>
+        /// The artwork is stretched over the whole window, so all of it is solid.
+        /// </summary>
+        public override bool IsAtPoint(int screenX, int screenY)
+        {
+            return screenX >= X && screenX < X + Width && screenY >= Y && screenY < Y + Height;
         }
 
         public override void ScrollUp()

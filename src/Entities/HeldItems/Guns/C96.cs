@@ -17,7 +17,7 @@ namespace SignsOfLife.Entities.HeldItems.Guns
         private static string _gunItemTextureName = "gun_c96";
 
         public C96()
-            : base(C96._name, C96._gunItemTextureName)
+            : base(C96._name, C96._gunItemTextureName, null)
         {
             this._gunBoneName = "c96_base";
             this.BulletSpawnOffset = new Vector2(63, 4);

@@ -226,9 +226,9 @@ namespace SignsOfLife.Entities.HeldItems.Guns
 
 		public override void DrawHolding(SpriteBatch spriteBatch, Vector2 screenGameFieldPosition, Vector2 drawPosition, bool isFlipped, AnimationPlayer holdAnimationPlayer, PlayerEntity playerEntity, Texture2D manCompiledTexture)
 		{
-			Bounds upperArmBounds = GetUpperArmTextureBounds(playerEntity);
-			Bounds forearmBounds = GetForearmTextureBounds(playerEntity);
-			Bounds handBounds = GetHandTextureBounds(playerEntity);
+			TextureBounds upperArmBounds = GetUpperArmTextureBounds(playerEntity);
+			TextureBounds forearmBounds = GetForearmTextureBounds(playerEntity);
+			TextureBounds handBounds = GetHandTextureBounds(playerEntity);
 
 			int upperArmBoneIndex = playerEntity._animationPlayer.GetBoneTransformIndex(playerEntity._frontUpperArmBoneName);
 			Vector2 upperArmPosDiff = playerEntity._animationPlayer.BoneTransformations[upperArmBoneIndex].Position;

@@ -144,7 +144,7 @@ namespace SignsOfLife.Entities.Items.Armor
         /// </summary>
         public void DrawBackBoot(SpriteBatch spriteBatch, NPCs.Aliens.NPCEntity npcEntity, Animation animation)
         {
-            if (npcEntity.PlayerGender == NPCs.Aliens.NPCEntity.Gender.MALE)
+            if (npcEntity.PlayerGender == PlayerGender.MALE)
             {
                 if (this._backLowerlegTextureName != null)
                 {
@@ -166,7 +166,7 @@ namespace SignsOfLife.Entities.Items.Armor
         /// </summary>
         public void DrawFrontBoot(SpriteBatch spriteBatch, NPCs.Aliens.NPCEntity npcEntity, Animation animation)
         {
-            if (npcEntity.PlayerGender == NPCs.Aliens.NPCEntity.Gender.MALE)
+            if (npcEntity.PlayerGender == PlayerGender.MALE)
             {
                 if (this._frontLowerlegTextureName != null)
                 {

@@ -364,7 +364,7 @@ namespace SignsOfLife.Entities.Items.Armor
 
             // Male players use the plain texture names and every other gender uses the Female
             // variants. A null name skips the bone.
-            if (playerEntity._playerGender == BioticsLib.PlayerGenderType.Male)
+            if (playerEntity._playerGender == PlayerGender.MALE)
             {
                 if (BackUpperArmTextureName != null)
                 {
@@ -391,7 +391,7 @@ namespace SignsOfLife.Entities.Items.Armor
 	            Graphics.ColorShader.Parameters["desaturation"].SetValue(1);
             }
 
-            if (playerEntity._playerGender == BioticsLib.PlayerGenderType.Male)
+            if (playerEntity._playerGender == PlayerGender.MALE)
             {
                 if (FrontUpperArmTextureName != null)
                 {
@@ -420,7 +420,7 @@ namespace SignsOfLife.Entities.Items.Armor
 
             // Unlike the upper-arm methods, there is no null check here, so DrawBone is given the
             // name even when it is null.
-            if (playerEntity._playerGender == BioticsLib.PlayerGenderType.Male)
+            if (playerEntity._playerGender == PlayerGender.MALE)
             {
 	            DrawBone(ref spriteBatch, ref animationPlayer, ref animation, playerEntity._backForearmBoneName, BackLowerArmTextureName, ref playerEntity);
             }
@@ -441,7 +441,7 @@ namespace SignsOfLife.Entities.Items.Armor
 	            Graphics.ColorShader.Parameters["desaturation"].SetValue(1);
             }
 
-            if (playerEntity._playerGender == BioticsLib.PlayerGenderType.Male)
+            if (playerEntity._playerGender == PlayerGender.MALE)
             {
 	            DrawBone(ref spriteBatch, ref animationPlayer, ref animation, playerEntity._backHandBoneName, HandTextureName, ref playerEntity);
             }
@@ -463,7 +463,7 @@ namespace SignsOfLife.Entities.Items.Armor
 	            Graphics.ColorShader.Parameters["desaturation"].SetValue(1);
             }
 
-            if (playerEntity._playerGender == BioticsLib.PlayerGenderType.Male)
+            if (playerEntity._playerGender == PlayerGender.MALE)
             {
 	            DrawBone(ref spriteBatch, ref animationPlayer, ref animation, playerEntity._frontForearmBoneName, FrontLowerArmTextureName, ref playerEntity);
             }
@@ -484,7 +484,7 @@ namespace SignsOfLife.Entities.Items.Armor
 	            Graphics.ColorShader.Parameters["desaturation"].SetValue(1);
             }
 
-            if (playerEntity._playerGender == BioticsLib.PlayerGenderType.Male)
+            if (playerEntity._playerGender == PlayerGender.MALE)
             {
 	            DrawBone(ref spriteBatch, ref animationPlayer, ref animation, playerEntity._frontHandBoneName, HandTextureName, ref playerEntity);
             }
@@ -508,7 +508,7 @@ namespace SignsOfLife.Entities.Items.Armor
 	            Graphics.ColorShader.Parameters["desaturation"].SetValue(1);
             }
 
-            if (playerEntity._playerGender == BioticsLib.PlayerGenderType.Male)
+            if (playerEntity._playerGender == PlayerGender.MALE)
             {
                 if (BackUpperlegTextureName != null)
                 {
@@ -535,7 +535,7 @@ namespace SignsOfLife.Entities.Items.Armor
 	            Graphics.ColorShader.Parameters["desaturation"].SetValue(1);
             }
 
-            if (playerEntity._playerGender == BioticsLib.PlayerGenderType.Male)
+            if (playerEntity._playerGender == PlayerGender.MALE)
             {
                 if (FrontUpperlegTextureName != null)
                 {
@@ -562,7 +562,7 @@ namespace SignsOfLife.Entities.Items.Armor
 	            Graphics.ColorShader.Parameters["desaturation"].SetValue(1);
             }
 
-            if (playerEntity._playerGender == BioticsLib.PlayerGenderType.Male)
+            if (playerEntity._playerGender == PlayerGender.MALE)
             {
                 if (PelvisTextureName != null)
                 {
@@ -591,7 +591,7 @@ namespace SignsOfLife.Entities.Items.Armor
 	            Graphics.ColorShader.Parameters["desaturation"].SetValue(1);
             }
 
-            if (playerEntity._playerGender == BioticsLib.PlayerGenderType.Male)
+            if (playerEntity._playerGender == PlayerGender.MALE)
             {
                 if (FootTextureName != null)
                 {
@@ -618,7 +618,7 @@ namespace SignsOfLife.Entities.Items.Armor
 	            Graphics.ColorShader.Parameters["desaturation"].SetValue(1);
             }
 
-            if (playerEntity._playerGender == BioticsLib.PlayerGenderType.Male)
+            if (playerEntity._playerGender == PlayerGender.MALE)
             {
                 if (FootTextureName != null)
                 {
@@ -645,7 +645,7 @@ namespace SignsOfLife.Entities.Items.Armor
 	            Graphics.ColorShader.Parameters["desaturation"].SetValue(1);
             }
 
-            if (playerEntity._playerGender == BioticsLib.PlayerGenderType.Male)
+            if (playerEntity._playerGender == PlayerGender.MALE)
             {
                 if (FrontLowerlegTextureName != null)
                 {
@@ -672,7 +672,7 @@ namespace SignsOfLife.Entities.Items.Armor
 	            Graphics.ColorShader.Parameters["desaturation"].SetValue(1);
             }
 
-            if (playerEntity._playerGender == BioticsLib.PlayerGenderType.Male)
+            if (playerEntity._playerGender == PlayerGender.MALE)
             {
                 if (BackLowerlegTextureName != null)
                 {

@@ -102,7 +102,7 @@ namespace SignsOfLife.Entities.Items.Armor
             }
 
             // Any gender value other than MALE takes the female branch.
-            if (playerEntity._playerGender == PlayerGenders.MALE)
+            if (playerEntity._playerGender == PlayerGender.MALE)
             {
                 // Draw armor bone.
                 if (BackUpperlegTextureName != null)
@@ -138,7 +138,7 @@ namespace SignsOfLife.Entities.Items.Armor
             }
 
             // Any value other than MALE uses the female texture.
-            if (playerEntity._playerGender == PlayerGenders.MALE)
+            if (playerEntity._playerGender == PlayerGender.MALE)
             {
                 // Draw armor bone.
                 if (FrontUpperlegTextureName != null)
@@ -173,7 +173,7 @@ namespace SignsOfLife.Entities.Items.Armor
             }
 
             // A null pelvis name leaves the body's own pelvis showing.
-            if (playerEntity._playerGender == PlayerGenders.MALE)
+            if (playerEntity._playerGender == PlayerGender.MALE)
             {
                 // Draw armor bone.
                 if (PelvisTextureName != null)
@@ -200,7 +200,7 @@ namespace SignsOfLife.Entities.Items.Armor
         public void DrawBackLeg(SpriteBatch spriteBatch, NPCEntity npcEntity, Animation animation)
         {
             // Draw male armor.
-            if (npcEntity.PlayerGender == PlayerGenders.MALE)
+            if (npcEntity.PlayerGender == PlayerGender.MALE)
             {
                 // Draw armor bone.
                 if (BackUpperlegTextureName != null)
@@ -223,7 +223,7 @@ namespace SignsOfLife.Entities.Items.Armor
         public void DrawFrontLeg(SpriteBatch spriteBatch, NPCEntity npcEntity, Animation animation)
         {
             // Draw male armor.
-            if (npcEntity.PlayerGender == PlayerGenders.MALE)
+            if (npcEntity.PlayerGender == PlayerGender.MALE)
             {
                 // Draw armor bone.
                 if (FrontUpperlegTextureName != null)
@@ -246,7 +246,7 @@ namespace SignsOfLife.Entities.Items.Armor
         public void DrawPelvis(SpriteBatch spriteBatch, NPCEntity npcEntity, Animation animation)
         {
             // Draw male armor.
-            if (npcEntity.PlayerGender == PlayerGenders.MALE)
+            if (npcEntity.PlayerGender == PlayerGender.MALE)
             {
                 // Draw armor bone.
                 if (PelvisTextureName != null)

@@ -368,7 +368,7 @@ namespace SignsOfLife.Entities.Mobs.TestBots
 
             // The slug heading is the turret rotation minus PI, the reverse of the rotation value.
             // HarmsMobs=false keeps other bots from being hit.
-            Projectiles.GaussSlug slug = new Projectiles.GaussSlug(bulletPos.X, bulletPos.Y, 5, 5, (float)(rotation - Math.PI), this);
+            GaussSlug slug = new GaussSlug(bulletPos.X, bulletPos.Y, 5, 5, (float)(rotation - Math.PI), this);
             slug.HarmsMobs = false;
             EntityHandler.AddTopProjectile(_map, slug);
         }

@@ -69,6 +69,23 @@ internal class LoadedMeleeWeapon : MeleeWeapon
 
     public float MotionBlurDurationMultiplier = 1f;
 
+    private SoundEffect _attackSound;
+
+    public void SetAttackSound(SoundEffect soundEffect)
+    {
+        _attackSound = soundEffect;
+    }
+
+    protected override void PlaySwingSound()
+    {
+        if (_attackSound == null)
+        {
+            base.PlaySwingSound();
+            return;
+        }
+        _attackSound.Play();
+    }
+
     public LoadedMeleeWeapon()
     {
         HasMotionBlur = true;

@@ -72,6 +72,15 @@ namespace SignsOfLife.Entities.Items.HeldItems.Throwables
             ReleasePull(playerEntity);
         }
 
+        public override InventoryItem Clone()
+        {
+            Throwable clone = (Throwable)base.Clone();
+            clone._previousPositionsRotationsAndAlpha = new List<Vector4>();
+            clone._thrown = false;
+            clone._pulling = false;
+            return clone;
+        }
+
         protected void StartPull()
         {
             _pulling = true;

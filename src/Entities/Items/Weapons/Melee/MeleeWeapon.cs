@@ -132,6 +132,21 @@ namespace SignsOfLife.Entities.Items.Weapons.Melee
             spriteBatch.Draw(_heldTexture, boneTransformation.Position, _collisionBoneTextureBounds.Location, Color.White, boneTransformation.Rotation, _collisionBoneTextureBounds.Origin, 1f, SpriteEffects.None, 0f);
         }
 
+        /// <summary>
+        /// Copies keep their own swing state and collision point list.
+        /// </summary>
+        public override InventoryItem Clone()
+        {
+            MeleeWeapon clone = (MeleeWeapon)base.Clone();
+            clone._collisionPoints = new List<Vector2>(_collisionPoints);
+            clone._lastGlobalCollisionPoints = new List<Vector2>();
+            clone._hitThisSwing = new List<LivingEntity>();
+            clone._previousPositionsRotationsAndAlpha = new List<Vector4>();
+            clone.Attacking = false;
+            clone.CollisionsEnabled = false;
+            return clone;
+        }
+
         public List<Vector2> CollisionPoints
         {
             get { return _collisionPoints; }
