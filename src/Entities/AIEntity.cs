@@ -76,9 +76,18 @@ namespace SignsOfLife.Entities
         /// <summary>The dialogue portrait (and face sprite) of a mood.</summary>
         public static string GetPortraitNameByEmotionalState(AIEmotionalStateType emotionalState)
         {
-            if (emotionalState == AIEmotionalStateType.NULL)
-                emotionalState = AIEmotionalStateType.AI_NORMAL;
-            return "portrait_agis_" + emotionalState.ToString().Substring(3).ToLowerInvariant();
+            switch (emotionalState)
+            {
+                case AIEmotionalStateType.AI_ANGRY: return "portrait_agis_angry";
+                case AIEmotionalStateType.AI_CONFUSED: return "portrait_agis_confused";
+                case AIEmotionalStateType.AI_DISABLED: return "portrait_agis_disabled";
+                case AIEmotionalStateType.AI_DISTRESSED: return "portrait_agis_distressed";
+                case AIEmotionalStateType.AI_HAPPY: return "portrait_agis_happy";
+                case AIEmotionalStateType.AI_JOYOUS: return "portrait_agis_joyous";
+                case AIEmotionalStateType.AI_SAD: return "portrait_agis_sad";
+                case AIEmotionalStateType.AI_PUFFY: return "portrait_agis_puffy";
+                default: return "portrait_agis_normal";
+            }
         }
 
         public AIEmotionalStateType EmotionalState

@@ -4,7 +4,6 @@ using Demina;
 using System.Collections.Generic;
 using SignsOfLife.Entities.Mobs;
 using SignsOfLife.Utils;
-using SignsOfLife.InfoBoxes;
 
 namespace SignsOfLife.Entities
 {

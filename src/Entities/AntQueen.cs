@@ -18,7 +18,10 @@ namespace SignsOfLife.Entities
             : base("Ant Queen", 140, 90, 4f)
         {
             _livingEntityType = LivingEntityType.ANT_QUEEN;
-            AddAnimationSet("Animations/Mobs/AntQueen/ant_queen_", "idle", "walk", "attack", "die");
+            AddAnimation("idle", ContentHandler.GetAnimation("Animations/Mobs/AntQueen/ant_queen_idle"));
+            AddAnimation("walk", ContentHandler.GetAnimation("Animations/Mobs/AntQueen/ant_queen_walk"));
+            AddAnimation("attack", ContentHandler.GetAnimation("Animations/Mobs/AntQueen/ant_queen_attack"));
+            AddAnimation("die", ContentHandler.GetAnimation("Animations/Mobs/AntQueen/ant_queen_die"));
             StartAnimation("idle");
             PlayPersistentAnimation("idle", _defaultTransitionTime);
             _animationOffsetX += 140 / 2;

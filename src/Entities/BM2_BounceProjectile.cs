@@ -2,7 +2,6 @@ using System;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using SignsOfLife.Audio;
-using SignsOfLife.Drop;
 using SignsOfLife.IO;
 using SignsOfLife.Particles;
 using SignsOfLife.Prefabs.StaticPrefabs;

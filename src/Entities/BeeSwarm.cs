@@ -9,14 +9,11 @@ using Demina;
 
 using SignsOfLife.Maps;
 using SignsOfLife.Particles;
-using SignsOfLife.Sound;
 using SignsOfLife.Utils;
 using SignsOfLife.Network;
 using SignsOfLife.Tiles;
-using SignsOfLife.Texture;
 using SignsOfLife.Entities.Mobs;
 using SignsOfLife.Entities.Items;
-using SignsOfLife.Entities.Projectiles;
 
 using Steamworks;
 

@@ -1,11 +1,8 @@
-using SignsOfLife.Graphic;
 using SignsOfLife.Maps;
 using Microsoft.Xna.Framework;
 using SignsOfLife.Utils;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Content;
-using SignsOfLife.Helpers;
-using SignsOfLife.GameplayMechanics;
 using Newtonsoft.Json.Linq;
 using SignsOfLife.Prefabs.StaticPrefabs;
 using SignsOfLife.Camera;

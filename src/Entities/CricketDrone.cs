@@ -17,7 +17,9 @@ namespace SignsOfLife.Entities
             : base("Cricket Drone", 24, 16, 9f)
         {
             _livingEntityType = LivingEntityType.CRICKET_DRONE;
-            AddAnimationSet("Animations/Mobs/CricketDrone/cricket_drone_", "idle", "walk", "die");
+            AddAnimation("idle", ContentHandler.GetAnimation("Animations/Mobs/CricketDrone/cricket_drone_idle"));
+            AddAnimation("walk", ContentHandler.GetAnimation("Animations/Mobs/CricketDrone/cricket_drone_walk"));
+            AddAnimation("die", ContentHandler.GetAnimation("Animations/Mobs/CricketDrone/cricket_drone_die"));
             StartAnimation("idle");
             PlayPersistentAnimation("idle", _defaultTransitionTime);
             _animationOffsetX += 24 / 2;

@@ -1,6 +1,3 @@
-using SignsOfLife.Core;
-using SignsOfLife.Graphics;
-using SignsOfLife.World;
 
 namespace SignsOfLife.Entities
 {

@@ -1,5 +1,4 @@
 using System;
-using SignsOfLife.Graphic;
 using SignsOfLife.Maps;
 using SignsOfLife.Utils;
 using Microsoft.Xna.Framework;

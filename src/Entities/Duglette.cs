@@ -9,7 +9,6 @@ using SignsOfLife.Utils;
 using SignsOfLife.Entities;
 using SignsOfLife.Entities.Items;
 using SignsOfLife.Entities.Mobs;
-using SignsOfLife.Entities.Doodads;
 using SignsOfLife.UI;
 using SignsOfLife.Tiles;
 using SignsOfLife.Particles;

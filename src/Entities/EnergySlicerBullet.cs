@@ -7,7 +7,6 @@ using Microsoft.Xna.Framework.Graphics;
 
 using SignsOfLife.Maps;
 using SignsOfLife.Utils;
-using SignsOfLife.Enums;
 
 using SignsOfLife.Particles;
 

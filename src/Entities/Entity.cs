@@ -1,10 +1,8 @@
 using System;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using SignsOfLife.HUD;
 using SignsOfLife.Maps;
 using SignsOfLife.Particles;
-using SignsOfLife.Rendering;
 using SignsOfLife.Utils;
 using SignsOfLife.Dialogue;
 

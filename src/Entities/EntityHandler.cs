@@ -1,11 +1,9 @@
 using System.Collections.Generic;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using SignsOfLife.Drop;
 using SignsOfLife.Entities.Items.Weapons.Guns.Projectiles;
 using SignsOfLife.IO;
 using SignsOfLife.Maps;
-using SignsOfLife.Multiplayer;
 using SignsOfLife.Particles;
 
 namespace SignsOfLife.Entities

@@ -846,7 +846,7 @@ namespace SignsOfLife.Entities
             if (item != null)
             {
                 if (item is ArmorItem)
-                    (item as ArmorItem).equipPlayer(_playerEntity);
+                    (item as ArmorItem).equipPlayer(_playerEntity, false);
                 if (item is Shield)
                     Shield = item as Shield;
             }
@@ -862,7 +862,7 @@ namespace SignsOfLife.Entities
             if (item != null)
             {
                 if (item is ArmorItem)
-                    (item as ArmorItem).equipPlayer(_playerEntity);
+                    (item as ArmorItem).equipPlayer(_playerEntity, false);
                 if (item is Shield)
                     Shield = item as Shield;
             }

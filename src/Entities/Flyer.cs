@@ -17,7 +17,10 @@ namespace SignsOfLife.Entities
             : base("Flyer", 40, 30, 0f)
         {
             _livingEntityType = LivingEntityType.FLYER;
-            AddAnimationSet("Animations/Mobs/Flyer/flyer_", "idle", "walk", "attack", "die");
+            AddAnimation("idle", ContentHandler.GetAnimation("Animations/Mobs/Flyer/flyer_idle"));
+            AddAnimation("walk", ContentHandler.GetAnimation("Animations/Mobs/Flyer/flyer_walk"));
+            AddAnimation("attack", ContentHandler.GetAnimation("Animations/Mobs/Flyer/flyer_attack"));
+            AddAnimation("die", ContentHandler.GetAnimation("Animations/Mobs/Flyer/flyer_die"));
             StartAnimation("idle");
             PlayPersistentAnimation("idle", _defaultTransitionTime);
             _animationOffsetX += 40 / 2;

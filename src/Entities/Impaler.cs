@@ -17,7 +17,9 @@ namespace SignsOfLife.Entities
             : base("Impaler", 40, 40, 0f)
         {
             _livingEntityType = LivingEntityType.IMPALER;
-            AddAnimationSet("Animations/Mobs/Impaler/impaler_", "idle", "attack", "die");
+            AddAnimation("idle", ContentHandler.GetAnimation("Animations/Mobs/Impaler/impaler_idle"));
+            AddAnimation("attack", ContentHandler.GetAnimation("Animations/Mobs/Impaler/impaler_attack"));
+            AddAnimation("die", ContentHandler.GetAnimation("Animations/Mobs/Impaler/impaler_die"));
             StartAnimation("idle");
             PlayPersistentAnimation("idle", _defaultTransitionTime);
             _animationOffsetX += 40 / 2;

@@ -21,7 +21,9 @@ namespace SignsOfLife.Entities
             : base("Larval Egg", 24, 24, 0f)
         {
             _livingEntityType = LivingEntityType.LARVAL_EGG;
-            AddAnimationSet("Animations/Mobs/LarvalEgg/larval_egg_", "idle", "hatch", "die");
+            AddAnimation("idle", ContentHandler.GetAnimation("Animations/Mobs/LarvalEgg/larval_egg_idle"));
+            AddAnimation("hatch", ContentHandler.GetAnimation("Animations/Mobs/LarvalEgg/larval_egg_hatch"));
+            AddAnimation("die", ContentHandler.GetAnimation("Animations/Mobs/LarvalEgg/larval_egg_die"));
             StartAnimation("idle");
             PlayPersistentAnimation("idle", _defaultTransitionTime);
             _animationOffsetX += 24 / 2;

@@ -1,6 +1,4 @@
 using Microsoft.Xna.Framework;
-using SignsOfLife.Assets;
-using SignsOfLife.Entities.Items.Weapons.Ranged;
 
 namespace SignsOfLife.Entities {
     /// <summary>

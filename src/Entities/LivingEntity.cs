@@ -172,7 +172,7 @@ namespace SignsOfLife.Entities
             : base(x, y, width, height)
         {
             _dieTimeRemaining = CORPSE_STAY_TIME;
-            LastSeen = DateTime.Now.Ticks;
+            LastSeen = SpaceGame._curTime;
         }
 
         #region Properties
@@ -379,6 +379,13 @@ namespace SignsOfLife.Entities
             {
                 _deathStarted = true;
                 StartDeath();
+                // Those that do not play their own death here just fall dead.
+                if (!Dying && !IsDead)
+                    PerformAction(LivingEntityAction.DIE, 0, 0);
+            }
+            else if (Health > 0f && !Dying)
+            {
+                _deathStarted = false;
             }
 
             if (Dying)
@@ -408,6 +415,8 @@ namespace SignsOfLife.Entities
         {
             _livingEntityStatusEffects.Reset(gameTime);
             DisplayingStatusEffectTypes.Clear();
+            if (_statusEffects.Count == 0)
+                return;
 
             List<StatusEffect> effects = new List<StatusEffect>(_statusEffects);
             foreach (StatusEffect statusEffect in effects)
@@ -877,7 +886,7 @@ namespace SignsOfLife.Entities
             Health = 0f;
             _deathStarted = true;
             StartDeath();
-            if (!Dying)
+            if (!Dying && !IsDead)
             {
                 PerformAction(LivingEntityAction.DIE, 0, 0);
             }

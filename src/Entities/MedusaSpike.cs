@@ -2,12 +2,8 @@ using System.Collections.Generic;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
-using SignsOfLife.Modules;
 using System.IO;
-using SignsOfLife.Networking.Messages.Entities;
-using SignsOfLife.Networking;
 using SignsOfLife.Entities.Mobs;
-using SignsOfLife.Items;
 using Demina;
 
 namespace SignsOfLife.Entities

@@ -1,5 +1,4 @@
 using SignsOfLife.Maps;
-using SignsOfLife.Enums;
 using SignsOfLife.Utils;
 using SignsOfLife.Network;
 using SignsOfLife.Particles;

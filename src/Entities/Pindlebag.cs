@@ -18,7 +18,8 @@ namespace SignsOfLife.Entities
             : base("Pindlebag", 30, 40, 0f)
         {
             _livingEntityType = LivingEntityType.PINDLEBAG;
-            AddAnimationSet("Animations/Mobs/Pindlebag/pindlebag_", "idle", "die");
+            AddAnimation("idle", ContentHandler.GetAnimation("Animations/Mobs/Pindlebag/pindlebag_idle"));
+            AddAnimation("die", ContentHandler.GetAnimation("Animations/Mobs/Pindlebag/pindlebag_die"));
             StartAnimation("idle");
             PlayPersistentAnimation("idle", _defaultTransitionTime);
             _animationOffsetX += 30 / 2;

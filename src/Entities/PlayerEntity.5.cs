@@ -1901,7 +1901,7 @@ namespace SignsOfLife.Entities
                 {
                     AddStatusEffect(StatusEffect.GetStatusEffectByType(
                         StatusEffectType.WELL_FED, this, 1000f, 0.5f,
-                        remove: false, save: false));
+                        false, false));
                 }
 
                 float fullnessPercentLoss = (float)(gameTime.ElapsedGameTime.TotalMilliseconds / 1000.0)

@@ -90,9 +90,9 @@ namespace SignsOfLife.Entities
         private int _renderTargetWidth = 256, _renderTargetHeight = 256;
         public Effect _curEffect;
         public BlendState BlendState = BlendState.AlphaBlend;
-        private bool _missingHead, _stomachBurst;
+        public bool _missingHead, _stomachBurst;
         private float _stomachBurstPercent;
-        private SpriterDotNet.MonoGame.MonoGameDebugAnimator _tendrilAnimator;
+        private SignsOfLife.Spriter.MonoGameDebugAnimator _tendrilAnimator;
         public bool HasRatTail;
         private Demina.TextureBounds _glowHeadBounds, _glowNeckBounds, _glowRibcageBounds, _glowStomachBounds, _glowPelvisBounds,
             _glowUpperArmBounds, _glowForearmBounds, _glowHandBounds, _glowThighBounds, _glowLowerLegBounds, _glowFootBounds;
@@ -113,7 +113,7 @@ namespace SignsOfLife.Entities
         public BlockSatchel _blockPouch;
         public KeyItemSatchel _keyItemPouch;
         public TrashSatchel _trashPouch;
-        private HeldItem _heldItem, _nextHeldItem, _quickSlotHeldItem, _nextQuickSlotHeldItem;
+        public HeldItem _heldItem, _nextHeldItem, _quickSlotHeldItem, _nextQuickSlotHeldItem;
         public HeldItem _displayingHeldItem;
         private List<HeldItem> _derivedWeapons = new List<HeldItem>();
         private List<HeldItem> _activeQuickSlotHeldItems = new List<HeldItem>();
@@ -157,7 +157,7 @@ namespace SignsOfLife.Entities
         private float _holdRotation, _headRotation, _destHoldRotation, _pointRotation, _destPointRotation, _overrideDestHoldRotation, _destHeadRotation;
         private float _limitedAimAngle, _limitedAimAngleTime, _curLaserRot;
         public float CenteringHeadMS, CenteringHoldMS;
-        private float _headMatchAnimationTime;
+        public float _headMatchAnimationTime;
         public Vector2 _laserGlobalCenter;
         public List<LaserTarget> _laserGlobalTargets = new List<LaserTarget>();
         private Vector2 _trajectoryPoint;
@@ -189,11 +189,11 @@ namespace SignsOfLife.Entities
         private bool _attachedToLadder, _ladderFlipped, _reachedTileDest, _steppingUp, _steppingDown;
         private string _steppingUpAnim;
         public Vector2 _gravLiftVel;
-        private Vector2 _lastVelocity, _lastPosition, _recallLocation;
+        public Vector2 _lastVelocity, _lastPosition, _recallLocation;
         public Vector2 curOffsetFromCenter;
-        private bool _turned, _switchedSides, _justFlipped, _facingLeft, _canJump, _landed, _doJumpTimer, _ignoringCollisions;
+        public bool _turned, _switchedSides, _justFlipped, _facingLeft, _canJump, _landed, _doJumpTimer, _ignoringCollisions;
         private int _jumpTimer, _jumpTimeout = 150;
-        private bool _rolling, _dodgeright;
+        public bool _rolling, _dodgeright;
         private int _rolltimer, _rollTime = 400;
         private float _bounceImmuneTime, _anchorTimeMS;
         private float _ghostVerticalSpeed = 600f;
@@ -201,7 +201,7 @@ namespace SignsOfLife.Entities
             _mediumFallVelocityCutoff = 18f, _landSoftCutoff = 10f;
         private int _freezeInPlaceTime;
         public bool IsMounted;
-        private Entity _entityMountedOn;
+        public Entity _entityMountedOn;
         private StaticPrefab _prefabMountedOn;
         private string _mountAnimation;
         private int _recallEntryTimeRemaining, _recallExitTimeRemaining;
@@ -215,8 +215,8 @@ namespace SignsOfLife.Entities
 
         // Animation and combat.
         private string _idleString = _defaultIdleString;
-        private bool _playingOverrideAnimation, _newAnimationSystem = true, _doingMelee, _meleeCollisions;
-        private int _overrideTimeout;
+        public bool _playingOverrideAnimation, _newAnimationSystem = true, _doingMelee, _meleeCollisions;
+        public int _overrideTimeout;
         public bool _attacking, _attackingAlternate;
         private int _comboFailureTime, _warTime;
         private double _jiggleDelayMS;
@@ -504,6 +504,18 @@ namespace SignsOfLife.Entities
 
         public AdditionalRig _heldItemRig;
 
+        /// <summary>
+        /// Set by the last hit test when the point was on the held item's rig (a raised shield),
+        /// cleared every update.
+        /// </summary>
+        public new bool _justHitRig;
+
+        public override bool IsAtPointSemiOptimized(Vector2 point)
+        {
+            _justHitRig = _heldItemRig != null && _heldItemRig.IsAtPoint(point);
+            return _justHitRig || base.IsAtPointSemiOptimized(point);
+        }
+
         public List<Chunk> NearbyChunks
         {
             get { return CurChunk != null ? CurChunk.NearbyChunks : new List<Chunk>(); }
@@ -684,6 +696,11 @@ namespace SignsOfLife.Entities
                 }
             }
             return false;
+        }
+
+        public Dictionary<string, ResearchProgress> GetResearchProgress()
+        {
+            return this._researchProgress;
         }
 
         public ResearchProgress GetResearchProgress(String key)

@@ -3,14 +3,11 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using SignsOfLife.Maps;
 using System;
-using SignsOfLife.Entities.Particles;
-using SignsOfLife.Entities.Destructibles;
 using SignsOfLife.Entities.Player;
 using SignsOfLife.Audio;
 using SignsOfLife.Utils;
 using SignsOfLife.Entities.Items;
 using SignsOfLife.Entities.Items.Weapons;
-using SignsOfLife.Entities.Scannables;
 using SignsOfLife.Entities.Mobs;
 using SignsOfLife.Network;
 

@@ -2,17 +2,12 @@ using Demina;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using SignsOfLife.Audio;
-using SignsOfLife.Entities.Destructibles;
 using SignsOfLife.Entities.Items;
 using SignsOfLife.Entities.Mobs;
-using SignsOfLife.Entities.Particles;
 using SignsOfLife.Entities.Player;
-using SignsOfLife.Entities.Scannables;
 using SignsOfLife.Maps;
 using SignsOfLife.Network;
 using SignsOfLife.Utils;
-using SignsOfLife.Entities.Lighting;
-using SignsOfLife.Maps.Tiled;
 
 namespace SignsOfLife.Entities
 {

@@ -1,7 +1,6 @@
 using System;
 
 using SignsOfLife.Maps;
-using SignsOfLife.Enums;
 using SignsOfLife.Utils;
 using SignsOfLife.Network;
 using SignsOfLife.Particles;

@@ -127,15 +127,6 @@ namespace SignsOfLife.Entities
             }
         }
 
-        /// <summary>Adds each named animation from pathPrefix + name.</summary>
-        protected void AddAnimationSet(string pathPrefix, params string[] names)
-        {
-            foreach (string name in names)
-            {
-                AddAnimation(name, ContentHandler.GetAnimation(pathPrefix + name));
-            }
-        }
-
         public void StartAnimation(string name)
         {
             if (_animationPlayer.Animations.ContainsKey(name))
@@ -328,12 +319,13 @@ namespace SignsOfLife.Entities
         }
 
         /// <summary>
-        /// The front-most visible bone whose texture covers the point (non-transparent pixel), or
-        /// null. Bones listed in _ignoreCollisionBoneNames are skipped.
+        /// The front-most visible bone whose texture covers the point (a non-transparent pixel;
+        /// failing that, the first whose sprite box holds it), or null. Bones listed in
+        /// _ignoreCollisionBoneNames are skipped.
         /// </summary>
         public virtual Bone GetBoneAtPoint(Vector2 globalPosition)
         {
-            return GetBoneAtPoint(globalPosition, true, null);
+            return GetBoneAtPoint(globalPosition, true, null) ?? GetBoneAtPoint(globalPosition, false, null);
         }
 
         protected Bone GetBoneAtPoint(Vector2 globalPosition, bool precise, ICollection<string> onlyBoneNames)
@@ -401,14 +393,14 @@ namespace SignsOfLife.Entities
         }
 
         /// <summary>
-        /// Rough radius first, then the bones, then any additional rigs (which are remembered in
-        /// _justHitRig so the hit can be passed on to them).
+        /// Rough radius first, then the bones' sprite boxes, then any additional rigs (which are
+        /// remembered in _justHitRig so the hit can be passed on to them).
         /// </summary>
         public override bool IsAtPointSemiOptimized(Vector2 point)
         {
             if (!IsWithinRoughBoundingRadius(point))
                 return false;
-            if (GetBoneAtPoint(point) != null)
+            if (GetBoneAtPoint(point, false, null) != null)
                 return true;
             foreach (AdditionalRig rig in _additionalRigs)
             {

@@ -21,7 +21,9 @@ namespace SignsOfLife.Entities
             : base("Scanning Drone", 40, 24, 0f)
         {
             _livingEntityType = LivingEntityType.SCANNING_DRONE;
-            AddAnimationSet("Animations/Mobs/ScanningDrone/scanning_drone_", "idle", "attack", "die");
+            AddAnimation("idle", ContentHandler.GetAnimation("Animations/Mobs/ScanningDrone/scanning_drone_idle"));
+            AddAnimation("attack", ContentHandler.GetAnimation("Animations/Mobs/ScanningDrone/scanning_drone_attack"));
+            AddAnimation("die", ContentHandler.GetAnimation("Animations/Mobs/ScanningDrone/scanning_drone_die"));
             StartAnimation("idle");
             PlayPersistentAnimation("idle", _defaultTransitionTime);
             _animationOffsetX += 40 / 2;

@@ -20,7 +20,9 @@ namespace SignsOfLife.Entities
             : base("Sulfur Polyp", 32, 32, 0f)
         {
             _livingEntityType = LivingEntityType.SULFUR_POLYP;
-            AddAnimationSet("Animations/Mobs/SulfurPolyp/sulfur_polyp_", "idle", "attack", "die");
+            AddAnimation("idle", ContentHandler.GetAnimation("Animations/Mobs/SulfurPolyp/sulfur_polyp_idle"));
+            AddAnimation("attack", ContentHandler.GetAnimation("Animations/Mobs/SulfurPolyp/sulfur_polyp_attack"));
+            AddAnimation("die", ContentHandler.GetAnimation("Animations/Mobs/SulfurPolyp/sulfur_polyp_die"));
             StartAnimation("idle");
             PlayPersistentAnimation("idle", _defaultTransitionTime);
             _animationOffsetX += 32 / 2;

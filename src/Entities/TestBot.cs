@@ -136,7 +136,7 @@ namespace SignsOfLife.Entities
             if (_curCheckForTargetTime >= _checkForTargetTime)
             {
                 _curCheckForTargetTime = 0;
-                Target = FindTarget(ViewRange, !_hacked, true);
+                Target = FindTarget(ViewRange, !_hacked, _hacked);
                 if (Target != null)
                 {
                     AIState = AIState.ANGRY;

@@ -17,7 +17,10 @@ namespace SignsOfLife.Entities
             : base("Xenite Remnant", 40, 64, 8f)
         {
             _livingEntityType = LivingEntityType.XENITE_REMNANT;
-            AddAnimationSet("Animations/Mobs/XeniteRemnant/xenite_remnant_", "idle", "walk", "attack", "die");
+            AddAnimation("idle", ContentHandler.GetAnimation("Animations/Mobs/XeniteRemnant/xenite_remnant_idle"));
+            AddAnimation("walk", ContentHandler.GetAnimation("Animations/Mobs/XeniteRemnant/xenite_remnant_walk"));
+            AddAnimation("attack", ContentHandler.GetAnimation("Animations/Mobs/XeniteRemnant/xenite_remnant_attack"));
+            AddAnimation("die", ContentHandler.GetAnimation("Animations/Mobs/XeniteRemnant/xenite_remnant_die"));
             StartAnimation("idle");
             PlayPersistentAnimation("idle", _defaultTransitionTime);
             _animationOffsetX += 40 / 2;

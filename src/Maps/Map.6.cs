@@ -750,6 +750,11 @@ namespace SignsOfLife.Maps
             InventoryItem.AddInventoryItemToDictionaryRecursively(item);
         }
 
+        public void PopItemAt(float locX, float locY, InventoryItem inventoryItem)
+        {
+            PopItemAt(locX, locY, inventoryItem, 5f, 7f);
+        }
+
         /// <summary>
         /// Spawns the item at (locX, locY) and throws it upward, up to 45 degrees off vertical, at
         /// a speed between minVelocity and maxVelocity.

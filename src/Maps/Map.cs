@@ -485,6 +485,11 @@ namespace SignsOfLife.Maps
                 null,
                 null);
         }
+        public void AddDecal(string decalSpriteName, Vector2 globalPosition, int lifeTime)
+        {
+            AddDecal(decalSpriteName, globalPosition, lifeTime, 0, 0);
+        }
+
         public void AddDecal(string decalSpriteName, Vector2 globalPosition, int lifeTime, int startFadeOutTime, int rotInt)
         {
             // The chunk is looked up from the centre point while the tile comes from the corner,

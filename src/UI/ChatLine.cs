@@ -3,8 +3,6 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using SignsOfLife.Crafting;
 using SignsOfLife.Entities;
-using SignsOfLife.Entities.Structures;
-using SignsOfLife.Game;
 using SignsOfLife.Prefabs.StaticPrefabs;
 using SignsOfLife.UI.Gumps;
 using SignsOfLife.Utils;

@@ -2,10 +2,6 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 
-using SignsOfLife.Containers;
-using SignsOfLife.Framework;
-using SignsOfLife.Input;
-using SSP = SignsOfLife.Settings.SettingStaticProxy;
 
 namespace SignsOfLife.UI
 {

@@ -3,7 +3,6 @@ using Microsoft.Xna.Framework.Graphics;
 using FontStashSharp;
 using SignsOfLife.Entities.Items;
 using SignsOfLife.Crafting;
-using SignsOfLife.Infrastructure;
 
 namespace SignsOfLife.UI
 {

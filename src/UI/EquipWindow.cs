@@ -6,7 +6,6 @@ using SignsOfLife.Entities.Items;
 using SignsOfLife.Entities.Items.Accessories;
 using SignsOfLife.Entities.Items.Armor;
 using SignsOfLife.Entities.Items.HeldItems.Melee.Shields;
-using SignsOfLife.Entities.Machines;
 using SignsOfLife.Entities.Player;
 using SignsOfLife.Network;
 using System;

@@ -3,16 +3,10 @@ using Microsoft.Xna.Framework.Graphics;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using SignsOfLife.GameWorlds;
 using SignsOfLife.Entities.Items;
 using SignsOfLife.Entities.Items.Tools;
 using SignsOfLife.XML;
 using SignsOfLife.Utils;
-using SignsOfLife.Entities.Items.RefinedItems;
-using SignsOfLife.Entities.Items.RefinedItems.Metallic;
-using SignsOfLife.Network.NetworkingEntities.GUMPs;
-using SignsOfLife.Items.DataComponents;
-using SignsOfLife.Time;
 
 namespace SignsOfLife.UI
 {

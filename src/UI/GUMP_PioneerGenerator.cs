@@ -1,8 +1,6 @@
-using SignsOfLife.Base;
 using SignsOfLife.UI.Gumps;
 using SignsOfLife.Prefabs.StaticPrefabs;
 using SignsOfLife.Entities.Items;
-using SignsOfLife.Entities.Templates;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using System.Collections.Generic;

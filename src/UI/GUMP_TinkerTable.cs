@@ -1,10 +1,7 @@
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using SignsOfLife.Engine;
 using SignsOfLife.Entities.HeldItems;
 using SignsOfLife.Entities.Items;
-using SignsOfLife.Gameplay;
-using SignsOfLife.Networking.Client;
 using SignsOfLife.UI.Gumps;
 using System.Collections.Generic;
 using SignsOfLife.UI.Containers;

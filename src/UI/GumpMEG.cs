@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using SignsOfLife.Assets;
 using SignsOfLife.Entities;
 using SignsOfLife.Entities.Items;
 using SignsOfLife.Entities.Items.HeldItems;

@@ -3,7 +3,6 @@ using FontStashSharp;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using SignsOfLife.Crafting;
-using SignsOfLife.Infrastructure;
 using SignsOfLife.UI.Gumps;
 
 

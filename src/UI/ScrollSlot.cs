@@ -3,7 +3,6 @@ using Microsoft.Xna.Framework.Graphics;
 using SignsOfLife.Entities;
 using SignsOfLife.Entities.HeldItems;
 using SignsOfLife.Entities.Items;
-using SignsOfLife.Packets;
 using SignsOfLife.Utils;
 using System;
 using System.Collections.Generic;

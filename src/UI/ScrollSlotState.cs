@@ -1,10 +1,6 @@
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 
-using SignsOfLife.Framework;
-using SignsOfLife.Input;
-using SignsOfLife.Containers;
-using SSP = SignsOfLife.Settings.SettingStaticProxy;
 
 namespace SignsOfLife.UI
 {

@@ -3,7 +3,6 @@ using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using SignsOfLife.Entities.Items.HeldItems.Xenoid.Spells;
 using SignsOfLife.UI.Gumps;
-using SignsOfLife.UI.Menus.AssemblyMenu;
 using SignsOfLife.Utils;
 using System;
 

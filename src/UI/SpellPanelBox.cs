@@ -1,9 +1,7 @@
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using SignsOfLife.Entities.Items.Equipment.Suits;
 using SignsOfLife.Entities.Items.HeldItems.Xenoid.Spells;
 using SignsOfLife.UI.Gumps;
-using SignsOfLife.UI.Menus.AssemblyMenu;
 using SignsOfLife.Utils;
 using System.Collections.Generic;
 

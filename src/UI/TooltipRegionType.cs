@@ -1,8 +1,6 @@
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework;
 
-using SignsOfLife.Containers;
-using SignsOfLife.Framework;
 
 namespace SignsOfLife.UI
 {

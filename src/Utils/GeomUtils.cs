@@ -300,6 +300,14 @@ namespace SignsOfLife.Utils
         }
 
 
+        /// <summary>
+        /// The tiles a ray crosses from the centre of one tile to the centre of another.
+        /// </summary>
+        public static List<IntPoint> GridTraversingRay(IntPoint startTile, IntPoint endTile)
+        {
+            return GridTraversingRay(new Vector2(startTile.X * 32 + 16, startTile.Y * 32 + 16), new Vector2(endTile.X * 32 + 16, endTile.Y * 32 + 16)).ToList();
+        }
+
         // Implements the fast voxel traversal algorithm for grids
         // Provides a set of points from the start point to the end point
         public static IEnumerable<IntPoint> GridTraversingRay(Vector2 start, Vector2 end)

@@ -18,7 +18,10 @@ namespace SignsOfLife.Entities.Bosses
             : base("Buff Mechington", 120, 160, 12f)
         {
             _livingEntityType = LivingEntityType.BUFFMECHINGTON;
-            AddAnimationSet("Animations/Mobs/BuffMechington/buff_mechington_", "idle", "walk", "attack", "die");
+            AddAnimation("idle", ContentHandler.GetAnimation("Animations/Mobs/BuffMechington/buff_mechington_idle"));
+            AddAnimation("walk", ContentHandler.GetAnimation("Animations/Mobs/BuffMechington/buff_mechington_walk"));
+            AddAnimation("attack", ContentHandler.GetAnimation("Animations/Mobs/BuffMechington/buff_mechington_attack"));
+            AddAnimation("die", ContentHandler.GetAnimation("Animations/Mobs/BuffMechington/buff_mechington_die"));
             StartAnimation("idle");
             PlayPersistentAnimation("idle", _defaultTransitionTime);
             _animationOffsetX += 120 / 2;

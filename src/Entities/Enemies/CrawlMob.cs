@@ -17,7 +17,10 @@ namespace SignsOfLife.Entities.Enemies
             : base("Crawler", 50, 26, 6f)
         {
             _livingEntityType = LivingEntityType.CRAWLER;
-            AddAnimationSet("Animations/Mobs/Crawler/crawler_", "idle", "walk", "attack", "die");
+            AddAnimation("idle", ContentHandler.GetAnimation("Animations/Mobs/Crawler/crawler_idle"));
+            AddAnimation("walk", ContentHandler.GetAnimation("Animations/Mobs/Crawler/crawler_walk"));
+            AddAnimation("attack", ContentHandler.GetAnimation("Animations/Mobs/Crawler/crawler_attack"));
+            AddAnimation("die", ContentHandler.GetAnimation("Animations/Mobs/Crawler/crawler_die"));
             StartAnimation("idle");
             PlayPersistentAnimation("idle", _defaultTransitionTime);
             _animationOffsetX += 50 / 2;

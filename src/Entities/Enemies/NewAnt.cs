@@ -17,7 +17,10 @@ namespace SignsOfLife.Entities.Enemies
             : base("Ant", 40, 24, 6f)
         {
             _livingEntityType = LivingEntityType.ANT;
-            AddAnimationSet("Animations/Mobs/Ant/ant_", "idle", "walk", "attack", "die");
+            AddAnimation("idle", ContentHandler.GetAnimation("Animations/Mobs/Ant/ant_idle"));
+            AddAnimation("walk", ContentHandler.GetAnimation("Animations/Mobs/Ant/ant_walk"));
+            AddAnimation("attack", ContentHandler.GetAnimation("Animations/Mobs/Ant/ant_attack"));
+            AddAnimation("die", ContentHandler.GetAnimation("Animations/Mobs/Ant/ant_die"));
             StartAnimation("idle");
             PlayPersistentAnimation("idle", _defaultTransitionTime);
             _animationOffsetX += 40 / 2;

@@ -17,7 +17,9 @@ namespace SignsOfLife.Entities.Enemies
             : base("Volatile Ant", 40, 28, 6f)
         {
             _livingEntityType = LivingEntityType.ANT_VOLATILE;
-            AddAnimationSet("Animations/Mobs/Ant/ant_volatile_", "idle", "walk", "die");
+            AddAnimation("idle", ContentHandler.GetAnimation("Animations/Mobs/Ant/ant_volatile_idle"));
+            AddAnimation("walk", ContentHandler.GetAnimation("Animations/Mobs/Ant/ant_volatile_walk"));
+            AddAnimation("die", ContentHandler.GetAnimation("Animations/Mobs/Ant/ant_volatile_die"));
             StartAnimation("idle");
             PlayPersistentAnimation("idle", _defaultTransitionTime);
             _animationOffsetX += 40 / 2;

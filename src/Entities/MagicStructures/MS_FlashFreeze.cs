@@ -1,7 +1,6 @@
 using Microsoft.Xna.Framework;
 using SignsOfLife.Entities.MagicStructures;
 using SignsOfLife.Entities.Mobs.Actions;
-using SignsOfLife.Entities.Mobs.Enemies;
 using SignsOfLife.Entities.NPCs.Aliens;
 using SignsOfLife.Maps;
 using SignsOfLife.Particles;

@@ -17,7 +17,9 @@ namespace SignsOfLife.Entities.Mobs
             : base("Crawler Pod", 48, 48, 0f)
         {
             _livingEntityType = LivingEntityType.CRAWLER_POD;
-            AddAnimationSet("Animations/Mobs/CrawlerPod/crawler_pod_", "idle", "attack", "die");
+            AddAnimation("idle", ContentHandler.GetAnimation("Animations/Mobs/CrawlerPod/crawler_pod_idle"));
+            AddAnimation("attack", ContentHandler.GetAnimation("Animations/Mobs/CrawlerPod/crawler_pod_attack"));
+            AddAnimation("die", ContentHandler.GetAnimation("Animations/Mobs/CrawlerPod/crawler_pod_die"));
             StartAnimation("idle");
             PlayPersistentAnimation("idle", _defaultTransitionTime);
             _animationOffsetX += 48 / 2;

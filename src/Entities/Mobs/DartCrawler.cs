@@ -17,7 +17,10 @@ namespace SignsOfLife.Entities.Mobs
             : base("Dart Crawler", 60, 40, 6f)
         {
             _livingEntityType = LivingEntityType.DART_CRAWLER;
-            AddAnimationSet("Animations/Mobs/DartCrawler/dart_crawler_", "idle", "walk", "attack", "die");
+            AddAnimation("idle", ContentHandler.GetAnimation("Animations/Mobs/DartCrawler/dart_crawler_idle"));
+            AddAnimation("walk", ContentHandler.GetAnimation("Animations/Mobs/DartCrawler/dart_crawler_walk"));
+            AddAnimation("attack", ContentHandler.GetAnimation("Animations/Mobs/DartCrawler/dart_crawler_attack"));
+            AddAnimation("die", ContentHandler.GetAnimation("Animations/Mobs/DartCrawler/dart_crawler_die"));
             StartAnimation("idle");
             PlayPersistentAnimation("idle", _defaultTransitionTime);
             _animationOffsetX += 60 / 2;

@@ -19,7 +19,11 @@ namespace SignsOfLife.Entities.Mobs
             : base("Dripper", 36, 36, 6f)
         {
             _livingEntityType = LivingEntityType.DRIPPER;
-            AddAnimationSet("Animations/Mobs/Dripper/dripper_", "idle", "walk", "attack", "drip", "die");
+            AddAnimation("idle", ContentHandler.GetAnimation("Animations/Mobs/Dripper/dripper_idle"));
+            AddAnimation("walk", ContentHandler.GetAnimation("Animations/Mobs/Dripper/dripper_walk"));
+            AddAnimation("attack", ContentHandler.GetAnimation("Animations/Mobs/Dripper/dripper_attack"));
+            AddAnimation("drip", ContentHandler.GetAnimation("Animations/Mobs/Dripper/dripper_drip"));
+            AddAnimation("die", ContentHandler.GetAnimation("Animations/Mobs/Dripper/dripper_die"));
             StartAnimation("idle");
             PlayPersistentAnimation("idle", _defaultTransitionTime);
             _animationOffsetX += 36 / 2;

@@ -17,7 +17,10 @@ namespace SignsOfLife.Entities.Mobs
             : base("GeoGuy", 56, 76, 6f)
         {
             _livingEntityType = LivingEntityType.GEOGUY;
-            AddAnimationSet("Animations/Mobs/GeoGuy/geoguy_", "idle", "walk", "attack", "die");
+            AddAnimation("idle", ContentHandler.GetAnimation("Animations/Mobs/GeoGuy/geoguy_idle"));
+            AddAnimation("walk", ContentHandler.GetAnimation("Animations/Mobs/GeoGuy/geoguy_walk"));
+            AddAnimation("attack", ContentHandler.GetAnimation("Animations/Mobs/GeoGuy/geoguy_attack"));
+            AddAnimation("die", ContentHandler.GetAnimation("Animations/Mobs/GeoGuy/geoguy_die"));
             StartAnimation("idle");
             PlayPersistentAnimation("idle", _defaultTransitionTime);
             _animationOffsetX += 56 / 2;

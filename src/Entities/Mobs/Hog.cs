@@ -17,7 +17,11 @@ namespace SignsOfLife.Entities.Mobs
             : base("Hog", 70, 45, 6f)
         {
             _livingEntityType = LivingEntityType.HOG;
-            AddAnimationSet("Animations/Mobs/Hog/hog_", "idle", "walk", "run", "attack", "die");
+            AddAnimation("idle", ContentHandler.GetAnimation("Animations/Mobs/Hog/hog_idle"));
+            AddAnimation("walk", ContentHandler.GetAnimation("Animations/Mobs/Hog/hog_walk"));
+            AddAnimation("run", ContentHandler.GetAnimation("Animations/Mobs/Hog/hog_run"));
+            AddAnimation("attack", ContentHandler.GetAnimation("Animations/Mobs/Hog/hog_attack"));
+            AddAnimation("die", ContentHandler.GetAnimation("Animations/Mobs/Hog/hog_die"));
             StartAnimation("idle");
             PlayPersistentAnimation("idle", _defaultTransitionTime);
             _animationOffsetX += 70 / 2;

@@ -17,7 +17,10 @@ namespace SignsOfLife.Entities.Mobs
             : base("Puncher", 48, 80, 10f)
         {
             _livingEntityType = LivingEntityType.PUNCHER;
-            AddAnimationSet("Animations/Mobs/Puncher/puncher_", "idle", "walk", "attack", "die");
+            AddAnimation("idle", ContentHandler.GetAnimation("Animations/Mobs/Puncher/puncher_idle"));
+            AddAnimation("walk", ContentHandler.GetAnimation("Animations/Mobs/Puncher/puncher_walk"));
+            AddAnimation("attack", ContentHandler.GetAnimation("Animations/Mobs/Puncher/puncher_attack"));
+            AddAnimation("die", ContentHandler.GetAnimation("Animations/Mobs/Puncher/puncher_die"));
             StartAnimation("idle");
             PlayPersistentAnimation("idle", _defaultTransitionTime);
             _animationOffsetX += 48 / 2;

@@ -18,7 +18,10 @@ namespace SignsOfLife.Entities.Mobs
             : base("Spitter", 40, 50, 8f)
         {
             _livingEntityType = LivingEntityType.SPITTER;
-            AddAnimationSet("Animations/Mobs/Spitter/spitter_", "idle", "walk", "attack", "die");
+            AddAnimation("idle", ContentHandler.GetAnimation("Animations/Mobs/Spitter/spitter_idle"));
+            AddAnimation("walk", ContentHandler.GetAnimation("Animations/Mobs/Spitter/spitter_walk"));
+            AddAnimation("attack", ContentHandler.GetAnimation("Animations/Mobs/Spitter/spitter_attack"));
+            AddAnimation("die", ContentHandler.GetAnimation("Animations/Mobs/Spitter/spitter_die"));
             StartAnimation("idle");
             PlayPersistentAnimation("idle", _defaultTransitionTime);
             _animationOffsetX += 40 / 2;

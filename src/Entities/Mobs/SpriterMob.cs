@@ -25,6 +25,9 @@ namespace SignsOfLife.Entities.Mobs
         protected List<AdditionalSpriterAnimator> _frontAdditionalAnimators = new List<AdditionalSpriterAnimator>();
         protected List<LivingEntity> _pissedList = new List<LivingEntity>();
 
+        /// <summary>The animation the bestiary shows instead of the current one, when set.</summary>
+        public string OverrideBestiaryAnimation;
+
         protected float _actionTime;
         protected float _actionDuration;
 
@@ -45,7 +48,6 @@ namespace SignsOfLife.Entities.Mobs
             : base(name, width, height, jumpHeight)
         {
             _spriterPath = spriterPath;
-            _bestiaryAnimation = null;
         }
 
         public MonoGameDebugAnimator GetAnimator()
@@ -60,7 +62,16 @@ namespace SignsOfLife.Entities.Mobs
             if (_animatorLoadStarted)
                 return;
             _animatorLoadStarted = true;
-            ThreadedLoadAnimators(_spriterPath);
+            try
+            {
+                ThreadedLoadAnimators(_spriterPath);
+            }
+            catch (Exception e)
+            {
+                // A creature whose animation cannot be read cannot be shown or hit; it is removed.
+                Logger.WriteLine("Spriter animation not loaded: " + _spriterPath + " " + e.Message);
+                IsDead = true;
+            }
         }
 
         /// <summary>Loads the animator from the Spriter file, hooks its events and starts it.</summary>
@@ -118,6 +129,12 @@ namespace SignsOfLife.Entities.Mobs
                 _animator.Play(_cachedAnimation);
                 _cachedAnimation = null;
             }
+        }
+
+        /// <summary>Keeps an animation to be played by the next HandleCachedAnimations.</summary>
+        public void CacheAnimationToPlay(string animationName)
+        {
+            _cachedAnimation = animationName;
         }
 
         #endregion

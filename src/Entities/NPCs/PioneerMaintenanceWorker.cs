@@ -20,7 +20,9 @@ namespace SignsOfLife.Entities.NPCs
             : base("Pioneer Maintenance Worker", 36, 70, 8f)
         {
             _livingEntityType = LivingEntityType.PIONEER_MAINTENANCE_WORKER;
-            AddAnimationSet("Animations/Mobs/PioneerMaintenanceWorker/pioneer_worker_", "idle", "walk", "die");
+            AddAnimation("idle", ContentHandler.GetAnimation("Animations/Mobs/PioneerMaintenanceWorker/pioneer_worker_idle"));
+            AddAnimation("walk", ContentHandler.GetAnimation("Animations/Mobs/PioneerMaintenanceWorker/pioneer_worker_walk"));
+            AddAnimation("die", ContentHandler.GetAnimation("Animations/Mobs/PioneerMaintenanceWorker/pioneer_worker_die"));
             StartAnimation("idle");
             PlayPersistentAnimation("idle", _defaultTransitionTime);
             _animationOffsetX += 36 / 2;

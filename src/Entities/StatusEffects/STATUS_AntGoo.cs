@@ -1,6 +1,5 @@
 using System;
 using Microsoft.Xna.Framework;
-using SignsOfLife.Graphics.Meshes;
 using SignsOfLife.Particles;
 
 namespace SignsOfLife.Entities.StatusEffects

@@ -1,5 +1,4 @@
 using Microsoft.Xna.Framework;
-using SignsOfLife.Core;
 
 namespace SignsOfLife.Entities.StatusEffects
 {

@@ -1,6 +1,5 @@
 using System;
 using Microsoft.Xna.Framework;
-using SignsOfLife.Core;
 
 namespace SignsOfLife.Entities.StatusEffects
 {

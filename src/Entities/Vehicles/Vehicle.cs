@@ -7,8 +7,8 @@ namespace SignsOfLife.Entities.Vehicles
 {
     /// <summary>
     /// Something that carries passengers (the escape pods). Passengers ride at a fixed offset in
-    /// the vehicle; the vehicle falls and collides like any body, draws its sprite (with a front
-    /// layer drawn over its passengers) and reports its landing.
+    /// the vehicle; the vehicle falls and collides like any body, draws its sprite and reports
+    /// its landing.
     /// </summary>
     abstract class Vehicle : DynamicEntity
     {
@@ -17,7 +17,6 @@ namespace SignsOfLife.Entities.Vehicles
 
         protected Texture2D _texture;
         protected Rectangle _spriteBounds;
-        protected Rectangle _frontSpriteBounds;
         protected bool _landed;
         private List<DynamicEntity> _passengers = new List<DynamicEntity>();
         private List<Vector2> _passengerOffsets = new List<Vector2>();
@@ -28,7 +27,6 @@ namespace SignsOfLife.Entities.Vehicles
             _map = map;
             _texture = ContentHandler.GetTexture(_texturePath);
             _spriteBounds = ContentHandler.GetCompiledRectangle(_textureMapPath, spriteName);
-            _frontSpriteBounds = ContentHandler.GetCompiledRectangle(_textureMapPath, spriteName + "_front");
         }
 
         public bool HasPassengers
@@ -105,12 +103,6 @@ namespace SignsOfLife.Entities.Vehicles
         public virtual void Draw(SpriteBatch spriteBatch)
         {
             DrawSprite(spriteBatch, _spriteBounds);
-        }
-
-        /// <summary>The front of the vehicle, over its passengers.</summary>
-        public override void DrawOver(SpriteBatch spriteBatch)
-        {
-            DrawSprite(spriteBatch, _frontSpriteBounds);
         }
 
         /// <summary>What shows behind the world's background layers (trails seen from afar).</summary>

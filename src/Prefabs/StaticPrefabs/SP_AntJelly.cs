@@ -100,7 +100,7 @@ namespace SignsOfLife.Prefabs.StaticPrefabs
             else if(e.TriggerString == "emitProjectile")
             {
                 // The goo spawns at the horizontal centre, 16 px below the vertical centre.
-                AntGooDrip projectile = new AntGooDrip(X + (Width / 2), Y + (Height / 2) + 16, 13, 20, 0, null, this);
+                AntGooDrip projectile = new AntGooDrip(X + (Width / 2), Y + (Height / 2) + 16, 13, 20, 0, null, this, 1f);
                 EntityHandler.AddTopProjectile(Map, projectile);
             }
         }

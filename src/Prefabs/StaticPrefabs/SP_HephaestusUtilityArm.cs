@@ -627,7 +627,7 @@ namespace SignsOfLife.Prefabs.StaticPrefabs
                 _animationPlayer.AddBoneTextureOverride("hephaestus_utility_arm_item", "transparent");
                 IntPoint blockLoc = GetDigTileLoc();
                 Tile tile = TileHandler.GetNewTileByID(147);
-                Map.SetTile(blockLoc.X, blockLoc.Y, tile);
+                Map.SetTile(blockLoc.X, blockLoc.Y, tile, false);
                 _placedBlock = true;
             }
             else if (e.TriggerString == "unhideBlock")

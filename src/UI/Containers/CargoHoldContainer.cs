@@ -1,7 +1,5 @@
-using SignsOfLife.Core;
 using SignsOfLife.Entities;
 using SignsOfLife.Entities.Items;
-using SignsOfLife.Interaction;
 using SignsOfLife.UI.Containers;
 using SignsOfLife.UI.Gumps;
 using SignsOfLife.Utils;

@@ -2,7 +2,6 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using SignsOfLife.Entities;
 using SignsOfLife.Entities.Items;
-using SignsOfLife.Interaction;
 using SignsOfLife.UI.Containers;
 using SignsOfLife.UI.Gumps;
 

@@ -1,7 +1,6 @@
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using SignsOfLife.Entities.Items;
-using SignsOfLife.UI.Minimap;
 using SignsOfLife.Utils;
 using System;
 

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using FontStashSharp;
 using SignsOfLife.Crafting;
 using SignsOfLife.Entities.Items;
-using SignsOfLife.Entities.Items.Components.WorldItems;
 using SignsOfLife.UI.Containers;
 using SignsOfLife.XML;
 using Microsoft.Xna.Framework;

@@ -4,8 +4,6 @@ using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Graphics;
 using SignsOfLife.Utils;
 using SignsOfLife.Entities;
-using SignsOfLife.Entities.Abilities;
-using SignsOfLife.Entities.Components;
 using SignsOfLife.Entities.Items;
 
 namespace SignsOfLife.UI.Gumps

@@ -1,12 +1,10 @@
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
-using SignsOfLife.ContentManagement;
 using System;
 using System.Collections.Generic;
 using SignsOfLife.Entities.Items;
 using SignsOfLife.Network;
-using SignsOfLife.Handlers;
 using SignsOfLife.Entities.Items.RiggedItems;
 using SignsOfLife.Entities;
 using SignsOfLife.Entities.Items.Weapons.Guns.Projectiles;

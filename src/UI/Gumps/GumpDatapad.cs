@@ -7,7 +7,6 @@ using SignsOfLife.Maps;
 using SignsOfLife.Prefabs;
 using SignsOfLife.States;
 using SignsOfLife.UI.Menus;
-using SignsOfLife.UI.Minimap;
 using SignsOfLife.Utils;
 using SignsOfLife.XML;
 

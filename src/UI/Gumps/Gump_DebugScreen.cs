@@ -1,4 +1,3 @@
-using SignsOfLife.Input;
 
 namespace SignsOfLife.UI.Gumps
 {

@@ -1,7 +1,6 @@
 using FontStashSharp;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using SignsOfLife.ContentManagement;
 
 namespace SignsOfLife.UI.Gumps
 {

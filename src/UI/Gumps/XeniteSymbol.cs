@@ -5,9 +5,6 @@ using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using log4net;
 
-using SignsOfLife.Framework;
-using SignsOfLife.Input;
-using SignsOfLife.Menus;
 using SignsOfLife.UI.Menus;
 
 namespace SignsOfLife.UI.Gumps

@@ -4,7 +4,6 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using SignsOfLife.Audio;
 using SignsOfLife.Entities.Items;
-using SignsOfLife.Graphics.Animations;
 using SignsOfLife.Maps;
 using SignsOfLife.Network;
 using SignsOfLife.Particles;

@@ -240,7 +240,7 @@ namespace SignsOfLife.Entities.HeldItems.Guns
             bulletRotation +=
                 (float) (MathUtils.random.NextDouble() * (Spread * 2) - Spread);
             EntityHandler.AddTopProjectile(map,
-                new Round_556(bulletSpawnLocation.X, bulletSpawnLocation.Y, 5, 5, bulletRotation, playerEntity));
+                new Round_556(bulletSpawnLocation.X, bulletSpawnLocation.Y, 5, 5, bulletRotation, playerEntity, GunDamageModifier));
 
             // Turns the hold rotation into the muzzle direction: a 90 degree offset normally, 270
             // when the player is flipped.

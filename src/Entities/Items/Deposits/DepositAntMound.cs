@@ -106,7 +106,7 @@ namespace SignsOfLife.Entities.Items.Deposits
     {
       // Every hit also annoys nearby ants on behalf of the local player.
       base.Damage(position, pickPower);
-      _map.AnnoyedAnts(SpaceGame._playerEntity, position);
+      _map.AnnoyedAnts(SpaceGame._playerEntity, position, 3000f);
     }
 
     /// <summary>

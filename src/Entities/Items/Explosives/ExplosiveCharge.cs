@@ -28,7 +28,7 @@ namespace SignsOfLife.Entities.Items.Explosives
 			AudioHandler.PlayPositionalSoundFX ("WoodBombExplode", CurGlobalCenter);
 			// The decal is skipped when the charge has no map.
 			if (_map != null) {
-				_map.AddDecal ("blast_large", CurGlobalCenter, 8000, 6000);
+				_map.AddDecal ("blast_large", CurGlobalCenter, 8000, 6000, 0);
 			}
 		}
 	}

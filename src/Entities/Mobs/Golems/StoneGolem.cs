@@ -1,6 +1,5 @@
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using SignsOfLife.Entities.Mobs.Enemies;
 using SignsOfLife.Maps;
 using SignsOfLife.Particles;
 using SignsOfLife.Types;

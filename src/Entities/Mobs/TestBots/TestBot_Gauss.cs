@@ -5,10 +5,8 @@ using Demina;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework;
 using SignsOfLife.Maps;
-using SignsOfLife.Entities.Projectiles;
 using SignsOfLife.Entities.Items;
 using SignsOfLife.Utils;
-using SignsOfLife.Entities.Particles;
 using SignsOfLife.Audio;
 
 namespace SignsOfLife.Entities.Mobs.TestBots

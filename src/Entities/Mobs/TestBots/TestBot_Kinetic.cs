@@ -11,7 +11,6 @@ using Steamworks;
 using SignsOfLife.Network;
 using SignsOfLife.Entities.Items.HeldItems.Guns;
 using Demina;
-using SignsOfLife.Entities.Items.HeldItems.Guns.KineticWeapons;
 
 namespace SignsOfLife.Entities.Mobs.TestBots
 {

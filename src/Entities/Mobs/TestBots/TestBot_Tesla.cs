@@ -9,7 +9,6 @@ using SignsOfLife.Utils;
 using Microsoft.Xna.Framework.Graphics;
 using SignsOfLife.Particles;
 using SignsOfLife.Audio;
-using SignsOfLife.Entities.Blocks;
 
 namespace SignsOfLife.Entities.Mobs.TestBots
 {

@@ -34,7 +34,9 @@ namespace SignsOfLife.Entities.NPCs.Aliens
             : base("Human", 37, 112, 10f)
         {
             _livingEntityType = LivingEntityType.NPC_HUMAN;
-            AddAnimationSet(ANIMATION_PATH, "idle", "walk", "run");
+            AddAnimation("idle", ContentHandler.GetAnimation(ANIMATION_PATH + "idle"));
+            AddAnimation("walk", ContentHandler.GetAnimation(ANIMATION_PATH + "walk"));
+            AddAnimation("run", ContentHandler.GetAnimation(ANIMATION_PATH + "run"));
             AddAnimation("attack", ContentHandler.GetAnimation(ANIMATION_PATH + "kick"));
             AddAnimation("die", ContentHandler.GetAnimation(ANIMATION_PATH + "faceplant"));
             StartAnimation("idle");

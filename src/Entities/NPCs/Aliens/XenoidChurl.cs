@@ -1,17 +1,10 @@
 using Demina;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using SignsOfLife.Architectures;
 using SignsOfLife.Audio;
-using SignsOfLife.Entities.CreatureFactions.Xenoid;
-using SignsOfLife.Entities.Effects;
 using SignsOfLife.Entities.Items;
 using SignsOfLife.Entities.Items.Weapons;
-using SignsOfLife.Enums;
 using SignsOfLife.Maps;
-using SignsOfLife.Maps.Layers;
-using SignsOfLife.Maps.Tiles;
-using SignsOfLife.Network.Messages;
 using SignsOfLife.Particles;
 using SignsOfLife.States;
 using SignsOfLife.Utils;

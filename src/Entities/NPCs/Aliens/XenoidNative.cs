@@ -1,13 +1,9 @@
 using Demina;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using SignsOfLife.Architectures;
 using SignsOfLife.Audio;
-using SignsOfLife.Entities.CreatureFactions.Xenoid;
 using SignsOfLife.Entities.Items;
-using SignsOfLife.Enums;
 using SignsOfLife.Maps;
-using SignsOfLife.Network.Messages;
 using SignsOfLife.States;
 using SignsOfLife.Utils;
 using System;

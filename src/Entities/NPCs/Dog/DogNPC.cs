@@ -22,7 +22,11 @@ namespace SignsOfLife.Entities.NPCs.Dog
             : base("Dog", 50, 40, 8f)
         {
             _livingEntityType = LivingEntityType.DOG;
-            AddAnimationSet("Animations/Mobs/Dog/dog_", "idle", "walk", "run", "attack", "die");
+            AddAnimation("idle", ContentHandler.GetAnimation("Animations/Mobs/Dog/dog_idle"));
+            AddAnimation("walk", ContentHandler.GetAnimation("Animations/Mobs/Dog/dog_walk"));
+            AddAnimation("run", ContentHandler.GetAnimation("Animations/Mobs/Dog/dog_run"));
+            AddAnimation("attack", ContentHandler.GetAnimation("Animations/Mobs/Dog/dog_attack"));
+            AddAnimation("die", ContentHandler.GetAnimation("Animations/Mobs/Dog/dog_die"));
             StartAnimation("idle");
             PlayPersistentAnimation("idle", _defaultTransitionTime);
             _animationOffsetX += 50 / 2;

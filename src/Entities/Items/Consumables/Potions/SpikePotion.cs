@@ -230,7 +230,7 @@ namespace SignsOfLife.Entities.Items.Consumables.Potions
                             // No solid tile at the candidate means the surface steps down; the
                             // tile behind becomes the surface and the empty candidate becomes the
                             // open face.
-                            if (cur == null)
+                            if (cur.IsAir())
                             {
                                 if (map.IsTileLocWithinBounds(p_i_x, p_i_y))
                                 {
@@ -244,7 +244,7 @@ namespace SignsOfLife.Entities.Items.Consumables.Potions
                                     i_y = p_i_y;
 
                                     // A gap two tiles deep ends the wave.
-                                    if (cur == null)
+                                    if (cur.IsAir())
                                         break;
                                 }
                                 else
@@ -253,7 +253,7 @@ namespace SignsOfLife.Entities.Items.Consumables.Potions
                             
                             // The face is blocked, so the surface steps up: the blocking tile
                             // becomes the surface and the tile beyond it must be open.
-                            if(temp_cur != null)
+                            if(!temp_cur.IsAir())
                             {
                                 if (map.IsTileLocWithinBounds(p_temp_i_x, p_temp_i_y))
                                 {
@@ -262,7 +262,7 @@ namespace SignsOfLife.Entities.Items.Consumables.Potions
 
                                     // Two stacked blocking tiles form a wall too high to climb,
                                     // ending the wave.
-                                    if (temp_cur != null)
+                                    if (!temp_cur.IsAir())
                                         break;
 
                                     i_x = temp_i_x;

@@ -60,7 +60,7 @@ namespace SignsOfLife.Entities.Items.Furniture.Tech {
                     map.RemoveLightSource(_lightSource);
                     // Centred on the item with radius 4; the previous source is removed first so
                     // repeated outages do not stack lights.
-                    _lightSource = map.AddLightSource(new Vector2(X + Width / 2, Y + Height / 2), 4);
+                    _lightSource = map.AddLightSource(new Vector2(X + Width / 2, Y + Height / 2), 4, null);
                     UpdateSprite();
                 }
             }

@@ -167,7 +167,7 @@ namespace SignsOfLife.Entities.Items.HeldItems.Gadgets
 				StringBuilder builder = new StringBuilder();
 				builder.Append("[ ").Append(_scanPrefab.Name).Append(" ]");
 
-				Graphics.DrawString(spriteBatch, builder.ToString(), _scanPrefab.GlobalCenter, DrawStringParams.Create(center: true, color: Color.HotPink));
+				Graphics.DrawString(spriteBatch, builder.ToString(), _scanPrefab.GlobalCenter, DrawStringParams.Create(centered: true, textColor: Color.HotPink));
 			}
 		}
 

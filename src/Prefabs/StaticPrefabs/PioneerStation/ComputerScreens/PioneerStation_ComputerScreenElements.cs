@@ -2,11 +2,6 @@ using System;
 
 using Microsoft.Xna.Framework;
 
-using SignsOfLife.NPCs;
-using SignsOfLife.Scheduling;
-using SignsOfLife.Scheduling.PriorityQueue;
-using SignsOfLife.BackgroundTiles;
-using SignsOfLife.Framework;
 
 namespace SignsOfLife.Prefabs.StaticPrefabs.PioneerStation.ComputerScreens
 {

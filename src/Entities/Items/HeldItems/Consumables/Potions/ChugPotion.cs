@@ -115,8 +115,8 @@ namespace SignsOfLife.Entities.Items.HeldItems.Consumables.Potions
                     CurPlayerEntity._missingHead = true;
                     Vector2 globalHeadPos = CurPlayerEntity.GetGlobalBonePosition("man_head", Vector2.Zero);
                     ParticleHandler.TriggerManagedOnce("ParticleEffects/explosion_potion", globalHeadPos, ParticleDepth.UNDER_LIGHTING);
-                    CurPlayerEntity.DealDamage(2000, 0f, 1, this, DamageType.PHYSICAL);
-                    CurPlayerEntity.Map.AddDecal("potion_blast_decal", globalHeadPos, 8000, 5000);
+                    CurPlayerEntity.DealDamage(2000, 0f, 1, this, DamageType.PHYSICAL, globalHeadPos, null, null);
+                    CurPlayerEntity.Map.AddDecal("potion_blast_decal", globalHeadPos, 8000, 5000, 0);
                 }
 
                 // This is checked separately from Volatile, so an explosive fluid can also carry a
@@ -155,7 +155,7 @@ namespace SignsOfLife.Entities.Items.HeldItems.Consumables.Potions
             map.BetterExplosion(CurGlobalCenter, _fluidType.ExplosionPower, _fluidType.ExplosionRange, false, false, Owner);
 
             PlayParticleEffectOnce(_fluidType.ExplosionParticleEffectPath, centerPos, _fluidType.ExplosionParticleDepth);
-            map.AddDecal(_fluidType.ExplosionDecalName, centerPos, 8000, 5000);
+            map.AddDecal(_fluidType.ExplosionDecalName, centerPos, 8000, 5000, 0);
             AudioHandler.PlayPositionalSoundFX(_fluidType.ExplosionSoundName, centerPos);
 
             base.Shatter(map, centerPos);

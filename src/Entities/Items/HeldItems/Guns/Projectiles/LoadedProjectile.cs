@@ -292,7 +292,7 @@ namespace SignsOfLife.Entities.Items.HeldItems.Guns.Projectiles
                 double random = MathUtils.random.NextDouble();
                 damage = (float)random * (MaxDamage - MinDamage) + MinDamage;
             }
-            lE.DamagedByDirectDamage(Owner, damage, CurGlobalCenter,1);
+            lE.DamagedByDirectDamage(Owner, damage, CurGlobalCenter, DamageType.PHYSICAL);
             IsDead = true;
         }
 

@@ -9,7 +9,7 @@ namespace SignsOfLife.Entities.Items.Weapons.Guns.Projectiles
         /// One Round_556 is built when the class is first used and shared by every Ammo_Rifle
         /// through the base constructor.
         /// </summary>
-        private static Projectile _projectileObject = new Round_556(0f, 0f, 0, 0, 0f, null);
+        private static Projectile _projectileObject = new Round_556(0f, 0f, 0, 0, 0f, null, 1f);
 
         private const string _itemTextureName = "ammo_rifle";
 

@@ -119,7 +119,7 @@ namespace SignsOfLife.Entities.Items.HeldItems.Xenoid.Spells.SpellProjectiles
                     }
 
                     totem.Pos = pos;
-                    _map.AddMobToWorld(totem);
+                    _map.AddMobToWorld(totem, true);
                     totem.PerformAction(LivingEntityAction.EMERGE, 1000, 1000);
 
                     if (this.Owner is PlayerEntity pe)
