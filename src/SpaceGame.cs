@@ -113,7 +113,10 @@ namespace SignsOfLife
             // SetRenderSettings.
             _graphicsDeviceManager.PreferredBackBufferWidth = SCREEN_WIDTH;
             _graphicsDeviceManager.PreferredBackBufferHeight = SCREEN_HEIGHT;
-            _graphicsDeviceManager.PreferMultiSampling = true;
+            // Multisampling follows the saved anti-aliasing choice (SetRenderSettings); the device
+            // is created without it, since some displays (a virtual frame buffer) offer no
+            // multisampled surface and the device could not be created at all.
+            _graphicsDeviceManager.PreferMultiSampling = false;
             _graphicsDeviceManager.IsFullScreen = false;
             _graphicsDeviceManager.SynchronizeWithVerticalRetrace = true;
             _graphicsDeviceManager.ApplyChanges();

@@ -16,15 +16,8 @@ namespace SignsOfLife.Utils
         /// </summary>
         public static Texture2D FromStream(Stream stream)
         {
-            Texture2D texture = Texture2D.FromStream(SpaceGame.GetGraphicsDevice(), stream);
-            Color[] data = new Color[texture.Width * texture.Height];
-            texture.GetData(data);
-            for (int i = 0; i < data.Length; i++)
-            {
-                data[i] = Color.FromNonPremultiplied(data[i].R, data[i].G, data[i].B, data[i].A);
-            }
-            texture.SetData(data);
-            return texture;
+            // The pixels are premultiplied before the upload, so loading works off the UI thread.
+            return Texture2D.FromStream(SpaceGame.GetGraphicsDevice(), stream, DefaultColorProcessors.PremultiplyAlpha);
         }
 
         /// <summary>
