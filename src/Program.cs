@@ -90,8 +90,18 @@ namespace SignsOfLife
             // timeout only tests it without blocking.
             using (var mutex = new Mutex(false, "Global\\" + Resources.AppGuid))
             {
-                // Another instance of this process is already running
-                if (!mutex.WaitOne(0, false))
+                // Another instance of this process is already running. An instance that ended
+                // while holding the mutex leaves it abandoned; the wait then owns it.
+                bool acquired;
+                try
+                {
+                    acquired = mutex.WaitOne(0, false);
+                }
+                catch (AbandonedMutexException)
+                {
+                    acquired = true;
+                }
+                if (!acquired)
                 {
                     // A second running copy only shows a report; startup then continues.
                     try

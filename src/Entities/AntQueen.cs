@@ -1,8 +1,6 @@
-using System;
 using Microsoft.Xna.Framework;
 using SignsOfLife.Entities.Items;
 using SignsOfLife.Entities.Mobs;
-using SignsOfLife.Maps;
 using SignsOfLife.Network;
 using SignsOfLife.Utils;
 
@@ -12,7 +10,7 @@ namespace SignsOfLife.Entities
     /// The queen of an ant hive: huge and slow, she spits globs of goo at intruders and slashes
     /// those close by.
     /// </summary>
-    class AntQueen : RiggedMob
+    class AntQueen : SimpleRiggedMob
     {
         public AntQueen()
             : base("Ant Queen", 140, 90, 4f)
@@ -22,10 +20,7 @@ namespace SignsOfLife.Entities
             AddAnimation("walk", ContentHandler.GetAnimation("Animations/Mobs/AntQueen/ant_queen_walk"));
             AddAnimation("attack", ContentHandler.GetAnimation("Animations/Mobs/AntQueen/ant_queen_attack"));
             AddAnimation("die", ContentHandler.GetAnimation("Animations/Mobs/AntQueen/ant_queen_die"));
-            StartAnimation("idle");
-            PlayPersistentAnimation("idle", _defaultTransitionTime);
-            _animationOffsetX += 140 / 2;
-            _animationOffsetY += 90;
+            StartIdle();
             _wanderAttackRange = 70f;
             fp = 0.2f;
             HostileToPlayer = true;
@@ -34,21 +29,14 @@ namespace SignsOfLife.Entities
             AddBoneCollisionPoint("ant_queen_scythe");
         }
 
-        private int _shotCooldownMS;
-
         /// <summary>Spits a glob of goo at a target within 700 px that she can see.</summary>
         protected override void UpdateWithAI(GameTime gameTime)
         {
             base.UpdateWithAI(gameTime);
-            _shotCooldownMS -= gameTime.ElapsedGameTime.Milliseconds;
             Vector2 from = GetGlobalBonePosition("ant_queen_head", Vector2.Zero);
-            if (_shotCooldownMS <= 0 && fn >= fm && CanShootAt(Target, from, 700f))
-            {
-                _shotCooldownMS = 4000;
-                PerformAction(Target.CurGlobalCenter.X > CurGlobalCenter.X ? LivingEntityAction.ATTACK_RIGHT : LivingEntityAction.ATTACK_LEFT, 800, 800);
-                Vector2 direction = Vector2.Normalize(Target.CurGlobalCenter - from);
+            Vector2 direction;
+            if (TryShoot(gameTime, from, 700f, 4000, out direction))
                 EntityHandler.AddBottomProjectile(_map, new AntQueenSpitGlob(from.X, from.Y, 5, 5, direction * 10f, this));
-            }
         }
 
         protected override void InitializeDrops()
@@ -56,12 +44,6 @@ namespace SignsOfLife.Entities
             AddDrop(InventoryItemType.ANT_QUEEN_SCYTHE, 0, 1, 0.5f);
             AddDrop(InventoryItemType.ANT_QUEEN_CLAW_SECTION, 1, 2, 1f);
             AddDrop(InventoryItemType.ANT_CHITIN, 2, 4, 1f);
-        }
-
-        protected override void StartDeath()
-        {
-            base.StartDeath();
-            PerformAction(LivingEntityAction.DIE, 0, 0);
         }
     }
 }

@@ -1,8 +1,6 @@
-using System;
 using Microsoft.Xna.Framework;
 using SignsOfLife.Entities.Items;
 using SignsOfLife.Entities.Mobs;
-using SignsOfLife.Maps;
 using SignsOfLife.Network;
 using SignsOfLife.Utils;
 
@@ -11,7 +9,7 @@ namespace SignsOfLife.Entities
     /// <summary>
     /// A small hopping maintenance drone; harmless, it hops about at random.
     /// </summary>
-    class CricketDrone : RiggedMob
+    class CricketDrone : SimpleRiggedMob
     {
         public CricketDrone()
             : base("Cricket Drone", 24, 16, 9f)
@@ -20,10 +18,7 @@ namespace SignsOfLife.Entities
             AddAnimation("idle", ContentHandler.GetAnimation("Animations/Mobs/CricketDrone/cricket_drone_idle"));
             AddAnimation("walk", ContentHandler.GetAnimation("Animations/Mobs/CricketDrone/cricket_drone_walk"));
             AddAnimation("die", ContentHandler.GetAnimation("Animations/Mobs/CricketDrone/cricket_drone_die"));
-            StartAnimation("idle");
-            PlayPersistentAnimation("idle", _defaultTransitionTime);
-            _animationOffsetX += 24 / 2;
-            _animationOffsetY += 16;
+            StartIdle();
             _wanderAttackRange = 0f;
             fp = 0.5f;
             HostileToPlayer = false;
@@ -42,12 +37,6 @@ namespace SignsOfLife.Entities
         protected override void InitializeDrops()
         {
             AddDrop(InventoryItemType.MICROCHIP, 0, 1, 0.5f);
-        }
-
-        protected override void StartDeath()
-        {
-            base.StartDeath();
-            PerformAction(LivingEntityAction.DIE, 0, 0);
         }
     }
 }

@@ -1,8 +1,6 @@
-using System;
 using Microsoft.Xna.Framework;
 using SignsOfLife.Entities.Items;
 using SignsOfLife.Entities.Mobs;
-using SignsOfLife.Maps;
 using SignsOfLife.Network;
 using SignsOfLife.Utils;
 
@@ -11,7 +9,7 @@ namespace SignsOfLife.Entities
     /// <summary>
     /// A flying creature: it hovers about and dives straight at its target.
     /// </summary>
-    class Flyer : RiggedMob
+    class Flyer : SimpleRiggedMob
     {
         public Flyer()
             : base("Flyer", 40, 30, 0f)
@@ -21,13 +19,9 @@ namespace SignsOfLife.Entities
             AddAnimation("walk", ContentHandler.GetAnimation("Animations/Mobs/Flyer/flyer_walk"));
             AddAnimation("attack", ContentHandler.GetAnimation("Animations/Mobs/Flyer/flyer_attack"));
             AddAnimation("die", ContentHandler.GetAnimation("Animations/Mobs/Flyer/flyer_die"));
-            StartAnimation("idle");
-            PlayPersistentAnimation("idle", _defaultTransitionTime);
-            _animationOffsetX += 40 / 2;
-            _animationOffsetY += 30;
+            StartIdle();
             _wanderAttackRange = 0f;
-            MovementState = MovementState.FLYING;
-            HasFallDamage = false;
+            FlyUntilDeath();
             HostileToPlayer = true;
             ViewRange = 900f;
             CollisionsEnabled = true;
@@ -55,22 +49,9 @@ namespace SignsOfLife.Entities
             }
         }
 
-        protected override void PerformActionHelper(LivingEntityAction livingEntityAction)
-        {
-            base.PerformActionHelper(livingEntityAction);
-            if (livingEntityAction == LivingEntityAction.DIE)
-                MovementState = MovementState.NORMAL;
-        }
-
         protected override void InitializeDrops()
         {
             AddDrop(InventoryItemType.CHITINOUS_PLATE, 0, 1, 0.3f);
-        }
-
-        protected override void StartDeath()
-        {
-            base.StartDeath();
-            PerformAction(LivingEntityAction.DIE, 0, 0);
         }
     }
 }

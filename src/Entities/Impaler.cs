@@ -1,8 +1,6 @@
-using System;
 using Microsoft.Xna.Framework;
 using SignsOfLife.Entities.Items;
 using SignsOfLife.Entities.Mobs;
-using SignsOfLife.Maps;
 using SignsOfLife.Network;
 using SignsOfLife.Utils;
 
@@ -11,7 +9,7 @@ namespace SignsOfLife.Entities
     /// <summary>
     /// A buried spike beast that never moves: it impales whatever steps within its reach.
     /// </summary>
-    class Impaler : RiggedMob
+    class Impaler : SimpleRiggedMob
     {
         public Impaler()
             : base("Impaler", 40, 40, 0f)
@@ -20,10 +18,7 @@ namespace SignsOfLife.Entities
             AddAnimation("idle", ContentHandler.GetAnimation("Animations/Mobs/Impaler/impaler_idle"));
             AddAnimation("attack", ContentHandler.GetAnimation("Animations/Mobs/Impaler/impaler_attack"));
             AddAnimation("die", ContentHandler.GetAnimation("Animations/Mobs/Impaler/impaler_die"));
-            StartAnimation("idle");
-            PlayPersistentAnimation("idle", _defaultTransitionTime);
-            _animationOffsetX += 40 / 2;
-            _animationOffsetY += 40;
+            StartIdle();
             _wanderAttackRange = 60f;
             fp = 0f;
             _canShoveAround = false;
@@ -36,12 +31,6 @@ namespace SignsOfLife.Entities
         protected override void InitializeDrops()
         {
             AddDrop(InventoryItemType.CHITINOUS_PLATE, 0, 1, 0.5f);
-        }
-
-        protected override void StartDeath()
-        {
-            base.StartDeath();
-            PerformAction(LivingEntityAction.DIE, 0, 0);
         }
     }
 }

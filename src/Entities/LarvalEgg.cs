@@ -1,4 +1,3 @@
-using System;
 using Microsoft.Xna.Framework;
 using SignsOfLife.Entities.Items;
 using SignsOfLife.Entities.Mobs;
@@ -12,7 +11,7 @@ namespace SignsOfLife.Entities
     /// An egg laid on (or hung under) a larval-covered tile. It hatches into a pupa when a player
     /// comes near, and dies when the tile it clings to is dug out.
     /// </summary>
-    class LarvalEgg : RiggedMob
+    class LarvalEgg : SimpleRiggedMob
     {
         public bool _isRotated;
         private float _hatchTimeMS = -1f;
@@ -24,10 +23,7 @@ namespace SignsOfLife.Entities
             AddAnimation("idle", ContentHandler.GetAnimation("Animations/Mobs/LarvalEgg/larval_egg_idle"));
             AddAnimation("hatch", ContentHandler.GetAnimation("Animations/Mobs/LarvalEgg/larval_egg_hatch"));
             AddAnimation("die", ContentHandler.GetAnimation("Animations/Mobs/LarvalEgg/larval_egg_die"));
-            StartAnimation("idle");
-            PlayPersistentAnimation("idle", _defaultTransitionTime);
-            _animationOffsetX += 24 / 2;
-            _animationOffsetY += 24;
+            StartIdle();
             _wanderAttackRange = -1f;
             fp = 0f;
             _canShoveAround = false;
@@ -82,12 +78,6 @@ namespace SignsOfLife.Entities
         protected override void InitializeDrops()
         {
             AddDrop(InventoryItemType.ANT_BULB, 0, 1, 0.25f);
-        }
-
-        protected override void StartDeath()
-        {
-            base.StartDeath();
-            PerformAction(LivingEntityAction.DIE, 0, 0);
         }
     }
 }

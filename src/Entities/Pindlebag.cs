@@ -1,8 +1,6 @@
-using System;
 using Microsoft.Xna.Framework;
 using SignsOfLife.Entities.Items;
 using SignsOfLife.Entities.Mobs;
-using SignsOfLife.Maps;
 using SignsOfLife.Network;
 using SignsOfLife.Utils;
 
@@ -12,7 +10,7 @@ namespace SignsOfLife.Entities
     /// A soft sac creature that hangs from the ceiling and sways; it does nothing but burst when
     /// killed.
     /// </summary>
-    class Pindlebag : RiggedMob
+    class Pindlebag : SimpleRiggedMob
     {
         public Pindlebag()
             : base("Pindlebag", 30, 40, 0f)
@@ -20,10 +18,7 @@ namespace SignsOfLife.Entities
             _livingEntityType = LivingEntityType.PINDLEBAG;
             AddAnimation("idle", ContentHandler.GetAnimation("Animations/Mobs/Pindlebag/pindlebag_idle"));
             AddAnimation("die", ContentHandler.GetAnimation("Animations/Mobs/Pindlebag/pindlebag_die"));
-            StartAnimation("idle");
-            PlayPersistentAnimation("idle", _defaultTransitionTime);
-            _animationOffsetX += 30 / 2;
-            _animationOffsetY += 40;
+            StartIdle();
             _wanderAttackRange = -1f;
             fp = 0f;
             _canShoveAround = false;
@@ -34,12 +29,6 @@ namespace SignsOfLife.Entities
         protected override void InitializeDrops()
         {
             AddDrop(InventoryItemType.PLANT_FIBER, 1, 3, 1f);
-        }
-
-        protected override void StartDeath()
-        {
-            base.StartDeath();
-            PerformAction(LivingEntityAction.DIE, 0, 0);
         }
     }
 }

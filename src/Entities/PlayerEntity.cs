@@ -130,7 +130,7 @@ namespace SignsOfLife.Entities
         private Dictionary<string, ResearchProgress> _researchProgress = new Dictionary<string, ResearchProgress>();
         public bool ResearchChanged;
         private Dictionary<Guid, Guid> _mapGUIDToLastXenolithGUIDDict = new Dictionary<Guid, Guid>();
-        private Serializer _serializer;
+        private Serializer _serializer = new Serializer();
         private bool _hasAlienDevice;
         public bool DummyHasAlienDevice;
         public List<LivingEntity> Pets = new List<LivingEntity>();

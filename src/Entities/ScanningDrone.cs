@@ -1,8 +1,6 @@
-using System;
 using Microsoft.Xna.Framework;
 using SignsOfLife.Entities.Items;
 using SignsOfLife.Entities.Mobs;
-using SignsOfLife.Maps;
 using SignsOfLife.Network;
 using SignsOfLife.Utils;
 
@@ -12,7 +10,7 @@ namespace SignsOfLife.Entities
     /// A flying security drone: it hovers above the players it finds and puts them to sleep with
     /// tranquiliser darts, then flies back to its base.
     /// </summary>
-    class ScanningDrone : RiggedMob
+    class ScanningDrone : SimpleRiggedMob
     {
         public bool ReturnToBase;
         private int _shotCooldownMS = 2000;
@@ -24,13 +22,9 @@ namespace SignsOfLife.Entities
             AddAnimation("idle", ContentHandler.GetAnimation("Animations/Mobs/ScanningDrone/scanning_drone_idle"));
             AddAnimation("attack", ContentHandler.GetAnimation("Animations/Mobs/ScanningDrone/scanning_drone_attack"));
             AddAnimation("die", ContentHandler.GetAnimation("Animations/Mobs/ScanningDrone/scanning_drone_die"));
-            StartAnimation("idle");
-            PlayPersistentAnimation("idle", _defaultTransitionTime);
-            _animationOffsetX += 40 / 2;
-            _animationOffsetY += 24;
+            StartIdle();
             _wanderAttackRange = 0f;
-            MovementState = MovementState.FLYING;
-            HasFallDamage = false;
+            FlyUntilDeath();
             HostileToPlayer = true;
             ViewRange = 900f;
             CanBleed = false;
@@ -66,22 +60,9 @@ namespace SignsOfLife.Entities
             }
         }
 
-        protected override void PerformActionHelper(LivingEntityAction livingEntityAction)
-        {
-            base.PerformActionHelper(livingEntityAction);
-            if (livingEntityAction == LivingEntityAction.DIE)
-                MovementState = MovementState.NORMAL;
-        }
-
         protected override void InitializeDrops()
         {
             AddDrop(InventoryItemType.MICROCHIP, 1, 2, 0.75f);
-        }
-
-        protected override void StartDeath()
-        {
-            base.StartDeath();
-            PerformAction(LivingEntityAction.DIE, 0, 0);
         }
     }
 }

@@ -1,4 +1,3 @@
-using System;
 using Microsoft.Xna.Framework;
 using SignsOfLife.Entities.Items;
 using SignsOfLife.Entities.Mobs;
@@ -12,7 +11,7 @@ namespace SignsOfLife.Entities
     /// <summary>
     /// A rooted polyp that puffs clouds of sulfur gas while anything lingers near it.
     /// </summary>
-    class SulfurPolyp : RiggedMob
+    class SulfurPolyp : SimpleRiggedMob
     {
         private int _puffCooldownMS;
 
@@ -23,10 +22,7 @@ namespace SignsOfLife.Entities
             AddAnimation("idle", ContentHandler.GetAnimation("Animations/Mobs/SulfurPolyp/sulfur_polyp_idle"));
             AddAnimation("attack", ContentHandler.GetAnimation("Animations/Mobs/SulfurPolyp/sulfur_polyp_attack"));
             AddAnimation("die", ContentHandler.GetAnimation("Animations/Mobs/SulfurPolyp/sulfur_polyp_die"));
-            StartAnimation("idle");
-            PlayPersistentAnimation("idle", _defaultTransitionTime);
-            _animationOffsetX += 32 / 2;
-            _animationOffsetY += 32;
+            StartIdle();
             _wanderAttackRange = -1f;
             fp = 0f;
             _canShoveAround = false;
@@ -61,12 +57,6 @@ namespace SignsOfLife.Entities
         protected override void InitializeDrops()
         {
             AddDrop(InventoryItemType.PROPELLANT, 0, 2, 0.5f);
-        }
-
-        protected override void StartDeath()
-        {
-            base.StartDeath();
-            PerformAction(LivingEntityAction.DIE, 0, 0);
         }
     }
 }

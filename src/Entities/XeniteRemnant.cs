@@ -1,8 +1,6 @@
-using System;
 using Microsoft.Xna.Framework;
 using SignsOfLife.Entities.Items;
 using SignsOfLife.Entities.Mobs;
-using SignsOfLife.Maps;
 using SignsOfLife.Network;
 using SignsOfLife.Utils;
 
@@ -11,7 +9,7 @@ namespace SignsOfLife.Entities
     /// <summary>
     /// A shard of living xenite risen from a remnant deposit; its blows deal xenite damage.
     /// </summary>
-    class XeniteRemnant : RiggedMob
+    class XeniteRemnant : SimpleRiggedMob
     {
         public XeniteRemnant()
             : base("Xenite Remnant", 40, 64, 8f)
@@ -21,10 +19,7 @@ namespace SignsOfLife.Entities
             AddAnimation("walk", ContentHandler.GetAnimation("Animations/Mobs/XeniteRemnant/xenite_remnant_walk"));
             AddAnimation("attack", ContentHandler.GetAnimation("Animations/Mobs/XeniteRemnant/xenite_remnant_attack"));
             AddAnimation("die", ContentHandler.GetAnimation("Animations/Mobs/XeniteRemnant/xenite_remnant_die"));
-            StartAnimation("idle");
-            PlayPersistentAnimation("idle", _defaultTransitionTime);
-            _animationOffsetX += 40 / 2;
-            _animationOffsetY += 64;
+            StartIdle();
             _wanderAttackRange = 40f;
             fp = 0.35f;
             HostileToPlayer = true;
@@ -36,12 +31,6 @@ namespace SignsOfLife.Entities
         protected override void InitializeDrops()
         {
             AddDrop(InventoryItemType.XENITE_CRYSTALFORM, 1, 2, 0.75f);
-        }
-
-        protected override void StartDeath()
-        {
-            base.StartDeath();
-            PerformAction(LivingEntityAction.DIE, 0, 0);
         }
     }
 }

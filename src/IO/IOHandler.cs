@@ -106,7 +106,7 @@ namespace SignsOfLife.IO
             Settings.AntiAliasingIndex = 0;
             Settings.ShadowQualityIndex = 1;
             Settings.MusicVolume = 7;
-            Settings.SoundFXVolume = 7;
+            Settings.SoundFXVolume = 5;
             Settings.TooltipsActive = 1;
             Settings.SpriteFontSize = 1;
             Settings.AutoRun = 0;

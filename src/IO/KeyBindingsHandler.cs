@@ -6,7 +6,6 @@ using Microsoft.Xna.Framework.Input;
 using SignsOfLife.Audio;
 using SignsOfLife.Entities;
 using SignsOfLife.Entities.HeldItems.Guns;
-using SignsOfLife.States;
 using SignsOfLife.UI;
 
 namespace SignsOfLife.IO
@@ -39,6 +38,39 @@ namespace SignsOfLife.IO
         private static double _lastLeftTapMS = double.MinValue / 2;
         private static double _lastRightTapMS = double.MinValue / 2;
         private static Dictionary<BindableAction, KeyBinding> _bindings = new Dictionary<BindableAction, KeyBinding>();
+
+        /// <summary>
+        /// Actions that only hold a flag of the player while their input is down.
+        /// </summary>
+        private static readonly Dictionary<BindableAction, Action<PlayerEntity, bool>> _heldFlags = new Dictionary<BindableAction, Action<PlayerEntity, bool>>
+        {
+            { BindableAction.PRIMARY, (player, held) => player.LeftMouseDown = held },
+            { BindableAction.WRIST_GRAB_LASER, (player, held) => player.MiddleMouseDown = held },
+            { BindableAction.WRIST_GRAPPLE_LASER, (player, held) => player.GrappleButtonDown = held },
+            { BindableAction.WRIST_LIGHT, (player, held) => player.HoldingLight = held },
+            { BindableAction.WRIST_ORE_SCAN, (player, held) => player.HoldingOreScan = held },
+            { BindableAction.WRIST_MAP, (player, held) => player.HoldingMap = held },
+            { BindableAction.KICK, (player, held) => player.HoldingKick = held },
+            { BindableAction.CLIMB, (player, held) => player.HoldingClimb = held },
+            { BindableAction.DOWN, (player, held) => player.HoldingDown = held },
+            { BindableAction.JUMP, (player, held) => player.HoldingSpace = held },
+            { BindableAction.RUN, (player, held) => player.HoldingRun = held },
+            { BindableAction.CROUCH, (player, held) => player.HoldingCrouch = held },
+            { BindableAction.SHIELD_BLOCK, (player, held) => player.HoldingShield = held },
+        };
+
+        /// <summary>
+        /// Actions that open or close a menu through its HUD button.
+        /// </summary>
+        private static readonly Dictionary<BindableAction, string> _menuButtons = new Dictionary<BindableAction, string>
+        {
+            { BindableAction.TOGGLE_INVENTORY, "Backpack" },
+            { BindableAction.UI_MENU_EQUIP, "Equip" },
+            { BindableAction.UI_MENU_MEG, "WristTool" },
+            { BindableAction.UI_MENU_CRAFTING, "Crafting" },
+            { BindableAction.UI_MENU_ARTIFACT, "Artifact" },
+            { BindableAction.UI_MENU_PROJECTS, "Cybernetics" },
+        };
 
         public static void Initialize()
         {
@@ -87,12 +119,10 @@ namespace SignsOfLife.IO
             Bind(BindableAction.SWITCH_HOTBAR_TYPE, Keys.Y);
             Bind(BindableAction.ZOOM_IN, Keys.OemPlus, Keys.Add);
             Bind(BindableAction.ZOOM_OUT, Keys.OemMinus, Keys.Subtract);
-            Bind(BindableAction.SCROLL_SLOT_1, Keys.D1);
-            Bind(BindableAction.SCROLL_SLOT_2, Keys.D2);
-            Bind(BindableAction.SCROLL_SLOT_3, Keys.D3);
-            Bind(BindableAction.SCROLL_SLOT_4, Keys.D4);
-            Bind(BindableAction.SCROLL_SLOT_5, Keys.D5);
-            Bind(BindableAction.SCROLL_SLOT_6, Keys.D6);
+            for (int i = 0; i < 6; i++)
+            {
+                Bind(BindableAction.SCROLL_SLOT_1 + i, Keys.D1 + i);
+            }
             Bind(BindableAction.SCROLL_SLOT_7, Keys.D7);
             Bind(BindableAction.SCROLL_LEFT, Keys.OemOpenBrackets);
             Bind(BindableAction.SCROLL_RIGHT, Keys.OemCloseBrackets);
@@ -317,36 +347,25 @@ namespace SignsOfLife.IO
             }
             bool held = actionState == ActionState.DOWN || actionState == ActionState.PRESSED;
             bool pressed = actionState == ActionState.PRESSED;
+            Action<PlayerEntity, bool> setHeldFlag;
+            string menuButton;
+            if (_heldFlags.TryGetValue(action, out setHeldFlag))
+            {
+                setHeldFlag(player, held);
+            }
+            else if (_menuButtons.TryGetValue(action, out menuButton))
+            {
+                if (pressed) NewHUD.TouchedHUDButtonHelper(menuButton, !player.IsMenuOpen);
+            }
 
             switch (action)
             {
-                case BindableAction.PRIMARY:
-                    player.LeftMouseDown = held;
-                    break;
                 case BindableAction.SECONDARY:
                     player.RightMouseDown = held;
                     if (pressed && input != null)
                     {
                         input.UseAtPoint(player, new Vector2(mx, my));
                     }
-                    break;
-                case BindableAction.WRIST_GRAB_LASER:
-                    player.MiddleMouseDown = held;
-                    break;
-                case BindableAction.WRIST_GRAPPLE_LASER:
-                    player.GrappleButtonDown = held;
-                    break;
-                case BindableAction.WRIST_LIGHT:
-                    player.HoldingLight = held;
-                    break;
-                case BindableAction.WRIST_ORE_SCAN:
-                    player.HoldingOreScan = held;
-                    break;
-                case BindableAction.WRIST_MAP:
-                    player.HoldingMap = held;
-                    break;
-                case BindableAction.KICK:
-                    player.HoldingKick = held;
                     break;
                 case BindableAction.LEFT:
                 case BindableAction.RIGHT:
@@ -369,24 +388,6 @@ namespace SignsOfLife.IO
                     {
                         player.Dodge(action == BindableAction.DODGE_RIGHT);
                     }
-                    break;
-                case BindableAction.CLIMB:
-                    player.HoldingClimb = held;
-                    break;
-                case BindableAction.DOWN:
-                    player.HoldingDown = held;
-                    break;
-                case BindableAction.JUMP:
-                    player.HoldingSpace = held;
-                    break;
-                case BindableAction.RUN:
-                    player.HoldingRun = held;
-                    break;
-                case BindableAction.CROUCH:
-                    player.HoldingCrouch = held;
-                    break;
-                case BindableAction.SHIELD_BLOCK:
-                    player.HoldingShield = held;
                     break;
                 case BindableAction.QUICK_SLOT_1:
                 case BindableAction.QUICK_SLOT_2:
@@ -435,27 +436,6 @@ namespace SignsOfLife.IO
                 case BindableAction.SCROLL_DOWN:
                 case BindableAction.SCROLL_RIGHT:
                     if (pressed) GameInput.ScrollSlots(1);
-                    break;
-                case BindableAction.TOGGLE_INVENTORY:
-                    if (pressed)
-                    {
-                        NewHUD.TouchedHUDButtonHelper("Backpack", !player.IsMenuOpen);
-                    }
-                    break;
-                case BindableAction.UI_MENU_EQUIP:
-                    if (pressed) NewHUD.TouchedHUDButtonHelper("Equip", !player.IsMenuOpen);
-                    break;
-                case BindableAction.UI_MENU_MEG:
-                    if (pressed) NewHUD.TouchedHUDButtonHelper("WristTool", !player.IsMenuOpen);
-                    break;
-                case BindableAction.UI_MENU_CRAFTING:
-                    if (pressed) NewHUD.TouchedHUDButtonHelper("Crafting", !player.IsMenuOpen);
-                    break;
-                case BindableAction.UI_MENU_ARTIFACT:
-                    if (pressed) NewHUD.TouchedHUDButtonHelper("Artifact", !player.IsMenuOpen);
-                    break;
-                case BindableAction.UI_MENU_PROJECTS:
-                    if (pressed) NewHUD.TouchedHUDButtonHelper("Cybernetics", !player.IsMenuOpen);
                     break;
                 case BindableAction.AGIS_INVESTIGATE:
                     if (pressed) NewHUD.TouchedHUDButtonHelper("HUD_AGIS_TOGGLE", false);

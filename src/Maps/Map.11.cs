@@ -61,7 +61,7 @@ namespace SignsOfLife.Maps
                     }
                 }
                 ProcessTiles(shortTiles, TG_Hephaestus._oreMap ?? new byte[WORLD_GEN_HEIGHT, WORLD_GEN_WIDTH]);
-                CalculateHighestBlocks();
+                hephaestus.GeneratePrefabs(this);
                 GenerateBackgroundData(_highestBlockData);
             }
             else

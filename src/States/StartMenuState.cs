@@ -407,7 +407,7 @@ namespace SignsOfLife.States
 
                 if (IsMouseInBox())
                 {
-                    foreach (SettingPanel row in _settingRows)
+                    foreach (SettingPanel row in new List<SettingPanel>(_settingRows))
                     {
                         if (row.DrawPosition.Y >= _boxRect.Y && row.DrawPosition.Y + row.Height <= _boxRect.Bottom)
                         {

@@ -241,9 +241,12 @@ namespace SignsOfLife.UI
                     startPosY = (int)(startPosY + panel.Height + _buffer);
                 }
 
+                spriteBatch.End();
+
                 // Restore Old Scissor BEFORE scrollbar
                 spriteBatch.GraphicsDevice.ScissorRectangle = oldScissor;
 
+                spriteBatch.Begin();
                 _scrollBar.Draw(spriteBatch, parentPosition);
                 spriteBatch.End();
             }

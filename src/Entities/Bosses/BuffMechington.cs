@@ -1,8 +1,6 @@
-using System;
 using Microsoft.Xna.Framework;
 using SignsOfLife.Entities.Items;
 using SignsOfLife.Entities.Mobs;
-using SignsOfLife.Maps;
 using SignsOfLife.Network;
 using SignsOfLife.Utils;
 
@@ -12,7 +10,7 @@ namespace SignsOfLife.Entities.Bosses
     /// The first Mechington: a hulking robot chicken that stomps after its target and pecks and
     /// kicks it.
     /// </summary>
-    class BuffMechington : RiggedMob
+    class BuffMechington : SimpleRiggedMob
     {
         public BuffMechington()
             : base("Buff Mechington", 120, 160, 12f)
@@ -22,10 +20,7 @@ namespace SignsOfLife.Entities.Bosses
             AddAnimation("walk", ContentHandler.GetAnimation("Animations/Mobs/BuffMechington/buff_mechington_walk"));
             AddAnimation("attack", ContentHandler.GetAnimation("Animations/Mobs/BuffMechington/buff_mechington_attack"));
             AddAnimation("die", ContentHandler.GetAnimation("Animations/Mobs/BuffMechington/buff_mechington_die"));
-            StartAnimation("idle");
-            PlayPersistentAnimation("idle", _defaultTransitionTime);
-            _animationOffsetX += 120 / 2;
-            _animationOffsetY += 160;
+            StartIdle();
             _wanderAttackRange = 80f;
             fp = 0.5f;
             HostileToPlayer = true;
@@ -43,12 +38,6 @@ namespace SignsOfLife.Entities.Bosses
         {
             AddDrop(InventoryItemType.MICROCHIP, 2, 4, 1f);
             AddDrop(InventoryItemType.BALL_BEARING, 2, 6, 1f);
-        }
-
-        protected override void StartDeath()
-        {
-            base.StartDeath();
-            PerformAction(LivingEntityAction.DIE, 0, 0);
         }
     }
 }

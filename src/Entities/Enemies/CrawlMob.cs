@@ -1,8 +1,6 @@
-using System;
 using Microsoft.Xna.Framework;
 using SignsOfLife.Entities.Items;
 using SignsOfLife.Entities.Mobs;
-using SignsOfLife.Maps;
 using SignsOfLife.Network;
 using SignsOfLife.Utils;
 
@@ -11,7 +9,7 @@ namespace SignsOfLife.Entities.Enemies
     /// <summary>
     /// A low crawler that scuttles back and forth along the ground and bites what it runs into.
     /// </summary>
-    class CrawlMob : RiggedMob
+    class CrawlMob : SimpleRiggedMob
     {
         public CrawlMob()
             : base("Crawler", 50, 26, 6f)
@@ -21,10 +19,7 @@ namespace SignsOfLife.Entities.Enemies
             AddAnimation("walk", ContentHandler.GetAnimation("Animations/Mobs/Crawler/crawler_walk"));
             AddAnimation("attack", ContentHandler.GetAnimation("Animations/Mobs/Crawler/crawler_attack"));
             AddAnimation("die", ContentHandler.GetAnimation("Animations/Mobs/Crawler/crawler_die"));
-            StartAnimation("idle");
-            PlayPersistentAnimation("idle", _defaultTransitionTime);
-            _animationOffsetX += 50 / 2;
-            _animationOffsetY += 26;
+            StartIdle();
             _wanderAttackRange = 30f;
             fp = 0.7f;
             HostileToPlayer = true;
@@ -35,12 +30,6 @@ namespace SignsOfLife.Entities.Enemies
         {
             AddDrop(InventoryItemType.RAW_CRAWLER_MEAT, 0, 1, 1f);
             AddDrop(InventoryItemType.CRAWLER_SPINE, 0, 2, 0.5f);
-        }
-
-        protected override void StartDeath()
-        {
-            base.StartDeath();
-            PerformAction(LivingEntityAction.DIE, 0, 0);
         }
     }
 }

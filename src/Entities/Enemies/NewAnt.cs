@@ -1,8 +1,6 @@
-using System;
 using Microsoft.Xna.Framework;
 using SignsOfLife.Entities.Items;
 using SignsOfLife.Entities.Mobs;
-using SignsOfLife.Maps;
 using SignsOfLife.Network;
 using SignsOfLife.Utils;
 
@@ -11,7 +9,7 @@ namespace SignsOfLife.Entities.Enemies
     /// <summary>
     /// A worker ant: it minds its business, but bites back at whatever attacks it.
     /// </summary>
-    class NewAnt : RiggedMob
+    class NewAnt : SimpleRiggedMob
     {
         public NewAnt()
             : base("Ant", 40, 24, 6f)
@@ -21,10 +19,7 @@ namespace SignsOfLife.Entities.Enemies
             AddAnimation("walk", ContentHandler.GetAnimation("Animations/Mobs/Ant/ant_walk"));
             AddAnimation("attack", ContentHandler.GetAnimation("Animations/Mobs/Ant/ant_attack"));
             AddAnimation("die", ContentHandler.GetAnimation("Animations/Mobs/Ant/ant_die"));
-            StartAnimation("idle");
-            PlayPersistentAnimation("idle", _defaultTransitionTime);
-            _animationOffsetX += 40 / 2;
-            _animationOffsetY += 24;
+            StartIdle();
             _wanderAttackRange = 25f;
             fp = 0.6f;
             HostileToPlayer = false;
@@ -34,12 +29,6 @@ namespace SignsOfLife.Entities.Enemies
         protected override void InitializeDrops()
         {
             AddDrop(InventoryItemType.ANT_CHITIN, 0, 1, 0.5f);
-        }
-
-        protected override void StartDeath()
-        {
-            base.StartDeath();
-            PerformAction(LivingEntityAction.DIE, 0, 0);
         }
     }
 }

@@ -1,17 +1,14 @@
-using System;
 using Microsoft.Xna.Framework;
 using SignsOfLife.Entities.Items;
 using SignsOfLife.Entities.Mobs;
-using SignsOfLife.Maps;
 using SignsOfLife.Network;
-using SignsOfLife.Utils;
 
 namespace SignsOfLife.Entities.Enemies
 {
     /// <summary>
     /// A swollen ant that runs at its target and bursts in an explosion.
     /// </summary>
-    class VolatileAnt : RiggedMob
+    class VolatileAnt : SimpleRiggedMob
     {
         public VolatileAnt()
             : base("Volatile Ant", 40, 28, 6f)
@@ -20,10 +17,7 @@ namespace SignsOfLife.Entities.Enemies
             AddAnimation("idle", ContentHandler.GetAnimation("Animations/Mobs/Ant/ant_volatile_idle"));
             AddAnimation("walk", ContentHandler.GetAnimation("Animations/Mobs/Ant/ant_volatile_walk"));
             AddAnimation("die", ContentHandler.GetAnimation("Animations/Mobs/Ant/ant_volatile_die"));
-            StartAnimation("idle");
-            PlayPersistentAnimation("idle", _defaultTransitionTime);
-            _animationOffsetX += 40 / 2;
-            _animationOffsetY += 28;
+            StartIdle();
             _wanderAttackRange = 30f;
             fp = 0.8f;
             HostileToPlayer = true;
@@ -49,12 +43,6 @@ namespace SignsOfLife.Entities.Enemies
         protected override void InitializeDrops()
         {
             AddDrop(InventoryItemType.ANT_ICHOR, 0, 1, 0.5f);
-        }
-
-        protected override void StartDeath()
-        {
-            base.StartDeath();
-            PerformAction(LivingEntityAction.DIE, 0, 0);
         }
     }
 }

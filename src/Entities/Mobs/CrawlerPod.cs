@@ -1,7 +1,5 @@
-using System;
 using Microsoft.Xna.Framework;
 using SignsOfLife.Entities.Items;
-using SignsOfLife.Entities.Mobs;
 using SignsOfLife.Maps;
 using SignsOfLife.Network;
 using SignsOfLife.Utils;
@@ -11,7 +9,7 @@ namespace SignsOfLife.Entities.Mobs
     /// <summary>
     /// A rooted crawler pod: it does not move, and lashes out at anything that comes within reach.
     /// </summary>
-    class CrawlerPod : RiggedMob
+    class CrawlerPod : SimpleRiggedMob
     {
         public CrawlerPod()
             : base("Crawler Pod", 48, 48, 0f)
@@ -20,10 +18,7 @@ namespace SignsOfLife.Entities.Mobs
             AddAnimation("idle", ContentHandler.GetAnimation("Animations/Mobs/CrawlerPod/crawler_pod_idle"));
             AddAnimation("attack", ContentHandler.GetAnimation("Animations/Mobs/CrawlerPod/crawler_pod_attack"));
             AddAnimation("die", ContentHandler.GetAnimation("Animations/Mobs/CrawlerPod/crawler_pod_die"));
-            StartAnimation("idle");
-            PlayPersistentAnimation("idle", _defaultTransitionTime);
-            _animationOffsetX += 48 / 2;
-            _animationOffsetY += 48;
+            StartIdle();
             _wanderAttackRange = 50f;
             fp = 0f;
             _canShoveAround = false;
@@ -36,12 +31,6 @@ namespace SignsOfLife.Entities.Mobs
         protected override void InitializeDrops()
         {
             AddDrop(InventoryItemType.CRAWLER_MEDULLA, 0, 1, 0.5f);
-        }
-
-        protected override void StartDeath()
-        {
-            base.StartDeath();
-            PerformAction(LivingEntityAction.DIE, 0, 0);
         }
     }
 }

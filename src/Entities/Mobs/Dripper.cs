@@ -1,7 +1,5 @@
-using System;
 using Microsoft.Xna.Framework;
 using SignsOfLife.Entities.Items;
-using SignsOfLife.Entities.Mobs;
 using SignsOfLife.Maps;
 using SignsOfLife.Network;
 using SignsOfLife.Utils;
@@ -11,7 +9,7 @@ namespace SignsOfLife.Entities.Mobs
     /// <summary>
     /// Clings to a ceiling until prey passes beneath, then drops on it and fights on the ground.
     /// </summary>
-    class Dripper : RiggedMob
+    class Dripper : SimpleRiggedMob
     {
         private bool _hanging;
 
@@ -24,10 +22,7 @@ namespace SignsOfLife.Entities.Mobs
             AddAnimation("attack", ContentHandler.GetAnimation("Animations/Mobs/Dripper/dripper_attack"));
             AddAnimation("drip", ContentHandler.GetAnimation("Animations/Mobs/Dripper/dripper_drip"));
             AddAnimation("die", ContentHandler.GetAnimation("Animations/Mobs/Dripper/dripper_die"));
-            StartAnimation("idle");
-            PlayPersistentAnimation("idle", _defaultTransitionTime);
-            _animationOffsetX += 36 / 2;
-            _animationOffsetY += 36;
+            StartIdle();
             _wanderAttackRange = 30f;
             HostileToPlayer = true;
             AddBoneCollisionPoint("dripper_body");
@@ -65,12 +60,6 @@ namespace SignsOfLife.Entities.Mobs
         protected override void InitializeDrops()
         {
             AddDrop(InventoryItemType.ANT_ICHOR, 0, 1, 0.5f);
-        }
-
-        protected override void StartDeath()
-        {
-            base.StartDeath();
-            PerformAction(LivingEntityAction.DIE, 0, 0);
         }
     }
 }

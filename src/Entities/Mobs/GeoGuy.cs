@@ -1,7 +1,5 @@
-using System;
 using Microsoft.Xna.Framework;
 using SignsOfLife.Entities.Items;
-using SignsOfLife.Entities.Mobs;
 using SignsOfLife.Maps;
 using SignsOfLife.Network;
 using SignsOfLife.Utils;
@@ -11,7 +9,7 @@ namespace SignsOfLife.Entities.Mobs
     /// <summary>
     /// A slow creature of living rock; its stone hide shrugs off much of every hit.
     /// </summary>
-    class GeoGuy : RiggedMob
+    class GeoGuy : SimpleRiggedMob
     {
         public GeoGuy()
             : base("GeoGuy", 56, 76, 6f)
@@ -21,10 +19,7 @@ namespace SignsOfLife.Entities.Mobs
             AddAnimation("walk", ContentHandler.GetAnimation("Animations/Mobs/GeoGuy/geoguy_walk"));
             AddAnimation("attack", ContentHandler.GetAnimation("Animations/Mobs/GeoGuy/geoguy_attack"));
             AddAnimation("die", ContentHandler.GetAnimation("Animations/Mobs/GeoGuy/geoguy_die"));
-            StartAnimation("idle");
-            PlayPersistentAnimation("idle", _defaultTransitionTime);
-            _animationOffsetX += 56 / 2;
-            _animationOffsetY += 76;
+            StartIdle();
             _wanderAttackRange = 45f;
             fp = 0.25f;
             HostileToPlayer = true;
@@ -38,12 +33,6 @@ namespace SignsOfLife.Entities.Mobs
             AddDrop(InventoryItemType.GEOGUY_CORE, 1, 1, 0.5f);
             AddDrop(InventoryItemType.GEOGUY_ARMS, 0, 1, 0.25f);
             AddDrop(InventoryItemType.GEOGUY_LIPS, 0, 1, 0.25f);
-        }
-
-        protected override void StartDeath()
-        {
-            base.StartDeath();
-            PerformAction(LivingEntityAction.DIE, 0, 0);
         }
     }
 }

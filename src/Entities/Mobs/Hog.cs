@@ -1,7 +1,5 @@
-using System;
 using Microsoft.Xna.Framework;
 using SignsOfLife.Entities.Items;
-using SignsOfLife.Entities.Mobs;
 using SignsOfLife.Maps;
 using SignsOfLife.Network;
 using SignsOfLife.Utils;
@@ -11,7 +9,7 @@ namespace SignsOfLife.Entities.Mobs
     /// <summary>
     /// A heavy beast that charges at full run once it has a target and gores what it reaches.
     /// </summary>
-    class Hog : RiggedMob
+    class Hog : SimpleRiggedMob
     {
         public Hog()
             : base("Hog", 70, 45, 6f)
@@ -22,10 +20,7 @@ namespace SignsOfLife.Entities.Mobs
             AddAnimation("run", ContentHandler.GetAnimation("Animations/Mobs/Hog/hog_run"));
             AddAnimation("attack", ContentHandler.GetAnimation("Animations/Mobs/Hog/hog_attack"));
             AddAnimation("die", ContentHandler.GetAnimation("Animations/Mobs/Hog/hog_die"));
-            StartAnimation("idle");
-            PlayPersistentAnimation("idle", _defaultTransitionTime);
-            _animationOffsetX += 70 / 2;
-            _animationOffsetY += 45;
+            StartIdle();
             _wanderAttackRange = 35f;
             fp = 0.4f;
             fo = 2.2f;
@@ -48,12 +43,6 @@ namespace SignsOfLife.Entities.Mobs
         {
             AddDrop(InventoryItemType.RAW_RED_MEAT, 1, 2, 1f);
             AddDrop(InventoryItemType.HIDE, 0, 1, 1f);
-        }
-
-        protected override void StartDeath()
-        {
-            base.StartDeath();
-            PerformAction(LivingEntityAction.DIE, 0, 0);
         }
     }
 }

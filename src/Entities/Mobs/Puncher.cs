@@ -1,7 +1,5 @@
-using System;
 using Microsoft.Xna.Framework;
 using SignsOfLife.Entities.Items;
-using SignsOfLife.Entities.Mobs;
 using SignsOfLife.Maps;
 using SignsOfLife.Network;
 using SignsOfLife.Utils;
@@ -11,7 +9,7 @@ namespace SignsOfLife.Entities.Mobs
     /// <summary>
     /// An armoured brawler: it walks up to its target and punches hard.
     /// </summary>
-    class Puncher : RiggedMob
+    class Puncher : SimpleRiggedMob
     {
         public Puncher()
             : base("Puncher", 48, 80, 10f)
@@ -21,10 +19,7 @@ namespace SignsOfLife.Entities.Mobs
             AddAnimation("walk", ContentHandler.GetAnimation("Animations/Mobs/Puncher/puncher_walk"));
             AddAnimation("attack", ContentHandler.GetAnimation("Animations/Mobs/Puncher/puncher_attack"));
             AddAnimation("die", ContentHandler.GetAnimation("Animations/Mobs/Puncher/puncher_die"));
-            StartAnimation("idle");
-            PlayPersistentAnimation("idle", _defaultTransitionTime);
-            _animationOffsetX += 48 / 2;
-            _animationOffsetY += 80;
+            StartIdle();
             _wanderAttackRange = 40f;
             fp = 0.45f;
             HostileToPlayer = true;
@@ -35,12 +30,6 @@ namespace SignsOfLife.Entities.Mobs
         protected override void InitializeDrops()
         {
             AddDrop(InventoryItemType.CHITINOUS_PLATE, 1, 2, 0.5f);
-        }
-
-        protected override void StartDeath()
-        {
-            base.StartDeath();
-            PerformAction(LivingEntityAction.DIE, 0, 0);
         }
     }
 }

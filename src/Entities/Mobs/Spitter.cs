@@ -1,7 +1,5 @@
-using System;
 using Microsoft.Xna.Framework;
 using SignsOfLife.Entities.Items;
-using SignsOfLife.Entities.Mobs;
 using SignsOfLife.Maps;
 using SignsOfLife.Network;
 using SignsOfLife.Utils;
@@ -12,7 +10,7 @@ namespace SignsOfLife.Entities.Mobs
     /// <summary>
     /// Keeps its distance and spits corrosive globs at its target; bites what comes close.
     /// </summary>
-    class Spitter : RiggedMob
+    class Spitter : SimpleRiggedMob
     {
         public Spitter()
             : base("Spitter", 40, 50, 8f)
@@ -22,29 +20,21 @@ namespace SignsOfLife.Entities.Mobs
             AddAnimation("walk", ContentHandler.GetAnimation("Animations/Mobs/Spitter/spitter_walk"));
             AddAnimation("attack", ContentHandler.GetAnimation("Animations/Mobs/Spitter/spitter_attack"));
             AddAnimation("die", ContentHandler.GetAnimation("Animations/Mobs/Spitter/spitter_die"));
-            StartAnimation("idle");
-            PlayPersistentAnimation("idle", _defaultTransitionTime);
-            _animationOffsetX += 40 / 2;
-            _animationOffsetY += 50;
+            StartIdle();
             _wanderAttackRange = 30f;
             fp = 0.35f;
             HostileToPlayer = true;
             AddBoneCollisionPoint("spitter_head");
         }
 
-        private int _shotCooldownMS;
-
         /// <summary>Spits at a target within 450 px that it can see.</summary>
         protected override void UpdateWithAI(GameTime gameTime)
         {
             base.UpdateWithAI(gameTime);
-            _shotCooldownMS -= gameTime.ElapsedGameTime.Milliseconds;
             Vector2 from = GetGlobalBonePosition("spitter_head", Vector2.Zero);
-            if (_shotCooldownMS <= 0 && fn >= fm && CanShootAt(Target, from, 450f))
+            Vector2 direction;
+            if (TryShoot(gameTime, from, 450f, 2500, out direction))
             {
-                _shotCooldownMS = 2500;
-                PerformAction(Target.CurGlobalCenter.X > CurGlobalCenter.X ? LivingEntityAction.ATTACK_RIGHT : LivingEntityAction.ATTACK_LEFT, 800, 800);
-                Vector2 direction = Vector2.Normalize(Target.CurGlobalCenter - from);
                 for (int i = 0; i < 3; i++)
                 {
                     Vector2 spread = GeomUtils.rotatePoint(direction, Vector2.Zero, (float)(MathUtils.random.NextDouble() - 0.5) * 0.3f);
@@ -56,12 +46,6 @@ namespace SignsOfLife.Entities.Mobs
         protected override void InitializeDrops()
         {
             AddDrop(InventoryItemType.SPITTER_GLAND, 0, 1, 0.5f);
-        }
-
-        protected override void StartDeath()
-        {
-            base.StartDeath();
-            PerformAction(LivingEntityAction.DIE, 0, 0);
         }
     }
 }

@@ -1,8 +1,6 @@
-using System;
 using Microsoft.Xna.Framework;
 using SignsOfLife.Entities.Items;
 using SignsOfLife.Entities.Mobs;
-using SignsOfLife.Maps;
 using SignsOfLife.Network;
 using SignsOfLife.Utils;
 
@@ -12,7 +10,7 @@ namespace SignsOfLife.Entities.NPCs
     /// A maintenance robot of the pioneer station. It potters about its rounds; the captain (set
     /// with /MAKECAPTAIN) stays put and is never despawned.
     /// </summary>
-    class PioneerMaintenanceWorker : RiggedMob
+    class PioneerMaintenanceWorker : SimpleRiggedMob
     {
         public bool _isCaptain;
 
@@ -23,10 +21,7 @@ namespace SignsOfLife.Entities.NPCs
             AddAnimation("idle", ContentHandler.GetAnimation("Animations/Mobs/PioneerMaintenanceWorker/pioneer_worker_idle"));
             AddAnimation("walk", ContentHandler.GetAnimation("Animations/Mobs/PioneerMaintenanceWorker/pioneer_worker_walk"));
             AddAnimation("die", ContentHandler.GetAnimation("Animations/Mobs/PioneerMaintenanceWorker/pioneer_worker_die"));
-            StartAnimation("idle");
-            PlayPersistentAnimation("idle", _defaultTransitionTime);
-            _animationOffsetX += 36 / 2;
-            _animationOffsetY += 70;
+            StartIdle();
             _wanderAttackRange = 0f;
             fp = 0.3f;
             HostileToPlayer = false;
@@ -61,12 +56,6 @@ namespace SignsOfLife.Entities.NPCs
         protected override void InitializeDrops()
         {
             AddDrop(InventoryItemType.MICROCHIP, 0, 1, 0.5f);
-        }
-
-        protected override void StartDeath()
-        {
-            base.StartDeath();
-            PerformAction(LivingEntityAction.DIE, 0, 0);
         }
     }
 }

@@ -40,6 +40,7 @@ namespace SignsOfLife.UI.Menus
         {
             base.Build();
             Rectangle full = _boxRect;
+            AddBottomButtons("Back", "Open Mods Folder");
             CreateBox(new Rectangle(full.X, full.Y, full.Width, full.Height / 2 - 5));
             _panelBox.PanelHeight = 60;
             _candidateRect = new Rectangle(full.X, full.Y + full.Height / 2 + 5, full.Width, full.Height / 2 - 5);
@@ -57,7 +58,6 @@ namespace SignsOfLife.UI.Menus
                 _panelBox.AddPanel(modInfo, ContentHandler.SpriteFont, false);
             }
             _message = _mods.Count == 0 ? "No mods found in " + IOHandler.FullModsPath : null;
-            AddBottomButtons("Back", "Open Mods Folder");
             if (_currentModInfo != null)
             {
                 SelectMod(_currentModInfo);

@@ -1,12 +1,9 @@
-using System;
 using Microsoft.Xna.Framework;
 using SignsOfLife.Entities.Items;
 using SignsOfLife.Entities.Mobs;
 using SignsOfLife.Maps;
-using SignsOfLife.Network;
 using SignsOfLife.Utils;
 using Microsoft.Xna.Framework.Graphics;
-using SignsOfLife.Entities.NPCs.Dog.DogEquipment;
 
 namespace SignsOfLife.Entities.NPCs.Dog
 {
@@ -14,7 +11,7 @@ namespace SignsOfLife.Entities.NPCs.Dog
     /// A dog. It adopts the nearest player as its owner, follows them about and bites what they
     /// fight; the equipment strapped to it (a DogEquipment) aims and fires at its target.
     /// </summary>
-    class DogNPC : RiggedMob
+    class DogNPC : SimpleRiggedMob
     {
         public DogEquipment.DogEquipment Equipment;
 
@@ -27,10 +24,7 @@ namespace SignsOfLife.Entities.NPCs.Dog
             AddAnimation("run", ContentHandler.GetAnimation("Animations/Mobs/Dog/dog_run"));
             AddAnimation("attack", ContentHandler.GetAnimation("Animations/Mobs/Dog/dog_attack"));
             AddAnimation("die", ContentHandler.GetAnimation("Animations/Mobs/Dog/dog_die"));
-            StartAnimation("idle");
-            PlayPersistentAnimation("idle", _defaultTransitionTime);
-            _animationOffsetX += 50 / 2;
-            _animationOffsetY += 40;
+            StartIdle();
             _wanderAttackRange = 35f;
             fp = 0.6f;
             fo = 1.6f;
@@ -73,12 +67,6 @@ namespace SignsOfLife.Entities.NPCs.Dog
         protected override void InitializeDrops()
         {
             AddDrop(InventoryItemType.RAW_RED_MEAT, 1, 1, 1f);
-        }
-
-        protected override void StartDeath()
-        {
-            base.StartDeath();
-            PerformAction(LivingEntityAction.DIE, 0, 0);
         }
     }
 }

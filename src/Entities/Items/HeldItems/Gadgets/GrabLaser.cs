@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using SignsOfLife.Entities.HeldItems;
 using SignsOfLife.Maps;
 using SignsOfLife.Utils;
 
@@ -11,7 +10,7 @@ namespace SignsOfLife.Entities.Items.HeldItems.Gadgets
     /// The MEG grab laser: while held it catches loose items near the cursor (within reach) and
     /// pulls them to the wrist, where the player picks them up.
     /// </summary>
-    class GrabLaser : HeldItem
+    class GrabLaser : MegTool
     {
         const float GRAB_RADIUS = 48f;
         const float REACH = 10 * 32f;
@@ -19,14 +18,9 @@ namespace SignsOfLife.Entities.Items.HeldItems.Gadgets
 
         List<InventoryItem> _suckingItems = new List<InventoryItem>();
 
-        public GrabLaser() : base("meg_grab_laser")
+        public GrabLaser()
+            : base("meg_grab_laser", "Grab Laser", "The MEG's tractor beam. Pulls loose items to you.", InventoryItemType.WRIST_LASER_GRAB)
         {
-            Name = "Grab Laser";
-            Description = "The MEG's tractor beam. Pulls loose items to you.";
-            Category = "tools";
-            NewInventoryItemType = InventoryItemType.WRIST_LASER_GRAB;
-            IsKeyItem = true;
-            CanDelete = false;
         }
 
         public int SuckingItemsCount
@@ -47,7 +41,7 @@ namespace SignsOfLife.Entities.Items.HeldItems.Gadgets
             {
                 return;
             }
-            Vector2 wrist = playerEntity._laserGlobalCenter == Vector2.Zero ? playerEntity.CurGlobalCenter : playerEntity._laserGlobalCenter;
+            Vector2 wrist = GetWristPosition(playerEntity);
             if (playerEntity == SpaceGame._playerEntity)
             {
                 Vector2 mouse = GetMouseGlobalPosition(map);
@@ -90,7 +84,7 @@ namespace SignsOfLife.Entities.Items.HeldItems.Gadgets
         public override void DrawEffect(SpriteBatch spriteBatch, PlayerEntity playerEntity)
         {
             base.DrawEffect(spriteBatch, playerEntity);
-            Vector2 wrist = playerEntity._laserGlobalCenter == Vector2.Zero ? playerEntity.CurGlobalCenter : playerEntity._laserGlobalCenter;
+            Vector2 wrist = GetWristPosition(playerEntity);
             foreach (InventoryItem item in _suckingItems)
             {
                 Graphics.DrawLaser(spriteBatch, wrist, item.CurGlobalCenter, Color.Cyan);

@@ -1,7 +1,6 @@
 using System;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using SignsOfLife.Entities.HeldItems;
 using SignsOfLife.Maps;
 using SignsOfLife.Prefabs.StaticPrefabs;
 using SignsOfLife.Tiles;
@@ -14,7 +13,7 @@ namespace SignsOfLife.Entities.Items.HeldItems.Gadgets
     /// the cursor (up to RANGE) and every DIG_INTERVAL_MS damages the first block it meets, or
     /// burns the structure or item there.
     /// </summary>
-    class WristLaser : HeldItem
+    class WristLaser : MegTool
     {
         const float RANGE = 7 * Tile.WIDTH;
         const float TRACE_STEP = 4f;
@@ -27,14 +26,9 @@ namespace SignsOfLife.Entities.Items.HeldItems.Gadgets
         Vector2 _beamEnd;
         bool _firing;
 
-        public WristLaser() : base("meg_wrist_laser")
+        public WristLaser()
+            : base("meg_wrist_laser", "Wrist Laser", "The cutting laser of your MEG. Hold it on a block to break it apart.", InventoryItemType.WRIST_LASER)
         {
-            Name = "Wrist Laser";
-            Description = "The cutting laser of your MEG. Hold it on a block to break it apart.";
-            Category = "tools";
-            NewInventoryItemType = InventoryItemType.WRIST_LASER;
-            IsKeyItem = true;
-            CanDelete = false;
         }
 
         public override void PrimaryAttackUpdate(GameTime gameTime, PlayerEntity playerEntity)
@@ -46,7 +40,7 @@ namespace SignsOfLife.Entities.Items.HeldItems.Gadgets
                 return;
             }
             _firing = true;
-            _beamStart = playerEntity._laserGlobalCenter == Vector2.Zero ? playerEntity.CurGlobalCenter : playerEntity._laserGlobalCenter;
+            _beamStart = GetWristPosition(playerEntity);
             Vector2 target = playerEntity == SpaceGame._playerEntity ? GetMouseGlobalPosition(map) : _beamStart + new Vector2(playerEntity.IsFlipped ? -RANGE : RANGE, 0);
             Vector2 direction = target - _beamStart;
             float length = Math.Min(direction.Length(), RANGE);

@@ -1,6 +1,5 @@
 using System;
 using Microsoft.Xna.Framework;
-using SignsOfLife.Entities.HeldItems;
 using SignsOfLife.Maps;
 
 namespace SignsOfLife.Entities.Items.HeldItems.Gadgets
@@ -8,21 +7,16 @@ namespace SignsOfLife.Entities.Items.HeldItems.Gadgets
     /// <summary>
     /// The MEG flashlight: while toggled on it lights a beam from the wrist toward the cursor.
     /// </summary>
-    class WristLight : HeldItem
+    class WristLight : MegTool
     {
         const float BEAM_LENGTH = 10 * 32;
         const float LIGHT_STEP = 32;
 
         DateTime _lastLitTime = DateTime.MinValue;
 
-        public WristLight() : base("meg_wrist_light")
+        public WristLight()
+            : base("meg_wrist_light", "Wrist Light", "The MEG's built-in flashlight.", InventoryItemType.WRIST_LIGHT)
         {
-            Name = "Wrist Light";
-            Description = "The MEG's built-in flashlight.";
-            Category = "tools";
-            NewInventoryItemType = InventoryItemType.WRIST_LIGHT;
-            IsKeyItem = true;
-            CanDelete = false;
         }
 
         public void EmitLight(GameTime gameTime, PlayerEntity playerEntity, Vector2 laserGlobalCenter)

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using SignsOfLife.Entities.HeldItems;
 using SignsOfLife.Maps;
 using SignsOfLife.Utils;
 
@@ -13,7 +12,7 @@ namespace SignsOfLife.Entities.Items.HeldItems.Gadgets
     /// rock; ore they pass lights up (LitTileDict) and fades again. With the map on, the scanner
     /// reveals the minimap around the player, further while mapping.
     /// </summary>
-    class WristScanner : HeldItem
+    class WristScanner : MegTool
     {
         const int BASE_SCAN_TILE_RANGE = 12;
         const int MAP_SCAN_TILE_RANGE = 24;
@@ -34,14 +33,9 @@ namespace SignsOfLife.Entities.Items.HeldItems.Gadgets
         double _mappingTimeRemaining;
         Texture2D _pixelTexture;
 
-        public WristScanner() : base("meg_wrist_scanner")
+        public WristScanner()
+            : base("meg_wrist_scanner", "Wrist Scanner", "The MEG's scanner: maps your surroundings and picks out ore in the rock.", InventoryItemType.WRIST_SCANNER)
         {
-            Name = "Wrist Scanner";
-            Description = "The MEG's scanner: maps your surroundings and picks out ore in the rock.";
-            Category = "tools";
-            NewInventoryItemType = InventoryItemType.WRIST_SCANNER;
-            IsKeyItem = true;
-            CanDelete = false;
         }
 
         public void UpdateScanRange()

@@ -1,40 +1,17 @@
 using Microsoft.Xna.Framework;
-using Microsoft.Xna.Framework.Graphics;
-using SignsOfLife.Maps;
-using SignsOfLife.Particles;
-using SignsOfLife.Utils;
 
 namespace SignsOfLife.Entities.Items.Weapons.Guns.Projectiles
 {
     /// <summary>
     /// A stone thrown up by a leaper's butt slam; it falls back down on whoever is near.
     /// </summary>
-    class ProjectileStone : Projectile
+    class ProjectileStone : SheetProjectile
     {
-        private const string _texturePath = "SpriteSheets/InventorySpriteSheet";
-        private const string _textureMapPath = "SpriteSheets/InventorySpriteSheetMap";
-        private Texture2D _texture;
-
         public ProjectileStone(float x, float y, Vector2 velocity, DynamicEntity owner)
-            : base("Stone", x, y, velocity, ContentHandler.GetCompiledRectangle(_textureMapPath, "stone_projectile"), owner)
+            : base("Stone", "stone_projectile", x, y, velocity, owner, ProjectileType.STONE, ProjectileMaterial.ROCK, 5f, 9f)
         {
-            _texture = ContentHandler.GetTexture(_texturePath);
-            ProjectileType = ProjectileType.STONE;
-            if (MinDamage <= 0f && MaxDamage <= 0f)
-            {
-                MinDamage = 5f;
-                MaxDamage = 9f;
-            }
             NoticesGravity = true;
-            ProjectileMaterial = ProjectileMaterial.ROCK;
             HarmsOwner = false;
-        }
-
-        public override void DrawInWorld(SpriteBatch spriteBatch)
-        {
-            float offsetX = _map != null ? _map.DetermineEntityLoopOffsetX(this) : 0f;
-            spriteBatch.Draw(_texture, new Vector2(offsetX + X, Y), _spriteBounds, Color.White, (float)System.Math.Atan2(VelY, VelX),
-                new Vector2(Width / 2f, Height / 2f), Vector2.One, SpriteEffects.None, 0f);
         }
     }
 }
