@@ -17,7 +17,7 @@ namespace SignsOfLife
         #region Implementation
 
         /// <summary>
-        /// Level flags are cached once in the static constructor, before XmlConfigurator.Configure
+        /// Level flags are cached once in the static constructor, after XmlConfigurator.Configure
         /// runs; later configuration changes do not alter which calls are written.
         /// </summary>
         static readonly bool _isDebugEnabled;
@@ -29,15 +29,16 @@ namespace SignsOfLife
 
         static Logger()
         {
+            // Must run before the level flags are read (an unconfigured repository reports every
+            // level off) and before the appender loop below, which reads the appenders that this
+            // call creates.
+            XmlConfigurator.Configure();
+
             _isDebugEnabled = Log.IsDebugEnabled;
             _isInfoEnabled = Log.IsInfoEnabled;
             _isErrorEnabled = Log.IsErrorEnabled;
             _isWarnEnabled = Log.IsWarnEnabled;
             _isFatalEnabled = Log.IsFatalEnabled;
-
-            // Must run before the appender loop below, which reads the appenders that this call
-            // creates.
-            XmlConfigurator.Configure();
 
 
             // Hack to fix log's destination file name under windows vs unix.

@@ -124,7 +124,7 @@ tdicts.setdefault('Animations/HumanMale/humanMale_Dict', set()).update(
     {p for p in parts if not p.endswith('_')} | {p + c for p in parts if p.endswith('_') for c in TINTS})
 BASE = 'Content/Runtime/Base/'
 def tdict(path, names):
-    png(os.path.join(os.path.dirname(path), 'blank.png'))
+    png(os.path.join(os.path.dirname(path), 'blank.png'), rgba=(200, 160, 120, 255) if '/HumanMale/' in path else (0, 0, 0, 0))
     with open(path, 'w') as f:
         f.write('<TextureDictionary><TexturePath>blank.png</TexturePath>\n' + ''.join(
             '<Texture name="%s"><X>0</X><Y>0</Y><Width>16</Width><Height>16</Height><OriginX>8</OriginX><OriginY>8</OriginY></Texture>\n' % n
@@ -132,13 +132,22 @@ def tdict(path, names):
 for path, names in tdicts.items():
     tdict(BASE + path + '.tdict', names)
 tdict(BASE + 'blank.tdict', set())
+# The player's bones (PlayerEntity's man_* names) standing around the root, y down.
+RIG = [('man_back', -6, -14), ('man_upperarm_back', 4, -14), ('man_forearm_back', 4, 0), ('man_hand_back', 4, 12),
+       ('man_thigh_back', 3, 22), ('man_lowerleg_back', 3, 38), ('man_foot_back', 5, 52), ('man_pelvis', 0, 10),
+       ('man_stomach', 0, 0), ('man_ribcage', 0, -12), ('man_neck', 0, -24), ('man_head', 0, -36),
+       ('man_thigh_front', -3, 22), ('man_lowerleg_front', -3, 38), ('man_foot_front', -1, 52),
+       ('man_upperarm_front', -4, -14), ('man_forearm_front', -4, 0), ('man_hand_front', -4, 12)]
 LOOPING = ('idle', 'walk', 'run', 'hold', 'default', 'loop', 'fly', 'float', 'crawl', 'sleep')
 for path in sorted(anims):
     full = BASE + path + '.anim'
     os.makedirs(os.path.dirname(full), exist_ok=True)
     rel = os.path.relpath(BASE + 'blank.tdict', os.path.dirname(full)).replace(os.sep, '/')
-    key = ('<Keyframe frame="%d" trigger="" hflip="False" vflip="False"><Bone name="root"><ParentIndex>-1</ParentIndex><TextureIndex>0</TextureIndex>'
-           '<Position><X>0</X><Y>0</Y></Position><Rotation>0</Rotation><Scale><X>1</X><Y>1</Y></Scale></Bone></Keyframe>')
+    bone = ('<Bone name="%s"><ParentIndex>%d</ParentIndex><TextureIndex>0</TextureIndex>'
+            '<Position><X>%d</X><Y>%d</Y></Position><Rotation>0</Rotation><Scale><X>1</X><Y>1</Y></Scale></Bone>')
+    bones = [('root', -1, 0, 0)] + ([(n, 0, x, y) for n, x, y in RIG] if '/HumanMale/' in path else [])
+    key = ('<Keyframe frame="%d" trigger="" hflip="False" vflip="False">'
+           + ''.join((bone % b).replace('%', '%%') for b in bones) + '</Keyframe>')
     with open(full, 'w') as f:
         f.write('<Animation><FrameRate>12</FrameRate><LoopFrame>%d</LoopFrame>%s%s<Texture dictionary="%s" name="blank"/></Animation>\n'
                 % (0 if any(w in path.lower() for w in LOOPING) else -1, key % 0, key % 6, rel))

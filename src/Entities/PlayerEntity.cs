@@ -258,6 +258,7 @@ namespace SignsOfLife.Entities
         {
             _inventory = new Inventory(this, 0, 0);
             _equipment = new Equipment(this);
+            _aiEntity = new AIEntity(this);
             _itemTexture = ContentHandler.GetTexture("SpriteSheets/InventorySpriteSheet");
             _effectsTexture = ContentHandler.GetTexture(_effectTexturePath);
             LoadAnimations(_playerGender);

@@ -18,7 +18,8 @@ namespace SignsOfLife.Spriter
         private static Dictionary<string, Dictionary<KeyValuePair<int, int>, ISprite>> _spritesByScmlPath = new Dictionary<string, Dictionary<KeyValuePair<int, int>, ISprite>>();
 
         /// <summary>
-        /// A relative path is taken under Content/ with ".scml" appended; a rooted path may leave
+        /// A relative path is taken under Content/ with ".scml" appended (a mod's relative path to an
+        /// existing .scml file is used as it is); a rooted path may leave
         /// out the extension. Images come from the file's TexturePacker atlases, else from the
         /// image files beside the .scml. The animator shows the file's first entity.
         /// </summary>
@@ -26,7 +27,7 @@ namespace SignsOfLife.Spriter
         {
             if (Path.IsPathRooted(path) == false && path.EndsWith(".scml", StringComparison.OrdinalIgnoreCase))
             {
-                path = Path.GetFullPath(Path.Combine("Content/", path));
+                path = Path.GetFullPath(File.Exists(path) ? path : Path.Combine("Content/", path));
             }
             if (Path.IsPathRooted(path) && File.Exists(path) == false && File.Exists(path + ".scml"))
             {

@@ -88,6 +88,7 @@ namespace SignsOfLife.States
             SpaceGame._hud.LoadContent();
             NewHUD.BeginGame();
             NewHUD.CalculateSlots();
+            _map.ParallaxMap.Generate();
         }
 
         public override void Start()
@@ -355,12 +356,17 @@ namespace SignsOfLife.States
                 gd.Clear(Color.Black);
             }
 
+            // DrawTiles ends the batch it is given and leaves a plain one open for the caller.
+            _spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.AlphaBlend, null, null, null, null, _camera.get_transformation());
             if (_curCutscene != null)
             {
                 _curCutscene.DrawBelowBackground(_spriteBatch);
             }
             _map.DrawPermanentBackgroundTiles(_spriteBatch, camPos, width, height);
+            _spriteBatch.End();
+            _spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.AlphaBlend, null, null, null, null, _camera.get_transformation());
             _map.DrawModifiableBackgroundTiles(_spriteBatch, camPos, width, height);
+            _spriteBatch.End();
             _map.DrawStaticPrefabs(_spriteBatch);
             ParticleHandler.DrawUnderCreatures();
             if (_curCutscene != null)
@@ -375,8 +381,12 @@ namespace SignsOfLife.States
             _spriteBatch.End();
 
             DrawPlacingPrefab();
+            _spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.AlphaBlend, null, null, null, null, _camera.get_transformation());
             _map.DrawForegroundTiles(_spriteBatch, camPos, width, height);
+            _spriteBatch.End();
+            _spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.AlphaBlend, null, null, null, null, _camera.get_transformation());
             _map.DrawEffects(_spriteBatch);
+            _spriteBatch.End();
             ParticleHandler.Draw(_spriteBatch);
             _map.DrawLighting(_spriteBatch, camPos, _map.StartingLightLevel);
             _map.DrawOver(_spriteBatch);

@@ -742,7 +742,7 @@ namespace SignsOfLife.UI.Containers
             {
                 if (item.NewInventoryItemType != itemType)
                     continue;
-                if (blockID >= 0)
+                if (blockID >= 0 && itemType == InventoryItemType.BLOCK_ITEM)
                 {
                     BlockItem block = item as BlockItem;
                     if (block == null || block.TileData == null || block.TileData.ID != blockID)

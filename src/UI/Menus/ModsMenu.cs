@@ -43,7 +43,7 @@ namespace SignsOfLife.UI.Menus
             AddBottomButtons("Back", "Open Mods Folder");
             CreateBox(new Rectangle(full.X, full.Y, full.Width, full.Height / 2 - 5));
             _panelBox.PanelHeight = 60;
-            _candidateRect = new Rectangle(full.X, full.Y + full.Height / 2 + 5, full.Width, full.Height / 2 - 5);
+            _candidateRect = new Rectangle(full.X, full.Y + full.Height / 2 + 30, full.Width, full.Height / 2 - 30);
             _candidateBox = new PanelBox(new Rectangle(0, 0, _candidateRect.Width - 36, _candidateRect.Height),
                 new Rectangle(_candidateRect.Width - 30, 0, 28, 38),
                 new Rectangle(_candidateRect.Width - 30, _candidateRect.Height - 38, 28, 38),
@@ -253,7 +253,7 @@ namespace SignsOfLife.UI.Menus
             {
                 Directory.CreateDirectory(IOHandler.FullModsPath);
                 Directory.CreateDirectory(GetWorkshopDirectory());
-                _message = "Mods go in " + IOHandler.FullModsPath + "; Workshop candidates in " + GetWorkshopDirectory();
+                _state.AddPopup(new PromptMenu("Mods go in " + IOHandler.FullModsPath + "; Workshop candidates in " + GetWorkshopDirectory()));
             }
         }
     }
