@@ -273,10 +273,7 @@ namespace SignsOfLife
                 hud.CurrentChatLine = "";
                 if (line.StartsWith("/"))
                 {
-                    if (!CommandHandler.HandleCommand(line))
-                    {
-                        hud.AddChatLine("Unknown command: " + line);
-                    }
+                    CommandHandler.HandleCommand(line);
                 }
                 else if (line.Length > 0)
                 {

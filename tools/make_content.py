@@ -54,7 +54,17 @@ COLOURS = [('Cursors/', (230, 230, 230, 255)), ('Sprites/Background/', (12, 12, 
 for t in sorted(textures):
     colour = next((c for p, c in COLOURS if t.startswith(p)), (0, 0, 0, 0))
     size = 16 if t.startswith('Cursors/') else 1 if t in ('greenpixel', 'Sprites/whiteSquare', 'Sprites/blackSquare', 'Sprites/red') else 64
-    xnb.texture('Content/' + t + '.xnb', size, size, colour)
+    # Container windows take their size from their texture: room for the 5-wide item grid.
+    w, h = (290, 280) if t.startswith('Sprites/ContainerGumps/') else (size, size)
+    xnb.texture('Content/' + t + '.xnb', w, h, colour)
+
+# Particle effects the code triggers: one small fading cone of grey specks each.
+PFX = ('<ParticleEffect Name="%s"><ConeEmitter Budget="16" Term="0.5" ReleaseQuantity="2" ReleaseSpeed="40 20" ReleaseScale="4 2" '
+       'ReleaseColour="0.8 0.8 0.8" ReleaseRotation="0 3.14" Direction="-1.57" ConeAngle="1" MinimumTriggerPeriod="0" '
+       'BlendMode="Alpha" ParticleTextureAssetName="speck"><OpacityInterpolator2 InitialOpacity="1" FinalOpacity="0" /></ConeEmitter></ParticleEffect>')
+for n in sorted(n for n in literals if re.fullmatch(r'ParticleEffects/(?!particles/)[\w/]+', n)):
+    xnb.particle_effect('Content/' + n + '.xnb', PFX % n.split('/')[-1])
+xnb.texture('Content/ParticleEffects/particles/speck.xnb', 4, 4, (220, 220, 220, 255))
 
 def png(path, w=16, h=16, rgba=(0, 0, 0, 0)):
     """A flat-colour RGBA PNG (the runtime art under Content/Runtime/Base/)."""
@@ -121,7 +131,9 @@ anims.update('Animations/HumanMale/' + n for n in re.findall(
 TINTS = 'brown dark fair ochre pale pink tan yellow auburn black blonde darkbrown grey red white'.split()
 parts = set(re.findall(r'"((?:male|female|hair|man)_\w*)"', player))
 tdicts.setdefault('Animations/HumanMale/humanMale_Dict', set()).update(
-    {p for p in parts if not p.endswith('_')} | {p + c for p in parts if p.endswith('_') for c in TINTS})
+    {p for p in parts if not p.endswith('_')} | {p + c for p in parts if p.endswith('_') for c in TINTS}
+    | {'%s_head_%s_%s' % (g, c, f) for g in ('male', 'female') for c in TINTS for f in '123'}
+    | {h + '_' + c for h in literals if re.fullmatch(r'hair_(?:male|female)_\w+', h) for c in TINTS})
 BASE = 'Content/Runtime/Base/'
 def tdict(path, names):
     png(os.path.join(os.path.dirname(path), 'blank.png'), rgba=(200, 160, 120, 255) if '/HumanMale/' in path else (0, 0, 0, 0))

@@ -52,3 +52,7 @@ def effect(path, params):
     e += struct.pack('<i', 1) + _str('Pass1') + struct.pack('<i', 0) + struct.pack('<ii', -1, -1) + bytes([0, 0, 0])
     code = sig + bytes([10, 0]) + struct.pack('<i', key) + e + sig
     _xnb(path, ['Microsoft.Xna.Framework.Content.EffectReader'], struct.pack('<i', len(code)) + code)
+
+def particle_effect(path, xml):
+    """A ProjectMercury effect for the stub's reader: one string of effect XML."""
+    _xnb(path, ['ProjectMercury.ParticleEffectReader, Stubs'], _str(xml))

@@ -57,8 +57,8 @@ namespace SignsOfLife.Entities
         public string _backFootBoneName = "man_foot_back";
 
         public string _curHeadTextureName;
-        public string _curHeadTextureName_base;
-        public string _curHeadTextureNameFemale_base;
+        public string _curHeadTextureName_base = "male_head";
+        public string _curHeadTextureNameFemale_base = "female_head";
         public string _curHeadTextureName_colorComponent;
         public string _curHeadTextureName_variationComponent;
         public string _curHairTextureName;

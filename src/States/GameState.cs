@@ -86,6 +86,7 @@ namespace SignsOfLife.States
         {
             base.LoadContent();
             SpaceGame._hud.LoadContent();
+            NewHUD.LoadContent();
             NewHUD.BeginGame();
             NewHUD.CalculateSlots();
             _map.ParallaxMap.Generate();
@@ -376,9 +377,7 @@ namespace SignsOfLife.States
             _map.DrawEntities(_spriteBatch);
             _map.DrawMobs(_spriteBatch);
 
-            _spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.AlphaBlend, null, null, null, null, _camera.get_transformation());
             _map.DrawPlayers(_spriteBatch, gameTime, false);
-            _spriteBatch.End();
 
             DrawPlacingPrefab();
             _spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.AlphaBlend, null, null, null, null, _camera.get_transformation());

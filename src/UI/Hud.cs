@@ -624,6 +624,9 @@ class Hud
         if(_hideChat) return;
         if (!TakingChatInput)
         {
+            spriteBatch.Begin();
+            DrawChatLines(spriteBatch, SpaceGame.SCREEN_HEIGHT - bottomBuffer);
+            spriteBatch.End();
             return;
         }
         spriteBatch.Begin();
@@ -706,7 +709,21 @@ class Hud
         Vector2 size2 = _spriteFont2.MeasureString(chatLogText);
         int height2 = (int)(SpaceGame.SCREEN_HEIGHT - bottomBuffer - size.Y - size2.Y);
         FontStashSharp.SpriteBatchExtensions.DrawString(spriteBatch, ContentHandler.SpriteFont, chatLogText, new Vector2(leftBuffer, height2 + 4), Color.White, 0);
+        DrawChatLines(spriteBatch, height2 + 4);
         spriteBatch.End();
+    }
+
+    // Lines from AddChatLine stack upwards from bottomY; with chat closed only those still visible show, fading.
+    private void DrawChatLines(SpriteBatch spriteBatch, float bottomY)
+    {
+        for (int i = ChatLines.Count - 1; i >= 0; i--)
+        {
+            PlayerChatLine line = ChatLines[i];
+            if (!TakingChatInput && !line.IsVisible())
+                continue;
+            bottomY -= ContentHandler.SpriteFont.MeasureString(line.Message).Y;
+            FontStashSharp.SpriteBatchExtensions.DrawString(spriteBatch, ContentHandler.SpriteFont, line.Message, new Vector2(leftBuffer, bottomY), Color.White * line.Alpha, 0);
+        }
     }
 
     public InventoryItem GrabbedItem

@@ -87,6 +87,16 @@ namespace SignsOfLife.Entities.Vehicles
         /// <summary>Moves under its own physics and notices its landing; passengers follow it.</summary>
         public override void Update(GameTime gameTime, Map map)
         {
+            // Above the top of the map (a pod coming in from orbit) there is nothing to meet, and
+            // DynamicEntity would count the vehicle lost off the top, so it only falls.
+            if (Y + Height / 2f < 0)
+            {
+                X += VelX;
+                Y += VelY;
+                DisplayX = X;
+                DisplayY = Y;
+                return;
+            }
             base.Update(gameTime, map);
             if (!_landed && IsOnGround())
             {
