@@ -54,8 +54,10 @@ COLOURS = [('Cursors/', (230, 230, 230, 255)), ('Sprites/Background/', (12, 12, 
 for t in sorted(textures):
     colour = next((c for p, c in COLOURS if t.startswith(p)), (0, 0, 0, 0))
     size = 16 if t.startswith('Cursors/') else 1 if t in ('greenpixel', 'Sprites/whiteSquare', 'Sprites/blackSquare', 'Sprites/red') else 64
-    # Container windows take their size from their texture: room for the 5-wide item grid.
-    w, h = (290, 280) if t.startswith('Sprites/ContainerGumps/') else (size, size)
+    # Container windows take their size from their texture: room for the item grid and, for the
+    # backpack, the pouch buttons Inventory places around it.
+    w, h = {'Sprites/ContainerGumps/backpack': (480, 460), 'Sprites/ContainerGumps/simple_inventory_primary_clean': (450, 420)}.get(
+        t, (290, 280) if t.startswith('Sprites/ContainerGumps/') else (size, size))
     xnb.texture('Content/' + t + '.xnb', w, h, colour)
 
 # Particle effects the code triggers: one small fading cone of grey specks each.
@@ -154,7 +156,9 @@ LOOPING = ('idle', 'walk', 'run', 'hold', 'default', 'loop', 'fly', 'float', 'cr
 for path in sorted(anims):
     full = BASE + path + '.anim'
     os.makedirs(os.path.dirname(full), exist_ok=True)
-    rel = os.path.relpath(BASE + 'blank.tdict', os.path.dirname(full)).replace(os.sep, '/')
+    # The player's parts are drawn from its animation's texture, so its rig uses the player dictionary.
+    tex = BASE + ('Animations/HumanMale/humanMale_Dict.tdict' if '/HumanMale/' in path else 'blank.tdict')
+    rel = os.path.relpath(tex, os.path.dirname(full)).replace(os.sep, '/')
     bone = ('<Bone name="%s"><ParentIndex>%d</ParentIndex><TextureIndex>0</TextureIndex>'
             '<Position><X>%d</X><Y>%d</Y></Position><Rotation>0</Rotation><Scale><X>1</X><Y>1</Y></Scale></Bone>')
     bones = [('root', -1, 0, 0)] + ([(n, 0, x, y) for n, x, y in RIG] if '/HumanMale/' in path else [])

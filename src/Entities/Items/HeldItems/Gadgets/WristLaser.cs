@@ -29,6 +29,7 @@ namespace SignsOfLife.Entities.Items.HeldItems.Gadgets
         public WristLaser()
             : base("meg_wrist_laser", "Wrist Laser", "The cutting laser of your MEG. Hold it on a block to break it apart.", InventoryItemType.WRIST_LASER)
         {
+            Category = "Digging";
         }
 
         public override void PrimaryAttackUpdate(GameTime gameTime, PlayerEntity playerEntity)

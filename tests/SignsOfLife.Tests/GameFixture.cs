@@ -1,0 +1,134 @@
+using System;
+using System.Collections.Concurrent;
+using System.IO;
+using System.Reflection;
+using System.Threading;
+using SignsOfLife.Entities;
+using SignsOfLife.Entities.Items;
+using SignsOfLife.IO;
+using SignsOfLife.Maps;
+using SignsOfLife.States;
+using Xunit;
+
+namespace SignsOfLife.Tests
+{
+    /// <summary>
+    /// Starts the game once as Program.Main does, on one thread that owns the GL context, with user
+    /// data in a temp folder; test bodies run on that thread through Run.
+    /// </summary>
+    public sealed class GameFixture : IDisposable
+    {
+        private readonly BlockingCollection<Action> _work = new BlockingCollection<Action>();
+        private readonly Thread _thread;
+        private SpaceGame _game;
+        private Action _frame;
+        private Action _pump;
+        public readonly string UserData = Path.Combine(Path.GetTempPath(), "sol-tests-" + Guid.NewGuid().ToString("N"));
+        public bool ReachedStartMenu;
+
+        public GameFixture()
+        {
+            Environment.SetEnvironmentVariable("SIGNS_OF_LIFE_USER_DATA", UserData);
+            Directory.SetCurrentDirectory(AppContext.BaseDirectory); log4net.Config.BasicConfigurator.Configure();
+            _thread = new Thread(() => { foreach (Action a in _work.GetConsumingEnumerable()) a(); });
+            _thread.Start();
+            Run(() =>
+            {
+                _game = new SpaceGame();
+                // The platform's run loop also runs the work queued for the GL thread.
+                MethodInfo pump = typeof(Microsoft.Xna.Framework.Game).Assembly.GetType("Microsoft.Xna.Framework.Threading")
+                    .GetMethod("Run", BindingFlags.NonPublic | BindingFlags.Static);
+                _pump = () => pump.Invoke(null, null);
+                _frame = () => { _game.RunOneFrame(); _pump(); };
+                RunFramesUntil(() => SpaceGame.GetState() is StartMenuState);
+                ReachedStartMenu = SpaceGame.GetState() is StartMenuState;
+            });
+        }
+
+        public void RunFramesUntil(Func<bool> done)
+        {
+            DateTime end = DateTime.Now.AddMinutes(1);
+            while (!done() && DateTime.Now < end)
+                _frame();
+        }
+
+        /// <summary>
+        /// Once: a new player (past the intro) and a new small New Earth world in the sandbox
+        /// universe, through the loading state as the start menu's new game does.
+        /// </summary>
+        public void EnterNewWorld()
+        {
+            Assert.True(ReachedStartMenu);
+            Run(() =>
+            {
+                if (SpaceGame.GetState() is GameState)
+                    return;
+                var player = new PlayerEntity(0, 0, 37, 112);
+                player.PlayerId = ++Settings.LastPlayerID;
+                player.PlayerUUID = Guid.NewGuid();
+                player.Name = "Tester";
+                player.SetSkinColor(SkinColor.FAIR);
+                player.SetHairColor(HairColor.BROWN);
+                player.SetFaceVariation("1");
+                player.SetHairVariation("hair_male_short");
+                player.SetFacialHairVariation(null);
+                player._hasDoneIntro = true;
+                // As the start menu's new game does: the loading state makes and saves the world on
+                // the thread pool, then switches to the game state.
+                SaveHandler.UniverseName = "sandbox";
+                var loading = new MapLoadingState(true);
+                SpaceGame.SetState(loading);
+                SpaceGame._playerEntity = player;
+                loading.CreateNewMap("testworld", MapSize.SMALL, MapGenType.NEW_EARTH, 1, true);
+                RunFramesUntil(() => SpaceGame.GetState() is GameState || SpaceGame.DEBUG_EXCEPTION != null);
+                Assert.Null(SpaceGame.DEBUG_EXCEPTION);
+                // Flora animators load on the thread pool and wait for the GL thread to make their
+                // textures: serve them until the pool has been idle for half a second.
+                DateTime end = DateTime.Now.AddSeconds(20);
+                for (int idle = 0; idle < 50 && DateTime.Now < end; idle = ThreadPool.PendingWorkItemCount == 0 ? idle + 1 : 0)
+                {
+                    _pump();
+                    Thread.Sleep(10);
+                }
+            });
+        }
+
+        public void InWorld(Action action)
+        {
+            EnterNewWorld();
+            Run(action);
+        }
+
+        internal static InventoryItem Item(string uniqueId, int amount = 1)
+        {
+            InventoryItem item = InventoryItemHandler.GetNewInventoryItemByUniqueIDString(uniqueId);
+            item.Amount = amount;
+            return item;
+        }
+
+        public void Run(Action action)
+        {
+            Exception error = null;
+            using (var done = new ManualResetEventSlim())
+            {
+                _work.Add(() => { try { action(); } catch (Exception e) { error = e; } finally { done.Set(); } });
+                done.Wait();
+            }
+            if (error != null)
+                System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(error).Throw();
+        }
+
+        public void Dispose()
+        {
+            Run(() => _game.Dispose());
+            _work.CompleteAdding();
+            _thread.Join();
+            try { Directory.Delete(UserData, true); } catch (IOException) { }
+        }
+    }
+
+    [CollectionDefinition("Game")]
+    public class GameCollection : ICollectionFixture<GameFixture>
+    {
+    }
+}

@@ -1,0 +1,145 @@
+using System.IO;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Input;
+using SignsOfLife.Crafting;
+using SignsOfLife.Entities;
+using SignsOfLife.Entities.Items;
+using SignsOfLife.IO;
+using SignsOfLife.UI.Gumps;
+using SignsOfLife.XML;
+using Xunit;
+
+namespace SignsOfLife.Tests
+{
+    /// <summary>Typed commands, inventory, crafting and key bindings on the player in a new world.</summary>
+    [Collection("Game")]
+    public class PlayTests
+    {
+        private readonly GameFixture _g;
+        public PlayTests(GameFixture g) { _g = g; }
+
+        private static int Count(string id) =>
+            SpaceGame._playerEntity.GetInventory().CountMatchingItemType(GameFixture.Item(id).NewInventoryItemType);
+
+        [Fact]
+        public void ItemCommandPutsAStackInTheBackpackAndABadAmountNothing()
+        {
+            _g.InWorld(() =>
+            {
+                int before = Count("sol.corn_seed");
+                string item = "/item " + (int)GameFixture.Item("sol.corn_seed").NewInventoryItemType;
+                Assert.True(CommandHandler.HandleCommand(item + " 5"));
+                Assert.Equal(before + 5, Count("sol.corn_seed"));
+                CommandHandler.HandleCommand(item + " five");
+                Assert.Equal(before + 5, Count("sol.corn_seed"));
+            });
+        }
+
+        [Fact]
+        public void TeleportCommandTakesTilesOrDirections()
+        {
+            _g.InWorld(() =>
+            {
+                PlayerEntity p = SpaceGame._playerEntity;
+                CommandHandler.HandleCommand("/tp 10 5");
+                Assert.Equal(new Vector2(336 - p.Width / 2, 160 - p.Height), new Vector2(p.X, p.Y));
+                CommandHandler.HandleCommand("/tp up 3");
+                Assert.Equal(160 - p.Height - 96, p.Y);
+            });
+        }
+
+        [Fact]
+        public void SameItemsStackAndOthersStaySeparate()
+        {
+            _g.InWorld(() =>
+            {
+                var bag = SpaceGame._playerEntity.GetInventory();
+                bag.ClearContentsSafe();
+                bag.AddItemAutoStackRandom(GameFixture.Item("sol.apple_seed", 3));
+                bag.AddItemAutoStackRandom(GameFixture.Item("sol.apple_seed", 4));
+                bag.AddItemAutoStackRandom(GameFixture.Item("sol.bana_seed", 2));
+                Assert.Equal(2, bag.Contents.Count);
+                Assert.Equal(7, Count("sol.apple_seed"));
+                Assert.Equal(5, bag.RecursivelyRemoveMatching(GameFixture.Item("sol.apple_seed").NewInventoryItemType, 5));
+                Assert.Equal(2, Count("sol.apple_seed"));
+            });
+        }
+
+        [Fact]
+        public void CraftingTakesMaterialsAndGivesTheResultOnlyWhenAllAreHeld()
+        {
+            _g.InWorld(() =>
+            {
+                string xml = Path.Combine(_g.UserData, "recipes.xml");
+                File.WriteAllText(xml, "<RecipeData><recipe name=\"Test Juicy\" category=\"Test\"><requiredMaterial inventoryItemType=\"sol.apple_seed\" requiredAmount=\"3\"/>" +
+                    "<result inventoryItemType=\"sol.juicy_seed\" resultAmount=\"2\"/></recipe></RecipeData>");
+                Config.LoadRecipeData(xml);
+                Recipe recipe = Config.GetRecipes().Find(r => r.Name == "Test Juicy");
+                CraftingWindow window = SpaceGame._hud._craftingWindow;
+                var bag = SpaceGame._playerEntity.GetInventory();
+                bag.ClearContentsSafe();
+                bag.AddItemAutoStackRandom(GameFixture.Item("sol.apple_seed", 2));
+                Assert.False(window.Craft(recipe));
+                Assert.Equal(2, Count("sol.apple_seed"));
+                bag.AddItemAutoStackRandom(GameFixture.Item("sol.apple_seed", 2));
+                Assert.True(window.Craft(recipe));
+                Assert.Equal(1, Count("sol.apple_seed"));
+                Assert.Equal(2, Count("sol.juicy_seed"));
+            });
+        }
+
+        [Fact]
+        public void BoundActionsSetAndClearThePlayersFlags()
+        {
+            _g.InWorld(() =>
+            {
+                PlayerEntity p = SpaceGame._playerEntity;
+                var time = new GameTime();
+                KeyBindingsHandler.PerformAction(BindableAction.JUMP, ActionState.PRESSED, p, time, SpaceGame._hud, null, 0, 0);
+                KeyBindingsHandler.PerformAction(BindableAction.RUN, ActionState.DOWN, p, time, SpaceGame._hud, null, 0, 0);
+                Assert.True(p.HoldingSpace && p.HoldingRun);
+                KeyBindingsHandler.PerformAction(BindableAction.JUMP, ActionState.RELEASED, p, time, SpaceGame._hud, null, 0, 0);
+                Assert.False(p.HoldingSpace);
+            });
+        }
+
+        [Fact]
+        public void DoubleTappingADirectionDodgesButSlowTapsDoNot()
+        {
+            _g.InWorld(() =>
+            {
+                PlayerEntity p = SpaceGame._playerEntity;
+                Settings.DodgeType = 0;
+                p.Stamina = p.MaxStamina;
+                void Tap(int ms)
+                {
+                    var time = new GameTime(System.TimeSpan.FromMilliseconds(ms), System.TimeSpan.FromMilliseconds(16));
+                    KeyBindingsHandler.PerformAction(BindableAction.LEFT, ActionState.PRESSED, p, time, SpaceGame._hud, null, 0, 0);
+                    KeyBindingsHandler.PerformAction(BindableAction.LEFT, ActionState.RELEASED, p, time, SpaceGame._hud, null, 0, 0);
+                }
+                Tap(100000);
+                Tap(100600);
+                Assert.Equal(p.MaxStamina, p.Stamina);
+                Tap(100800);
+                Assert.True(p.Stamina < p.MaxStamina);
+            });
+        }
+
+        [Fact]
+        public void ReboundKeyIsSavedLoadedAndTakenFromItsOldAction()
+        {
+            _g.Run(() =>
+            {
+                Keys jump = KeyBindingsHandler.GetBoundKey(BindableAction.JUMP);
+                KeyBindingsHandler.Rebind(BindableAction.RUN, jump);
+                KeyBindingsHandler.Save();
+                KeyBindingsHandler.SetDefaults();
+                KeyBindingsHandler.Load();
+                Assert.Equal(jump, KeyBindingsHandler.GetBoundKey(BindableAction.RUN));
+                Assert.NotEqual(jump, KeyBindingsHandler.GetBoundKey(BindableAction.JUMP));
+                KeyBindingsHandler.SetDefaults();
+                KeyBindingsHandler.Save();
+            });
+        }
+    }
+}

@@ -1,0 +1,96 @@
+using System.Linq;
+using SignsOfLife.Entities;
+using SignsOfLife.IO;
+using SignsOfLife.Maps;
+using SignsOfLife.States;
+using SignsOfLife.UI;
+using SignsOfLife.XML;
+using Xunit;
+
+namespace SignsOfLife.Tests
+{
+    [Collection("Game")]
+    public class WorldTests
+    {
+        private readonly GameFixture _g;
+        public WorldTests(GameFixture g) { _g = g; }
+
+        [Fact]
+        public void LaunchLoadsContentAndReachesTheStartMenu()
+        {
+            Assert.True(_g.ReachedStartMenu);
+            Assert.True(SpaceGame.Initialized);
+            Assert.Contains(Config._dataInventoryItemByID.Values, i => i.ItemTypeIDString == "sol.apple_seed");
+            Assert.NotNull(Hud._recipeByNameDict);
+        }
+
+        [Fact]
+        public void NewWorldHasGeneratedGroundAndIsListedForLoading()
+        {
+            _g.InWorld(() =>
+            {
+                Map map = SpaceGame._map;
+                int x = map.GetNumCols() / 2;
+                Assert.True(map.GetTileUnsafe(x, 0).IsAir());
+                Assert.Contains(Enumerable.Range(0, map.GetNumRows()), y => !map.GetTileUnsafe(x, y).IsAir());
+                Assert.Contains(IOHandler.GetExistingMapsData(), m => m._mapName == "testworld" && m._universeName == "sandbox");
+            });
+        }
+
+        [Fact]
+        public void NewWorldPlaysFrames()
+        {
+            _g.EnterNewWorld();
+            int frames = 0;
+            float time = 0;
+            _g.Run(() => { time = SpaceGame._map.TimeMS; _g.RunFramesUntil(() => ++frames > 30); });
+            Assert.IsType<GameState>(SpaceGame.GetState());
+            Assert.True(SpaceGame._map.TimeMS > time);
+        }
+
+        [Fact]
+        public void SavedWorldLoadsBackWithItsTiles()
+        {
+            _g.InWorld(() =>
+            {
+                Map map = SpaceGame._map;
+                int x = map.GetNumCols() / 2, y = 3;
+                int id = map.GetTileID(x, y) == 2 ? 3 : 2;
+                map.SetTileByID(x, y, id, false);
+                Assert.True(SaveHandler.TryForceSave());
+                Map loaded = SpaceGame.LoadWorld("testworld");
+                Assert.Equal(id, loaded.GetTileID(x, y));
+                for (int r = 0; r < map.GetNumRows(); r += 17)
+                    Assert.Equal(map.GetTileID(x, r), loaded.GetTileID(x, r));
+            });
+        }
+
+        [Fact]
+        public void SavedPlayerLoadsBackWithInventory()
+        {
+            _g.InWorld(() =>
+            {
+                PlayerEntity player = SpaceGame._playerEntity;
+                player.GetInventory().AddItemAutoStackRandom(GameFixture.Item("sol.peach_seed", 6));
+                Assert.True(SaveHandler.TryForceSave());
+                PlayerEntity loaded = SaveHandler.RetrievePlayerEntity(player.PlayerId);
+                Assert.Equal("Tester", loaded.Name);
+                Assert.Equal("testworld", loaded.LastMapName);
+                Assert.Equal(player.GetInventory().CountMatchingItemType(GameFixture.Item("sol.peach_seed").NewInventoryItemType),
+                    loaded.GetInventory().CountMatchingItemType(GameFixture.Item("sol.peach_seed").NewInventoryItemType));
+            });
+        }
+
+        [Fact]
+        public void SaveIsRefusedForAWorldNeverInserted()
+        {
+            _g.InWorld(() =>
+            {
+                Map saved = SpaceGame._map;
+                SpaceGame._map = new Map();
+                try { Assert.False(SaveHandler.TryForceSave()); }
+                finally { SpaceGame._map = saved; }
+            });
+        }
+    }
+}
