@@ -183,9 +183,13 @@ namespace SignsOfLife
             AudioHandler.PlaySoundFX(playerEntity.IsMenuOpen ? "soft_container_open" : "soft_container_close");
         }
 
+        /// <summary>
+        /// Selects the hotbar slot labelled index + 1; the slot lists run from label 7 down to 1.
+        /// </summary>
         public static void SelectScrollSlot(int index)
         {
             var slots = NewHUD.ScrollSlotState == ScrollSlotState.AUTOMATIC ? NewHUD._newScrollSlots : NewHUD._manualScrollSlots;
+            index = slots.Count - 1 - index;
             if (index >= 0 && index < slots.Count)
             {
                 NewHUD.SelectSlot(index);
