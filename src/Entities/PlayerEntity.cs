@@ -587,6 +587,8 @@ namespace SignsOfLife.Entities
         {
             if (_heldItem != null)
             {
+                _heldItem.HandleState(this);
+                _heldItem.HandleAttacks(gameTime, this);
                 _heldItem.Update(gameTime, _map, this);
             }
         }
