@@ -125,10 +125,22 @@ for folder, prefix in (('Sword', 'sword'), ('Spear', 'spear'), ('Axe', 'axe')):
     base = 'Animations/Weapons/Melee/%s/%s' % (folder, prefix)
     anims.update(base + s for s in ('_hold', '_idle', '_combo_1', '_combo_2'))
     tdicts[base + 'Dict'] = melee
+# Rigged structures: AddAnimations(prefix, states...) loads prefix + state; a prefix held in a variable is
+# one of the animation-path literals of the class or of the classes that derive from it.
+for path, text in sources.items():
+    for prefix, states in re.findall(r'AddAnimations\(\s*(\w+|"[^"]*")((?:\s*,\s*"\w+")+)\s*\)', text):
+        cls = os.path.basename(path)[:-3]
+        kin = [t for t in sources.values() if t is text or re.search(r':\s*' + cls + r'\b', t)]
+        prefixes = [prefix[1:-1]] if prefix.startswith('"') else \
+            [p for t in kin for p in re.findall(r'"(Animations/[\w/]+_)"', t)]
+        anims.update(p + st for p in prefixes for st in re.findall(r'"(\w+)"', states))
 # The player rig: one animation per name PlayerEntity plays or compares, under Animations/HumanMale/.
 player = ''.join(t for p, t in sources.items() if 'PlayerEntity' in os.path.basename(p))
-anims.update('Animations/HumanMale/' + n for n in re.findall(
+anim_names = set(re.findall(
     r'(?:(?:TransitionToAnimation|StartAnimation|PlayAnimation\w*|Mount\w*)\(|CurrentAnimation\s*[!=]=\s*)"(\w+)"', player))
+anim_names.update(re.findall(r'"(\w+)"', re.search(r'PLAYER_ANIMATION_NAMES =\s*\{(.*?)\}', player, re.S).group(1)))
+anim_names.update(('idle', 'idleExhausted'))
+anims.update('Animations/HumanMale/humanMale_' + n for n in anim_names)
 # Its body-part sprites: the player's part names, those built as prefix + colour with every skin and hair colour.
 TINTS = 'brown dark fair ochre pale pink tan yellow auburn black blonde darkbrown grey red white'.split()
 parts = set(re.findall(r'"((?:male|female|hair|man)_\w*)"', player))
