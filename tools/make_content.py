@@ -175,11 +175,14 @@ for path in sorted(anims):
     bone = ('<Bone name="%s"><ParentIndex>%d</ParentIndex><TextureIndex>0</TextureIndex>'
             '<Position><X>%d</X><Y>%d</Y></Position><Rotation>0</Rotation><Scale><X>1</X><Y>1</Y></Scale></Bone>')
     bones = [('root', -1, 0, 0)] + ([(n, 0, x, y) for n, x, y in RIG] if '/HumanMale/' in path else [])
-    key = ('<Keyframe frame="%d" trigger="" hflip="False" vflip="False">'
+    key = ('<Keyframe frame="%d" trigger="%s" hflip="False" vflip="False">'
            + ''.join((bone % b).replace('%', '%%') for b in bones) + '</Keyframe>')
+    loops = any(w in path.lower() for w in LOOPING)
+    # The player leaves the ground on jumpBegin's doJump; its one-shot animations end on animationComplete.
+    first, last = ('doJump' if path.endswith('_jumpBegin') else ''), ('animationComplete' if '/HumanMale/' in path and not loops else '')
     with open(full, 'w') as f:
         f.write('<Animation><FrameRate>12</FrameRate><LoopFrame>%d</LoopFrame>%s%s<Texture dictionary="%s" name="blank"/></Animation>\n'
-                % (0 if any(w in path.lower() for w in LOOPING) else -1, key % 0, key % 6, rel))
+                % (0 if loops else -1, key % (0, first), key % (6, last), rel))
 
 # Every PNG a JSON content file names.
 for path in glob.glob('Content/Runtime/Base/**/*.json', recursive=True):

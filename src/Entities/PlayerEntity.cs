@@ -21,7 +21,7 @@ namespace SignsOfLife.Entities
 {
     partial class PlayerEntity : RiggedEntity, IDisposable
     {
-        public const float HOLD_ANGLE_UPDATE_THRESHHOLD_DEG = 2f;
+        public const float HOLD_ANGLE_UPDATE_THRESHHOLD_DEG = 0.1f;
         public const float CROUCH_WALK_SPEED = 2f, COMBAT_WALK_SPEED = 3f;
         public const double NETWORK_RELEVANCE_SECONDS = 5.0;
         public const int NETWORK_SPATIAL_UPDATE_TIME = 50;
@@ -215,7 +215,7 @@ namespace SignsOfLife.Entities
 
         // Animation and combat.
         private string _idleString = _defaultIdleString;
-        public bool _playingOverrideAnimation, _newAnimationSystem = true, _doingMelee, _meleeCollisions;
+        public bool _playingOverrideAnimation, _newAnimationSystem, _doingMelee, _meleeCollisions;
         public int _overrideTimeout;
         public bool _attacking, _attackingAlternate;
         private int _comboFailureTime, _warTime;

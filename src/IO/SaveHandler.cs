@@ -768,6 +768,8 @@ namespace SignsOfLife.IO
                 {
                     player = PlayerEntity.NetworkDeserializePlayer(binReader);
                 }
+                // The saved player is this machine's own, not a peer the network drives.
+                player.PooBrain = false;
                 player.PlayerId = playerId;
                 string extraData = reader["ExtraData"] as string;
                 if (!string.IsNullOrEmpty(extraData))
