@@ -542,14 +542,14 @@ namespace SignsOfLife
         }
 
         /// <summary>
-        /// Add throws if the key is already present, so callers must have checked the cache first.
+        /// The texture is made outside getTextureLock: off the UI thread, making one waits for the UI thread.
         /// </summary>
         private static Texture2D GetTextureRuntimeFromStream(Stream stream, string contentPath)
         {
+            var returnValue = TextureUtils.FromStream(stream);
             lock (getTextureLock)
             {
-                var returnValue = TextureUtils.FromStream(stream);
-                _textureDict.Add(contentPath, returnValue);
+                _textureDict[contentPath] = returnValue;
                 return returnValue;
             }
         }

@@ -148,6 +148,7 @@ tdicts.setdefault('Animations/HumanMale/humanMale_Dict', set()).update(
     {p for p in parts if not p.endswith('_')} | {p + c for p in parts if p.endswith('_') for c in TINTS}
     | {'%s_head_%s_%s' % (g, c, f) for g in ('male', 'female') for c in TINTS for f in '123'}
     | {h + '_' + c for h in literals if re.fullmatch(r'hair_(?:male|female)_\w+', h) for c in TINTS}
+    | {'male_%s_%s' % (h, c) for h in literals if re.fullmatch(r'facialhair_\w+', h) for c in TINTS}  # base + variation + hair colour
     | set().union(*(names_in(t) for p, t in sources.items() if '/Items/Armor/' in p.replace(os.sep, '/'))))  # armour draws from it too
 BASE = 'Content/Runtime/Base/'
 def tdict(path, names):

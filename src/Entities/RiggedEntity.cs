@@ -65,7 +65,7 @@ namespace SignsOfLife.Entities
         public string _curHairTextureName_colorComponent;
         public string _curHairTextureName_variationComponent;
         public string _curFacialHairTextureName;
-        public string _curFacialHairTextureName_base;
+        public string _curFacialHairTextureName_base = "male";
         public string _curFacialHairTextureName_variationComponent;
         public string _curRatTailTextureName;
         public string _curNeckTextureName;

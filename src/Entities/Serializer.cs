@@ -8,6 +8,7 @@ using System.Xml.Linq;
 using Microsoft.Xna.Framework.Graphics;
 using SignsOfLife.Entities.HeldItems;
 using SignsOfLife.Entities.Items;
+using SignsOfLife.Entities.Items.Containers;
 using SignsOfLife.UI.Containers;
 
 namespace SignsOfLife.Entities
@@ -121,7 +122,13 @@ namespace SignsOfLife.Entities
                     {
                         inventory.AddToContentsSafe(item);
                         InventoryItem.AddInventoryItemToDictionaryRecursively(item);
+                        RestorePouch(player, item);
                     }
+                }
+                // The MEG tools are given together; finding them in the restored pouch caches them again.
+                if (player.GetKeyItemIfExists(InventoryItemType.WRIST_LASER) != null)
+                {
+                    player.GiveAllMegIfNeeded();
                 }
             }
 
@@ -132,6 +139,29 @@ namespace SignsOfLife.Entities
             }
             _qsItemE = FindHeldItem(inventory, root.Attribute("QuickSlotE"), player._remoteQuickSlotItems[0]);
             _qsItemQ = FindHeldItem(inventory, root.Attribute("QuickSlotQ"), player._remoteQuickSlotItems[1]);
+        }
+
+        /// <summary>
+        /// The restored satchels replace the empty ones the player was made with.
+        /// </summary>
+        private static void RestorePouch(PlayerEntity player, InventoryItem item)
+        {
+            if (item is KeyItemSatchel)
+            {
+                player._keyItemPouch = (KeyItemSatchel)item;
+            }
+            else if (item is BlockSatchel)
+            {
+                player._blockPouch = (BlockSatchel)item;
+            }
+            else if (item is CraftingSatchel)
+            {
+                player._craftingPouch = (CraftingSatchel)item;
+            }
+            else if (item is TrashSatchel)
+            {
+                player._trashPouch = (TrashSatchel)item;
+            }
         }
 
         private static HeldItem FindHeldItem(Container inventory, XAttribute guidAttribute, HeldItem fallback)

@@ -48,14 +48,17 @@ namespace SignsOfLife.Spriter
 
         private static Dictionary<KeyValuePair<int, int>, ISprite> GetSprites(string scmlPath, SpriterDotNet.Spriter spriter)
         {
+            Dictionary<KeyValuePair<int, int>, ISprite> sprites;
             lock (_spritesByScmlPath)
             {
-                Dictionary<KeyValuePair<int, int>, ISprite> sprites;
                 if (_spritesByScmlPath.TryGetValue(scmlPath, out sprites))
                 {
                     return sprites;
                 }
+            }
 
+            // Textures are made outside the lock: off the UI thread, making one waits for the UI thread.
+            {
                 string directory = Path.GetDirectoryName(scmlPath);
                 Dictionary<string, ISprite> atlasSprites = new Dictionary<string, ISprite>(StringComparer.OrdinalIgnoreCase);
                 foreach (SpriterElement atlas in spriter.Atlases)
@@ -108,6 +111,9 @@ namespace SignsOfLife.Spriter
                     }
                 }
 
+            }
+            lock (_spritesByScmlPath)
+            {
                 _spritesByScmlPath[scmlPath] = sprites;
                 return sprites;
             }
