@@ -104,14 +104,19 @@ for path, anims in SCML.items():
 
 # Demina animations (.anim) and texture dictionaries (.tdict) under Content/Runtime/Base/, for every path the
 # code names (string constants of the same file resolved): one blank-textured bone per animation.
-anims, tdicts = set(), {}
-for text in sources.values():
+anims, tdicts, held, own = set(), {}, set(), {}
+for src, text in sources.items():
     consts = dict(re.findall(r'(\w+)\s*=\s*@?"([^"]*)"', text))
     for arg in re.findall(r'GetAnimation\(([^()]*?)\)', text):
         parts = [p.strip() for p in arg.split('+')]
         vals = [p.lstrip('@')[1:-1] if p.lstrip('@').startswith('"') else consts.get(p.split('.')[-1]) for p in parts]
         if all(v is not None for v in vals) and ''.join(vals).strip():
             anims.add(''.join(vals).replace('\\', '/'))
+            # A held item's animations pose the player's arms, so they carry the player's bones.
+            if re.search(r'HeldItems|Items/(Weapons|Consumables)', src.replace(os.sep, '/')):
+                held.add(''.join(vals).replace('\\', '/'))
+                # and the item's own bones, the names its file gives its *BoneName fields.
+                own.setdefault(''.join(vals).replace('\\', '/'), set()).update(re.findall(r'\w*[Bb]one\w*\s*=\s*"(\w+)"', text))
 names_in = lambda t: set(re.findall(r'"([A-Za-z][\w\-]*)"', t))
 for path in {n for n in literals if re.fullmatch(r'[\w/ ]+(Dict|Map)', n) and '/' in n and not re.match('SpriteSheets/(?!Animations/)', n)}:
     tdicts[path] = {n for t in sources.values() if '"' + path + '"' in t for n in names_in(t)}
@@ -124,6 +129,7 @@ melee = set().union(*(names_in(t) for p, t in sources.items() if 'Weapons/Melee'
 for folder, prefix in (('Sword', 'sword'), ('Spear', 'spear'), ('Axe', 'axe')):
     base = 'Animations/Weapons/Melee/%s/%s' % (folder, prefix)
     anims.update(base + s for s in ('_hold', '_idle', '_combo_1', '_combo_2'))
+    held.update(base + s for s in ('_hold', '_idle', '_combo_1', '_combo_2'))
     tdicts[base + 'Dict'] = melee
 # Rigged structures: AddAnimations(prefix, states...) loads prefix + state; a prefix held in a variable is
 # one of the animation-path literals of the class or of the classes that derive from it.
@@ -175,7 +181,8 @@ for path in sorted(anims):
     rel = os.path.relpath(tex, os.path.dirname(full)).replace(os.sep, '/')
     bone = ('<Bone name="%s"><ParentIndex>%d</ParentIndex><TextureIndex>0</TextureIndex>'
             '<Position><X>%d</X><Y>%d</Y></Position><Rotation>0</Rotation><Scale><X>1</X><Y>1</Y></Scale></Bone>')
-    bones = [('root', -1, 0, 0)] + ([(n, 0, x, y) for n, x, y in RIG] if '/HumanMale/' in path else [])
+    bones = [('root', -1, 0, 0)] + ([(n, 0, x, y) for n, x, y in RIG] if '/HumanMale/' in path or path in held else [])
+    bones += [(n, 0, 0, 0) for n in sorted(own.get(path, set()) - {b[0] for b in bones})]
     key = ('<Keyframe frame="%d" trigger="%s" hflip="False" vflip="False">'
            + ''.join((bone % b).replace('%', '%%') for b in bones) + '</Keyframe>')
     loops = any(w in path.lower() for w in LOOPING)

@@ -438,6 +438,7 @@ namespace SignsOfLife.Entities
             if (_heldItem != null)
             {
                 _heldItem.CurPlayerEntity = this;
+                _heldItem.Reset();
                 _heldItem.Equipped(this);
             }
         }

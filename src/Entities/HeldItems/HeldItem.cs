@@ -318,7 +318,7 @@ namespace SignsOfLife.Entities.HeldItems
 
         protected virtual void LoadAnimations()
         {
-           
+            AddAnimation("hold", ContentHandler.GetAnimation("Animations/Held Objects/_armGenericHold"));
         }
 
         protected void DrawDefaultBackArm(ref SpriteBatch spriteBatch, ref AnimationPlayer animationPlayer, ref PlayerEntity playerEntity)

@@ -29,8 +29,7 @@ namespace SignsOfLife.Entities.Items.HeldItems
             NewInventoryItemType = InventoryItemType.BLOCK_ITEM;
             Stackable = true;
             Category = "blocks";
-            // No hold animation: the player draws its own arms.
-            _hidesFrontArm = false;
+            LoadAnimations();
         }
 
         public BlockItem(TileData tileData) : this()

@@ -16,8 +16,6 @@ namespace SignsOfLife.Entities.Items.HeldItems.Gadgets
             NewInventoryItemType = inventoryItemType;
             IsKeyItem = true;
             CanDelete = false;
-            // Worn on the wrist: the player draws both arms itself; a MEG tool has no hold animation.
-            _hidesFrontArm = false;
         }
 
         protected static Vector2 GetWristPosition(PlayerEntity playerEntity)
