@@ -119,7 +119,9 @@ for src, text in sources.items():
                 own.setdefault(''.join(vals).replace('\\', '/'), set()).update(re.findall(r'\w*[Bb]one\w*\s*=\s*"(\w+)"', text))
 names_in = lambda t: set(re.findall(r'"([A-Za-z][\w\-]*)"', t))
 for path in {n for n in literals if re.fullmatch(r'[\w/ ]+(Dict|Map)', n) and '/' in n and not re.match('SpriteSheets/(?!Animations/)', n)}:
-    tdicts[path] = {n for t in sources.values() if '"' + path + '"' in t for n in names_in(t)}
+    # Subclasses pass their sprite names to the base class that loads the dictionary.
+    users = {os.path.basename(p)[:-3] for p, t in sources.items() if '"' + path + '"' in t}
+    tdicts[path] = {n for t in sources.values() if '"' + path + '"' in t or users & set(re.findall(r'class\s+\w+\s*:\s*(\w+)', t)) for n in names_in(t)}
 for text in sources.values():  # paths built as constant + "...Dict"
     consts = dict(re.findall(r'(\w+)\s*=\s*@?"([^"]*)"', text))
     for var, tail in re.findall(r'(\w+)\s*\+\s*@?"(\w*(?:Dict|Map))"', text):
