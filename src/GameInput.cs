@@ -5,6 +5,8 @@ using SignsOfLife.Audio;
 using SignsOfLife.Camera;
 using SignsOfLife.Entities;
 using SignsOfLife.Entities.Items;
+using SignsOfLife.Entities.Items.Accessories;
+using SignsOfLife.Entities.Items.Armor;
 using SignsOfLife.IO;
 using SignsOfLife.Maps;
 using SignsOfLife.Prefabs.StaticPrefabs;
@@ -460,7 +462,27 @@ namespace SignsOfLife
                 if (to == from)
                 {
                     ReturnGrabbedItem();
+                    if (localX == item.LocalX && localY == item.LocalY)
+                    {
+                        hud.ItemDetailPopup.Item = item;
+                        hud.ItemDetailPopup.Clicked = true;
+                        return;
+                    }
                     to.moveItem(item, localX, localY, true);
+                }
+                else if (to == hud.getEquipWindow() && item is ArmorItem)
+                {
+                    ReturnGrabbedItem();
+                    ((ArmorItem)item).Use(player, hud, map);
+                }
+                else if (to == hud.getEquipWindow() && item is Accessory)
+                {
+                    ReturnGrabbedItem();
+                    from.RemoveItem(item);
+                    if (!hud.getEquipWindow().TryEquipAccessory(item))
+                    {
+                        from.AddItem(item);
+                    }
                 }
                 else
                 {
@@ -529,7 +551,9 @@ namespace SignsOfLife
             HUDButton hudButton = NewHUD.GetHUDButtonAtPoint(mx, my);
             QuickSlot quickSlot = NewHUD.GetQuickSlotAtPoint(mx, my);
             bool overSlot = NewHUD.GetScrollSlotAtPoint(mx, my) != null;
-            _mouseOverUI = ui != null || hudButton != null || quickSlot != null || overSlot || _draggingElement != null || _grabbedItem != null;
+            ItemDetailPopup popup = hud.GetItemDetailAtPoint(mx, my, hud, map);
+            _mouseOverUI = ui != null || hudButton != null || quickSlot != null || overSlot || popup != null || _draggingElement != null || _grabbedItem != null;
+            hud.HoveringOverItem(ui is Container && _grabbedItem == null ? GetItemAt((Container)ui, mx - ui.X, my - ui.Y) : null);
 
             if (_draggingElement != null)
             {
@@ -543,7 +567,15 @@ namespace SignsOfLife
 
             if (LeftPressed())
             {
-                if (hudButton != null)
+                if (popup == null)
+                {
+                    hud.ItemDetailPopup.Clicked = false;
+                }
+                if (popup != null)
+                {
+                    NewHUD.TouchedItemDetails(mx, my, player, hud, map);
+                }
+                else if (hudButton != null)
                 {
                     NewHUD.TouchedHUDButton(hudButton, !player.IsMenuOpen);
                 }
@@ -589,7 +621,11 @@ namespace SignsOfLife
             if (ui is Container && _grabbedItem == null && _currentMouseState.RightButton == ButtonState.Pressed && _oldMouseState.RightButton == ButtonState.Released)
             {
                 InventoryItem item = GetItemAt((Container)ui, mx - ui.X, my - ui.Y);
-                if (item != null)
+                if (item is ArmorItem)
+                {
+                    ((ArmorItem)item).Use(player, hud, map);
+                }
+                else if (item != null)
                 {
                     item.Use(player);
                 }

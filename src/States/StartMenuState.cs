@@ -14,6 +14,7 @@ using SignsOfLife.UI;
 using SignsOfLife.UI.MenuControls;
 using SignsOfLife.UI.Menus;
 using SignsOfLife.Utils;
+using Steamworks;
 
 namespace SignsOfLife.States
 {
@@ -686,9 +687,51 @@ namespace SignsOfLife.States
                 }
                 else
                 {
-                    _message = "Accept a friend's invite in Steam, or use Join Game in the Steam friends list, to join their world.";
+                    AddFriendPanels();
+                    if (_panelBox.Panels.Count == 0)
+                    {
+                        _message = "Accept a friend's invite in Steam, or use Join Game in the Steam friends list, to join their world.";
+                    }
                 }
                 AddBottomButtons("Back");
+            }
+
+            /// <summary>
+            /// One MultiplayerJoinPanel for each friend whose rich presence shows a world of this
+            /// game (the Version key that SteamHandler sets while playing).
+            /// </summary>
+            private void AddFriendPanels()
+            {
+                string prefix = "Signs of Life,";
+                _panelBox.PanelHeight = 74;
+                int count = SteamFriends.GetFriendCount(EFriendFlags.k_EFriendFlagImmediate);
+                for (int i = 0; i < count; i++)
+                {
+                    CSteamID friend = SteamFriends.GetFriendByIndex(i, EFriendFlags.k_EFriendFlagImmediate);
+                    string version = SteamFriends.GetFriendRichPresence(friend, "Version");
+                    if (version != null && version.StartsWith(prefix))
+                    {
+                        _panelBox.AddPanel(SteamFriends.GetFriendPersonaName(friend), ContentHandler.SpriteFont, GetAvatar(friend), version.Substring(prefix.Length), friend);
+                    }
+                }
+            }
+
+            private static Texture2D GetAvatar(CSteamID friend)
+            {
+                int image = SteamFriends.GetMediumFriendAvatar(friend);
+                uint width, height;
+                if (image <= 0 || !SteamUtils.GetImageSize(image, out width, out height))
+                {
+                    return null;
+                }
+                byte[] rgba = new byte[width * height * 4];
+                if (!SteamUtils.GetImageRGBA(image, rgba, rgba.Length))
+                {
+                    return null;
+                }
+                Texture2D texture = new Texture2D(SpaceGame.GetGraphicsDevice(), (int)width, (int)height);
+                texture.SetData(rgba);
+                return texture;
             }
 
             protected override void ButtonPressed(string label)

@@ -107,6 +107,9 @@ class Hud
         _gumpMEG.Y = SpaceGame.SCREEN_HEIGHT / 2 - _gumpMEG.Height / 2;
         AddUIElement(_gumpMEG);
         _gumpMEG.Hidden = true;
+        SpaceGame._creativeContainer = new CreativeContainer();
+        AddUIElement(SpaceGame._creativeContainer);
+        SpaceGame._creativeContainer.Hidden = true;
         _itemDetailPopup = new ItemDetailPopup(null);
         _secondaryItemDetailPopup = new ItemDetailPopup(null);
         // With minimap type 1 the minimap window starts as a temp element, shown at the start.

@@ -1,5 +1,6 @@
 // Stands in for Steamworks.NET's enums (EResult, ERemoteStoragePublishedFileVisibility, EWorkshopFileType,
-// ESteamControllerPad, EControllerSourceMode, EP2PSend, EP2PSessionError, EItemState), with Steam's numbers.
+// ESteamControllerPad, EControllerSourceMode, EP2PSend, EP2PSessionError, EItemState, EFriendFlags), with
+// Steam's numbers.
 using System;
 
 namespace Steamworks
@@ -76,5 +77,11 @@ namespace Steamworks
         k_EItemStateNeedsUpdate = 8,
         k_EItemStateDownloading = 16,
         k_EItemStateDownloadPending = 32,
+    }
+
+    [Flags]
+    public enum EFriendFlags
+    {
+        k_EFriendFlagImmediate = 0x04,
     }
 }

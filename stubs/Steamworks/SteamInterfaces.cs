@@ -45,6 +45,18 @@ namespace Steamworks
         {
             return AppId_t.Invalid;
         }
+
+        public static bool GetImageSize(int iImage, out uint pnWidth, out uint pnHeight)
+        {
+            pnWidth = 0;
+            pnHeight = 0;
+            return false;
+        }
+
+        public static bool GetImageRGBA(int iImage, byte[] pubDest, int nDestBufferSize)
+        {
+            return false;
+        }
     }
 
     public static class SteamUser
@@ -91,6 +103,23 @@ namespace Steamworks
         public static string GetFriendRichPresence(CSteamID steamIDFriend, string pchKey)
         {
             return string.Empty;
+        }
+
+        /// <summary>Without Steam there is no friend list.</summary>
+        public static int GetFriendCount(EFriendFlags iFriendFlags)
+        {
+            return 0;
+        }
+
+        public static CSteamID GetFriendByIndex(int iFriend, EFriendFlags iFriendFlags)
+        {
+            return CSteamID.Nil;
+        }
+
+        /// <summary>0 means no avatar image is set.</summary>
+        public static int GetMediumFriendAvatar(CSteamID steamIDFriend)
+        {
+            return 0;
         }
     }
 

@@ -1,8 +1,10 @@
+using SignsOfLife.UI.Containers;
+
 namespace SignsOfLife.Entities.Items.Containers
 {
     class KeyItemSatchel : AutoOrganizeContainer
     {
-        public KeyItemSatchel() : base(InventoryItemType.KEY_ITEM_SATCHEL, "Key Item Satchel", new BagContainer(100, 100), "container_leather_satchel")
+        public KeyItemSatchel() : base(InventoryItemType.KEY_ITEM_SATCHEL, "Key Item Satchel", new KeyItemPouchContainer(), "container_leather_satchel")
         {
             Name = "Key Item Satchel";
             Description = "A sturdy satchel that keeps important things safe.";
