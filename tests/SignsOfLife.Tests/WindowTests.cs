@@ -1,0 +1,143 @@
+using System.Collections;
+using System.Collections.Generic;
+using System.Reflection;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
+using Microsoft.Xna.Framework.Input;
+using SignsOfLife.Entities;
+using SignsOfLife.Entities.Items;
+using SignsOfLife.States;
+using SignsOfLife.UI;
+using SignsOfLife.UI.Containers;
+using Xunit;
+
+namespace SignsOfLife.Tests
+{
+    /// <summary>HUD windows and the mouse on them: creative and key-item containers, item popup, equipping.</summary>
+    [Collection("Game")]
+    public class WindowTests
+    {
+        private readonly GameFixture _g;
+        public WindowTests(GameFixture g) { _g = g; }
+
+        /// <summary>One GameInput mouse update with the left button up or down at a screen point.</summary>
+        private static void Mouse(int x, int y, bool left)
+        {
+            GameInput._oldMouseState = GameInput._currentMouseState;
+            GameInput._currentMouseState = new MouseState(x, y, 0, left ? ButtonState.Pressed : ButtonState.Released,
+                ButtonState.Released, ButtonState.Released, ButtonState.Released, ButtonState.Released);
+            typeof(GameInput).GetMethod("UpdateMouseUI", BindingFlags.NonPublic | BindingFlags.Instance)
+                .Invoke(((GameState)SpaceGame.GetState())._input, new object[] { SpaceGame._playerEntity, SpaceGame._hud, SpaceGame._map });
+        }
+
+        private static void Drag(Vector2 from, Vector2 to)
+        {
+            Mouse((int)from.X, (int)from.Y, false);
+            Mouse((int)from.X, (int)from.Y, true);
+            Mouse((int)to.X, (int)to.Y, true);
+            Mouse((int)to.X, (int)to.Y, false);
+        }
+
+        private static Vector2 At(Container c, InventoryItem item) =>
+            new Vector2(c.X + item.LocalX + item.Width / 2, c.Y + item.LocalY + item.Height / 2);
+
+        /// <summary>The backpack shown in its free (gridless) view, emptied.</summary>
+        private static Inventory OpenBag()
+        {
+            PlayerEntity p = SpaceGame._playerEntity;
+            Inventory bag = p.GetInventory();
+            bag.ClearContentsSafe();
+            bag.SetSimple(false);
+            bag.Hidden = false;
+            bag.X = 0;
+            bag.Y = 0;
+            p.IsMenuOpen = true;
+            return bag;
+        }
+
+        [Fact]
+        public void CreativeCommandOpensTheCreativeContainerAndRcRefreshesIt()
+        {
+            _g.InWorld(() =>
+            {
+                CommandHandler.HandleCommand("/CREATIVE");
+                NewHUD.TouchedHUDButtonHelper("Creative", true);
+                CreativeContainer shelf = SpaceGame._creativeContainer;
+                Assert.False(shelf.Hidden);
+                Assert.Contains(shelf, SpaceGame._hud._UIElements);
+                Assert.NotEmpty(shelf.Contents);
+                CommandHandler.HandleCommand("/RC");
+                Assert.True(shelf.IsDead);
+                Assert.NotSame(shelf, SpaceGame._creativeContainer);
+                CommandHandler.HandleCommand("/CREATIVE");
+                SpaceGame._hud.RemoveUIElement(shelf);
+            });
+        }
+
+        [Fact]
+        public void MnemonicInTheKeyItemPouchIsInAKeyItemPouchContainer()
+        {
+            _g.InWorld(() =>
+            {
+                InventoryItem mnemonic = InventoryItemHandler.GetNewItemByItemType(InventoryItemType.ALIEN_MNEMONIC);
+                SpaceGame._playerEntity._keyItemPouch.GetContainerUI().AddItem(mnemonic);
+                Assert.IsType<KeyItemPouchContainer>(mnemonic.getContainer());
+                mnemonic.getContainer().RemoveItem(mnemonic);
+            });
+        }
+
+        [Fact]
+        public void HoveredItemShowsItsPopupAndAClickPinsItsButtonsThatSplitAStack()
+        {
+            _g.InWorld(() =>
+            {
+                Inventory bag = OpenBag();
+                InventoryItem seeds = GameFixture.Item("sol.apple_seed", 10);
+                seeds.LocalX = 100;
+                seeds.LocalY = 100;
+                bag.AddItem(seeds);
+                Hud hud = SpaceGame._hud;
+                SpriteBatch batch = new SpriteBatch(SpaceGame.GetGraphicsDevice());
+                Vector2 at = At(bag, seeds);
+                Mouse((int)at.X, (int)at.Y, false);
+                hud.Draw(batch);
+                Assert.Same(seeds, hud.ItemDetailPopup.Item);
+                Mouse((int)at.X, (int)at.Y, true);
+                Mouse((int)at.X, (int)at.Y, false);
+                Assert.True(hud.ItemDetailPopup.Clicked);
+                hud.Draw(batch);
+                ItemDetailPopup popup = hud.ItemDetailPopup;
+                var buttons = new List<string>();
+                foreach (object b in (IList)typeof(ItemDetailPopup).GetField("_buttons", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(popup))
+                    buttons.Add(b.ToString());
+                Rectangle split = ((List<Rectangle>)typeof(ItemDetailPopup).GetField("_buttonBounds", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(popup))[buttons.IndexOf("SPLIT")];
+                Mouse(split.Center.X, split.Center.Y, true);
+                Mouse(split.Center.X, split.Center.Y, false);
+                Assert.Equal(2, bag.Contents.Count);
+                Assert.Equal(5, bag.Contents[0].Amount);
+                Assert.Equal(5, bag.Contents[1].Amount);
+            });
+        }
+
+        [Fact]
+        public void HelmetDroppedOnTheEquipWindowIsWornAndDraggedBackComesOff()
+        {
+            _g.InWorld(() =>
+            {
+                PlayerEntity p = SpaceGame._playerEntity;
+                Inventory bag = OpenBag();
+                CommandHandler.HandleCommand("/ITEM 364");
+                InventoryItem helmet = bag.Contents.Find(i => i.NewInventoryItemType == InventoryItemType.IRON_HELMET);
+                var window = SpaceGame._hud._equipWindow;
+                window.Hidden = false;
+                window.X = 600;
+                window.Y = 0;
+                Drag(At(bag, helmet), new Vector2(window.X + 10, window.Y + 10));
+                Assert.Same(helmet, p.Equipment.Helmet);
+                Drag(At(window, helmet), new Vector2(200, 200));
+                Assert.Null(p.Equipment.Helmet);
+                Assert.Same(bag, helmet.getContainer());
+            });
+        }
+    }
+}
