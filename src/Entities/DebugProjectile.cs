@@ -17,7 +17,7 @@ namespace SignsOfLife.Entities
     class DebugProjectile : Projectile
     {
         public DebugProjectile(float x, float y, int width, int height, float rotation, DynamicEntity owner) : 
-            base("DebugProjectile", x, y, width, height, owner)
+            base("DebugProjectile", x, y, width, height, owner, null, 1f)
         {
             _speed = 80;
 
@@ -63,7 +63,7 @@ namespace SignsOfLife.Entities
 
             var temp = _map.GetTileUnsafe(tileLoc.X, tileLoc.Y);
 
-            if(temp != null)
+            if(temp.TileData != null)
             {
                 MaterialGolem m = null;
 
@@ -94,7 +94,7 @@ namespace SignsOfLife.Entities
             }
         }
 
-        public override void Draw(SpriteBatch spriteBatch, Vector2 screenGameFieldPosition)
+        public void Draw(SpriteBatch spriteBatch, Vector2 screenGameFieldPosition)
         {
             var offset = _map.DetermineEntityLoopOffsetX(this);
 

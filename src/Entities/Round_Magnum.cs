@@ -15,7 +15,7 @@ namespace SignsOfLife.Entities
         private static String _name = "Magnum Round";
 
         public Round_Magnum(float x, float y, int width, int height, float rotation, DynamicEntity owner) :
-            base(_name, x, y, width, height, owner)
+            base(_name, x, y, width, height, owner, null, 1f)
         {
             _speed = 100f;
 
@@ -59,7 +59,7 @@ namespace SignsOfLife.Entities
             Dying = true;
         }
 
-        public override void Draw(SpriteBatch spriteBatch, Vector2 screenGameFieldPosition)
+        public void Draw(SpriteBatch spriteBatch, Vector2 screenGameFieldPosition)
         {
             var offset = _map.DetermineEntityLoopOffsetX(this);
 

@@ -53,7 +53,7 @@ namespace SignsOfLife.Entities
             _maxRect = new Rectangle((int)(x - _range), (int)(y - _range), (int)(_range * 2), (int)(_range * 2));
         }
 
-        public override void Draw(SpriteBatch spriteBatch, Vector2 screenGameFieldPosition)
+        public void Draw(SpriteBatch spriteBatch, Vector2 screenGameFieldPosition)
         {
         }
 

@@ -89,17 +89,27 @@ namespace SignsOfLife.Tests
         }
 
         [Fact]
-        public void BoundActionsSetAndClearThePlayersFlags()
+        public void BoundKeysWalkAndJumpThePlayer()
         {
             _g.InWorld(() =>
             {
                 PlayerEntity p = SpaceGame._playerEntity;
-                var time = new GameTime();
-                KeyBindingsHandler.PerformAction(BindableAction.JUMP, ActionState.PRESSED, p, time, SpaceGame._hud, null, 0, 0);
-                KeyBindingsHandler.PerformAction(BindableAction.RUN, ActionState.DOWN, p, time, SpaceGame._hud, null, 0, 0);
-                Assert.True(p.HoldingSpace && p.HoldingRun);
-                KeyBindingsHandler.PerformAction(BindableAction.JUMP, ActionState.RELEASED, p, time, SpaceGame._hud, null, 0, 0);
-                Assert.False(p.HoldingSpace);
+                void Act(BindableAction action, ActionState state) =>
+                    KeyBindingsHandler.PerformAction(action, state, p, new GameTime(), SpaceGame._hud, null, 0, 0);
+                _g.RunFramesUntil(() => p.IsOnGround());
+                float x = p.X;
+                Act(BindableAction.RIGHT, ActionState.PRESSED);
+                int frames = 0;
+                _g.RunFramesUntil(() => ++frames > 40);
+                Act(BindableAction.RIGHT, ActionState.RELEASED);
+                Assert.True(p.X > x + 8);
+                _g.RunFramesUntil(() => p.IsOnGround());
+                float y = p.Y, top = p.Y;
+                Act(BindableAction.JUMP, ActionState.PRESSED);
+                frames = 0;
+                _g.RunFramesUntil(() => { top = System.Math.Min(top, p.Y); return ++frames > 20; });
+                Act(BindableAction.JUMP, ActionState.RELEASED);
+                Assert.True(top < y - 16);
             });
         }
 

@@ -1,4 +1,6 @@
+using System;
 using System.Linq;
+using System.Reflection;
 using SignsOfLife.Entities;
 using SignsOfLife.IO;
 using SignsOfLife.Maps;
@@ -49,7 +51,7 @@ namespace SignsOfLife.Tests
         }
 
         [Fact]
-        public void SavedWorldLoadsBackWithItsTiles()
+        public void SavedWorldLoadsBackFromTheLoadGameMenu()
         {
             _g.InWorld(() =>
             {
@@ -58,7 +60,14 @@ namespace SignsOfLife.Tests
                 int id = map.GetTileID(x, y) == 2 ? 3 : 2;
                 map.SetTileByID(x, y, id, false);
                 Assert.True(SaveHandler.TryForceSave());
-                Map loaded = SpaceGame.LoadWorld("testworld");
+                // As the main menu's Load Game list does when the world's button is pressed.
+                var menuState = new StartMenuState();
+                var menu = (StartMenuState.SubMenu)Activator.CreateInstance(typeof(StartMenuState).GetNestedType("LoadGameMenu", BindingFlags.NonPublic), menuState);
+                menuState.OpenMenu(menu);
+                menu.GetType().GetMethod("ButtonPressed", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(menu, new object[] { "testworld" });
+                _g.RunFramesUntil(() => SpaceGame.GetState() is GameState && SpaceGame._map != map);
+                Map loaded = SpaceGame._map;
+                Assert.NotSame(map, loaded);
                 Assert.Equal(id, loaded.GetTileID(x, y));
                 for (int r = 0; r < map.GetNumRows(); r += 17)
                     Assert.Equal(map.GetTileID(x, r), loaded.GetTileID(x, r));
@@ -71,13 +80,15 @@ namespace SignsOfLife.Tests
             _g.InWorld(() =>
             {
                 PlayerEntity player = SpaceGame._playerEntity;
+                var type = GameFixture.Item("sol.peach_seed").NewInventoryItemType;
+                int count = player.GetInventory().CountMatchingItemType(type) + 6;
                 player.GetInventory().AddItemAutoStackRandom(GameFixture.Item("sol.peach_seed", 6));
+                Assert.Equal(count, player.GetInventory().CountMatchingItemType(type));
                 Assert.True(SaveHandler.TryForceSave());
                 PlayerEntity loaded = SaveHandler.RetrievePlayerEntity(player.PlayerId);
                 Assert.Equal("Tester", loaded.Name);
                 Assert.Equal("testworld", loaded.LastMapName);
-                Assert.Equal(player.GetInventory().CountMatchingItemType(GameFixture.Item("sol.peach_seed").NewInventoryItemType),
-                    loaded.GetInventory().CountMatchingItemType(GameFixture.Item("sol.peach_seed").NewInventoryItemType));
+                Assert.Equal(count, loaded.GetInventory().CountMatchingItemType(type));
             });
         }
 

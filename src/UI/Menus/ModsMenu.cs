@@ -4,7 +4,6 @@ using System.IO;
 using FontStashSharp;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using Newtonsoft.Json;
 using SignsOfLife.IO;
 using SignsOfLife.Modding;
 using SignsOfLife.States;
@@ -40,7 +39,7 @@ namespace SignsOfLife.UI.Menus
         {
             base.Build();
             Rectangle full = _boxRect;
-            AddBottomButtons("Back", "Open Mods Folder");
+            AddBottomButtons("Back");
             CreateBox(new Rectangle(full.X, full.Y, full.Width, full.Height / 2 - 5));
             _panelBox.PanelHeight = 60;
             _candidateRect = new Rectangle(full.X, full.Y + full.Height / 2 + 30, full.Width, full.Height / 2 - 30);
@@ -95,16 +94,19 @@ namespace SignsOfLife.UI.Menus
                 foreach (string file in Directory.GetFiles(directory))
                 {
                     string fileName = Path.GetFileName(file).ToUpperInvariant();
-                    if (fileName == "MODINFO.JSON")
-                    {
-                        return JsonConvert.DeserializeObject<ModInfo>(File.ReadAllText(file));
-                    }
-                    if (fileName == "MODINFO.LUA")
+                    if (fileName == "MODINFO.JSON" || fileName == "MODINFO.LUA")
                     {
                         string uniqueModName, displayName, description;
-                        using (FileStream stream = File.OpenRead(file))
+                        if (fileName == "MODINFO.JSON")
                         {
-                            JSONHandler.ParseLuaModInfoFromStream(stream, out uniqueModName, out displayName, out description);
+                            JSONHandler.ParseJSONModInfoFromStream(file, out uniqueModName, out displayName, out description);
+                        }
+                        else
+                        {
+                            using (FileStream stream = File.OpenRead(file))
+                            {
+                                JSONHandler.ParseLuaModInfoFromStream(stream, out uniqueModName, out displayName, out description);
+                            }
                         }
                         ModInfo modInfo = new ModInfo();
                         modInfo.UniqueModName = uniqueModName;
@@ -133,7 +135,7 @@ namespace SignsOfLife.UI.Menus
             {
                 try
                 {
-                    WorkshopCandidateInfo candidate = JsonConvert.DeserializeObject<WorkshopCandidateInfo>(File.ReadAllText(file));
+                    WorkshopCandidateInfo candidate = JSONHandler.ParseJSONWorkshopCandidateInfo(file);
                     if (candidate != null)
                     {
                         candidate.SourceDirectory = Path.GetDirectoryName(file);
@@ -248,12 +250,6 @@ namespace SignsOfLife.UI.Menus
             if (label == "Back")
             {
                 Back();
-            }
-            else if (label == "Open Mods Folder")
-            {
-                Directory.CreateDirectory(IOHandler.FullModsPath);
-                Directory.CreateDirectory(GetWorkshopDirectory());
-                _state.AddPopup(new PromptMenu("Mods go in " + IOHandler.FullModsPath + "; Workshop candidates in " + GetWorkshopDirectory()));
             }
         }
     }
