@@ -96,14 +96,16 @@ namespace SignsOfLife.Tests
                 PlayerEntity p = SpaceGame._playerEntity;
                 void Act(BindableAction action, ActionState state) =>
                     KeyBindingsHandler.PerformAction(action, state, p, new GameTime(), SpaceGame._hud, null, 0, 0);
-                _g.RunFramesUntil(() => p.IsOnGround());
+                float lastY = float.NaN;
+                void Settle() => _g.RunFramesUntil(() => { bool still = p.IsOnGround() && p.Y == lastY; lastY = p.Y; return still; });
+                Settle();
                 float x = p.X;
                 Act(BindableAction.RIGHT, ActionState.PRESSED);
                 int frames = 0;
                 _g.RunFramesUntil(() => ++frames > 40);
                 Act(BindableAction.RIGHT, ActionState.RELEASED);
                 Assert.True(p.X > x + 8);
-                _g.RunFramesUntil(() => p.IsOnGround());
+                Settle();
                 float y = p.Y, top = p.Y;
                 Act(BindableAction.JUMP, ActionState.PRESSED);
                 frames = 0;
