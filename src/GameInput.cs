@@ -62,6 +62,7 @@ namespace SignsOfLife
         private UIElement _pressedElement;
         private bool _mouseOverUI;
         private bool _wasInGameMenuOpen;
+        private bool _wasTyping;
         private System.Collections.Generic.HashSet<BindableAction> _blockedActions = new System.Collections.Generic.HashSet<BindableAction>();
 
         public GameInput()
@@ -662,6 +663,7 @@ namespace SignsOfLife
                 if (typing && binding.MouseBind == MouseBind.NULL)
                 {
                     down = false;
+                    wasDown = false;
                 }
                 if (binding.MouseBind == MouseBind.SCROLL_UP || binding.MouseBind == MouseBind.SCROLL_DOWN)
                 {
@@ -738,8 +740,13 @@ namespace SignsOfLife
             bool typing = hud.TakingChatInput;
             if (typing)
             {
+                if (!_wasTyping)
+                {
+                    ReleaseHeldActions(gameTime, player, hud);
+                }
                 UpdateChat(player, hud);
             }
+            _wasTyping = typing;
 
             UpdateMouseUI(player, hud, map);
             if (_inputState == InputState.PLACING_PREFAB && _placingPrefab != null)

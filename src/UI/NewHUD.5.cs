@@ -230,7 +230,7 @@ namespace SignsOfLife.UI
         /// </summary>
         public static void CalculateQuickSlotPositions()
         {
-            BindableAction[] keys = { BindableAction.QUICK_SLOT_1, BindableAction.QUICK_SLOT_2 };
+            BindableAction[] keys = { BindableAction.QUICK_SLOT_1, BindableAction.QUICK_SLOT_2, BindableAction.QUICK_SLOT_3 };
             if (_quickSlots.Count != keys.Length)
             {
                 _quickSlots.Clear();

@@ -15,7 +15,7 @@ namespace SignsOfLife.Entities.Items
         {
             Name = "Torch";
             Description = "A stick with a burning rag wrapped around one end.";
-            Category = "lights";
+            Category = "Gadget";
             Stackable = true;
             NewInventoryItemType = InventoryItemType.TORCH;
             FuelValue = 1;

@@ -28,7 +28,7 @@ namespace SignsOfLife.Entities.Items.HeldItems
         {
             NewInventoryItemType = InventoryItemType.BLOCK_ITEM;
             Stackable = true;
-            Category = "blocks";
+            Category = "Block";
             LoadAnimations();
         }
 

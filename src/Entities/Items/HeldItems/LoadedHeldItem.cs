@@ -58,7 +58,7 @@ namespace SignsOfLife.Entities.Items.HeldItems
 
         public LoadedHeldItem()
         {
-            Category = "weapons";
+            Category = "Ranged";
         }
 
         public bool IsCurAmmoValid()

@@ -20,6 +20,7 @@ namespace SignsOfLife.Entities.Items.HeldItems.BuildUtilityTools
         {
             Name = "Selection Tool";
             Description = "Drag to select an area of blocks.";
+            Category = "Gadget";
             BuildUtilityToolType = BuildUtilityToolType.SELECT_UTILITY_TOOL;
             NewInventoryItemType = InventoryItemType.SELECT_UTILITY_TOOL;
         }

@@ -26,12 +26,12 @@ namespace SignsOfLife.Entities.Items.HeldItems.Consumables
 
         public Consumable()
         {
-            Category = "consumables";
+            Category = "Consumable";
         }
 
         public Consumable(string itemSpriteName, float fullnessRequired) : base(itemSpriteName)
         {
-            Category = "consumables";
+            Category = "Consumable";
             _fullnessRequired = fullnessRequired;
         }
 

@@ -40,7 +40,7 @@ namespace SignsOfLife.Entities.Items.HeldItems.Fireworks
         {
             _trailParticlePaths = trailParticlePaths;
             _explodeParticlePaths = explodeParticlePaths;
-            Category = "fireworks";
+            Category = "Gadget";
             Stackable = true;
             Description = "A tube packed with colourful fireballs. Light it and point it at the sky.";
 

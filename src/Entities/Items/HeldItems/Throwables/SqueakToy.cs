@@ -13,7 +13,7 @@ namespace SignsOfLife.Entities.Items.HeldItems.Throwables
 
         public SqueakToy(string itemSpriteName) : base(itemSpriteName)
         {
-            Category = "toys";
+            Category = "Throwable";
             Stackable = false;
         }
 

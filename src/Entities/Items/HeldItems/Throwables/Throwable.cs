@@ -45,13 +45,13 @@ namespace SignsOfLife.Entities.Items.HeldItems.Throwables
         public Throwable()
         {
             Stackable = true;
-            Category = "throwables";
+            Category = "Throwable";
         }
 
         public Throwable(string itemSpriteName) : base(itemSpriteName)
         {
             Stackable = true;
-            Category = "throwables";
+            Category = "Throwable";
         }
 
         public override void PrimaryAttackStart(PlayerEntity playerEntity)

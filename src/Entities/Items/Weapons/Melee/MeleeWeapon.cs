@@ -55,7 +55,7 @@ namespace SignsOfLife.Entities.Items.Weapons.Melee
 
         public MeleeWeapon()
         {
-            Category = "weapons";
+            Category = "Melee";
         }
 
         /// <summary>
@@ -67,7 +67,7 @@ namespace SignsOfLife.Entities.Items.Weapons.Melee
             Name = itemName;
             _collisionBoneName = collisionBoneName;
             _curArmCollisionBone = collisionBoneName;
-            Category = "weapons";
+            Category = "Melee";
 
             MeleeWeaponData meleeWeaponData = Config.GetMeleeWeaponConfigData(itemName);
             if (meleeWeaponData != null)

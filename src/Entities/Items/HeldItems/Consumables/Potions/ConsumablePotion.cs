@@ -9,7 +9,6 @@ namespace SignsOfLife.Entities.Items.HeldItems.Consumables.Potions
         public ConsumablePotion(string itemSpriteName, float fullnessRequired) : base(itemSpriteName, fullnessRequired)
         {
             _consumeAction = ConsumeAction.DRINK;
-            Category = "potions";
         }
 
         protected override void Consume()

@@ -24,6 +24,7 @@ namespace SignsOfLife.Entities.Items.HeldItems.Guns.EnergyWeapons
         {
             Name = "Energy Charge";
             Description = "Gather energy in your glove and let it go.";
+            Category = "Ranged";
             NewInventoryItemType = InventoryItemType.ENERGY_CHARGE_WEAPON;
             _canEquip = false;
         }
