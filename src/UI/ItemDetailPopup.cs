@@ -6,6 +6,7 @@ using Microsoft.Xna.Framework.Graphics;
 using SignsOfLife.Audio;
 using SignsOfLife.Entities;
 using SignsOfLife.Entities.Items;
+using SignsOfLife.Entities.Items.Armor;
 using SignsOfLife.Maps;
 using SignsOfLife.UI.Containers;
 using SignsOfLife.Utils;
@@ -180,7 +181,10 @@ namespace SignsOfLife.UI
             switch (button)
             {
                 case PopupButton.USE:
-                    item.Use(playerEntity);
+                    if (item is ArmorItem)
+                        ((ArmorItem)item).Use(playerEntity, SpaceGame._hud, playerEntity.Map);
+                    else
+                        item.Use(playerEntity);
                     break;
                 case PopupButton.SPLIT:
                     if (container != null && item.Amount > 1)
