@@ -33,7 +33,7 @@ for path in glob.glob('Content/XML/*.xml') + glob.glob('Content/Runtime/**/*.jso
     with open(path, encoding='utf-8-sig') as f:
         data_names.update(re.findall(r'(?:[Ii]mage[A-Za-z]*|[Tt]exture[A-Za-z]*|[Ss]prite[A-Za-z]*|fringe[A-Za-z]*)"?\s*[=:>]\s*"?([A-Za-z][\w\-]*)', f.read()))
 
-keys = sorted(n for n in literals | data_names if re.fullmatch(r'[A-Za-z][\w\-]*', n) and re.search('[a-z]', n))
+keys = sorted(n for n in literals | data_names if re.fullmatch(r'[A-Za-z][\w\-]*(?: [\w\-]+)?', n) and re.search('[a-z]', n))
 cell = (0, 0, 32, 32)
 maps = {n for n in literals if re.fullmatch(r'SpriteSheets/(?!Animations/)[\w/]+(Map|Dict)', n)}
 maps |= {'SpriteSheets/Biomes/bgDefaultTextureMap', 'SpriteSheets/Biomes/woodlandBackgroundMap'}
@@ -51,13 +51,23 @@ COLOURS = [('Cursors/', (230, 230, 230, 255)), ('Sprites/Background/', (12, 12, 
            ('SpriteSheets/Inventory', (170, 170, 170, 255)), ('SpriteSheets/UI', (60, 64, 72, 230)), ('UISpriteSheet', (60, 64, 72, 230)),
            ('Sprites/whiteSquare', (255, 255, 255, 255)), ('Sprites/blackSquare', (0, 0, 0, 255)), ('Sprites/red', (255, 0, 0, 255)),
            ('greenpixel', (0, 255, 0, 255)), ('Sprites/fade', (0, 0, 0, 255))]
+# Windows (gumps) likewise: room for the slots, buttons and text areas of their own layout.
+GUMPS = {'bestiary': (700, 430), 'bestiary_datapad': (700, 430), 'gump_build_new': (470, 360), 'gump_campfire': (290, 270),
+         'gump_crafting_new': (650, 410), 'gump_cybernetics_base_male': (640, 460), 'gump_datapad': (430, 250),
+         'gump_dyeBasin_base': (320, 300), 'gump_equipment': (290, 360), 'gump_equipment_base_male': (640, 460),
+         'gump_generic_power_socket': (200, 170), 'gump_heatSink_brace': (200, 200), 'gump_material_grinder': (290, 290),
+         'gump_meg_base': (750, 520), 'gump_meg_tool_tweaked_test': (310, 330), 'gump_pioneer_generator': (400, 450),
+         'gump_refinement_bake': (290, 300), 'gump_refinement_smelt': (370, 290), 'gump_rune': (206, 210), 'gump_runeWIP': (206, 210),
+         'gump_runeWIP_overlay': (206, 210), 'gump_steel_miniturret_buttontest_withoutbattery': (200, 180),
+         'gump_tinkering_table': (380, 270), 'helpMenuGump': (710, 420), 'largemap_placeholder': (520, 360),
+         'minimap_underlay': (174, 174), 'xenite_refinery_gumpWIP': (370, 310)}
 for t in sorted(textures):
     colour = next((c for p, c in COLOURS if t.startswith(p)), (0, 0, 0, 0))
     size = 16 if t.startswith('Cursors/') else 1 if t in ('greenpixel', 'Sprites/whiteSquare', 'Sprites/blackSquare', 'Sprites/red') else 64
     # Container windows take their size from their texture: room for the item grid and, for the
     # backpack, the pouch buttons Inventory places around it.
     w, h = {'Sprites/ContainerGumps/backpack': (480, 460), 'Sprites/ContainerGumps/simple_inventory_primary_clean': (450, 420)}.get(
-        t, (290, 280) if t.startswith('Sprites/ContainerGumps/') else (size, size))
+        t, (290, 280) if t.startswith('Sprites/ContainerGumps/') else GUMPS.get(t[14:], (size, size)) if t.startswith('Sprites/Gumps/') else (size, size))
     xnb.texture('Content/' + t + '.xnb', w, h, colour)
 
 # Particle effects the code triggers: one small fading cone of grey specks each.
@@ -104,7 +114,7 @@ for path, anims in SCML.items():
 
 # Demina animations (.anim) and texture dictionaries (.tdict) under Content/Runtime/Base/, for every path the
 # code names (string constants of the same file resolved): one blank-textured bone per animation.
-anims, tdicts, held, own = set(), {}, set(), {}
+anims, tdicts, held, own, ahead = set(), {}, set(), {}, {}
 for src, text in sources.items():
     consts = dict(re.findall(r'(\w+)\s*=\s*@?"([^"]*)"', text))
     for arg in re.findall(r'GetAnimation\(([^()]*?)\)', text):
@@ -117,8 +127,10 @@ for src, text in sources.items():
                 held.add(''.join(vals).replace('\\', '/'))
                 # and the item's own bones, the names its file gives its *BoneName fields.
                 own.setdefault(''.join(vals).replace('\\', '/'), set()).update(re.findall(r'\w*[Bb]one\w*\s*=\s*"(\w+)"', text))
+            # A creature's melee bones (AddBoneCollisionPoint), held ahead of it at chest height.
+            ahead.setdefault(''.join(vals).replace('\\', '/'), set()).update(re.findall(r'AddBoneCollisionPoint\("(\w+)"', text))
 names_in = lambda t: set(re.findall(r'"([A-Za-z][\w\-]*)"', t))
-for path in {n for n in literals if re.fullmatch(r'[\w/ ]+(Dict|Map)', n) and '/' in n and not re.match('SpriteSheets/(?!Animations/)', n)}:
+for path in {n for n in literals if re.fullmatch(r'[\w/ ]+(Dict|Map|_dict)', n) and '/' in n and not re.match('SpriteSheets/(?!Animations/)', n)}:
     # Subclasses pass their sprite names to the base class that loads the dictionary.
     users = {os.path.basename(p)[:-3] for p, t in sources.items() if '"' + path + '"' in t}
     tdicts[path] = {n for t in sources.values() if '"' + path + '"' in t or users & set(re.findall(r'class\s+\w+\s*:\s*(\w+)', t)) for n in names_in(t)}
@@ -163,8 +175,8 @@ def tdict(path, names):
     png(os.path.join(os.path.dirname(path), 'blank.png'), rgba=(200, 160, 120, 255) if '/HumanMale/' in path else (0, 0, 0, 0))
     with open(path, 'w') as f:
         f.write('<TextureDictionary><TexturePath>blank.png</TexturePath>\n' + ''.join(
-            '<Texture name="%s"><X>0</X><Y>0</Y><Width>16</Width><Height>16</Height><OriginX>8</OriginX><OriginY>8</OriginY></Texture>\n' % n
-            for n in sorted(names | {'blank'})) + '</TextureDictionary>\n')
+            '<Texture name="%s"><X>%d</X><Y>0</Y><Width>16</Width><Height>16</Height><OriginX>8</OriginX><OriginY>8</OriginY></Texture>\n' % (n, 16 * i)
+            for i, n in enumerate(sorted(names | {'blank'}))) + '</TextureDictionary>\n')  # distinct regions: code keys on them
 for path, names in tdicts.items():
     tdict(BASE + path + '.tdict', names)
 tdict(BASE + 'blank.tdict', set())
@@ -174,6 +186,9 @@ RIG = [('man_back', -6, -14), ('man_upperarm_back', 4, -14), ('man_forearm_back'
        ('man_stomach', 0, 0), ('man_ribcage', 0, -12), ('man_neck', 0, -24), ('man_head', 0, -36),
        ('man_thigh_front', -3, 22), ('man_lowerleg_front', -3, 38), ('man_foot_front', -1, 52),
        ('man_upperarm_front', -4, -14), ('man_forearm_front', -4, 0), ('man_hand_front', -4, 12)]
+TRIGGERS = {t for x in sources.values() for t in re.findall(r'TriggerString\s*==\s*"(\w+)"', x) + re.findall(
+    r'case "(\w+)":', ''.join(re.findall(r'switch \(e\.TriggerString\)(.*?)\n\s*\}\n', x, re.S)))} - {'animationComplete'}
+ATTACKS = re.compile('attack|atk|combo|bash|slam|kick|stomp|strike|swing|bite|whip')
 LOOPING = ('idle', 'walk', 'run', 'hold', 'default', 'loop', 'fly', 'float', 'crawl', 'sleep')
 for path in sorted(anims):
     full = BASE + path + '.anim'
@@ -185,14 +200,21 @@ for path in sorted(anims):
             '<Position><X>%d</X><Y>%d</Y></Position><Rotation>0</Rotation><Scale><X>1</X><Y>1</Y></Scale></Bone>')
     bones = [('root', -1, 0, 0)] + ([(n, 0, x, y) for n, x, y in RIG] if '/HumanMale/' in path or path in held else [])
     bones += [(n, 0, 0, 0) for n in sorted(own.get(path, set()) - {b[0] for b in bones})]
+    bones += [(n, 0, 48, -20) for n in sorted(ahead.get(path, set()) - {b[0] for b in bones})]
     key = ('<Keyframe frame="%d" trigger="%s" hflip="False" vflip="False">'
            + ''.join((bone % b).replace('%', '%%') for b in bones) + '</Keyframe>')
     loops = any(w in path.lower() for w in LOOPING)
-    # The player leaves the ground on jumpBegin's doJump; its one-shot animations end on animationComplete.
-    first, last = ('doJump' if path.endswith('_jumpBegin') else ''), ('animationComplete' if '/HumanMale/' in path and not loops else '')
+    # The player leaves the ground on jumpBegin's doJump; one-shot animations end on animationComplete, attacks
+    # open and close their hit window, and one named for a trigger the code waits on raises it midway.
+    name, trig = os.path.basename(path).lower(), {0: 'doJump' if path.endswith('_jumpBegin') else '', 6: ''}
+    if not loops:
+        trig[6] = 'animationComplete'
+        if ATTACKS.search(name):
+            trig[2], trig[4] = 'enableCollisions', 'disableCollisions'
+        trig.update({3: t for t in sorted(TRIGGERS) if len(t) > 3 and t.lower() in name})
     with open(full, 'w') as f:
-        f.write('<Animation><FrameRate>12</FrameRate><LoopFrame>%d</LoopFrame>%s%s<Texture dictionary="%s" name="blank"/></Animation>\n'
-                % (0 if loops else -1, key % (0, first), key % (6, last), rel))
+        f.write('<Animation><FrameRate>12</FrameRate><LoopFrame>%d</LoopFrame>%s<Texture dictionary="%s" name="blank"/></Animation>\n'
+                % (0 if loops else -1, ''.join(key % (n, t) for n, t in sorted(trig.items())), rel))
 
 # Every PNG a JSON content file names.
 for path in glob.glob('Content/Runtime/Base/**/*.json', recursive=True):

@@ -242,7 +242,7 @@ namespace SignsOfLife.Entities
             _defaultIdleString, _defaultIdleExhaustedString, "walk", "walkBack", "walkExhausted", "run", "runBack", "runHeavy",
             "turn", "skid", "skidReverse", "decelerate", "jump", "jumpBegin", "jumpKick", "leap", "fall", "freefall", "land",
             "landHard", "landSoft", "faceplant", "standUp", "crouch", "crouchTurn", "crouchWalk", "crouchWalkBack", "lookUp",
-            "lookDown", "kick", "highKick", "stomp", "flinch", "blowBack", "salute", "bow", "rollbegin", "rollend",
+            "lookDown", "kick", "highKick", "stomp", "flinch", "blowBack", "salute", "bow", "dance", "rockOut", "rollbegin", "rollend",
             "combatIdle", "combatWalk", "combatBackpedal", "combatAttackFwd", "manAttackHeavy", "manCrouchAttack",
             "shieldBash", "shieldFlinch", "shieldTransition", "backpack", "backpackEnter", "backpackExit", "recall",
             "recallEntry", "recallExit", "respawnerStepUp", "respawnerStepDown", "dieStomachBurst", "grappleAnchorWall",
