@@ -127,7 +127,7 @@ for src, text in sources.items():
                 held.add(''.join(vals).replace('\\', '/'))
                 # and the item's own bones, the names its file gives its *BoneName fields.
                 own.setdefault(''.join(vals).replace('\\', '/'), set()).update(re.findall(r'\w*[Bb]one\w*\s*=\s*"(\w+)"', text))
-            # A creature's melee bones (AddBoneCollisionPoint), held ahead of it at chest height.
+            # A creature's melee bones (AddBoneCollisionPoint), thrust out ahead of it (rigs face left) at chest height.
             ahead.setdefault(''.join(vals).replace('\\', '/'), set()).update(re.findall(r'AddBoneCollisionPoint\("(\w+)"', text))
 names_in = lambda t: set(re.findall(r'"([A-Za-z][\w\-]*)"', t))
 for path in {n for n in literals if re.fullmatch(r'[\w/ ]+(Dict|Map|_dict)', n) and '/' in n and not re.match('SpriteSheets/(?!Animations/)', n)}:
@@ -200,9 +200,9 @@ for path in sorted(anims):
             '<Position><X>%d</X><Y>%d</Y></Position><Rotation>0</Rotation><Scale><X>1</X><Y>1</Y></Scale></Bone>')
     bones = [('root', -1, 0, 0)] + ([(n, 0, x, y) for n, x, y in RIG] if '/HumanMale/' in path or path in held else [])
     bones += [(n, 0, 0, 0) for n in sorted(own.get(path, set()) - {b[0] for b in bones})]
-    bones += [(n, 0, 48, -20) for n in sorted(ahead.get(path, set()) - {b[0] for b in bones})]
-    key = ('<Keyframe frame="%d" trigger="%s" hflip="False" vflip="False">'
-           + ''.join((bone % b).replace('%', '%%') for b in bones) + '</Keyframe>')
+    lunge = sorted(ahead.get(path, set()) - {b[0] for b in bones})
+    key = lambda n, t: ('<Keyframe frame="%d" trigger="%s" hflip="False" vflip="False">' % (n, t)
+                        + ''.join(bone % b for b in bones + [(a, 0, -16 * n, -20) for a in lunge]) + '</Keyframe>')
     loops = any(w in path.lower() for w in LOOPING)
     # The player leaves the ground on jumpBegin's doJump; one-shot animations end on animationComplete, attacks
     # open and close their hit window, and one named for a trigger the code waits on raises it midway.
@@ -210,11 +210,11 @@ for path in sorted(anims):
     if not loops:
         trig[6] = 'animationComplete'
         if ATTACKS.search(name):
-            trig[2], trig[4] = 'enableCollisions', 'disableCollisions'
+            trig[1], trig[5] = 'enableCollisions', 'disableCollisions'
         trig.update({3: t for t in sorted(TRIGGERS) if len(t) > 3 and t.lower() in name})
     with open(full, 'w') as f:
         f.write('<Animation><FrameRate>12</FrameRate><LoopFrame>%d</LoopFrame>%s<Texture dictionary="%s" name="blank"/></Animation>\n'
-                % (0 if loops else -1, ''.join(key % (n, t) for n, t in sorted(trig.items())), rel))
+                % (0 if loops else -1, ''.join(key(n, t) for n, t in sorted(trig.items())), rel))
 
 # Every PNG a JSON content file names.
 for path in glob.glob('Content/Runtime/Base/**/*.json', recursive=True):
