@@ -3,6 +3,7 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
 using SignsOfLife.Audio;
 using SignsOfLife.Camera;
+using SignsOfLife.Dialogue;
 using SignsOfLife.Entities;
 using SignsOfLife.Entities.Items;
 using SignsOfLife.IO;
@@ -309,7 +310,7 @@ namespace SignsOfLife
         }
 
         /// <summary>
-        /// Right click in the world: a usable item in reach is used, otherwise the prefab under the
+        /// Right click in the world: the item in reach is used, otherwise the prefab under the
         /// cursor is right-clicked.
         /// </summary>
         public void UseAtPoint(PlayerEntity player, Vector2 globalPoint)
@@ -325,10 +326,7 @@ namespace SignsOfLife
             InventoryItem item = player._map.getInventoryItemAtPoint(globalPoint);
             if (item != null)
             {
-                if (item.IsUsableInWorld)
-                {
-                    item.Use(player);
-                }
+                item.Use(player);
                 item.RightClicked(globalPoint);
                 return;
             }
@@ -529,7 +527,9 @@ namespace SignsOfLife
             HUDButton hudButton = NewHUD.GetHUDButtonAtPoint(mx, my);
             QuickSlot quickSlot = NewHUD.GetQuickSlotAtPoint(mx, my);
             bool overSlot = NewHUD.GetScrollSlotAtPoint(mx, my) != null;
-            _mouseOverUI = ui != null || hudButton != null || quickSlot != null || overSlot || _draggingElement != null || _grabbedItem != null;
+            Vector2 globalMouse = GetGlobalMousePosition();
+            DialogueBox dialogueBox = DialogueHandler.GetDialogueBoxAtPoint(globalMouse);
+            _mouseOverUI = ui != null || hudButton != null || quickSlot != null || overSlot || dialogueBox != null || _draggingElement != null || _grabbedItem != null;
 
             if (_draggingElement != null)
             {
@@ -583,6 +583,10 @@ namespace SignsOfLife
                             }
                         }
                     }
+                }
+                else if (dialogueBox != null)
+                {
+                    dialogueBox.Touched(globalMouse);
                 }
             }
 

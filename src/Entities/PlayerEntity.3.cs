@@ -495,10 +495,10 @@ namespace SignsOfLife.Entities {
             }
 
             // This branch applies when the item is not the one under the mouse, which covers all
-            // auto-pickup calls since they pass null. The check just above already rejected NONE,
-            // so the test inside this branch returns false for every such item.
+            // auto-pickup calls since they pass null. Items that are only picked up when hovered
+            // are rejected here.
             if (itemAtMouse != item) {
-                if (item.SuckableType != SuckableType.NONE) {
+                if (item.SuckableType != SuckableType.NORMAL) {
                     return false;
                 }
 
@@ -556,8 +556,9 @@ namespace SignsOfLife.Entities {
 
         private void HandleAutoPickup() {
             if (_grabLaser != null) {
-                // A setting of 0 turns auto-pickup off. Auto-pickup also needs a grab laser.
-                if (Settings.AutoPickup == 0) {
+                // A setting of 0 turns auto-pickup off, except with empty hands while holster to
+                // pick up items is on. Auto-pickup also needs a grab laser.
+                if (Settings.AutoPickup == 0 && (Settings.HolsterToPickupItems == 0 || HeldItem != null)) {
                     return;
                 }
 

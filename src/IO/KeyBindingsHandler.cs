@@ -437,6 +437,9 @@ namespace SignsOfLife.IO
                 case BindableAction.SCROLL_RIGHT:
                     if (pressed) GameInput.ScrollSlots(1);
                     break;
+                case BindableAction.WRIST_MAP:
+                    if (pressed) NewHUD.TouchedHUDButtonHelper("HUD_SCAN_TOGGLE", false);
+                    break;
                 case BindableAction.AGIS_INVESTIGATE:
                     if (pressed) NewHUD.TouchedHUDButtonHelper("HUD_AGIS_TOGGLE", false);
                     break;

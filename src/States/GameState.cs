@@ -389,9 +389,11 @@ namespace SignsOfLife.States
             ParticleHandler.Draw(_spriteBatch);
             _map.DrawLighting(_spriteBatch, camPos, _map.StartingLightLevel);
             _map.DrawOver(_spriteBatch);
+            _map.DrawPlayerWeaponEffects(_spriteBatch);
 
             _spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.AlphaBlend, null, null, null, null, _camera.get_transformation());
             DialogueHandler.Draw(_spriteBatch);
+            DrawPlayerChatLines();
             _spriteBatch.End();
 
             gd.SetRenderTarget(null);
@@ -425,6 +427,29 @@ namespace SignsOfLife.States
             if (_promptMenus.Count > 0)
             {
                 _promptMenus[_promptMenus.Count - 1].Draw(_spriteBatch);
+            }
+        }
+
+        /// <summary>
+        /// What each player said stacks upwards above its head, the newest line lowest, fading as
+        /// the lines run out.
+        /// </summary>
+        private void DrawPlayerChatLines()
+        {
+            foreach (PlayerEntity player in _map.Players)
+            {
+                float bottomY = player.Y - 8;
+                for (int i = player.ChatLines.Count - 1; i >= 0; i--)
+                {
+                    PlayerChatLine line = player.ChatLines[i];
+                    if (!SpaceGame._hud.TakingChatInput && !line.IsVisible())
+                    {
+                        continue;
+                    }
+                    Vector2 size = ContentHandler.SpriteFont.MeasureString(line.Message);
+                    bottomY -= size.Y;
+                    Graphics.DrawString(_spriteBatch, line.Message, new Vector2(player.CurGlobalCenter.X - size.X / 2, bottomY), DrawStringParams.Create(Color.White * line.Alpha, ContentHandler.SpriteFont));
+                }
             }
         }
 

@@ -146,10 +146,12 @@ namespace SignsOfLife.Entities.Items.HeldItems
         public override void DrawEffect(SpriteBatch spriteBatch, PlayerEntity playerEntity)
         {
             base.DrawEffect(spriteBatch, playerEntity);
+            spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.AlphaBlend, null, null, null, null, SpaceGame.GetCamera().get_transformation());
             foreach (QueuedBlockPlace queued in _queuedBlockPlaces)
             {
                 queued.Draw(spriteBatch);
             }
+            spriteBatch.End();
         }
 
         public override void WriteXMLAttributes(XmlWriter xmlWriter)

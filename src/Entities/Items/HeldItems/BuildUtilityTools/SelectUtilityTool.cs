@@ -78,10 +78,12 @@ namespace SignsOfLife.Entities.Items.HeldItems.BuildUtilityTools
             float top = _startSelection.Y() * 32;
             float right = (_endSelection.X() + 1) * 32;
             float bottom = (_endSelection.Y() + 1) * 32;
+            spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.AlphaBlend, null, null, null, null, SpaceGame.GetCamera().get_transformation());
             Graphics.DrawLaser(spriteBatch, new Vector2(left, top), new Vector2(right, top), Color.Cyan);
             Graphics.DrawLaser(spriteBatch, new Vector2(right, top), new Vector2(right, bottom), Color.Cyan);
             Graphics.DrawLaser(spriteBatch, new Vector2(right, bottom), new Vector2(left, bottom), Color.Cyan);
             Graphics.DrawLaser(spriteBatch, new Vector2(left, bottom), new Vector2(left, top), Color.Cyan);
+            spriteBatch.End();
         }
     }
 }

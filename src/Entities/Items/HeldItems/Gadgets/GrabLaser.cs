@@ -8,7 +8,7 @@ namespace SignsOfLife.Entities.Items.HeldItems.Gadgets
 {
     /// <summary>
     /// The MEG grab laser: while held it catches loose items near the cursor (within reach) and
-    /// pulls them to the wrist, where the player picks them up.
+    /// pulls them to the wrist; an item that reaches the player goes into its storage.
     /// </summary>
     class GrabLaser : MegTool
     {
@@ -47,9 +47,10 @@ namespace SignsOfLife.Entities.Items.HeldItems.Gadgets
                 Vector2 mouse = GetMouseGlobalPosition(map);
                 if (GeomUtils.isWithin(wrist.X, wrist.Y, mouse.X, mouse.Y, REACH))
                 {
+                    InventoryItem itemAtMouse = map.getInventoryItemAtPoint(mouse);
                     foreach (InventoryItem item in playerEntity.CurChunk.NearbyItems)
                     {
-                        if (!_suckingItems.Contains(item) && item.SuckableType == SuckableType.NORMAL && item.AllowManualPickup && item.IsInWorld && GeomUtils.isWithin(mouse.X, mouse.Y, item.CurGlobalCenter.X, item.CurGlobalCenter.Y, GRAB_RADIUS))
+                        if (!_suckingItems.Contains(item) && item.AllowManualPickup && playerEntity.CanPickUp(item, itemAtMouse) && GeomUtils.isWithin(mouse.X, mouse.Y, item.CurGlobalCenter.X, item.CurGlobalCenter.Y, GRAB_RADIUS))
                         {
                             _suckingItems.Add(item);
                         }
@@ -62,6 +63,12 @@ namespace SignsOfLife.Entities.Items.HeldItems.Gadgets
                 if (item.IsDead || !item.IsInWorld)
                 {
                     _suckingItems.RemoveAt(i);
+                    continue;
+                }
+                if (playerEntity == SpaceGame._playerEntity && playerEntity.IsPointWithinRoughBoundingBox(item.CurGlobalCenter))
+                {
+                    _suckingItems.RemoveAt(i);
+                    playerEntity.SuckedUpItemFromWorld(item);
                     continue;
                 }
                 Vector2 pull = wrist - item.CurGlobalCenter;
@@ -85,10 +92,12 @@ namespace SignsOfLife.Entities.Items.HeldItems.Gadgets
         {
             base.DrawEffect(spriteBatch, playerEntity);
             Vector2 wrist = GetWristPosition(playerEntity);
+            spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.AlphaBlend, null, null, null, null, SpaceGame.GetCamera().get_transformation());
             foreach (InventoryItem item in _suckingItems)
             {
                 Graphics.DrawLaser(spriteBatch, wrist, item.CurGlobalCenter, Color.Cyan);
             }
+            spriteBatch.End();
         }
     }
 }

@@ -120,7 +120,9 @@ namespace SignsOfLife.Entities.Items.HeldItems.Gadgets
             base.DrawEffect(spriteBatch, playerEntity);
             if (IsGrappling)
             {
+                spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.AlphaBlend, null, null, null, null, SpaceGame.GetCamera().get_transformation());
                 Graphics.DrawLaser(spriteBatch, playerEntity.CurGlobalCenter, _anchor, Color.LightGreen, true);
+                spriteBatch.End();
             }
         }
     }

@@ -104,7 +104,9 @@ namespace SignsOfLife.Entities.Items.HeldItems.Gadgets
             base.DrawEffect(spriteBatch, playerEntity);
             if (_firing && _primaryActive)
             {
+                spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.AlphaBlend, null, null, null, null, SpaceGame.GetCamera().get_transformation());
                 Graphics.DrawLaser(spriteBatch, _beamStart, _beamEnd, Color.Red, true);
+                spriteBatch.End();
             }
         }
 

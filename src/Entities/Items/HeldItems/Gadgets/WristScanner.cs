@@ -112,6 +112,14 @@ namespace SignsOfLife.Entities.Items.HeldItems.Gadgets
                 _pixelTexture = new Texture2D(SpaceGame.GetGraphicsDevice(), 1, 1);
                 _pixelTexture.SetData(new[] { Color.White });
             }
+            if (playerEntity._mapToggledOn && playerEntity.Minimap != null && playerEntity == SpaceGame._playerEntity)
+            {
+                // The overlay lays the minimap over the world, one minimap pixel on each tile.
+                Camera.Camera2D camera = SpaceGame.GetCamera();
+                playerEntity.Minimap.GetCamera().Zoom = 32 * camera.Zoom;
+                playerEntity.Minimap.Draw(spriteBatch, camera.WorldToScreen(playerEntity.CurGlobalCenter), SpaceGame.GetScreenRect(), false, true, true, true);
+            }
+            spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.AlphaBlend, null, null, null, null, SpaceGame.GetCamera().get_transformation());
             foreach (KeyValuePair<IntPoint, float> litTile in LitTileDict)
             {
                 spriteBatch.Draw(_pixelTexture, new Rectangle(litTile.Key.X * 32, litTile.Key.Y * 32, 32, 32), Color.Cyan * (0.4f * litTile.Value));
@@ -120,6 +128,7 @@ namespace SignsOfLife.Entities.Items.HeldItems.Gadgets
             {
                 spriteBatch.Draw(_pixelTexture, new Rectangle((int)particle.Position.X - 1, (int)particle.Position.Y - 1, 3, 3), Color.Cyan * (float)particle.Alpha);
             }
+            spriteBatch.End();
         }
     }
 }
