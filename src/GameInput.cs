@@ -6,6 +6,8 @@ using SignsOfLife.Camera;
 using SignsOfLife.Dialogue;
 using SignsOfLife.Entities;
 using SignsOfLife.Entities.Items;
+using SignsOfLife.Entities.Items.Accessories;
+using SignsOfLife.Entities.Items.Armor;
 using SignsOfLife.IO;
 using SignsOfLife.Maps;
 using SignsOfLife.Prefabs.StaticPrefabs;
@@ -459,7 +461,27 @@ namespace SignsOfLife
                 if (to == from)
                 {
                     ReturnGrabbedItem();
+                    if (localX == item.LocalX && localY == item.LocalY)
+                    {
+                        hud.ItemDetailPopup.Item = item;
+                        hud.ItemDetailPopup.Clicked = true;
+                        return;
+                    }
                     to.moveItem(item, localX, localY, true);
+                }
+                else if (to == hud.getEquipWindow() && item is ArmorItem)
+                {
+                    ReturnGrabbedItem();
+                    ((ArmorItem)item).Use(player, hud, map);
+                }
+                else if (to == hud.getEquipWindow() && item is Accessory)
+                {
+                    ReturnGrabbedItem();
+                    from.RemoveItem(item);
+                    if (!hud.getEquipWindow().TryEquipAccessory(item))
+                    {
+                        from.AddItem(item);
+                    }
                 }
                 else
                 {
@@ -530,7 +552,9 @@ namespace SignsOfLife
             bool overSlot = NewHUD.GetScrollSlotAtPoint(mx, my) != null;
             Vector2 globalMouse = GetGlobalMousePosition();
             DialogueBox dialogueBox = DialogueHandler.GetDialogueBoxAtPoint(globalMouse);
-            _mouseOverUI = ui != null || hudButton != null || quickSlot != null || overSlot || dialogueBox != null || _draggingElement != null || _grabbedItem != null;
+            ItemDetailPopup popup = hud.GetItemDetailAtPoint(mx, my, hud, map);
+            _mouseOverUI = ui != null || hudButton != null || quickSlot != null || overSlot || dialogueBox != null || popup != null || _draggingElement != null || _grabbedItem != null;
+            hud.HoveringOverItem(ui is Container && _grabbedItem == null ? GetItemAt((Container)ui, mx - ui.X, my - ui.Y) : null);
 
             if (_draggingElement != null)
             {
@@ -544,7 +568,15 @@ namespace SignsOfLife
 
             if (LeftPressed())
             {
-                if (hudButton != null)
+                if (popup == null)
+                {
+                    hud.ItemDetailPopup.Clicked = false;
+                }
+                if (popup != null)
+                {
+                    NewHUD.TouchedItemDetails(mx, my, player, hud, map);
+                }
+                else if (hudButton != null)
                 {
                     NewHUD.TouchedHUDButton(hudButton, !player.IsMenuOpen);
                 }
@@ -594,7 +626,11 @@ namespace SignsOfLife
             if (ui is Container && _grabbedItem == null && _currentMouseState.RightButton == ButtonState.Pressed && _oldMouseState.RightButton == ButtonState.Released)
             {
                 InventoryItem item = GetItemAt((Container)ui, mx - ui.X, my - ui.Y);
-                if (item != null)
+                if (item is ArmorItem)
+                {
+                    ((ArmorItem)item).Use(player, hud, map);
+                }
+                else if (item != null)
                 {
                     item.Use(player);
                 }
