@@ -188,8 +188,8 @@ for path in sorted(anims):
     key = ('<Keyframe frame="%d" trigger="%s" hflip="False" vflip="False">'
            + ''.join((bone % b).replace('%', '%%') for b in bones) + '</Keyframe>')
     loops = any(w in path.lower() for w in LOOPING)
-    # The player leaves the ground on jumpBegin's doJump; its one-shot animations end on animationComplete.
-    first, last = ('doJump' if path.endswith('_jumpBegin') else ''), ('animationComplete' if '/HumanMale/' in path and not loops else '')
+    # The player leaves the ground on jumpBegin's doJump; its and the xenoliths' one-shot animations end on animationComplete.
+    first, last = ('doJump' if path.endswith('_jumpBegin') else ''), ('animationComplete' if ('/HumanMale/' in path or 'Xenolith/' in path) and not loops else '')
     with open(full, 'w') as f:
         f.write('<Animation><FrameRate>12</FrameRate><LoopFrame>%d</LoopFrame>%s%s<Texture dictionary="%s" name="blank"/></Animation>\n'
                 % (0 if loops else -1, key % (0, first), key % (6, last), rel))

@@ -359,8 +359,6 @@ namespace SignsOfLife.Entities
             _map = map;
             base.Update(gameTime, map);
 
-            UpdateStatusEffects(gameTime);
-
             float elapsedMS = (float)gameTime.ElapsedGameTime.TotalMilliseconds;
             fn += elapsedMS;
             completedActionTimer += elapsedMS;
@@ -387,6 +385,9 @@ namespace SignsOfLife.Entities
             {
                 _deathStarted = false;
             }
+
+            // After the death check, so healing effects cannot lift a creature from zero health.
+            UpdateStatusEffects(gameTime);
 
             if (Dying)
             {

@@ -251,7 +251,7 @@ namespace SignsOfLife.Entities {
                     }
 
                     // Check for fall damage
-                    const float fallDamageVelocityCutoff = 800.0f;
+                    float fallDamageVelocityCutoff = _heavyFallVelocityCutoff;
 
                     if (_lastVelocity.Y > _heavyFallVelocityCutoff) {
                         float yVelocityToCalcFor = _lastVelocity.Y;
@@ -264,9 +264,6 @@ namespace SignsOfLife.Entities {
                         float timeScaleFactor = 1.0f + (_fallingTime / 2000.0f);
                         float howMuchOverMax = yVelocityToCalcFor - fallDamageVelocityCutoff;
                         if (howMuchOverMax > 0) {
-                            // The divisor 32 - 800 = -768 is negative, so when howMuchOverMax is
-                            // positive this product is negative. For example, a speed of 1184
-                            // gives 384 / -768 * 60 = -30 before the time factor.
                             float dmg = ((howMuchOverMax / (32f - fallDamageVelocityCutoff)) * 60.0f) * timeScaleFactor;
                             dmg *= LivingEntityStatusEffects.FallDamageModifier;
                             DamagedByDirectDamage(null, dmg, CurGlobalCenter + new Vector2(0, Height / 2), DamageType.FALL);

@@ -1,0 +1,45 @@
+using Microsoft.Xna.Framework;
+using SignsOfLife.Entities;
+using SignsOfLife.Maps;
+using SignsOfLife.Prefabs.StaticPrefabs;
+using SignsOfLife.Utils;
+using Xunit;
+
+namespace SignsOfLife.Tests
+{
+    /// <summary>Falls, death and respawn, crouching and the world start.</summary>
+    [Collection("Game")]
+    public class PlayerTests
+    {
+        private readonly GameFixture _g;
+        public PlayerTests(GameFixture g) { _g = g; }
+
+        [Fact]
+        public void LongFallHurtsAndDeathRespawnsAtAPrimedXenolith()
+        {
+            _g.InWorld(() =>
+            {
+                PlayerEntity p = SpaceGame._playerEntity;
+                p.Health = p.MaxHealth;
+                int n = 0;
+                CommandHandler.HandleCommand("/tp up 80");
+                _g.RunFramesUntil(() => ++n > 10 && p.IsOnGround());
+                Assert.True(p.Health < p.MaxHealth);
+
+                IntPoint tile = Map.GetTileLocAtPoint(p.CurGlobalCenter.X, p.CurGlobalCenter.Y);
+                var xenolith = new SP_Xenolith();
+                SpaceGame._map.AddStaticPrefab(xenolith, new IntPoint(tile.X + 2, tile.Y - 2));
+                _g.RunFramesUntil(() => ++n > 200);
+                CommandHandler.HandleCommand("/xenolithprime");
+                _g.RunFramesUntil(() => xenolith.State == "active");
+                CommandHandler.HandleCommand("/tp right 40");
+                p.DummyHasAlienDevice = true;
+                p.Health = 0;
+                _g.RunFramesUntil(() => p.Dying);
+                _g.RunFramesUntil(() => !p.Dying);
+                Assert.True(p.Health > 0);
+                Assert.True(GeomUtils.distance(p.CurGlobalCenter, xenolith.GlobalCenter) < 200);
+            });
+        }
+    }
+}
