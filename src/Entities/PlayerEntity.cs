@@ -22,7 +22,7 @@ namespace SignsOfLife.Entities
     partial class PlayerEntity : RiggedEntity, IDisposable
     {
         public const float HOLD_ANGLE_UPDATE_THRESHHOLD_DEG = 0.1f;
-        public const float CROUCH_WALK_SPEED = 2f, COMBAT_WALK_SPEED = 3f;
+        public const float CROUCH_WALK_SPEED = 0.2f, COMBAT_WALK_SPEED = 0.3f;
         public const double NETWORK_RELEVANCE_SECONDS = 5.0;
         public const int NETWORK_SPATIAL_UPDATE_TIME = 50;
         public static bool DEFAULT_NUDE = false;

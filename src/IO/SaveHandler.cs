@@ -293,14 +293,15 @@ namespace SignsOfLife.IO
             Execute(cn, transaction,
                 "UPDATE maps SET TimeMS=@timeMS, SpawnX=@spawnX, SpawnY=@spawnY, GroundLevelTileY=@groundLevel, BooleanFlags=@flags, " +
                 "CelestialObjectsRotCSV=@celestial, PlayerToRespawnerGuidString=@respawners, WorldEventState=@worldEvents, " +
-                "NumXenoidNatives=@natives, NextEntityID=@nextEntityID WHERE MapId=@mapId;",
+                "NumXenoidNatives=@natives, NextEntityID=@nextEntityID, Hostility=@hostility WHERE MapId=@mapId;",
                 new SQLiteParameter("@timeMS", saveState.TimeMS), new SQLiteParameter("@spawnX", map._spawnPoint.X),
                 new SQLiteParameter("@spawnY", map._spawnPoint.Y), new SQLiteParameter("@groundLevel", saveState.SurfaceTileY),
                 new SQLiteParameter("@flags", saveState.BooleanFlags),
                 new SQLiteParameter("@celestial", saveState.CelestialObjectsRotCSV),
                 new SQLiteParameter("@respawners", saveState.PlayerToRespawnerGuidString),
                 new SQLiteParameter("@worldEvents", saveState.WorldEventState), new SQLiteParameter("@natives", saveState.NumXenoidNatives),
-                new SQLiteParameter("@nextEntityID", nextEntityID), new SQLiteParameter("@mapId", map.MapId));
+                new SQLiteParameter("@nextEntityID", nextEntityID), new SQLiteParameter("@hostility", map.Hostility),
+                new SQLiteParameter("@mapId", map.MapId));
         }
 
         /// <summary>

@@ -88,6 +88,7 @@ namespace SignsOfLife.States
             SpaceGame._hud.LoadContent();
             NewHUD.LoadContent();
             NewHUD.BeginGame();
+            NewHUD.SetupFlaggedButtons();
             NewHUD.CalculateSlots();
             _map.ParallaxMap.Generate();
         }
@@ -368,6 +369,7 @@ namespace SignsOfLife.States
             _spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.AlphaBlend, null, null, null, null, _camera.get_transformation());
             _map.DrawModifiableBackgroundTiles(_spriteBatch, camPos, width, height);
             _spriteBatch.End();
+            _map.DrawPlayers(_spriteBatch, gameTime, true);
             _map.DrawStaticPrefabs(_spriteBatch);
             ParticleHandler.DrawUnderCreatures();
             if (_curCutscene != null)
@@ -479,6 +481,11 @@ namespace SignsOfLife.States
                 _map.ParallaxMap.ChangeResolution(width, height);
             }
             _inGameMenuButtons.Clear();
+            NewHUD.CalculateScrollSlotPositions(NewHUD._newScrollSlots);
+            NewHUD.CalculateScrollSlotPositions(NewHUD._manualScrollSlots);
+            NewHUD.CalculateQuickSlotPositions();
+            NewHUD.CalculateButtonHolderPositions();
+            NewHUD.CalculateTooltipRegions();
         }
 
         public override void GraphicsDevice_DeviceReset()

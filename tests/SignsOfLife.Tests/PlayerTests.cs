@@ -1,5 +1,6 @@
 using Microsoft.Xna.Framework;
 using SignsOfLife.Entities;
+using SignsOfLife.IO;
 using SignsOfLife.Maps;
 using SignsOfLife.Prefabs.StaticPrefabs;
 using SignsOfLife.Utils;
@@ -39,6 +40,43 @@ namespace SignsOfLife.Tests
                 _g.RunFramesUntil(() => !p.Dying);
                 Assert.True(p.Health > 0);
                 Assert.True(GeomUtils.distance(p.CurGlobalCenter, xenolith.GlobalCenter) < 200);
+            });
+        }
+
+        [Fact]
+        public void CrouchWalkingIsSlowerThanWalking()
+        {
+            _g.InWorld(() =>
+            {
+                PlayerEntity p = SpaceGame._playerEntity;
+                float Speed(ActionState crouch)
+                {
+                    KeyBindingsHandler.PerformAction(BindableAction.CROUCH, crouch, p, new GameTime(), SpaceGame._hud, null, 0, 0);
+                    KeyBindingsHandler.PerformAction(BindableAction.RIGHT, ActionState.PRESSED, p, new GameTime(), SpaceGame._hud, null, 0, 0);
+                    int n = 0;
+                    _g.RunFramesUntil(() => ++n > 20);
+                    KeyBindingsHandler.PerformAction(BindableAction.RIGHT, ActionState.RELEASED, p, new GameTime(), SpaceGame._hud, null, 0, 0);
+                    return p.Speed;
+                }
+                float walking = Speed(ActionState.RELEASED);
+                float crouching = Speed(ActionState.PRESSED);
+                Assert.True(p.isCrouched);
+                Speed(ActionState.RELEASED);
+                Assert.True(crouching < walking);
+            });
+        }
+    
+        [Fact]
+        public void HostilitySurvivesASave()
+        {
+            _g.InWorld(() =>
+            {
+                Map map = SpaceGame._map;
+                map.Hostility = 1;
+                CommandHandler.HandleCommand("/disablespawning");
+                Assert.True(SaveHandler.TryForceSave());
+                Assert.Equal(0, SpaceGame.LoadWorld("testworld").Hostility);
+                map.Hostility = 1;
             });
         }
     }
