@@ -760,6 +760,7 @@ namespace SignsOfLife
             // is only finished when save is true.
             map.MobSpawnHandler = new SpawnHandler(map);
             map.Generate(mapType, mapSize);
+            map.MobSpawnHandler.Initialize(map.WorldGenDetails, map);
             map.Initialize();
             MapLoadingState.AddLoadingTextLine("Saving Map", "savingmap", false);
             map.GeneratePostInsert();

@@ -93,9 +93,11 @@ SCML = {  # .scml path under Content/ -> the animation names the code plays on i
     'Runtime/Base/Spriter/plant': 'idle stump disturb fall_left fall_right',
     'Runtime/Base/Spriter/fx': 'play',
 }
+# A creature's placeholder art is a plain visible box (as the player's body is), so it can be seen in play.
+CREATURE_RGBA = (170, 70, 60, 255)
 for path, anims in SCML.items():
     full = 'Content/' + path + '.scml'
-    png(os.path.join(os.path.dirname(full), 'blank.png'))
+    png(os.path.join(os.path.dirname(full), 'blank.png'), rgba=CREATURE_RGBA if re.match('Spriter/(Creatures|Xenoid|BuffMechingtonMk2|GGTest)/', path) else (0, 0, 0, 0))
     a = ''.join('<animation id="%d" name="%s" length="500"><mainline><key id="0"><object_ref id="0" timeline="0" key="0" z_index="0"/></key></mainline>'
                 '<timeline id="0" name="body"><key id="0"><object folder="0" file="0"/></key></timeline></animation>\n' % (i, n) for i, n in enumerate(anims.split()))
     with open(full, 'w') as f:
@@ -159,15 +161,18 @@ tdicts.setdefault('Animations/HumanMale/humanMale_Dict', set()).update(
     | {'male_%s_%s' % (h, c) for h in literals if re.fullmatch(r'facialhair_\w+', h) for c in TINTS}  # base + variation + hair colour
     | set().union(*(names_in(t) for p, t in sources.items() if '/Items/Armor/' in p.replace(os.sep, '/'))))  # armour draws from it too
 BASE = 'Content/Runtime/Base/'
-def tdict(path, names):
-    png(os.path.join(os.path.dirname(path), 'blank.png'), rgba=(200, 160, 120, 255) if '/HumanMale/' in path else (0, 0, 0, 0))
+def tdict(path, names, png_name='blank.png', rgba=None, size=16, origin=(8, 8)):
+    png(os.path.join(os.path.dirname(path), png_name), size, size, rgba or ((200, 160, 120, 255) if '/HumanMale/' in path else (0, 0, 0, 0)))
     with open(path, 'w') as f:
-        f.write('<TextureDictionary><TexturePath>blank.png</TexturePath>\n' + ''.join(
-            '<Texture name="%s"><X>0</X><Y>0</Y><Width>16</Width><Height>16</Height><OriginX>8</OriginX><OriginY>8</OriginY></Texture>\n' % n
-            for n in sorted(names | {'blank'})) + '</TextureDictionary>\n')
+        f.write('<TextureDictionary><TexturePath>%s</TexturePath>\n' % png_name + ''.join(
+            '<Texture name="%s"><X>0</X><Y>0</Y><Width>%d</Width><Height>%d</Height><OriginX>%d</OriginX><OriginY>%d</OriginY></Texture>\n'
+            % ((n, size, size) + origin) for n in sorted(names | {'blank'})) + '</TextureDictionary>\n')
 for path, names in tdicts.items():
     tdict(BASE + path + '.tdict', names)
 tdict(BASE + 'blank.tdict', set())
+# Creatures stand a 32-pixel box on their rig's root.
+tdict(BASE + 'creature.tdict', set(), 'creature.png', CREATURE_RGBA, 32, (16, 32))
+CREATURE_ANIMS = ('Animations/Mobs/', 'Animations/Enemies/', 'Animations/Bosses/', 'Animations/Xenoid/')
 # The player's bones (PlayerEntity's man_* names) standing around the root, y down.
 RIG = [('man_back', -6, -14), ('man_upperarm_back', 4, -14), ('man_forearm_back', 4, 0), ('man_hand_back', 4, 12),
        ('man_thigh_back', 3, 22), ('man_lowerleg_back', 3, 38), ('man_foot_back', 5, 52), ('man_pelvis', 0, 10),
@@ -179,7 +184,8 @@ for path in sorted(anims):
     full = BASE + path + '.anim'
     os.makedirs(os.path.dirname(full), exist_ok=True)
     # The player's parts are drawn from its animation's texture, so its rig uses the player dictionary.
-    tex = BASE + ('Animations/HumanMale/humanMale_Dict.tdict' if '/HumanMale/' in path else 'blank.tdict')
+    tex = BASE + ('Animations/HumanMale/humanMale_Dict.tdict' if '/HumanMale/' in path else
+                  'creature.tdict' if path.startswith(CREATURE_ANIMS) and path not in held else 'blank.tdict')
     rel = os.path.relpath(tex, os.path.dirname(full)).replace(os.sep, '/')
     bone = ('<Bone name="%s"><ParentIndex>%d</ParentIndex><TextureIndex>0</TextureIndex>'
             '<Position><X>%d</X><Y>%d</Y></Position><Rotation>0</Rotation><Scale><X>1</X><Y>1</Y></Scale></Bone>')

@@ -358,6 +358,9 @@ namespace SignsOfLife.Entities
         {
             _map = map;
             base.Update(gameTime, map);
+            // Drawn where it now is; a peer's copies are placed by what the host sends.
+            if (!PooBrain)
+                DisplayPos = Pos;
 
             UpdateStatusEffects(gameTime);
 
@@ -543,6 +546,21 @@ namespace SignsOfLife.Entities
         {
             DisruptTime = 3000;
             Target = null;
+        }
+
+        /// <summary>
+        /// A creature lives in its chunk's mob list (players are kept by the map): it leaves the
+        /// old chunk's list and joins the new one's.
+        /// </summary>
+        public override void EnteredChunk(Chunk newChunk, bool activateChunk)
+        {
+            Chunk oldChunk = CurChunk;
+            base.EnteredChunk(newChunk, activateChunk);
+            if (newChunk == null || this is PlayerEntity)
+                return;
+            if (oldChunk != null && oldChunk != newChunk)
+                oldChunk.RemoveMobFromChunk(this);
+            newChunk.MoveMobToChunk(this);
         }
 
         public override bool IsValidTarget()

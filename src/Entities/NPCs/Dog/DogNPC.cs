@@ -29,6 +29,7 @@ namespace SignsOfLife.Entities.NPCs.Dog
             fp = 0.6f;
             fo = 1.6f;
             HostileToPlayer = false;
+            _blacklistTargetTypes.Add(LivingEntityType.TALL_GRASS_0);
             AddBoneCollisionPoint("dog_head");
         }
 

@@ -1,0 +1,90 @@
+using System.Linq;
+using SignsOfLife.Entities;
+using SignsOfLife.IO;
+using SignsOfLife.Maps;
+using Xunit;
+
+namespace SignsOfLife.Tests
+{
+    /// <summary>Creatures spawned by typed commands live in their chunks.</summary>
+    [Collection("Game")]
+    public class CreatureTests
+    {
+        private readonly GameFixture _g;
+        public CreatureTests(GameFixture g) { _g = g; }
+
+        private static LivingEntity Spawn(string name)
+        {
+            Assert.True(CommandHandler.HandleCommand("/SPAWN " + name));
+            return LivingEntity._livingEntityByID.Values.OrderBy(m => m.LivingEntityID).Last();
+        }
+
+        [Fact]
+        public void SpawnedCreatureIsInItsChunkUpdatesAndIsSavedAndLoaded()
+        {
+            _g.InWorld(() =>
+            {
+                LivingEntity hog = Spawn("hog");
+                Assert.Contains(hog, hog.CurChunk.Mobs);
+                // Lifted off the ground, it falls as its chunk updates it.
+                float y = hog.Y -= 64;
+                int frames = 0;
+                _g.RunFramesUntil(() => ++frames > 10);
+                Assert.True(hog.Y > y);
+                Assert.Equal(hog.Pos, hog.DisplayPos);
+                Assert.True(SaveHandler.TryForceSave());
+                Map loaded = SpaceGame.LoadWorld("testworld");
+                Chunk chunk = loaded.GetChunk(hog.CurChunk.X, hog.CurChunk.Y);
+                Assert.Contains(chunk.Mobs.Concat(chunk.GetQueuedMobs()), m => m.LivingEntityType == LivingEntityType.HOG);
+            });
+        }
+
+        [Fact]
+        public void CreatureHitToDeathLeavesItsChunk()
+        {
+            _g.InWorld(() =>
+            {
+                LivingEntity hog = Spawn("hog");
+                Chunk chunk = hog.CurChunk;
+                // As a melee weapon's hit does.
+                ((RiggedEntity)hog).DamagedBoneByDirectDamage(SpaceGame._playerEntity, 1000f, hog.CurGlobalCenter, null, null, DamageType.PHYSICAL);
+                _g.RunFramesUntil(() => !chunk.Mobs.Contains(hog));
+                Assert.True(hog.IsDead);
+                Assert.DoesNotContain(hog, chunk.Mobs);
+                Assert.False(LivingEntity._livingEntityByID.ContainsKey(hog.LivingEntityID));
+            });
+        }
+
+        [Fact]
+        public void SpawnedDogFollowsThePlayer()
+        {
+            _g.InWorld(() =>
+            {
+                LivingEntity dog = Spawn("dog");
+                // Only the world's tall grass is left around it.
+                foreach (LivingEntity mob in dog.CurChunk.NearbyMobs.ToList())
+                    if (mob != dog && mob.LivingEntityType != LivingEntityType.TALL_GRASS_0)
+                        SpaceGame._map.RemoveMob(mob);
+                int frames = 0;
+                _g.RunFramesUntil(() => ++frames > 30);
+                SpaceGame._playerEntity.X = dog.X + 600;
+                float dx = SpaceGame._playerEntity.X - dog.X;
+                frames = 0;
+                _g.RunFramesUntil(() => ++frames > 120);
+                Assert.Null(dog.Target);
+                Assert.True(SpaceGame._playerEntity.X - dog.X < dx);
+            });
+        }
+
+        [Fact]
+        public void NewWorldSpawnHandlerSpawnsNearThePlayer()
+        {
+            _g.InWorld(() =>
+            {
+                // What /SPAWNCRAWLER retries until it succeeds (bounded here).
+                Map map = SpaceGame._map;
+                Assert.Contains(Enumerable.Range(0, 50), _ => map.MobSpawnHandler.AttemptSpawnMob(SpaceGame._playerEntity.CurGlobalCenter, map, map.WorldGenDetails, true));
+            });
+        }
+    }
+}
