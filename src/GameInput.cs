@@ -3,6 +3,7 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
 using SignsOfLife.Audio;
 using SignsOfLife.Camera;
+using SignsOfLife.Dialogue;
 using SignsOfLife.Entities;
 using SignsOfLife.Entities.Items;
 using SignsOfLife.Entities.Items.Accessories;
@@ -312,7 +313,7 @@ namespace SignsOfLife
         }
 
         /// <summary>
-        /// Right click in the world: a usable item in reach is used, otherwise the prefab under the
+        /// Right click in the world: the item in reach is used, otherwise the prefab under the
         /// cursor is right-clicked.
         /// </summary>
         public void UseAtPoint(PlayerEntity player, Vector2 globalPoint)
@@ -328,10 +329,7 @@ namespace SignsOfLife
             InventoryItem item = player._map.getInventoryItemAtPoint(globalPoint);
             if (item != null)
             {
-                if (item.IsUsableInWorld)
-                {
-                    item.Use(player);
-                }
+                item.Use(player);
                 item.RightClicked(globalPoint);
                 return;
             }
@@ -552,8 +550,10 @@ namespace SignsOfLife
             HUDButton hudButton = NewHUD.GetHUDButtonAtPoint(mx, my);
             QuickSlot quickSlot = NewHUD.GetQuickSlotAtPoint(mx, my);
             bool overSlot = NewHUD.GetScrollSlotAtPoint(mx, my) != null;
+            Vector2 globalMouse = GetGlobalMousePosition();
+            DialogueBox dialogueBox = DialogueHandler.GetDialogueBoxAtPoint(globalMouse);
             ItemDetailPopup popup = hud.GetItemDetailAtPoint(mx, my, hud, map);
-            _mouseOverUI = ui != null || hudButton != null || quickSlot != null || overSlot || popup != null || _draggingElement != null || _grabbedItem != null;
+            _mouseOverUI = ui != null || hudButton != null || quickSlot != null || overSlot || dialogueBox != null || popup != null || _draggingElement != null || _grabbedItem != null;
             hud.HoveringOverItem(ui is Container && _grabbedItem == null ? GetItemAt((Container)ui, mx - ui.X, my - ui.Y) : null);
 
             if (_draggingElement != null)
@@ -616,6 +616,10 @@ namespace SignsOfLife
                             }
                         }
                     }
+                }
+                else if (dialogueBox != null)
+                {
+                    dialogueBox.Touched(globalMouse);
                 }
             }
 

@@ -251,7 +251,7 @@ namespace SignsOfLife.Entities {
                     }
 
                     // Check for fall damage
-                    const float fallDamageVelocityCutoff = 800.0f;
+                    float fallDamageVelocityCutoff = _heavyFallVelocityCutoff;
 
                     if (_lastVelocity.Y > _heavyFallVelocityCutoff) {
                         float yVelocityToCalcFor = _lastVelocity.Y;
@@ -264,9 +264,6 @@ namespace SignsOfLife.Entities {
                         float timeScaleFactor = 1.0f + (_fallingTime / 2000.0f);
                         float howMuchOverMax = yVelocityToCalcFor - fallDamageVelocityCutoff;
                         if (howMuchOverMax > 0) {
-                            // The divisor 32 - 800 = -768 is negative, so when howMuchOverMax is
-                            // positive this product is negative. For example, a speed of 1184
-                            // gives 384 / -768 * 60 = -30 before the time factor.
                             float dmg = ((howMuchOverMax / (32f - fallDamageVelocityCutoff)) * 60.0f) * timeScaleFactor;
                             dmg *= LivingEntityStatusEffects.FallDamageModifier;
                             DamagedByDirectDamage(null, dmg, CurGlobalCenter + new Vector2(0, Height / 2), DamageType.FALL);
@@ -495,10 +492,10 @@ namespace SignsOfLife.Entities {
             }
 
             // This branch applies when the item is not the one under the mouse, which covers all
-            // auto-pickup calls since they pass null. The check just above already rejected NONE,
-            // so the test inside this branch returns false for every such item.
+            // auto-pickup calls since they pass null. Items that are only picked up when hovered
+            // are rejected here.
             if (itemAtMouse != item) {
-                if (item.SuckableType != SuckableType.NONE) {
+                if (item.SuckableType != SuckableType.NORMAL) {
                     return false;
                 }
 
@@ -556,8 +553,9 @@ namespace SignsOfLife.Entities {
 
         private void HandleAutoPickup() {
             if (_grabLaser != null) {
-                // A setting of 0 turns auto-pickup off. Auto-pickup also needs a grab laser.
-                if (Settings.AutoPickup == 0) {
+                // A setting of 0 turns auto-pickup off, except with empty hands while holster to
+                // pick up items is on. Auto-pickup also needs a grab laser.
+                if (Settings.AutoPickup == 0 && (Settings.HolsterToPickupItems == 0 || HeldItem != null)) {
                     return;
                 }
 

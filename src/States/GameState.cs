@@ -88,6 +88,7 @@ namespace SignsOfLife.States
             SpaceGame._hud.LoadContent();
             NewHUD.LoadContent();
             NewHUD.BeginGame();
+            NewHUD.SetupFlaggedButtons();
             NewHUD.CalculateSlots();
             _map.ParallaxMap.Generate();
         }
@@ -368,6 +369,7 @@ namespace SignsOfLife.States
             _spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.AlphaBlend, null, null, null, null, _camera.get_transformation());
             _map.DrawModifiableBackgroundTiles(_spriteBatch, camPos, width, height);
             _spriteBatch.End();
+            _map.DrawPlayers(_spriteBatch, gameTime, true);
             _map.DrawStaticPrefabs(_spriteBatch);
             ParticleHandler.DrawUnderCreatures();
             if (_curCutscene != null)
@@ -389,9 +391,11 @@ namespace SignsOfLife.States
             ParticleHandler.Draw(_spriteBatch);
             _map.DrawLighting(_spriteBatch, camPos, _map.StartingLightLevel);
             _map.DrawOver(_spriteBatch);
+            _map.DrawPlayerWeaponEffects(_spriteBatch);
 
             _spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.AlphaBlend, null, null, null, null, _camera.get_transformation());
             DialogueHandler.Draw(_spriteBatch);
+            DrawPlayerChatLines();
             _spriteBatch.End();
 
             gd.SetRenderTarget(null);
@@ -425,6 +429,29 @@ namespace SignsOfLife.States
             if (_promptMenus.Count > 0)
             {
                 _promptMenus[_promptMenus.Count - 1].Draw(_spriteBatch);
+            }
+        }
+
+        /// <summary>
+        /// What each player said stacks upwards above its head, the newest line lowest, fading as
+        /// the lines run out.
+        /// </summary>
+        private void DrawPlayerChatLines()
+        {
+            foreach (PlayerEntity player in _map.Players)
+            {
+                float bottomY = player.Y - 8;
+                for (int i = player.ChatLines.Count - 1; i >= 0; i--)
+                {
+                    PlayerChatLine line = player.ChatLines[i];
+                    if (!SpaceGame._hud.TakingChatInput && !line.IsVisible())
+                    {
+                        continue;
+                    }
+                    Vector2 size = ContentHandler.SpriteFont.MeasureString(line.Message);
+                    bottomY -= size.Y;
+                    Graphics.DrawString(_spriteBatch, line.Message, new Vector2(player.CurGlobalCenter.X - size.X / 2, bottomY), DrawStringParams.Create(Color.White * line.Alpha, ContentHandler.SpriteFont));
+                }
             }
         }
 
@@ -479,6 +506,11 @@ namespace SignsOfLife.States
                 _map.ParallaxMap.ChangeResolution(width, height);
             }
             _inGameMenuButtons.Clear();
+            NewHUD.CalculateScrollSlotPositions(NewHUD._newScrollSlots);
+            NewHUD.CalculateScrollSlotPositions(NewHUD._manualScrollSlots);
+            NewHUD.CalculateQuickSlotPositions();
+            NewHUD.CalculateButtonHolderPositions();
+            NewHUD.CalculateTooltipRegions();
         }
 
         public override void GraphicsDevice_DeviceReset()
