@@ -431,15 +431,13 @@ namespace SignsOfLife.UI.Containers
         }
 
         /// <summary>
-        /// Puts the item in at its current local position, kept inside the item area.
+        /// Puts the item in at its current local position, kept inside the item area. It stays in any
+        /// container it was in: callers that move it take it out there first.
         /// </summary>
         public virtual void AddItem(InventoryItem item, int itemIndex = -1)
         {
             if (item == null)
                 return;
-            Container previous = item.getContainer();
-            if (previous != null && previous != this)
-                previous.RemoveItem(item, false);
             item.IsInWorld = false;
             AddToContentsSafe(item, itemIndex);
             KeepWithinItemBounds(item);
