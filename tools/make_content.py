@@ -116,7 +116,7 @@ for path, anims in SCML.items():
 
 # Demina animations (.anim) and texture dictionaries (.tdict) under Content/Runtime/Base/, for every path the
 # code names (string constants of the same file resolved): one blank-textured bone per animation.
-anims, tdicts, held, own, ahead = set(), {}, set(), {}, {}
+anims, tdicts, held, own, ahead, blade = set(), {}, set(), {}, {}, {}
 for src, text in sources.items():
     consts = dict(re.findall(r'(\w+)\s*=\s*@?"([^"]*)"', text))
     for arg in re.findall(r'GetAnimation\(([^()]*?)\)', text):
@@ -147,6 +147,10 @@ for folder, prefix in (('Sword', 'sword'), ('Spear', 'spear'), ('Axe', 'axe')):
     anims.update(base + s for s in ('_hold', '_idle', '_combo_1', '_combo_2'))
     held.update(base + s for s in ('_hold', '_idle', '_combo_1', '_combo_2'))
     tdicts[base + 'Dict'] = melee
+    # The blade is the bone named for the weapon kind (its collision bone); through the hit window it sweeps
+    # from the shoulder down to the feet just ahead of the player (the hold's +x is ahead, +y up).
+    for s in ('_hold', '_idle', '_combo_1', '_combo_2'):
+        blade[base + s] = [prefix]
 # Rigged structures: AddAnimations(prefix, states...) loads prefix + state; a prefix held in a variable is
 # one of the animation-path literals of the class or of the classes that derive from it.
 for path, text in sources.items():
@@ -208,7 +212,8 @@ for path in sorted(anims):
     bones += [(n, 0, 0, 0) for n in sorted(own.get(path, set()) - {b[0] for b in bones})]
     lunge = sorted(ahead.get(path, set()) - {b[0] for b in bones})
     key = lambda n, t: ('<Keyframe frame="%d" trigger="%s" hflip="False" vflip="False">' % (n, t)
-                        + ''.join(bone % b for b in bones + [(a, 0, -16 * n, -20) for a in lunge]) + '</Keyframe>')
+                        + ''.join(bone % b for b in bones + [(a, 0, -16 * n, -20) for a in lunge]
+                                                    + [(b, 0, 0, 60 - 48 * n) for b in blade.get(path, [])]) + '</Keyframe>')
     loops = any(w in path.lower() for w in LOOPING)
     # The player leaves the ground on jumpBegin's doJump; one-shot animations end on animationComplete, attacks
     # open and close their hit window, and one named for a trigger the code waits on raises it midway.

@@ -64,6 +64,9 @@ namespace SignsOfLife.Tests
                 Hog hog = SpawnHog();
                 hog.PooBrain = true;
                 float health = hog.Health;
+                // Aimed at the hog, as the player's mouse does.
+                Vector2 aim = SpaceGame.GetCamera().WorldToScreen(hog.CurGlobalCenter);
+                Microsoft.Xna.Framework.Input.Mouse.SetPosition((int)aim.X, (int)aim.Y);
                 p.LeftMouseDown = true;
                 _g.RunFramesUntil(() => sword.Attacking);
                 p.LeftMouseDown = false;

@@ -1,8 +1,11 @@
 using System;
 using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.Linq;
 using System.IO;
 using System.Reflection;
 using System.Threading;
+using Microsoft.Xna.Framework;
 using SignsOfLife.Entities;
 using SignsOfLife.Entities.Items;
 using SignsOfLife.IO;
@@ -90,13 +93,37 @@ namespace SignsOfLife.Tests
                     _pump();
                     Thread.Sleep(10);
                 }
+                RunFramesUntil(() => player.IsOnGround());
+                _start = player.Pos;
+                _worldMobs = new HashSet<int>(SpaceGame._map._livingEntityDictionary.Keys);
             });
         }
 
+        private Vector2 _start;
+        private HashSet<int> _worldMobs;
+
+        /// <summary>
+        /// Runs the action in the world after undoing what earlier tests left: the player alive, at
+        /// full health, on the ground where the world started them, menus closed, and only the
+        /// world's own creatures about.
+        /// </summary>
         public void InWorld(Action action)
         {
             EnterNewWorld();
-            Run(action);
+            Run(() =>
+            {
+                PlayerEntity p = SpaceGame._playerEntity;
+                if (p.Dying || p.IsDead || p.Health <= 0)
+                    p.SimpleRespawned();
+                p.Health = p.MaxHealth;
+                p.IsMenuOpen = false;
+                foreach (LivingEntity mob in SpaceGame._map._livingEntityDictionary.Values.ToList())
+                    if (!_worldMobs.Contains(mob.LivingEntityID) && !(mob is PlayerEntity) && mob.CurChunk != null)
+                        SpaceGame._map.RemoveMob(mob);
+                SpaceGame._map.Teleport(p, _start);
+                p.VelX = p.VelY = p.DisruptTime = 0;
+                action();
+            });
         }
 
         internal static InventoryItem Item(string uniqueId, int amount = 1)
