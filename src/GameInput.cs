@@ -4,6 +4,7 @@ using Microsoft.Xna.Framework.Input;
 using SignsOfLife.Audio;
 using SignsOfLife.Camera;
 using SignsOfLife.Entities;
+using SignsOfLife.Entities.HeldItems;
 using SignsOfLife.Entities.Items;
 using SignsOfLife.IO;
 using SignsOfLife.Maps;
@@ -473,6 +474,26 @@ namespace SignsOfLife
                     AudioHandler.PlaySoundFX("ui_click");
                 }
                 _selectedContainer = to;
+                return;
+            }
+            QuickSlot quickSlot = NewHUD.GetQuickSlotAtPoint(mx, my);
+            NewScrollSlot scrollSlot = NewHUD.GetScrollSlotAtPoint(mx, my);
+            if (target == null && (quickSlot != null || scrollSlot != null))
+            {
+                // A quick slot takes the held items that say they can go in one; a manual hotbar
+                // slot takes any item in place of its own.
+                ReturnGrabbedItem();
+                HeldItem heldItem = item as HeldItem;
+                if (quickSlot != null && heldItem != null && heldItem.CanGoInQuickSlot)
+                {
+                    quickSlot.SetItem(heldItem);
+                }
+                else if (scrollSlot != null && NewHUD.ScrollSlotState == ScrollSlotState.MANUAL)
+                {
+                    scrollSlot.Contents.Clear();
+                    scrollSlot.AddItem(item);
+                    scrollSlot.SelectedItem = item;
+                }
                 return;
             }
             if (target != null)

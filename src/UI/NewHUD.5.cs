@@ -188,6 +188,10 @@ namespace SignsOfLife.UI
             if (_activePlayerEntity == null)
                 return;
 
+            // A holstered player has no slot selected, so the slot's key holds its item again.
+            if (_activePlayerEntity.holstered)
+                _selectedSlot = null;
+
             _batteryDepletedAlpha = _activePlayerEntity.Energy <= 0f ? 0.5f + 0.5f * (float)Math.Sin(seconds * 4f) : 0f;
             float fullnessTarget = _activePlayerEntity.IsMenuOpen ? 1f : 0f;
             _fullnessOpacity = MathHelper.Clamp(_fullnessOpacity + Math.Sign(fullnessTarget - _fullnessOpacity) * GLOW_FADE_PER_MS * 2f * elapsedMS, 0f, 1f);

@@ -1,0 +1,126 @@
+using System;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Input;
+using SignsOfLife.Entities;
+using SignsOfLife.Entities.HeldItems;
+using SignsOfLife.Entities.Items;
+using SignsOfLife.Entities.Items.HeldItems;
+using SignsOfLife.Entities.Items.HeldItems.BuildUtilityTools;
+using SignsOfLife.IO;
+using SignsOfLife.Maps;
+using SignsOfLife.UI;
+using SignsOfLife.Utils;
+using Xunit;
+
+namespace SignsOfLife.Tests
+{
+    /// <summary>Items given by command reach the hand through the hotbar keys and work there.</summary>
+    [Collection("Game")]
+    public class HotbarTests
+    {
+        private readonly GameFixture _g;
+        public HotbarTests(GameFixture g) { _g = g; }
+
+        private static void Press(BindableAction action, ActionState state = ActionState.PRESSED) =>
+            KeyBindingsHandler.PerformAction(action, state, SpaceGame._playerEntity, new GameTime(), SpaceGame._hud, null, 0, 0);
+
+        /// <summary>Empties the backpack, gives the items by command and presses hotbar key 1-7.</summary>
+        private HeldItem Hold(int key, params string[] commands)
+        {
+            PlayerEntity p = SpaceGame._playerEntity;
+            p.holster();
+            _g.RunFramesUntil(() => p.HeldItem == null);
+            p.GetInventory().ClearContentsSafe();
+            NewHUD.ScrollSlotState = ScrollSlotState.AUTOMATIC;
+            foreach (string command in commands)
+                CommandHandler.HandleCommand(command);
+            p.GetInventory().UnDirty();
+            Press(key == 7 ? BindableAction.SCROLL_SLOT_7 : BindableAction.SCROLL_SLOT_1 + (key - 1));
+            _g.RunFramesUntil(() => p.HeldItem != null);
+            return p.HeldItem;
+        }
+
+        [Fact]
+        public void EachHotbarKeyHoldsTheItemOfItsCategory()
+        {
+            _g.InWorld(() =>
+            {
+                string[] give = { "/item 135", "/item 225 3", "/item 723", "/giveblock 2 30" };
+                Assert.Equal("Copper Sword", Hold(2, give)?.Name);
+                Assert.Equal("Selection Tool", Hold(4, give)?.Name);
+                Assert.Equal("Dirt", Hold(5, give)?.Name);
+                Assert.Equal("Apple", Hold(6, give)?.Name);
+            });
+        }
+
+        [Fact]
+        public void TheSameHotbarKeyHolstersThenHoldsAgain()
+        {
+            _g.InWorld(() =>
+            {
+                PlayerEntity p = SpaceGame._playerEntity;
+                Hold(2, "/item 135");
+                Press(BindableAction.SCROLL_SLOT_2);
+                _g.RunFramesUntil(() => p.HeldItem == null);
+                Press(BindableAction.SCROLL_SLOT_2);
+                _g.RunFramesUntil(() => p.HeldItem != null);
+                Assert.Equal("Copper Sword", p.HeldItem?.Name);
+            });
+        }
+
+        [Fact]
+        public void SetBlockFillsTheSelectionOfTheHeldSelectionTool()
+        {
+            _g.InWorld(() =>
+            {
+                var tool = Assert.IsType<SelectUtilityTool>(Hold(4, "/item 723"));
+                Map map = SpaceGame._playerEntity._map;
+                IntPoint at = Map.GetTileLocAtPoint(SpaceGame._playerEntity.CurGlobalCenter);
+                tool._startSelection = new IntPoint(at.X + 3, at.Y - 6);
+                tool._endSelection = new IntPoint(at.X + 4, at.Y - 5);
+                CommandHandler.HandleCommand("/setblock dirt");
+                Assert.Equal(2, map.GetTileSafe(at.X + 3, at.Y - 6).TileID);
+                Assert.Equal(2, map.GetTileSafe(at.X + 4, at.Y - 5).TileID);
+            });
+        }
+
+        [Fact]
+        public void LeftClickWithABlockHeldPlacesItBesideThePlayer()
+        {
+            _g.InWorld(() =>
+            {
+                PlayerEntity p = SpaceGame._playerEntity;
+                var block = Assert.IsType<BlockItem>(Hold(5, "/giveblock 2 30"));
+                Map map = p._map;
+                IntPoint at = Map.GetTileLocAtPoint(p.CurGlobalCenter);
+                IntPoint target = new IntPoint(at.X - 2, at.Y - 3);
+                map.SetTileByID(target.X, target.Y, 0, true);
+                Vector2 screen = new Vector2(target.X * 32 + 16, target.Y * 32 + 16) - map._screenGameFieldPosition;
+                GameInput._currentMouseState = new MouseState((int)screen.X, (int)screen.Y, 0, ButtonState.Pressed, ButtonState.Released, ButtonState.Released, ButtonState.Released, ButtonState.Released);
+                Press(BindableAction.PRIMARY);
+                block.HandleState(p);
+                Press(BindableAction.PRIMARY, ActionState.RELEASED);
+                block.HandleState(p);
+                for (int i = 0; i < 10; i++)
+                    block.Update(new GameTime(TimeSpan.Zero, TimeSpan.FromMilliseconds(500)), map, p);
+                Assert.Equal(2, map.GetTileSafe(target.X, target.Y).TileID);
+                Assert.Equal(29, block.Amount);
+            });
+        }
+
+        [Fact]
+        public void ZUsesTheItemInTheThirdQuickSlot()
+        {
+            _g.InWorld(() =>
+            {
+                var bag = (HeldItem)InventoryItemHandler.GetNewItemByItemType(InventoryItemType.ACID_NEUTRALIZER);
+                SpaceGame._playerEntity.GetInventory().AddItemRandom(bag, false);
+                NewHUD._quickSlots[2].SetItem(bag);
+                Press(BindableAction.QUICK_SLOT_3);
+                Assert.True(bag.QuickUsing);
+                Press(BindableAction.QUICK_SLOT_3, ActionState.RELEASED);
+                NewHUD._quickSlots[2].SetItem(null);
+            });
+        }
+    }
+}
