@@ -33,6 +33,10 @@ for path in glob.glob('Content/XML/*.xml') + glob.glob('Content/Runtime/**/*.jso
     with open(path, encoding='utf-8-sig') as f:
         data_names.update(re.findall(r'(?:[Ii]mage[A-Za-z]*|[Tt]exture[A-Za-z]*|[Ss]prite[A-Za-z]*|fringe[A-Za-z]*)"?\s*[=:>]\s*"?([A-Za-z][\w\-]*)', f.read()))
 
+# Tree sprites NewTree builds as "tree_" + species + part.
+data_names.update('tree_%s_%s' % (t.lower(), p) for t in re.search(r'enum TreeSpecies\s*\{([^}]*)\}', ''.join(sources.values())).group(1).replace(',', ' ').split()
+                  for p in ('base', 'largebase', 'trunk', 'canopy'))
+data_names.update('heph_signage_%d' % i for i in range(10))  # SP_Signage's "heph_signage_" + index
 keys = sorted(n for n in literals | data_names if re.fullmatch(r'[A-Za-z][\w\-]*(?: [\w\-]+)?', n) and re.search('[a-z]', n))
 cell = (0, 0, 32, 32)
 maps = {n for n in literals if re.fullmatch(r'SpriteSheets/(?!Animations/)[\w/]+(Map|Dict)', n)}
@@ -100,6 +104,7 @@ SCML = {  # .scml path under Content/ -> the animation names the code plays on i
         'open_vent_chest open_vent_head open_vent_tail roost stagger_chest',
     'Spriter/BuffMechingtonMk2/bmw_wingbeam_scml': 'idle fire',
     'Spriter/Structures/Environmental/LivingXenostone/livingXenostone': 'idle homeward',
+    'Spriter/Structures/Environmental/XenostoneFuelStalk/xenostoneFuelStalk': 'charged depleted destroyed',
     'Runtime/Base/Spriter/plant': 'idle stump disturb fall_left fall_right',
     'Runtime/Base/Spriter/fx': 'play',
 }
@@ -125,7 +130,7 @@ for src, text in sources.items():
             # A held item's animations pose the player's arms, so they carry the player's bones.
             if re.search(r'HeldItems|Items/(Weapons|Consumables)', src.replace(os.sep, '/')):
                 held.add(''.join(vals).replace('\\', '/'))
-                # and the item's own bones, the names its file gives its *BoneName fields.
+                # and the item's own bones (in the front hand), the names its file gives its *BoneName fields.
                 own.setdefault(''.join(vals).replace('\\', '/'), set()).update(re.findall(r'\w*[Bb]one\w*\s*=\s*"(\w+)"', text))
             # A creature's melee bones (AddBoneCollisionPoint), thrust out ahead of it (rigs face left) at chest height.
             ahead.setdefault(''.join(vals).replace('\\', '/'), set()).update(re.findall(r'AddBoneCollisionPoint\("(\w+)"', text))
@@ -144,6 +149,7 @@ for folder, prefix in (('Sword', 'sword'), ('Spear', 'spear'), ('Axe', 'axe')):
     base = 'Animations/Weapons/Melee/%s/%s' % (folder, prefix)
     anims.update(base + s for s in ('_hold', '_idle', '_combo_1', '_combo_2'))
     held.update(base + s for s in ('_hold', '_idle', '_combo_1', '_combo_2'))
+    own.update({base + s: {prefix} for s in ('_hold', '_idle', '_combo_1', '_combo_2')})  # the blade, the weapon's collision bone
     tdicts[base + 'Dict'] = melee
 # Rigged structures: AddAnimations(prefix, states...) loads prefix + state; a prefix held in a variable is
 # one of the animation-path literals of the class or of the classes that derive from it.
@@ -154,6 +160,8 @@ for path, text in sources.items():
         prefixes = [prefix[1:-1]] if prefix.startswith('"') else \
             [p for t in kin for p in re.findall(r'"(Animations/[\w/]+_)"', t)]
         anims.update(p + st for p in prefixes for st in re.findall(r'"(\w+)"', states))
+    for prefix, var in re.findall(r'AddAnimations\(\s*"([^"]*)"\s*,\s*(\w+)\s*\)', text):  # states in a string array
+        anims.update(prefix + st for st in re.findall(r'"(\w+)"', re.search(var + r'\s*=\s*new string\[\]\s*\{(.*?)\}', text, re.S).group(1)))
 # The player rig: one animation per name PlayerEntity plays or compares, under Animations/HumanMale/.
 player = ''.join(t for p, t in sources.items() if 'PlayerEntity' in os.path.basename(p))
 anim_names = set(re.findall(
@@ -189,7 +197,7 @@ RIG = [('man_back', -6, -14), ('man_upperarm_back', 4, -14), ('man_forearm_back'
 TRIGGERS = {t for x in sources.values() for t in re.findall(r'TriggerString\s*==\s*"(\w+)"', x) + re.findall(
     r'case "(\w+)":', ''.join(re.findall(r'switch \(e\.TriggerString\)(.*?)\n\s*\}\n', x, re.S)))} - {'animationComplete'}
 ATTACKS = re.compile('attack|atk|combo|bash|slam|kick|stomp|strike|swing|bite|whip')
-LOOPING = ('idle', 'walk', 'run', 'hold', 'default', 'loop', 'fly', 'float', 'crawl', 'sleep')
+LOOPING = ('idle', 'walk', 'run', 'hold', 'default', 'loop', 'fly', 'float', 'crawl', 'sleep', 'dance', 'rockout')
 for path in sorted(anims):
     full = BASE + path + '.anim'
     os.makedirs(os.path.dirname(full), exist_ok=True)
@@ -199,7 +207,7 @@ for path in sorted(anims):
     bone = ('<Bone name="%s"><ParentIndex>%d</ParentIndex><TextureIndex>0</TextureIndex>'
             '<Position><X>%d</X><Y>%d</Y></Position><Rotation>0</Rotation><Scale><X>1</X><Y>1</Y></Scale></Bone>')
     bones = [('root', -1, 0, 0)] + ([(n, 0, x, y) for n, x, y in RIG] if '/HumanMale/' in path or path in held else [])
-    bones += [(n, 0, 0, 0) for n in sorted(own.get(path, set()) - {b[0] for b in bones})]
+    bones += [(n, 0, -4, 12) for n in sorted(own.get(path, set()) - {b[0] for b in bones})]
     lunge = sorted(ahead.get(path, set()) - {b[0] for b in bones})
     key = lambda n, t: ('<Keyframe frame="%d" trigger="%s" hflip="False" vflip="False">' % (n, t)
                         + ''.join(bone % b for b in bones + [(a, 0, -16 * n, -20) for a in lunge]) + '</Keyframe>')

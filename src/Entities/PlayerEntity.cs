@@ -262,6 +262,7 @@ namespace SignsOfLife.Entities
             _itemTexture = ContentHandler.GetTexture("SpriteSheets/InventorySpriteSheet");
             _effectsTexture = ContentHandler.GetTexture(_effectTexturePath);
             LoadAnimations(_playerGender);
+            SetCrouchOffset(false);
             UpdateConfigValues();
             Energy = MaxEnergy;
             Stamina = MaxStamina;

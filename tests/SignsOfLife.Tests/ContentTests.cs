@@ -7,6 +7,9 @@ using SignsOfLife.Entities.Items;
 using SignsOfLife.Entities.Items.Weapons.Melee;
 using SignsOfLife.Entities.Mobs;
 using SignsOfLife.IO;
+using SignsOfLife.UI;
+using SignsOfLife.UI.Containers;
+using SignsOfLife.UI.Gumps;
 using SignsOfLife.XML;
 using Xunit;
 
@@ -50,7 +53,6 @@ namespace SignsOfLife.Tests
         private static Hog SpawnHog()
         {
             CommandHandler.HandleCommand("/SPAWN hog");
-            var h0 = SpaceGame._map._livingEntityDictionary.Values.OfType<Hog>().Last(); h0.CurChunk.MoveMobToChunk(h0); // TEMP until 25
             return SpaceGame._map._livingEntityDictionary.Values.OfType<Hog>().Last();
         }
 
@@ -81,9 +83,55 @@ namespace SignsOfLife.Tests
                 PlayerEntity p = SpaceGame._playerEntity;
                 float health = p.Health;
                 Hog hog = SpawnHog();
-                int n = 0;
-                _g.RunFramesUntil(() => { if (n++ % 3 == 0 && hog._animationPlayer.CurrentAnimation == "attack") System.Console.WriteLine($"DBG hog {hog.X},{hog.Y} p {p.X},{p.Y} chunk {hog.CurChunk != null} near {p.CurChunk?.NearbyMobs.Contains(hog)} anim {hog._animationPlayer.CurrentAnimation} tgt {hog.Target != null} ph {p.Health} col {hog.CollisionsEnabled} tusk {hog.GetGlobalBonePosition("hog_tusk")} at {p.IsAtPointSemiOptimized(hog.GetGlobalBonePosition("hog_tusk"))} org {p.GetRigOrigin()} panim {p._animationPlayer.CurrentAnimation} feet {p.GetGlobalBonePosition("man_foot_front")}"); return p.Health < health || n > 600; });
+                _g.RunFramesUntil(() => p.Health < health);
                 Assert.True(p.Health < health);
+            });
+        }
+
+        [Fact]
+        public void CommandsOnDataEntriesRunAndDoTheirWork()
+        {
+            _g.InWorld(() =>
+            {
+                PlayerEntity p = SpaceGame._playerEntity;
+                int trees = p.CurChunk._newTrees.Count;
+                CommandHandler.HandleCommand("/NEWTREE RUBBER SMALL");
+                Assert.Equal(trees + 1, p.CurChunk._newTrees.Count);
+                CommandHandler.HandleCommand("/PLANTBUSH");
+                CommandHandler.HandleCommand("/GIVEALLSTRUCTURES");
+                CommandHandler.HandleCommand("/GIVEALLDATAPADS");
+                Assert.Contains(3, SpaceGame._hud._bestiary.GetDownloadedDatapads());
+                CommandHandler.HandleCommand("/ITEM DATAPAD 3");
+                CommandHandler.HandleCommand("/DANCE");
+                Assert.Equal("dance", p._animationPlayer.TransitionAnimation);
+            });
+        }
+
+        [Fact]
+        public void ShieldsAreMade()
+        {
+            _g.Run(() =>
+            {
+                Assert.NotNull(InventoryItemHandler.GetNewItemByItemType(InventoryItemType.COPPER_SHIELD));
+                Assert.NotNull(InventoryItemHandler.GetNewItemByItemType(InventoryItemType.WOODEN_SHIELD));
+            });
+        }
+
+        [Fact]
+        public void EquipAndCyberneticsWindowsAreHitOnTheirFarSlots()
+        {
+            _g.InWorld(() =>
+            {
+                foreach (string button in new[] { "Equip", "Cybernetics" })
+                {
+                    NewHUD.TouchedHUDButtonHelper(button, true);
+                    Container w = button == "Equip" ? SpaceGame._hud._equipWindow : SpaceGame._hud._cyberneticsWindow;
+                    Assert.False(w.Hidden);
+                    // The equip window's shoes slot, the cybernetics window's legs slot.
+                    Rectangle slot = button == "Equip" ? SpaceGame._hud._equipWindow._equipShoesBounds : CyberneticsWindow._equipLegsBounds;
+                    Assert.Same(w, SpaceGame._hud.getUIElementAtPoint((int)w.X + slot.Center.X, (int)w.Y + slot.Center.Y));
+                    NewHUD.TouchedHUDButtonHelper(button, false);
+                }
             });
         }
     }
