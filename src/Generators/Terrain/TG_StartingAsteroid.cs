@@ -40,6 +40,20 @@ namespace SignsOfLife.Generators.Terrain
         }
 
         /// <summary>
+        /// The asteroid's surface lies at the average ground level in every column, with open
+        /// space above it.
+        /// </summary>
+        public override int[] GenerateHeightMap(int seed)
+        {
+            int[] heightMap = new int[MapWidth];
+            for (int i = 0; i < MapWidth; i++)
+            {
+                heightMap[i] = AVERAGE_GROUND_LEVEL;
+            }
+            return heightMap;
+        }
+
+        /// <summary>
         /// Every cell is filled with tile ID 19, so the whole map starts out solid.
         /// </summary>
         private short[,] GenerateBaseTiles()
