@@ -1,5 +1,7 @@
+using System;
 using Microsoft.Xna.Framework;
 using SignsOfLife.Entities;
+using SignsOfLife.Entities.Vehicles;
 using SignsOfLife.IO;
 using SignsOfLife.Maps;
 using SignsOfLife.Prefabs.StaticPrefabs;
@@ -77,6 +79,29 @@ namespace SignsOfLife.Tests
                 Assert.True(SaveHandler.TryForceSave());
                 Assert.Equal(0, SpaceGame.LoadWorld("testworld").Hostility);
                 map.Hostility = 1;
+            });
+        }
+    
+        [Fact]
+        public void AsteroidIntroPodFallsPastTheAIsCueAndLandsOnTheSurface()
+        {
+            _g.InWorld(() =>
+            {
+                Map map = SpaceGame.CreateNewMap("asteroid", MapSize.SMALL, MapGenType.STARTING_ASTEROID, 1, "sandbox", false);
+                int col = map.GetNumCols() / 2, ground = map.GetHighestBlock(col);
+                Assert.True(map.GetTileUnsafe(col, 0).IsAir() && !map.GetTileUnsafe(col, ground).IsAir());
+                // As SunnyIntro starts it: 4000 px above the map, thrusters at 14 s, AGIS hands over control at 23 s.
+                var pod = new EscapePod(map, new Vector2(32 * (col - 4), -4000), null);
+                var time = new GameTime(TimeSpan.Zero, TimeSpan.FromMilliseconds(16));
+                int ms = 0;
+                for (; !map.GetFlagValue("LANDED_ON_ASTEROID") && ms < 120000; ms += 16)
+                {
+                    if (ms == 14000)
+                        pod.EngageHighThrusters();
+                    pod.Update(time);
+                }
+                Assert.True(ms > 23000);
+                Assert.InRange(pod.Y + pod.Height, ground * 32 - 32, ground * 32 + 1);
             });
         }
     }

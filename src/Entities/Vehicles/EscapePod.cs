@@ -8,13 +8,14 @@ namespace SignsOfLife.Entities.Vehicles
 {
     /// <summary>
     /// The escape pod of the opening: it falls from orbit with its passenger, fires its high
-    /// thrusters to slow the descent, tells the cutscene when it is down, and lets its passenger
-    /// climb out once control is allowed.
+    /// thrusters to slow the descent, is steered by its passenger once control is allowed, tells
+    /// the cutscene when it is down, and then lets its passenger climb out.
     /// </summary>
     class EscapePod : Vehicle
     {
-        private const float FREE_FALL_SPEED = 40f;
+        private const float FREE_FALL_SPEED = 15f;
         private const float THRUSTER_FALL_SPEED = 6f;
+        private const float STEER_SPEED = 8f;
 
         public bool _allowControl;
         private bool _highThrusters;
@@ -44,6 +45,12 @@ namespace SignsOfLife.Entities.Vehicles
                     VelY = MathHelper.Lerp(VelY, maxFall, 0.1f);
                 if (_highThrusters)
                     ParticleHandler.TriggerManagedPersistent(_pIDThruster, "ParticleEffects/pod_thrusters", new Vector2(X + Width / 2, Y + Height), ParticleDepth.OVER_LIGHTING, 0f);
+                // Once allowed, the passenger steers the descent left and right.
+                if (_allowControl && SpaceGame._playerEntity != null && IsPassenger(SpaceGame._playerEntity))
+                {
+                    float goalVelX = SpaceGame._playerEntity.MovingLeft ? -STEER_SPEED : SpaceGame._playerEntity.MovingRight ? STEER_SPEED : 0f;
+                    VelX = MathHelper.Lerp(VelX, goalVelX, 0.05f);
+                }
             }
             base.Update(gameTime, map);
 
@@ -58,6 +65,8 @@ namespace SignsOfLife.Entities.Vehicles
         protected override void Landed()
         {
             _highThrusters = false;
+            VelX = 0f;
+            _map.SetFlagValue("LANDED_ON_ASTEROID", true);
             _cutscene?.PodLanded();
         }
     }
