@@ -104,7 +104,7 @@ for path, anims in SCML.items():
 
 # Demina animations (.anim) and texture dictionaries (.tdict) under Content/Runtime/Base/, for every path the
 # code names (string constants of the same file resolved): one blank-textured bone per animation.
-anims, tdicts, held, own = set(), {}, set(), {}
+anims, tdicts, held, own, aimed = set(), {}, set(), {}, {}
 for src, text in sources.items():
     consts = dict(re.findall(r'(\w+)\s*=\s*@?"([^"]*)"', text))
     for arg in re.findall(r'GetAnimation\(([^()]*?)\)', text):
@@ -115,8 +115,9 @@ for src, text in sources.items():
             # A held item's animations pose the player's arms, so they carry the player's bones.
             if re.search(r'HeldItems|Items/(Weapons|Consumables)', src.replace(os.sep, '/')):
                 held.add(''.join(vals).replace('\\', '/'))
-                # and the item's own bones, the names its file gives its *BoneName fields.
+                # and the item's own bones, the names its file gives its *BoneName fields or asks the position of.
                 own.setdefault(''.join(vals).replace('\\', '/'), set()).update(re.findall(r'\w*[Bb]one\w*\s*=\s*"(\w+)"', text))
+                aimed.setdefault(''.join(vals).replace('\\', '/'), set()).update(re.findall(r'GetGlobalBonePosition\(\w+, "(\w+)"', text))
 names_in = lambda t: set(re.findall(r'"([A-Za-z][\w\-]*)"', t))
 for path in {n for n in literals if re.fullmatch(r'[\w/ ]+(Dict|Map)', n) and '/' in n and not re.match('SpriteSheets/(?!Animations/)', n)}:
     # Subclasses pass their sprite names to the base class that loads the dictionary.
@@ -157,7 +158,8 @@ tdicts.setdefault('Animations/HumanMale/humanMale_Dict', set()).update(
     | {'%s_head_%s_%s' % (g, c, f) for g in ('male', 'female') for c in TINTS for f in '123'}
     | {h + '_' + c for h in literals if re.fullmatch(r'hair_(?:male|female)_\w+', h) for c in TINTS}
     | {'male_%s_%s' % (h, c) for h in literals if re.fullmatch(r'facialhair_\w+', h) for c in TINTS}  # base + variation + hair colour
-    | set().union(*(names_in(t) for p, t in sources.items() if '/Items/Armor/' in p.replace(os.sep, '/'))))  # armour draws from it too
+    | set().union(*(names_in(t) for p, t in sources.items() if '/Items/Armor/' in p.replace(os.sep, '/')))  # armour draws from it too
+    | set(re.findall(r'"(bandage_\w+)"', player)))  # and the bandages wrapped over its parts
 BASE = 'Content/Runtime/Base/'
 def tdict(path, names):
     png(os.path.join(os.path.dirname(path), 'blank.png'), rgba=(200, 160, 120, 255) if '/HumanMale/' in path else (0, 0, 0, 0))
@@ -174,6 +176,16 @@ RIG = [('man_back', -6, -14), ('man_upperarm_back', 4, -14), ('man_forearm_back'
        ('man_stomach', 0, 0), ('man_ribcage', 0, -12), ('man_neck', 0, -24), ('man_head', 0, -36),
        ('man_thigh_front', -3, 22), ('man_lowerleg_front', -3, 38), ('man_foot_front', -1, 52),
        ('man_upperarm_front', -4, -14), ('man_forearm_front', -4, 0), ('man_hand_front', -4, 12)]
+# Animations whose handlers wait for a trigger or a frame number: (frame, trigger) of each keyframe.
+# A bandage wraps the thigh, torso and arm (the player's stages) before its own wrap ends; a potion
+# is drunk at frame 35; a xenoid capsule looses its spell on "fire".
+KEYFRAMES = {
+    'Animations/HumanMale/humanMale_bandageSelf': [(0, ''), (18, 'stage1Complete'), (36, 'stage2Complete'), (54, 'stage3Complete'), (60, 'animationComplete')],
+    'HeldItems/Bandage/_armBandageSelf': [(0, ''), (66, 'animationComplete')],
+    'Animations/Held Objects/_armDrink': [(0, ''), (40, '')],
+    'Animations/Xenoid/XeniteCapsule/xenite_capsule_activate': [(0, ''), (3, 'fire'), (6, 'animationComplete')],
+    'Animations/Xenoid/XeniteCapsule/xenite_capsule_activateSelf': [(0, ''), (3, 'fire'), (6, 'animationComplete')],
+}
 LOOPING = ('idle', 'walk', 'run', 'hold', 'default', 'loop', 'fly', 'float', 'crawl', 'sleep')
 for path in sorted(anims):
     full = BASE + path + '.anim'
@@ -184,15 +196,18 @@ for path in sorted(anims):
     bone = ('<Bone name="%s"><ParentIndex>%d</ParentIndex><TextureIndex>0</TextureIndex>'
             '<Position><X>%d</X><Y>%d</Y></Position><Rotation>0</Rotation><Scale><X>1</X><Y>1</Y></Scale></Bone>')
     bones = [('root', -1, 0, 0)] + ([(n, 0, x, y) for n, x, y in RIG] if '/HumanMale/' in path or path in held else [])
+    # A bone whose position the item asks for (a muzzle, a spell's core) stands at arm's length along the aim.
+    bones += [(n, 0, 0, 48) for n in sorted(aimed.get(path, set()) - {b[0] for b in bones})]
     bones += [(n, 0, 0, 0) for n in sorted(own.get(path, set()) - {b[0] for b in bones})]
     key = ('<Keyframe frame="%d" trigger="%s" hflip="False" vflip="False">'
            + ''.join((bone % b).replace('%', '%%') for b in bones) + '</Keyframe>')
     loops = any(w in path.lower() for w in LOOPING)
     # The player leaves the ground on jumpBegin's doJump; its one-shot animations end on animationComplete.
     first, last = ('doJump' if path.endswith('_jumpBegin') else ''), ('animationComplete' if '/HumanMale/' in path and not loops else '')
+    frames = KEYFRAMES.get(path, [(0, first), (6, last)])
     with open(full, 'w') as f:
-        f.write('<Animation><FrameRate>12</FrameRate><LoopFrame>%d</LoopFrame>%s%s<Texture dictionary="%s" name="blank"/></Animation>\n'
-                % (0 if loops else -1, key % (0, first), key % (6, last), rel))
+        f.write('<Animation><FrameRate>12</FrameRate><LoopFrame>%d</LoopFrame>%s<Texture dictionary="%s" name="blank"/></Animation>\n'
+                % (0 if loops else -1, ''.join(key % k for k in frames), rel))
 
 # Every PNG a JSON content file names.
 for path in glob.glob('Content/Runtime/Base/**/*.json', recursive=True):

@@ -64,14 +64,12 @@ namespace SignsOfLife.Effects
 
         protected abstract void UpdateEffect(GameTime gameTime, Map map);
 
-        /// <summary>Draws the effect once it has started.</summary>
+        /// <summary>Draws the effect once it has started, into the caller's open batch.</summary>
         public void Draw(SpriteBatch spriteBatch)
         {
             if (!_started || IsDead)
                 return;
-            spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.AlphaBlend, null, null, null, null, SpaceGame.GetCamera().get_transformation());
             DrawEffect(spriteBatch);
-            spriteBatch.End();
         }
 
         protected abstract void DrawEffect(SpriteBatch spriteBatch);

@@ -250,7 +250,8 @@ namespace SignsOfLife.Entities
             "getInMedBay", "cStationMount", "cStationIncline", "cStationDismount", "ladderIdle", "ladderUp", "ladderDown",
             "ladderSlideDown", "ladderMidairSnap", "ladderDismountBelow", "ladderStandingMountAbove",
             "ladderStandingMountAbove_fast", "ladderStandingMountBelow", "ladderStandingDismountAbove",
-            "ladderStandingDismountAbove_fast", "ladderStandingDismountAbovePlatform", "ladderCrouchingDismountAbove"
+            "ladderStandingDismountAbove_fast", "ladderStandingDismountAbovePlatform", "ladderCrouchingDismountAbove",
+            "bandageSelf"
         };
 
         public PlayerEntity(float x, float y, int width, int height)

@@ -264,6 +264,8 @@ namespace SignsOfLife.States
             }
 
             _map.Update(gameTime, _playerEntity);
+            EntityHandler.updateProjectiles(_map, gameTime);
+            EntityHandler.HandleScifiBeamThingies(gameTime);
             AudioHandler.Update(gameTime, _map);
             SpaceGame._hud.Update(gameTime, _playerEntity);
             DialogueHandler.Update(gameTime);
@@ -374,10 +376,12 @@ namespace SignsOfLife.States
             {
                 _curCutscene.DrawEntities(_spriteBatch);
             }
+            EntityHandler.DrawBottomProjectiles(_spriteBatch);
             _map.DrawEntities(_spriteBatch);
             _map.DrawMobs(_spriteBatch);
 
             _map.DrawPlayers(_spriteBatch, gameTime, false);
+            EntityHandler.DrawTopProjectiles(_spriteBatch);
 
             DrawPlacingPrefab();
             _spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.AlphaBlend, null, null, null, null, _camera.get_transformation());

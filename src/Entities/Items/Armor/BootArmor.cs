@@ -40,7 +40,7 @@ namespace SignsOfLife.Entities.Items.Armor
         /// front and back names per gender.
         /// </summary>
         public BootArmor(string itemTextureName, string animationTextureName, string femaleAnimationTextureName, string itemName, string frontLowerlegTextureName, string backLowerlegTextureName, string femaleFrontLowerlegTextureName, string femaleBackLowerlegTextureName)
-            : base(ContentHandler.GetItemTextureBounds(itemTextureName), EquipSlot.BOOT, itemName, true)
+            : base(itemTextureName != null ? ContentHandler.GetItemTextureBounds(itemTextureName) : Rectangle.Empty, EquipSlot.BOOT, itemName, true)
         {
             this.Category = "Boot Armor";
             this._backFootTextureName = animationTextureName;

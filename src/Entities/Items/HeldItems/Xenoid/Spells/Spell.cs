@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Microsoft.Xna.Framework;
 using SignsOfLife.Entities.Items.HeldItems.Xenoid.Spells.SpellProjectiles;
 using SignsOfLife.Entities.Items.Weapons.Guns.Projectiles;
@@ -40,9 +41,12 @@ namespace SignsOfLife.Entities.Items.HeldItems.Xenoid.Spells
             AlienEnergyCostPerShot = cost;
         }
 
+        /// <summary>
+        /// Every real spell type; SpellType.NULL is none.
+        /// </summary>
         public static IEnumerable<SpellType> AllSpellTypes
         {
-            get { return (SpellType[])Enum.GetValues(typeof(SpellType)); }
+            get { return ((SpellType[])Enum.GetValues(typeof(SpellType))).Where(spellType => spellType != SpellType.NULL); }
         }
 
         /// <summary>

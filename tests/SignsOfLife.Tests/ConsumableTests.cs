@@ -1,0 +1,128 @@
+using System;
+using Microsoft.Xna.Framework;
+using SignsOfLife.Entities;
+using SignsOfLife.Entities.HeldItems;
+using SignsOfLife.Entities.Items;
+using SignsOfLife.Entities.Items.Armor;
+using SignsOfLife.Entities.Items.HeldItems.Xenoid;
+using SignsOfLife.Entities.Items.Materials;
+using SignsOfLife.Entities.StatusEffects;
+using SignsOfLife.IO;
+using Xunit;
+
+namespace SignsOfLife.Tests
+{
+    /// <summary>Eating, bandaging, potions, spells and the cushioned-feet augmentation, used as a player uses them.</summary>
+    [Collection("Game")]
+    public class ConsumableTests
+    {
+        private readonly GameFixture _g;
+        public ConsumableTests(GameFixture g) { _g = g; }
+
+        private static PlayerEntity P => SpaceGame._playerEntity;
+
+        /// <summary>An empty backpack with one stack of the item, in hand.</summary>
+        private HeldItem Hold(InventoryItemType type, int amount)
+        {
+            P.ResetHeldItem();
+            P.GetInventory().ClearContentsSafe();
+            InventoryItem item = InventoryItemHandler.GetNewItemByItemType(type);
+            item.Amount = amount;
+            P.GetInventory().AddItemAutoStackRandom(item);
+            P.EquipHeldItem((HeldItem)item, true);
+            _g.RunFramesUntil(() => P.HeldItem == item);
+            return (HeldItem)item;
+        }
+
+        /// <summary>Clicks a mouse action for a few frames, then runs frames until done (at most ~600).</summary>
+        private void Click(BindableAction action, Func<bool> done, int holdFrames = 5)
+        {
+            int n = 0;
+            KeyBindingsHandler.PerformAction(action, ActionState.PRESSED, P, new GameTime(), SpaceGame._hud, null, 0, 0);
+            _g.RunFramesUntil(() => ++n > holdFrames);
+            KeyBindingsHandler.PerformAction(action, ActionState.RELEASED, P, new GameTime(), SpaceGame._hud, null, 0, 0);
+            _g.RunFramesUntil(() => done() || ++n > 600);
+        }
+
+        [Fact]
+        public void AnAppleFillsTheStomachAndIsRefusedWhenFull()
+        {
+            _g.InWorld(() =>
+            {
+                HeldItem apple = Hold(InventoryItemType.FRUIT_APPLE, 3);
+                CommandHandler.HandleCommand("/HUNGRY");
+                Click(BindableAction.PRIMARY, () => apple.Amount < 3);
+                Assert.Equal(2, apple.Amount);
+                Assert.True(P.FullnessPercent > 0.15f);
+                Assert.Equal(1, P.GetInventory().CountMatchingItemType(GameFixture.Item("sol.apple_seed").NewInventoryItemType));
+                CommandHandler.HandleCommand("/FULL");
+                Click(BindableAction.PRIMARY, () => false, 5);
+                Assert.Equal(2, apple.Amount);
+            });
+        }
+
+        [Fact]
+        public void BothBandagesStopTheBleedingAndAreUsedUp()
+        {
+            _g.InWorld(() =>
+            {
+                foreach (InventoryItemType type in new[] { InventoryItemType.BANDAGE_CLOTH, InventoryItemType.BANDAGE_PRIMITIVE })
+                {
+                    HeldItem bandage = Hold(type, 2);
+                    P.AddStatusEffect(StatusEffect.GetStatusEffectByType(StatusEffectType.BLEED, P, 60000f, 1f, false));
+                    Click(BindableAction.PRIMARY, () => bandage.Amount < 2);
+                    Assert.Equal(1, bandage.Amount);
+                    Assert.DoesNotContain(P._statusEffects, e => e.EffectType == StatusEffectType.BLEED);
+                }
+            });
+        }
+
+        [Fact]
+        public void AThrownSpikePotionLaysSpikes()
+        {
+            _g.InWorld(() =>
+            {
+                HeldItem potion = Hold(InventoryItemType.SPIKE_POTION, 2);
+                P.Map.Effects.Clear();
+                Click(BindableAction.SECONDARY, () => P.Map.Effects.Count > 0, 80);
+                Assert.Equal(1, potion.Amount);
+                Assert.NotEmpty(P.Map.Effects);
+            });
+        }
+
+        [Fact]
+        public void GiveAllSpellsFillsTheMnemonicAndABoundSpellCasts()
+        {
+            _g.InWorld(() =>
+            {
+                if (P.GetKeyItemIfExists(InventoryItemType.ALIEN_MNEMONIC) == null)
+                    P._keyItemPouch.GetContainerUI().AddItemAutoStackRandom(new AlienMnemonic());
+                AlienMnemonic mnemonic = (AlienMnemonic)P.GetKeyItemIfExists(InventoryItemType.ALIEN_MNEMONIC);
+                Assert.True(CommandHandler.HandleCommand("/GIVEALLSPELLS"));
+                Assert.Equal(23, mnemonic._unlockedSpells.Count);
+                Assert.Equal(18, mnemonic._unlockedSymbols.Count);
+
+                XenoidCapsule capsule = (XenoidCapsule)Hold(InventoryItemType.XENOID_CAPSULE, 2);
+                CommandHandler.HandleCommand("/BINDCAPSULESPELL 4");
+                Assert.Equal(Entities.Items.HeldItems.Xenoid.Spells.SpellType.ENERGYBOLT, capsule.GetBoundSpell().SpellType);
+                float health = P.Health;
+                Click(BindableAction.PRIMARY, () => EntityHandler.GetProjectilesWithin(P.CurGlobalCenter, 300).Count > 0, 1);
+                Assert.NotEmpty(EntityHandler.GetProjectilesWithin(P.CurGlobalCenter, 300));
+                Assert.Equal(1, capsule.Amount);
+                Assert.True(P.Health >= health);
+            });
+        }
+
+        [Fact]
+        public void TheCushionedFeetAugmentationIsMadeAndFitsTheBootSlot()
+        {
+            _g.InWorld(() =>
+            {
+                var feet = (ArmorItem)InventoryItemHandler.GetNewItemByItemType(InventoryItemType.AUG_IMPACT_COMPESATION_FOOT);
+                feet.equipPlayer(P, true);
+                Assert.Same(feet, P.Equipment.Boots);
+                P.Equipment.UnequipSlot(Entities.Player.EquipSlot.BOOT);
+            });
+        }
+    }
+}
