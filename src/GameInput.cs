@@ -3,8 +3,11 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
 using SignsOfLife.Audio;
 using SignsOfLife.Camera;
+using SignsOfLife.Dialogue;
 using SignsOfLife.Entities;
 using SignsOfLife.Entities.Items;
+using SignsOfLife.Entities.Items.Accessories;
+using SignsOfLife.Entities.Items.Armor;
 using SignsOfLife.IO;
 using SignsOfLife.Maps;
 using SignsOfLife.Prefabs.StaticPrefabs;
@@ -62,6 +65,7 @@ namespace SignsOfLife
         private UIElement _pressedElement;
         private bool _mouseOverUI;
         private bool _wasInGameMenuOpen;
+        private bool _wasTyping;
         private System.Collections.Generic.HashSet<BindableAction> _blockedActions = new System.Collections.Generic.HashSet<BindableAction>();
 
         public GameInput()
@@ -309,7 +313,7 @@ namespace SignsOfLife
         }
 
         /// <summary>
-        /// Right click in the world: a usable item in reach is used, otherwise the prefab under the
+        /// Right click in the world: the item in reach is used, otherwise the prefab under the
         /// cursor is right-clicked.
         /// </summary>
         public void UseAtPoint(PlayerEntity player, Vector2 globalPoint)
@@ -325,10 +329,7 @@ namespace SignsOfLife
             InventoryItem item = player._map.getInventoryItemAtPoint(globalPoint);
             if (item != null)
             {
-                if (item.IsUsableInWorld)
-                {
-                    item.Use(player);
-                }
+                item.Use(player);
                 item.RightClicked(globalPoint);
                 return;
             }
@@ -460,7 +461,27 @@ namespace SignsOfLife
                 if (to == from)
                 {
                     ReturnGrabbedItem();
+                    if (localX == item.LocalX && localY == item.LocalY)
+                    {
+                        hud.ItemDetailPopup.Item = item;
+                        hud.ItemDetailPopup.Clicked = true;
+                        return;
+                    }
                     to.moveItem(item, localX, localY, true);
+                }
+                else if (to == hud.getEquipWindow() && item is ArmorItem)
+                {
+                    ReturnGrabbedItem();
+                    ((ArmorItem)item).Use(player, hud, map);
+                }
+                else if (to == hud.getEquipWindow() && item is Accessory)
+                {
+                    ReturnGrabbedItem();
+                    from.RemoveItem(item);
+                    if (!hud.getEquipWindow().TryEquipAccessory(item))
+                    {
+                        from.AddItem(item);
+                    }
                 }
                 else
                 {
@@ -529,7 +550,11 @@ namespace SignsOfLife
             HUDButton hudButton = NewHUD.GetHUDButtonAtPoint(mx, my);
             QuickSlot quickSlot = NewHUD.GetQuickSlotAtPoint(mx, my);
             bool overSlot = NewHUD.GetScrollSlotAtPoint(mx, my) != null;
-            _mouseOverUI = ui != null || hudButton != null || quickSlot != null || overSlot || _draggingElement != null || _grabbedItem != null;
+            Vector2 globalMouse = GetGlobalMousePosition();
+            DialogueBox dialogueBox = DialogueHandler.GetDialogueBoxAtPoint(globalMouse);
+            ItemDetailPopup popup = hud.GetItemDetailAtPoint(mx, my, hud, map);
+            _mouseOverUI = ui != null || hudButton != null || quickSlot != null || overSlot || dialogueBox != null || popup != null || _draggingElement != null || _grabbedItem != null;
+            hud.HoveringOverItem(ui is Container && _grabbedItem == null ? GetItemAt((Container)ui, mx - ui.X, my - ui.Y) : null);
 
             if (_draggingElement != null)
             {
@@ -543,7 +568,15 @@ namespace SignsOfLife
 
             if (LeftPressed())
             {
-                if (hudButton != null)
+                if (popup == null)
+                {
+                    hud.ItemDetailPopup.Clicked = false;
+                }
+                if (popup != null)
+                {
+                    NewHUD.TouchedItemDetails(mx, my, player, hud, map);
+                }
+                else if (hudButton != null)
                 {
                     NewHUD.TouchedHUDButton(hudButton, !player.IsMenuOpen);
                 }
@@ -584,12 +617,20 @@ namespace SignsOfLife
                         }
                     }
                 }
+                else if (dialogueBox != null)
+                {
+                    dialogueBox.Touched(globalMouse);
+                }
             }
 
             if (ui is Container && _grabbedItem == null && _currentMouseState.RightButton == ButtonState.Pressed && _oldMouseState.RightButton == ButtonState.Released)
             {
                 InventoryItem item = GetItemAt((Container)ui, mx - ui.X, my - ui.Y);
-                if (item != null)
+                if (item is ArmorItem)
+                {
+                    ((ArmorItem)item).Use(player, hud, map);
+                }
+                else if (item != null)
                 {
                     item.Use(player);
                 }
@@ -662,6 +703,7 @@ namespace SignsOfLife
                 if (typing && binding.MouseBind == MouseBind.NULL)
                 {
                     down = false;
+                    wasDown = false;
                 }
                 if (binding.MouseBind == MouseBind.SCROLL_UP || binding.MouseBind == MouseBind.SCROLL_DOWN)
                 {
@@ -738,8 +780,13 @@ namespace SignsOfLife
             bool typing = hud.TakingChatInput;
             if (typing)
             {
+                if (!_wasTyping)
+                {
+                    ReleaseHeldActions(gameTime, player, hud);
+                }
                 UpdateChat(player, hud);
             }
+            _wasTyping = typing;
 
             UpdateMouseUI(player, hud, map);
             if (_inputState == InputState.PLACING_PREFAB && _placingPrefab != null)
