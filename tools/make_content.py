@@ -218,7 +218,7 @@ for path in sorted(anims):
             '<Position><X>%d</X><Y>%d</Y></Position><Rotation>0</Rotation><Scale><X>1</X><Y>1</Y></Scale></Bone>')
     bones = [('root', -1, 0, 0)] + ([(n, 0, x, y) for n, x, y in RIG] if '/HumanMale/' in path or path in held else [])
     # A bone whose position the item asks for (a muzzle, a spell's core) stands at arm's length along the aim.
-    bones += [(n, 0, 0, 48) for n in sorted(aimed.get(path, set()) - {b[0] for b in bones})]
+    bones += [(n, 0, -48, 0) for n in sorted(aimed.get(path, set()) - {b[0] for b in bones})]
     bones += [(n, 0, 0, 0) for n in sorted(own.get(path, set()) - {b[0] for b in bones})]
     lunge = sorted(ahead.get(path, set()) - {b[0] for b in bones})
     key = lambda n, t: ('<Keyframe frame="%d" trigger="%s" hflip="False" vflip="False">' % (n, t)

@@ -1,10 +1,12 @@
 using System;
+using System.Xml.Linq;
 using Microsoft.Xna.Framework;
 using SignsOfLife.Entities;
 using SignsOfLife.Entities.HeldItems;
 using SignsOfLife.Entities.Items;
 using SignsOfLife.Entities.Items.Armor;
 using SignsOfLife.Entities.Items.HeldItems.Xenoid;
+using SignsOfLife.Entities.Items.HeldItems.Xenoid.Spells;
 using SignsOfLife.Entities.Items.Materials;
 using SignsOfLife.Entities.StatusEffects;
 using SignsOfLife.IO;
@@ -104,12 +106,33 @@ namespace SignsOfLife.Tests
 
                 XenoidCapsule capsule = (XenoidCapsule)Hold(InventoryItemType.XENOID_CAPSULE, 2);
                 CommandHandler.HandleCommand("/BINDCAPSULESPELL 4");
-                Assert.Equal(Entities.Items.HeldItems.Xenoid.Spells.SpellType.ENERGYBOLT, capsule.GetBoundSpell().SpellType);
+                Assert.Equal(SpellType.ENERGYBOLT, capsule.GetBoundSpell().SpellType);
                 float health = P.Health;
                 Click(BindableAction.PRIMARY, () => EntityHandler.GetProjectilesWithin(P.CurGlobalCenter, 300).Count > 0, 1);
-                Assert.NotEmpty(EntityHandler.GetProjectilesWithin(P.CurGlobalCenter, 300));
+                Projectile bolt = EntityHandler.GetProjectilesWithin(P.CurGlobalCenter, 300)[0];
+                Vector2 start = bolt.Pos;
+                int n = 0;
+                _g.RunFramesUntil(() => ++n > 3);
+                Assert.NotEqual(start, bolt.Pos);
                 Assert.Equal(1, capsule.Amount);
                 Assert.True(P.Health >= health);
+            });
+        }
+
+        [Fact]
+        public void BoundAndUnboundCapsulesLoadBackFromTheirSavedData()
+        {
+            _g.InWorld(() =>
+            {
+                foreach (var type in new[] { SpellType.NULL, SpellType.FIREBALL })
+                {
+                    var capsule = new XenoidCapsule();
+                    if (type != SpellType.NULL)
+                        capsule.BindSpell(Spell.GetNewSpellBySpellType(type));
+                    var loaded = new XenoidCapsule();
+                    loaded.ReadXMLAttributes(XElement.Parse(InventoryItemHandler.GetItemXMLData(capsule)));
+                    Assert.Equal(type, loaded.GetBoundSpell().SpellType);
+                }
             });
         }
 

@@ -50,12 +50,14 @@ namespace SignsOfLife.Entities.Items.HeldItems.Xenoid.Spells
         }
 
         /// <summary>
-        /// Null for SpellType.NULL.
+        /// SpellType.NULL, an unbound capsule's spell, is a blank spell without symbols; an
+        /// unknown type is null.
         /// </summary>
         public static Spell GetNewSpellBySpellType(SpellType spellType)
         {
             switch (spellType)
             {
+                case SpellType.NULL: return new Spell();
                 case SpellType.FIREBALL: return new Spell(spellType, XeniteSymbol.ELEMENT_HEAT, XeniteSymbol.ACTION_HARM, XeniteSymbol.TARGET_DUMBFIRE, "xenoid_tablet_icon_fireball", 3);
                 case SpellType.FIREBALL_SEEKING: return new Spell(spellType, XeniteSymbol.ELEMENT_HEAT, XeniteSymbol.ACTION_HARM, XeniteSymbol.TARGET_SEEKING, "xenoid_tablet_icon_fireballSeeking", 4);
                 case SpellType.ANIMATE_MATERIAL_GOLEM: return new Spell(spellType, XeniteSymbol.ELEMENT_MATTER, XeniteSymbol.ACTION_ANIMATE, XeniteSymbol.TARGET_DUMBFIRE, "xenoid_tablet_icon_golem", 5);
@@ -89,6 +91,10 @@ namespace SignsOfLife.Entities.Items.HeldItems.Xenoid.Spells
         /// </summary>
         public virtual bool AttemptCast(Map map, LivingEntity owner, Vector2 emitPoint, Vector2 directionVector, int seed, float damageMod)
         {
+            if (SpellType == SpellType.NULL)
+            {
+                return false;
+            }
             if (directionVector != Vector2.Zero)
             {
                 directionVector.Normalize();
