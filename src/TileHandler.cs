@@ -18,14 +18,12 @@ namespace SignsOfLife
         public static Dictionary<string, int> _tileSpriteName2ID = new Dictionary<string, int>();
 
         /// <summary>
-        /// The reserved IDs 993 to 999 are the built-in dummy tiles; 0 and unknown IDs give air.
+        /// The reserved IDs 993 to 999 are the built-in dummy tiles; unknown IDs give air.
         /// </summary>
         public static Tile GetNewTileByID(int tileID)
         {
             switch (tileID)
             {
-                case 0:
-                    return SpaceGame.DummyTile;
                 case 999:
                     return new Tile(TileData.DummyTileData);
                 case 998:

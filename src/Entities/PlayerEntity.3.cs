@@ -495,10 +495,9 @@ namespace SignsOfLife.Entities {
             }
 
             // This branch applies when the item is not the one under the mouse, which covers all
-            // auto-pickup calls since they pass null. The check just above already rejected NONE,
-            // so the test inside this branch returns false for every such item.
+            // auto-pickup calls since they pass null; hover-only items are taken only from there.
             if (itemAtMouse != item) {
-                if (item.SuckableType != SuckableType.NONE) {
+                if (item.SuckableType != SuckableType.NORMAL) {
                     return false;
                 }
 

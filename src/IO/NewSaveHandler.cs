@@ -56,7 +56,7 @@ namespace SignsOfLife.IO
 
         private static bool IsUnset(Tile tile)
         {
-            return tile.TileData == null;
+            return tile.Equals(SpaceGame.DummyTile);
         }
     }
 }

@@ -46,7 +46,7 @@ namespace SignsOfLife.Entities.Items.HeldItems.Consumables
         public void SetGrowthState(GrowthState growthState, bool notifyNetwork)
         {
             _growthState = growthState;
-            bool rooted = growthState != GrowthState.FRUIT;
+            bool rooted = growthState == GrowthState.FRUITED_PLANTED;
             Floating = rooted;
             AllowManualPickup = growthState != GrowthState.FRUITED_PLANTED;
             SuckableType = rooted ? SuckableType.NONE : SuckableType.NORMAL;

@@ -64,6 +64,12 @@ namespace SignsOfLife.Entities.Items.HeldItems.Gadgets
                     _suckingItems.RemoveAt(i);
                     continue;
                 }
+                if (playerEntity == SpaceGame._playerEntity && playerEntity.IsPointWithinRoughBoundingBox(item.CurGlobalCenter) && playerEntity.CanPickUp(item, item))
+                {
+                    _suckingItems.RemoveAt(i);
+                    playerEntity.SuckedUpItemFromWorld(item);
+                    continue;
+                }
                 Vector2 pull = wrist - item.CurGlobalCenter;
                 if (pull != Vector2.Zero)
                 {

@@ -141,7 +141,7 @@ namespace SignsOfLife.Entities.Items.HeldItems.Throwables
             Throwable thrownItem = this;
             if (Amount > 1)
             {
-                thrownItem = InventoryItemHandler.GetNewItemByItemType(NewInventoryItemType) as Throwable;
+                thrownItem = Clone() as Throwable;
                 if (thrownItem == null)
                 {
                     return;

@@ -1,0 +1,109 @@
+using System.Linq;
+using Microsoft.Xna.Framework;
+using SignsOfLife.Entities;
+using SignsOfLife.Entities.Items;
+using SignsOfLife.Entities.Items.Consumables;
+using SignsOfLife.Entities.Items.HeldItems.Consumables;
+using SignsOfLife.IO;
+using SignsOfLife.Maps;
+using SignsOfLife.Tiles;
+using SignsOfLife.UI.Containers;
+using SignsOfLife.Utils;
+using SignsOfLife.Types;
+using SignsOfLife.UI;
+using Xunit;
+
+namespace SignsOfLife.Tests
+{
+    /// <summary>Digging drops, farming, schematics, codex and prefabs in a new world.</summary>
+    [Collection("Game")]
+    public class WorldDataTests
+    {
+        private readonly GameFixture _g;
+        public WorldDataTests(GameFixture g) { _g = g; }
+
+        [Fact]
+        public void DugDirtAndOreReachTheBackpack()
+        {
+            _g.InWorld(() =>
+            {
+                PlayerEntity player = SpaceGame._playerEntity;
+                Map map = SpaceGame._map;
+                Container inventory = player.GetInventory();
+                int dirt = inventory.CountMatchingItemType(InventoryItemType.BLOCK_ITEM, 2);
+                int ore = inventory.CountMatchingItemType(InventoryItemType.COPPER_ORE);
+                int x, y;
+                StandOnOpenGround(player, map, out x, out y);
+                map.SetTileByID(x, y, 2, false);
+                Tile tile = map.GetTileUnsafe(x, y);
+                tile.OverlayType = OverlayType.COPPER_ORE;
+                map.SetTile(x, y, tile, true);
+                for (int i = 0; i < 5 && !map.GetTileUnsafe(x, y).IsAir(); i++)
+                    TileHandler.DamageTile(player, map, 100, x, y);
+                Assert.True(map.GetTileUnsafe(x, y).IsAir());
+                AutoPickUpFor(300, () => inventory.CountMatchingItemType(InventoryItemType.COPPER_ORE) > ore);
+                Assert.Equal(dirt + 1, inventory.CountMatchingItemType(InventoryItemType.BLOCK_ITEM, 2));
+                Assert.Equal(ore + 1, inventory.CountMatchingItemType(InventoryItemType.COPPER_ORE));
+            });
+        }
+
+        [Fact]
+        public void ThrownSeedTakesRootGrowsAndIsHarvested()
+        {
+            _g.InWorld(() =>
+            {
+                PlayerEntity player = SpaceGame._playerEntity;
+                Map map = SpaceGame._map;
+                int x, y;
+                StandOnOpenGround(player, map, out x, out y);
+                for (int dx = -8; dx <= 8; dx++)
+                {
+                    map.SetTileByID(x + dx, y, 2, false);
+                    for (int dy = 1; dy < 6; dy++)
+                        map.SetTileByID(x + dx, y - dy, 0, false);
+                }
+                int lettuce = player.GetInventory().CountMatchingItemType(InventoryItemType.FOOD_LETTUCE);
+                Assert.True(CommandHandler.HandleCommand("/item 555 2"));
+                Seed seed = (Seed)player.GetInventory().FindMatchingItem(InventoryItemType.SEED_LETTUCE);
+                int frames = 0;
+                _g.RunFramesUntil(() => ++frames > 2);
+                KeyBindingsHandler.PerformAction(BindableAction.SCROLL_SLOT_7, ActionState.PRESSED, player, new GameTime(), SpaceGame._hud, null, 0, 0);
+                _g.RunFramesUntil(() => player.HeldItem == seed || ++frames > 200);
+                Assert.Same(seed, player.HeldItem);
+                seed.PrimaryAttackStart(player);
+                seed.PrimaryAttackStop(player);
+                Seed planted = null;
+                _g.RunFramesUntil(() => (planted = player.CurChunk.NearbyItems.OfType<Seed>().FirstOrDefault(s => s._planted == 1)) != null || ++frames > 300);
+                Assert.NotNull(planted);
+                planted._growTimeRemainingMS = 1;
+                ConsumableLettuce crop = null;
+                _g.RunFramesUntil(() => (crop = player.CurChunk.NearbyItems.OfType<ConsumableLettuce>().FirstOrDefault()) != null || ++frames > 600);
+                Assert.NotNull(crop);
+                Assert.Equal(GrowthState.FRUITED_PLANTED, crop.GrowthState);
+                Assert.True(CommandHandler.HandleCommand("/growthstate 2"));
+                player.X = crop.CurGlobalCenter.X - player.Width / 2;
+                AutoPickUpFor(300, () => player.GetInventory().CountMatchingItemType(InventoryItemType.FOOD_LETTUCE) > lettuce);
+                Assert.Equal(lettuce + 1, player.GetInventory().CountMatchingItemType(InventoryItemType.FOOD_LETTUCE));
+            });
+        }
+
+        /// <summary>Puts the player on the surface at a column no structure stands on.</summary>
+        private static void StandOnOpenGround(PlayerEntity player, Map map, out int x, out int y)
+        {
+            x = Map.GetTileLocAtPoint(player.CurGlobalCenter).X;
+            while (map.IsTileOccupied(x, map.GetHighestBlock(x))) x += 3;
+            y = map.GetHighestBlock(x);
+            player.X = x * 32 + 16 - player.Width / 2;
+            player.Y = y * 32 - player.Height - 2;
+        }
+
+        private void AutoPickUpFor(int maxFrames, System.Func<bool> done)
+        {
+            int autoPickup = Settings.AutoPickup, frames = 0;
+            Settings.AutoPickup = 1;
+            SpaceGame._playerEntity.GiveMegIfNeeded(InventoryItemType.WRIST_LASER_GRAB);
+            _g.RunFramesUntil(() => done() || ++frames > maxFrames);
+            Settings.AutoPickup = autoPickup;
+        }
+    }
+}
