@@ -33,6 +33,9 @@ for path in glob.glob('Content/XML/*.xml') + glob.glob('Content/Runtime/**/*.jso
     with open(path, encoding='utf-8-sig') as f:
         data_names.update(re.findall(r'(?:[Ii]mage[A-Za-z]*|[Tt]exture[A-Za-z]*|[Ss]prite[A-Za-z]*|fringe[A-Za-z]*)"?\s*[=:>]\s*"?([A-Za-z][\w\-]*)', f.read()))
 
+# Sprite names the code builds from a prefix and a number.
+data_names.update('heph_signage_%d' % i for i in range(10))
+
 keys = sorted(n for n in literals | data_names if re.fullmatch(r'[A-Za-z][\w\-]*', n) and re.search('[a-z]', n))
 cell = (0, 0, 32, 32)
 maps = {n for n in literals if re.fullmatch(r'SpriteSheets/(?!Animations/)[\w/]+(Map|Dict)', n)}
@@ -90,6 +93,7 @@ SCML = {  # .scml path under Content/ -> the animation names the code plays on i
         'open_vent_chest open_vent_head open_vent_tail roost stagger_chest',
     'Spriter/BuffMechingtonMk2/bmw_wingbeam_scml': 'idle fire',
     'Spriter/Structures/Environmental/LivingXenostone/livingXenostone': 'idle homeward',
+    'Spriter/Structures/Environmental/XenostoneFuelStalk/xenostoneFuelStalk': 'charged depleted destroyed',
     'Runtime/Base/Spriter/plant': 'idle stump disturb fall_left fall_right',
     'Runtime/Base/Spriter/fx': 'play',
 }

@@ -6,6 +6,7 @@ using SignsOfLife.Entities.Items.Consumables;
 using SignsOfLife.Entities.Items.HeldItems.Consumables;
 using SignsOfLife.IO;
 using SignsOfLife.Maps;
+using SignsOfLife.Prefabs.StaticPrefabs;
 using SignsOfLife.Tiles;
 using SignsOfLife.UI.Containers;
 using SignsOfLife.Utils;
@@ -84,6 +85,18 @@ namespace SignsOfLife.Tests
                 player.X = crop.CurGlobalCenter.X - player.Width / 2;
                 AutoPickUpFor(300, () => player.GetInventory().CountMatchingItemType(InventoryItemType.FOOD_LETTUCE) > lettuce);
                 Assert.Equal(lettuce + 1, player.GetInventory().CountMatchingItemType(InventoryItemType.FOOD_LETTUCE));
+            });
+        }
+
+        [Fact]
+        public void TestAllPrefabsCommandCreatesEveryType()
+        {
+            _g.InWorld(() =>
+            {
+                Assert.True(CommandHandler.HandleCommand("/testallprefabs"));
+                var placed = SpaceGame._map._chunks.Cast<Chunk>().SelectMany(c => c.StaticPrefabs).Select(p => p.StaticPrefabType).ToList();
+                Assert.Contains(StaticPrefabType.HEPH_SIGNAGE, placed);
+                Assert.Contains(StaticPrefabType.XENOSTONE_FUEL_STALK_0, placed);
             });
         }
 
