@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Reflection;
 using Microsoft.Xna.Framework;
 using SignsOfLife.Entities;
 using SignsOfLife.Entities.Items;
@@ -12,6 +13,7 @@ using SignsOfLife.UI.Containers;
 using SignsOfLife.Utils;
 using SignsOfLife.Types;
 using SignsOfLife.UI;
+using SignsOfLife.UI.Gumps;
 using Xunit;
 
 namespace SignsOfLife.Tests
@@ -97,6 +99,31 @@ namespace SignsOfLife.Tests
                 var placed = SpaceGame._map._chunks.Cast<Chunk>().SelectMany(c => c.StaticPrefabs).Select(p => p.StaticPrefabType).ToList();
                 Assert.Contains(StaticPrefabType.HEPH_SIGNAGE, placed);
                 Assert.Contains(StaticPrefabType.XENOSTONE_FUEL_STALK_0, placed);
+            });
+        }
+
+        [Fact]
+        public void CodexListsCreaturesByCategoryAndAClickedEntryShowsItsText()
+        {
+            _g.InWorld(() =>
+            {
+                Bestiary codex = SpaceGame._hud._bestiary;
+                Assert.True(CommandHandler.HandleCommand("/fillcodex"));
+                if (codex.Hidden)
+                    NewHUD.TouchedHUDButtonHelper("Bestiary", true);
+                TextBox list = codex._listTextBox;
+                Assert.Contains(list.ChatLines, l => l.IsCategory && l.ChatString == "Fauna");
+                FieldInfo shown = typeof(Bestiary).GetField("_displayingCreature", BindingFlags.NonPublic | BindingFlags.Instance);
+                for (int y = 92; y < 390 && shown.GetValue(codex) == null; y += 4)
+                {
+                    UIElement ui = SpaceGame._hud.getUIElementAtPoint((int)codex.X + 120, (int)codex.Y + y);
+                    Assert.Same(codex, ui);
+                    ui.MousePressed(120, y);
+                    ui.MouseUp(120, y);
+                }
+                var entity = (LivingEntity)shown.GetValue(codex);
+                Assert.NotNull(entity);
+                Assert.StartsWith("Codex entry: ", entity.GetAGISAnalyzeDescription());
             });
         }
 
