@@ -4,6 +4,7 @@ using Microsoft.Xna.Framework;
 using SignsOfLife.Entities;
 using SignsOfLife.Entities.Items;
 using SignsOfLife.Entities.Items.Consumables;
+using SignsOfLife.Entities.Items.Furniture;
 using SignsOfLife.Entities.Items.HeldItems.Consumables;
 using SignsOfLife.IO;
 using SignsOfLife.Maps;
@@ -124,6 +125,43 @@ namespace SignsOfLife.Tests
                 var entity = (LivingEntity)shown.GetValue(codex);
                 Assert.NotNull(entity);
                 Assert.StartsWith("Codex entry: ", entity.GetAGISAnalyzeDescription());
+            });
+        }
+
+        [Fact]
+        public void ElevatorPlacedInAShaftLocksInAndCarriesThePlayerUp()
+        {
+            _g.InWorld(() =>
+            {
+                PlayerEntity player = SpaceGame._playerEntity;
+                Map map = SpaceGame._map;
+                int x, y;
+                StandOnOpenGround(player, map, out x, out y);
+                x += 8;
+                for (int dy = 1; dy <= 14; dy++)
+                    for (int dx = -6; dx <= 6; dx++)
+                        map.SetTileByID(x + dx, y - dy, dx == 0 ? (dy == 1 || dy == 10 ? 1303 : 1302) : 0, false);
+                var car = (Elevator)InventoryItemHandler.GetNewItemByItemType(InventoryItemType.FREIGHT_ELEVATOR);
+                car.X = x * 32 + 16 - car.Width / 2;
+                car.Y = (y - 1) * 32 - car.Height;
+                map.ManagedAddItem(car);
+                int frames = 0;
+                _g.RunFramesUntil(() => car._lockedIn || ++frames > 60);
+                Assert.True(car._lockedIn);
+                player.X = car.CurGlobalCenter.X - player.Width / 2;
+                player.Y = car.Y - player.Height - 2;
+                _g.RunFramesUntil(() => ++frames > 90);
+                float carY = car.Y;
+                Map.OverridePowerOn = true;
+                try
+                {
+                    _g.RunFramesUntil(() => ++frames > 92);
+                    car.MoveUp();
+                    _g.RunFramesUntil(() => car.Y < carY - 5 * 32 || ++frames > 600);
+                }
+                finally { Map.OverridePowerOn = false; }
+                Assert.True(car.Y < carY - 5 * 32);
+                Assert.InRange(player.Y + player.Height, car.Y - 8, car.Y + 8);
             });
         }
 
