@@ -45,9 +45,10 @@ namespace SignsOfLife.Cutscenes
                 (state as GameState)._wakeUpOverlayAlpha = 2f;
             }
 
-            // Fixed world point the intro searches from. Only this chunk and its neighbours are
-            // searched for the bed, terminal, boombox, dresser and dispenser.
-            Vector2 globalCenter = new Vector2(14720, 2912);
+            // The point the intro searches from: the map's middle column, where TG_Hephaestus
+            // centres the base, 27 rows below the base's top row (64). Only this chunk and its
+            // neighbours are searched for the bed, terminal, boombox, dresser and dispenser.
+            Vector2 globalCenter = new Vector2(_map.GetNumCols() / 2 * 32, 2912);
             List<Chunk> chunks = _map.GetChunkAndSurroundingChunks(globalCenter);
 
             AGISPanel closestAGISPanel = null;

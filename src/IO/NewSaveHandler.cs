@@ -1,5 +1,7 @@
 using System.Globalization;
 using System.Xml.Linq;
+using SignsOfLife.Entities;
+using SignsOfLife.Entities.Items;
 using SignsOfLife.Maps;
 using SignsOfLife.Prefabs.StaticPrefabs;
 using SignsOfLife.Tiles;
@@ -15,7 +17,7 @@ namespace SignsOfLife.IO
         /// <summary>
         /// Writes the prefab's tiles with their top-left corner at the given tile, wrapping across
         /// the map's left and right edges; cells the prefab leaves unset (id 999) keep the map's
-        /// tile. The schematic's static prefabs are placed relative to the same corner.
+        /// tile. The schematic's items and static prefabs are placed relative to the same corner.
         /// </summary>
         public static void PasteSchematic(Map map, int startTileX, int startTileY, TilePrefab tilePrefab, bool pasteBackground, bool notifyNetwork)
         {
@@ -34,6 +36,24 @@ namespace SignsOfLife.IO
                         map.SetTile(tileX, tileY, foregroundTiles[row, col], notifyNetwork);
                     if (pasteBackground && backgroundTiles != null && !IsUnset(backgroundTiles[row, col]))
                         map.SetPermanentBackgroundTileUnsafe(tileX, tileY, backgroundTiles[row, col]);
+                }
+            }
+
+            if (tilePrefab._itemsXMLData != null)
+            {
+                foreach (XElement itemElement in tilePrefab._itemsXMLData)
+                {
+                    InventoryItem item = Serializer.ReadItem(itemElement);
+                    if (item == null)
+                        continue;
+
+                    item.InventoryItemGuid = System.Guid.NewGuid();
+                    item.X += startTileX * 32;
+                    item.Y += startTileY * 32;
+                    if (notifyNetwork)
+                        map.ManagedAddItem(item);
+                    else
+                        map.ForceAddItem(item);
                 }
             }
 

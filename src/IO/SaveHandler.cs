@@ -980,27 +980,17 @@ namespace SignsOfLife.IO
             IntPoint pasteTile = GetPasteTile();
             Map map = SpaceGame._playerEntity._map;
             NewSaveHandler.PasteSchematic(map, pasteTile.X, pasteTile.Y, tilePrefab, true, true);
-            PasteItemsAndCreatures(map, pasteTile, tilePrefab);
+            PasteCreatures(map, pasteTile, tilePrefab);
             Chat("Schematic loaded from " + path);
         }
 
         /// <summary>
-        /// The schematic's items and creatures, whose X/Y are pixels from its top-left corner.
+        /// The schematic's creatures, whose X/Y are pixels from its top-left corner; its items
+        /// come with the tiles (NewSaveHandler.PasteSchematic).
         /// </summary>
-        private static void PasteItemsAndCreatures(Map map, IntPoint pasteTile, TilePrefab tilePrefab)
+        private static void PasteCreatures(Map map, IntPoint pasteTile, TilePrefab tilePrefab)
         {
             Vector2 offset = new Vector2(pasteTile.X * 32, pasteTile.Y * 32);
-            foreach (System.Xml.Linq.XElement itemElement in tilePrefab._itemsXMLData ?? Enumerable.Empty<System.Xml.Linq.XElement>())
-            {
-                InventoryItem item = Serializer.ReadItem(itemElement);
-                if (item != null)
-                {
-                    item.InventoryItemGuid = Guid.NewGuid();
-                    item.X += offset.X;
-                    item.Y += offset.Y;
-                    map.ManagedAddItem(item);
-                }
-            }
             foreach (System.Xml.Linq.XElement entityElement in tilePrefab._livingEntitiesXMLData ?? Enumerable.Empty<System.Xml.Linq.XElement>())
             {
                 LivingEntity livingEntity = LivingEntity.CreateNew((LivingEntityType)int.Parse(entityElement.Attribute("LivingEntityType").Value, CultureInfo.InvariantCulture));

@@ -1,6 +1,7 @@
 using System.Linq;
 using System.Reflection;
 using Microsoft.Xna.Framework;
+using SignsOfLife.Cutscenes;
 using SignsOfLife.Entities;
 using SignsOfLife.Entities.Items;
 using SignsOfLife.Entities.Items.Consumables;
@@ -162,6 +163,34 @@ namespace SignsOfLife.Tests
                 finally { Map.OverridePowerOn = false; }
                 Assert.True(car.Y < carY - 5 * 32);
                 Assert.InRange(player.Y + player.Height, car.Y - 8, car.Y + 8);
+            });
+        }
+
+        [Fact]
+        public void HephaestusIntroFindsTheBasesBedDispenserAndTerminalWhichGreets()
+        {
+            _g.InWorld(() =>
+            {
+                PlayerEntity player = SpaceGame._playerEntity;
+                Vector2 pos = player.Pos;
+                Map heph = SpaceGame.CreateNewMap("heph", MapSize.SMALL, MapGenType.HEPHAESTUS, 1, "sandbox", false);
+                var intro = new CS_HephaestusIntro(player, heph);
+                try
+                {
+                    intro.Start();
+                    Assert.True(player.IsMounted);
+                    Assert.Contains(heph._chunks.Cast<Chunk>().SelectMany(c => c.StaticPrefabs), p => p is SP_MaterialDispenser && p.State == "dispense");
+                    for (int i = 0; i < 6; i++)
+                        intro.Update(new GameTime(System.TimeSpan.Zero, System.TimeSpan.FromMilliseconds(500)));
+                    Assert.True(player.GetFlagValue("AGISPANELSAIDHELLO"));
+                }
+                finally
+                {
+                    player.Stand();
+                    player.Pos = pos;
+                    player.DoingIntroFlags = false;
+                    player.SetFlagValue("DOINGINTROMAP", false);
+                }
             });
         }
 
