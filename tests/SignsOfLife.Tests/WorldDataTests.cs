@@ -1,6 +1,8 @@
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Input;
 using SignsOfLife.Cutscenes;
 using SignsOfLife.Entities;
 using SignsOfLife.Entities.Items;
@@ -191,6 +193,32 @@ namespace SignsOfLife.Tests
                     player.DoingIntroFlags = false;
                     player.SetFlagValue("DOINGINTROMAP", false);
                 }
+            });
+        }
+
+        [Fact]
+        public void LoadedSchematicPastesAtThePointerAndKeepsTheGroundUnderKeepCells()
+        {
+            _g.InWorld(() =>
+            {
+                PlayerEntity player = SpaceGame._playerEntity;
+                Map map = SpaceGame._map;
+                int x, y;
+                StandOnOpenGround(player, map, out x, out y);
+                x += 4;
+                y -= 3;
+                map.SetTileByID(x, y, 3, false);
+                map.SetTileByID(x + 1, y, 3, false);
+                File.WriteAllText(Path.Combine(IOHandler.FullSchematicsPath, "keep.tileprefab"),
+                    "<Schematic TileWidth=\"1\" TileHeight=\"0\"><Row>999|0|False@999|0|False,13|0|False@0|0|False</Row></Schematic>");
+                int frames = 0;
+                _g.RunFramesUntil(() => ++frames > 2);
+                Vector2 screen = SpaceGame.GetCamera().WorldToScreen(new Vector2(x * 32 + 16, y * 32 + 16));
+                Mouse.SetPosition((int)screen.X, (int)screen.Y);
+                _g.RunFramesUntil(() => ++frames > 6);
+                Assert.True(CommandHandler.HandleCommand("/ls keep"));
+                Assert.Equal(3, map.GetTileID(x, y));
+                Assert.Equal(13, map.GetTileID(x + 1, y));
             });
         }
 
