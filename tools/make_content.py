@@ -37,6 +37,7 @@ for path in glob.glob('Content/XML/*.xml') + glob.glob('Content/Runtime/**/*.jso
 data_names.update('tree_%s_%s' % (t.lower(), p) for t in re.search(r'enum TreeSpecies\s*\{([^}]*)\}', ''.join(sources.values())).group(1).replace(',', ' ').split()
                   for p in ('base', 'largebase', 'trunk', 'canopy'))
 data_names.update('heph_signage_%d' % i for i in range(10))  # SP_Signage's "heph_signage_" + index
+
 keys = sorted(n for n in literals | data_names if re.fullmatch(r'[A-Za-z][\w\-]*(?: [\w\-]+)?', n) and re.search('[a-z]', n))
 cell = (0, 0, 32, 32)
 maps = {n for n in literals if re.fullmatch(r'SpriteSheets/(?!Animations/)[\w/]+(Map|Dict)', n)}
