@@ -122,7 +122,7 @@ for path, anims in SCML.items():
 
 # Demina animations (.anim) and texture dictionaries (.tdict) under Content/Runtime/Base/, for every path the
 # code names (string constants of the same file resolved): one blank-textured bone per animation.
-anims, tdicts, held, own, aimed, ahead = set(), {}, set(), {}, {}, {}
+anims, tdicts, held, own, aimed, ahead, named = set(), {}, set(), {}, {}, {}, {}
 for src, text in sources.items():
     consts = dict(re.findall(r'(\w+)\s*=\s*@?"([^"]*)"', text))
     for arg in re.findall(r'GetAnimation\(([^()]*?)\)', text):
@@ -138,6 +138,9 @@ for src, text in sources.items():
                 aimed.setdefault(''.join(vals).replace('\\', '/'), set()).update(re.findall(r'GetGlobalBonePosition\(\w+, "(\w+)"', text))
             # A creature's melee bones (AddBoneCollisionPoint), thrust out ahead of it (rigs face left) at chest height.
             ahead.setdefault(''.join(vals).replace('\\', '/'), set()).update(re.findall(r'AddBoneCollisionPoint\("(\w+)"', text))
+            # Every animation carries the bones its file looks up: its *BoneName fields and GetBoneTransformIndex("name").
+            named.setdefault(''.join(vals).replace('\\', '/'), set()).update(
+                re.findall(r'\w*[Bb]one\w*\s*=\s*"(\w+)"', text) + re.findall(r'GetBoneTransformIndex\("(\w+)"\)', text))
 names_in = lambda t: set(re.findall(r'"([A-Za-z][\w\-]*)"', t))
 for path in {n for n in literals if re.fullmatch(r'[\w/ ]+(Dict|Map|_dict)', n) and '/' in n and not re.match('SpriteSheets/(?!Animations/)', n)}:
     # Subclasses pass their sprite names to the base class that loads the dictionary.
@@ -229,6 +232,7 @@ for path in sorted(anims):
     # A bone whose position the item asks for (a muzzle, a spell's core) stands at arm's length along the aim.
     bones += [(n, 0, -48, 0) for n in sorted(aimed.get(path, set()) - {b[0] for b in bones})]
     bones += [(n, 0, -4, 12) for n in sorted(own.get(path, set()) - {b[0] for b in bones})]
+    bones += [(n, 0, 0, 0) for n in sorted(named.get(path, set()) - {b[0] for b in bones})]
     lunge = sorted(ahead.get(path, set()) - {b[0] for b in bones})
     key = lambda n, t: ('<Keyframe frame="%d" trigger="%s" hflip="False" vflip="False">' % (n, t)
                         + ''.join(bone % b for b in bones + [(a, 0, -16 * n, -20) for a in lunge]) + '</Keyframe>')
