@@ -104,8 +104,8 @@ namespace SignsOfLife.Tests
 
         /// <summary>
         /// Runs the action in the world after undoing what earlier tests left: the player alive, at
-        /// full health, on the ground where the world started them, menus closed, and only the
-        /// world's own creatures about.
+        /// full health, standing free on the ground where the world started them, menus closed, the
+        /// mouse at the screen's centre, and only the world's own creatures about.
         /// </summary>
         public void InWorld(Action action)
         {
@@ -115,6 +115,9 @@ namespace SignsOfLife.Tests
                 PlayerEntity p = SpaceGame._playerEntity;
                 if (p.Dying || p.IsDead || p.Health <= 0)
                     p.SimpleRespawned();
+                if (p.IsMounted)
+                    p.Stand();
+                p._playingOverrideAnimation = false;
                 p.Health = p.MaxHealth;
                 p.IsMenuOpen = false;
                 foreach (LivingEntity mob in SpaceGame._map._livingEntityDictionary.Values.ToList())
@@ -122,6 +125,7 @@ namespace SignsOfLife.Tests
                         SpaceGame._map.RemoveMob(mob);
                 SpaceGame._map.Teleport(p, _start);
                 p.VelX = p.VelY = p.DisruptTime = 0;
+                Microsoft.Xna.Framework.Input.Mouse.SetPosition(SpaceGame.GetGraphicsDevice().Viewport.Width / 2, SpaceGame.GetGraphicsDevice().Viewport.Height / 2);
                 action();
             });
         }
