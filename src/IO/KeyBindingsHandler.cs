@@ -430,10 +430,14 @@ namespace SignsOfLife.IO
                     }
                     break;
                 case BindableAction.SCROLL_UP:
+                    if (pressed && NewHUD.SelectedSlot != null) NewHUD.SelectedSlot.ScrollUp(player);
+                    break;
+                case BindableAction.SCROLL_DOWN:
+                    if (pressed && NewHUD.SelectedSlot != null) NewHUD.SelectedSlot.ScrollDown(player);
+                    break;
                 case BindableAction.SCROLL_LEFT:
                     if (pressed) GameInput.ScrollSlots(-1);
                     break;
-                case BindableAction.SCROLL_DOWN:
                 case BindableAction.SCROLL_RIGHT:
                     if (pressed) GameInput.ScrollSlots(1);
                     break;

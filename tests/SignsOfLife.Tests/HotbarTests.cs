@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
 using SignsOfLife.Entities;
@@ -65,6 +66,19 @@ namespace SignsOfLife.Tests
                 Press(BindableAction.SCROLL_SLOT_2);
                 _g.RunFramesUntil(() => p.HeldItem != null);
                 Assert.Equal("Copper Sword", p.HeldItem?.Name);
+            });
+        }
+
+        [Fact]
+        public void MouseWheelHoldsTheNextItemOfTheSelectedSlot()
+        {
+            _g.InWorld(() =>
+            {
+                PlayerEntity p = SpaceGame._playerEntity;
+                HeldItem first = Hold(5, "/giveblock 2 30", "/giveblock 201 20");
+                Press(BindableAction.SCROLL_DOWN);
+                _g.RunFramesUntil(() => p.HeldItem != first);
+                Assert.Equal(new[] { "Dirt", "Steel Ladder" }, new[] { first.Name, p.HeldItem?.Name }.OrderBy(n => n));
             });
         }
 
