@@ -188,8 +188,9 @@ namespace SignsOfLife.UI
             if (_activePlayerEntity == null)
                 return;
 
-            // A holstered player has no slot selected, so the slot's key holds its item again.
-            if (_activePlayerEntity.holstered)
+            // With nothing in or coming to the hand no slot is selected, so the slot's key holds
+            // its item again.
+            if (_activePlayerEntity.HeldItem == null && _activePlayerEntity.NextHeldItem == null)
                 _selectedSlot = null;
 
             _batteryDepletedAlpha = _activePlayerEntity.Energy <= 0f ? 0.5f + 0.5f * (float)Math.Sin(seconds * 4f) : 0f;
