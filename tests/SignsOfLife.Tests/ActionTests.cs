@@ -46,6 +46,24 @@ namespace SignsOfLife.Tests
             return count;
         }
 
+        /// <summary>The player on its feet with empty hands, nothing said and no creature near.</summary>
+        private PlayerEntity Ready()
+        {
+            PlayerEntity p = SpaceGame._playerEntity;
+            if (p.IsMounted) p.Stand();
+            p.ResetHeldItem();
+            p.MovingLeft = p.MovingRight = p.LeftMouseDown = p.RightMouseDown = false;
+            p.Health = p.MaxHealth;
+            DialogueHandler.CleanUp();
+            SpaceGame._inGameMenuOpen = false;
+            if (p.IsMenuOpen) GameInput.toggleMenu(p);
+            SpaceGame._hud.RemoveAllTempUIElements();
+            foreach (LivingEntity mob in new List<LivingEntity>(p.CurChunk.NearbyMobs))
+                if (mob.LivingEntityType != LivingEntityType.TALL_GRASS_0) SpaceGame._map.RemoveMob(mob);
+            _g.RunFramesUntil(() => !p.Dying && p.IsOnGround());
+            return p;
+        }
+
         private static InventoryItem PlaceAtPlayer(InventoryItem item)
         {
             PlayerEntity p = SpaceGame._playerEntity;
@@ -60,12 +78,13 @@ namespace SignsOfLife.Tests
         {
             _g.InWorld(() =>
             {
-                PlayerEntity p = SpaceGame._playerEntity;
+                PlayerEntity p = Ready();
                 GameState state = (GameState)SpaceGame.GetState();
                 InventoryItem bed = new TechBed();
                 bed.X = p.X - bed.UseAnimationOffset.X;
                 PlaceAtPlayer(bed);
                 Frames(5);
+                p.X = bed.X + bed.UseAnimationOffset.X;
                 state._input.UseAtPoint(p, bed.CurGlobalCenter);
                 _g.RunFramesUntil(() => (bool)Field(state, "_sleeping"));
                 Assert.True((bool)Field(state, "_sleeping"));
@@ -84,7 +103,7 @@ namespace SignsOfLife.Tests
         {
             _g.InWorld(() =>
             {
-                PlayerEntity p = SpaceGame._playerEntity;
+                PlayerEntity p = Ready();
                 p.GiveAllMegIfNeeded();
                 Settings.AutoPickup = 0;
                 Settings.HolsterToPickupItems = 0;
@@ -103,9 +122,8 @@ namespace SignsOfLife.Tests
         {
             _g.InWorld(() =>
             {
-                PlayerEntity p = SpaceGame._playerEntity;
+                PlayerEntity p = Ready();
                 p.GiveAllMegIfNeeded();
-                p.holster();
                 Settings.AutoPickup = 0;
                 Settings.HolsterToPickupItems = 1;
                 InventoryItem ingot = PlaceAtPlayer(InventoryItemHandler.GetNewItemByItemType(InventoryItemType.COPPER_INGOT));
@@ -121,7 +139,7 @@ namespace SignsOfLife.Tests
         {
             _g.InWorld(() =>
             {
-                PlayerEntity p = SpaceGame._playerEntity;
+                PlayerEntity p = Ready();
                 p.AIEntity.SayQuiet(AIEmotionalStateType.AI_NORMAL, "Testing.");
                 var boxes = (List<DialogueBox>)Field(null, "_curDialogues", typeof(DialogueHandler));
                 DialogueBox box = boxes[boxes.Count - 1];
@@ -143,7 +161,7 @@ namespace SignsOfLife.Tests
         {
             _g.InWorld(() =>
             {
-                PlayerEntity p = SpaceGame._playerEntity;
+                PlayerEntity p = Ready();
                 p.ChatLines.Clear();
                 p._mapToggledOn = false;
                 Frames(150);
@@ -162,7 +180,7 @@ namespace SignsOfLife.Tests
         {
             _g.InWorld(() =>
             {
-                PlayerEntity p = SpaceGame._playerEntity;
+                PlayerEntity p = Ready();
                 p.GiveAllMegIfNeeded();
                 Settings.MinimapType = 0;
                 p._mapToggledOn = false;
