@@ -246,7 +246,7 @@ namespace SignsOfLife.Entities
             "combatIdle", "combatWalk", "combatBackpedal", "combatAttackFwd", "manAttackHeavy", "manCrouchAttack",
             "shieldBash", "shieldFlinch", "shieldTransition", "backpack", "backpackEnter", "backpackExit", "recall",
             "recallEntry", "recallExit", "respawnerStepUp", "respawnerStepDown", "dieStomachBurst", "grappleAnchorWall",
-            "suspend", "suspendAscend", "suspendDescend", "getInBed", "inBed", "getOutBed", "getInChair", "getOutChair",
+            "suspend", "suspendAscend", "suspendDescend", "getInBed", "inBed", "getOutBed", "getInChair", "sit", "sitToilet", "getOutChair",
             "getInMedBay", "cStationMount", "cStationIncline", "cStationDismount", "ladderIdle", "ladderUp", "ladderDown",
             "ladderSlideDown", "ladderMidairSnap", "ladderDismountBelow", "ladderStandingMountAbove",
             "ladderStandingMountAbove_fast", "ladderStandingMountBelow", "ladderStandingDismountAbove",
