@@ -33,6 +33,11 @@ for path in glob.glob('Content/XML/*.xml') + glob.glob('Content/Runtime/**/*.jso
     with open(path, encoding='utf-8-sig') as f:
         data_names.update(re.findall(r'(?:[Ii]mage[A-Za-z]*|[Tt]exture[A-Za-z]*|[Ss]prite[A-Za-z]*|fringe[A-Za-z]*)"?\s*[=:>]\s*"?([A-Za-z][\w\-]*)', f.read()))
 
+# Tree sprites NewTree builds as "tree_" + species + part.
+data_names.update('tree_%s_%s' % (t.lower(), p) for t in re.search(r'enum TreeSpecies\s*\{([^}]*)\}', ''.join(sources.values())).group(1).replace(',', ' ').split()
+                  for p in ('base', 'largebase', 'trunk', 'canopy'))
+data_names.update('heph_signage_%d' % i for i in range(10))  # SP_Signage's "heph_signage_" + index
+
 keys = sorted(n for n in literals | data_names if re.fullmatch(r'[A-Za-z][\w\-]*(?: [\w\-]+)?', n) and re.search('[a-z]', n))
 cell = (0, 0, 32, 32)
 maps = {n for n in literals if re.fullmatch(r'SpriteSheets/(?!Animations/)[\w/]+(Map|Dict)', n)}
@@ -100,6 +105,7 @@ SCML = {  # .scml path under Content/ -> the animation names the code plays on i
         'open_vent_chest open_vent_head open_vent_tail roost stagger_chest',
     'Spriter/BuffMechingtonMk2/bmw_wingbeam_scml': 'idle fire',
     'Spriter/Structures/Environmental/LivingXenostone/livingXenostone': 'idle homeward',
+    'Spriter/Structures/Environmental/XenostoneFuelStalk/xenostoneFuelStalk': 'charged depleted destroyed',
     'Runtime/Base/Spriter/plant': 'idle stump disturb fall_left fall_right',
     'Runtime/Base/Spriter/fx': 'play',
 }
@@ -116,7 +122,7 @@ for path, anims in SCML.items():
 
 # Demina animations (.anim) and texture dictionaries (.tdict) under Content/Runtime/Base/, for every path the
 # code names (string constants of the same file resolved): one blank-textured bone per animation.
-anims, tdicts, held, own, ahead = set(), {}, set(), {}, {}
+anims, tdicts, held, own, aimed, ahead, named = set(), {}, set(), {}, {}, {}, {}
 for src, text in sources.items():
     consts = dict(re.findall(r'(\w+)\s*=\s*@?"([^"]*)"', text))
     for arg in re.findall(r'GetAnimation\(([^()]*?)\)', text):
@@ -127,10 +133,14 @@ for src, text in sources.items():
             # A held item's animations pose the player's arms, so they carry the player's bones.
             if re.search(r'HeldItems|Items/(Weapons|Consumables)', src.replace(os.sep, '/')):
                 held.add(''.join(vals).replace('\\', '/'))
-                # and the item's own bones, the names its file gives its *BoneName fields.
+                # and the item's own bones (in the front hand), the names its file gives its *BoneName fields or asks the position of.
                 own.setdefault(''.join(vals).replace('\\', '/'), set()).update(re.findall(r'\w*[Bb]one\w*\s*=\s*"(\w+)"', text))
+                aimed.setdefault(''.join(vals).replace('\\', '/'), set()).update(re.findall(r'GetGlobalBonePosition\(\w+, "(\w+)"', text))
             # A creature's melee bones (AddBoneCollisionPoint), thrust out ahead of it (rigs face left) at chest height.
             ahead.setdefault(''.join(vals).replace('\\', '/'), set()).update(re.findall(r'AddBoneCollisionPoint\("(\w+)"', text))
+            # Every animation carries the bones its file looks up: its *BoneName fields and GetBoneTransformIndex("name").
+            named.setdefault(''.join(vals).replace('\\', '/'), set()).update(
+                re.findall(r'\w*[Bb]one\w*\s*=\s*"(\w+)"', text) + re.findall(r'GetBoneTransformIndex\("(\w+)"\)', text))
 names_in = lambda t: set(re.findall(r'"([A-Za-z][\w\-]*)"', t))
 for path in {n for n in literals if re.fullmatch(r'[\w/ ]+(Dict|Map|_dict)', n) and '/' in n and not re.match('SpriteSheets/(?!Animations/)', n)}:
     # Subclasses pass their sprite names to the base class that loads the dictionary.
@@ -146,6 +156,7 @@ for folder, prefix in (('Sword', 'sword'), ('Spear', 'spear'), ('Axe', 'axe')):
     base = 'Animations/Weapons/Melee/%s/%s' % (folder, prefix)
     anims.update(base + s for s in ('_hold', '_idle', '_combo_1', '_combo_2'))
     held.update(base + s for s in ('_hold', '_idle', '_combo_1', '_combo_2'))
+    own.update({base + s: {prefix} for s in ('_hold', '_idle', '_combo_1', '_combo_2')})  # the blade, the weapon's collision bone
     tdicts[base + 'Dict'] = melee
 # Rigged structures: AddAnimations(prefix, states...) loads prefix + state; a prefix held in a variable is
 # one of the animation-path literals of the class or of the classes that derive from it.
@@ -156,6 +167,8 @@ for path, text in sources.items():
         prefixes = [prefix[1:-1]] if prefix.startswith('"') else \
             [p for t in kin for p in re.findall(r'"(Animations/[\w/]+_)"', t)]
         anims.update(p + st for p in prefixes for st in re.findall(r'"(\w+)"', states))
+    for prefix, var in re.findall(r'AddAnimations\(\s*"([^"]*)"\s*,\s*(\w+)\s*\)', text):  # states in a string array
+        anims.update(prefix + st for st in re.findall(r'"(\w+)"', re.search(var + r'\s*=\s*new string\[\]\s*\{(.*?)\}', text, re.S).group(1)))
 # The player rig: one animation per name PlayerEntity plays or compares, under Animations/HumanMale/.
 player = ''.join(t for p, t in sources.items() if 'PlayerEntity' in os.path.basename(p))
 anim_names = set(re.findall(
@@ -171,7 +184,8 @@ tdicts.setdefault('Animations/HumanMale/humanMale_Dict', set()).update(
     | {'%s_head_%s_%s' % (g, c, f) for g in ('male', 'female') for c in TINTS for f in '123'}
     | {h + '_' + c for h in literals if re.fullmatch(r'hair_(?:male|female)_\w+', h) for c in TINTS}
     | {'male_%s_%s' % (h, c) for h in literals if re.fullmatch(r'facialhair_\w+', h) for c in TINTS}  # base + variation + hair colour
-    | set().union(*(names_in(t) for p, t in sources.items() if '/Items/Armor/' in p.replace(os.sep, '/'))))  # armour draws from it too
+    | set().union(*(names_in(t) for p, t in sources.items() if '/Items/Armor/' in p.replace(os.sep, '/')))  # armour draws from it too
+    | set(re.findall(r'"(bandage_\w+)"', player)))  # and the bandages wrapped over its parts
 BASE = 'Content/Runtime/Base/'
 def tdict(path, names, png_name='blank.png', rgba=None, size=16, origin=(8, 8)):
     png(os.path.join(os.path.dirname(path), png_name), size, size, rgba or ((200, 160, 120, 255) if '/HumanMale/' in path else (0, 0, 0, 0)))
@@ -191,10 +205,20 @@ RIG = [('man_back', -6, -14), ('man_upperarm_back', 4, -14), ('man_forearm_back'
        ('man_stomach', 0, 0), ('man_ribcage', 0, -12), ('man_neck', 0, -24), ('man_head', 0, -36),
        ('man_thigh_front', -3, 22), ('man_lowerleg_front', -3, 38), ('man_foot_front', -1, 52),
        ('man_upperarm_front', -4, -14), ('man_forearm_front', -4, 0), ('man_hand_front', -4, 12)]
+# Animations whose handlers wait for a trigger or a frame number: (frame, trigger) of each keyframe.
+# A bandage wraps the thigh, torso and arm (the player's stages) before its own wrap ends; a potion
+# is drunk at frame 35; a xenoid capsule looses its spell on "fire".
+KEYFRAMES = {
+    'Animations/HumanMale/humanMale_bandageSelf': [(0, ''), (18, 'stage1Complete'), (36, 'stage2Complete'), (54, 'stage3Complete'), (60, 'animationComplete')],
+    'HeldItems/Bandage/_armBandageSelf': [(0, ''), (66, 'animationComplete')],
+    'Animations/Held Objects/_armDrink': [(0, ''), (40, 'animationComplete')],
+    'Animations/Xenoid/XeniteCapsule/xenite_capsule_activate': [(0, ''), (3, 'fire'), (6, 'animationComplete')],
+    'Animations/Xenoid/XeniteCapsule/xenite_capsule_activateSelf': [(0, ''), (3, 'fire'), (6, 'animationComplete')],
+}
 TRIGGERS = {t for x in sources.values() for t in re.findall(r'TriggerString\s*==\s*"(\w+)"', x) + re.findall(
     r'case "(\w+)":', ''.join(re.findall(r'switch \(e\.TriggerString\)(.*?)\n\s*\}\n', x, re.S)))} - {'animationComplete'}
 ATTACKS = re.compile('attack|atk|combo|bash|slam|kick|stomp|strike|swing|bite|whip')
-LOOPING = ('idle', 'walk', 'run', 'hold', 'default', 'loop', 'fly', 'float', 'crawl', 'sleep')
+LOOPING = ('idle', 'walk', 'run', 'hold', 'default', 'loop', 'fly', 'float', 'crawl', 'sleep', 'dance', 'rockout')
 for path in sorted(anims):
     full = BASE + path + '.anim'
     os.makedirs(os.path.dirname(full), exist_ok=True)
@@ -205,7 +229,10 @@ for path in sorted(anims):
     bone = ('<Bone name="%s"><ParentIndex>%d</ParentIndex><TextureIndex>0</TextureIndex>'
             '<Position><X>%d</X><Y>%d</Y></Position><Rotation>0</Rotation><Scale><X>1</X><Y>1</Y></Scale></Bone>')
     bones = [('root', -1, 0, 0)] + ([(n, 0, x, y) for n, x, y in RIG] if '/HumanMale/' in path or path in held else [])
-    bones += [(n, 0, 0, 0) for n in sorted(own.get(path, set()) - {b[0] for b in bones})]
+    # A bone whose position the item asks for (a muzzle, a spell's core) stands at arm's length along the aim.
+    bones += [(n, 0, -48, 0) for n in sorted(aimed.get(path, set()) - {b[0] for b in bones})]
+    bones += [(n, 0, -4, 12) for n in sorted(own.get(path, set()) - {b[0] for b in bones})]
+    bones += [(n, 0, 0, 0) for n in sorted(named.get(path, set()) - {b[0] for b in bones})]
     lunge = sorted(ahead.get(path, set()) - {b[0] for b in bones})
     key = lambda n, t: ('<Keyframe frame="%d" trigger="%s" hflip="False" vflip="False">' % (n, t)
                         + ''.join(bone % b for b in bones + [(a, 0, -16 * n, -20) for a in lunge]) + '</Keyframe>')
@@ -218,6 +245,7 @@ for path in sorted(anims):
         if ATTACKS.search(name):
             trig[1], trig[5] = 'enableCollisions', 'disableCollisions'
         trig.update({3: t for t in sorted(TRIGGERS) if len(t) > 3 and t.lower() in name})
+    trig = dict(KEYFRAMES.get(path, trig))
     with open(full, 'w') as f:
         f.write('<Animation><FrameRate>12</FrameRate><LoopFrame>%d</LoopFrame>%s<Texture dictionary="%s" name="blank"/></Animation>\n'
                 % (0 if loops else -1, ''.join(key(n, t) for n, t in sorted(trig.items())), rel))

@@ -250,7 +250,8 @@ namespace SignsOfLife.Entities
             "getInMedBay", "cStationMount", "cStationIncline", "cStationDismount", "ladderIdle", "ladderUp", "ladderDown",
             "ladderSlideDown", "ladderMidairSnap", "ladderDismountBelow", "ladderStandingMountAbove",
             "ladderStandingMountAbove_fast", "ladderStandingMountBelow", "ladderStandingDismountAbove",
-            "ladderStandingDismountAbove_fast", "ladderStandingDismountAbovePlatform", "ladderCrouchingDismountAbove"
+            "ladderStandingDismountAbove_fast", "ladderStandingDismountAbovePlatform", "ladderCrouchingDismountAbove",
+            "bandageSelf"
         };
 
         public PlayerEntity(float x, float y, int width, int height)
@@ -262,6 +263,7 @@ namespace SignsOfLife.Entities
             _itemTexture = ContentHandler.GetTexture("SpriteSheets/InventorySpriteSheet");
             _effectsTexture = ContentHandler.GetTexture(_effectTexturePath);
             LoadAnimations(_playerGender);
+            SetCrouchOffset(false);
             UpdateConfigValues();
             Energy = MaxEnergy;
             Stamina = MaxStamina;
