@@ -5,6 +5,7 @@ using SignsOfLife.Entities.Vehicles;
 using SignsOfLife.IO;
 using SignsOfLife.Maps;
 using SignsOfLife.Prefabs.StaticPrefabs;
+using SignsOfLife.UI;
 using SignsOfLife.Utils;
 using Xunit;
 
@@ -102,6 +103,36 @@ namespace SignsOfLife.Tests
                 }
                 Assert.True(ms > 23000);
                 Assert.InRange(pod.Y + pod.Height, ground * 32 - 32, ground * 32 + 1);
+            });
+        }
+    
+        [Fact]
+        public void CodexButtonIsBackWhenTheSavedPlayerEntersTheWorldAgain()
+        {
+            _g.InWorld(() =>
+            {
+                PlayerEntity p = SpaceGame._playerEntity;
+                p.SetFlagValue("HAS_CODEX_BUTTON", true);
+                Assert.True(SaveHandler.TryForceSave());
+                Assert.True(SaveHandler.RetrievePlayerEntity(p.PlayerId).GetFlagValue("HAS_CODEX_BUTTON"));
+                SpaceGame.GetState().LoadContent();
+                bool found = false;
+                for (int x = 0; x < SpaceGame.SCREEN_WIDTH; x += 4)
+                    found |= NewHUD.GetHUDButtonAtPoint(x, 40)?.Label == "Bestiary";
+                Assert.True(found);
+            });
+        }
+    
+        [Fact]
+        public void ChangeResCommandLaysTheHudOutForTheNewSize()
+        {
+            _g.InWorld(() =>
+            {
+                int width = SpaceGame.SCREEN_WIDTH;
+                var before = NewHUD._newScrollSlots[0].X;
+                CommandHandler.HandleCommand("/changeres " + (width - 256) + " 600");
+                try { Assert.Equal(before - 256, NewHUD._newScrollSlots[0].X); }
+                finally { CommandHandler.HandleCommand("/changeres " + width + " 720"); }
             });
         }
     }
