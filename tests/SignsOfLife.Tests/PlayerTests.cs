@@ -52,6 +52,7 @@ namespace SignsOfLife.Tests
             _g.InWorld(() =>
             {
                 PlayerEntity p = SpaceGame._playerEntity;
+                _g.RunFramesUntil(() => p.IsOnGround() && !p._rolling);
                 float Speed(ActionState crouch)
                 {
                     KeyBindingsHandler.PerformAction(BindableAction.CROUCH, crouch, p, new GameTime(), SpaceGame._hud, null, 0, 0);
@@ -133,6 +134,22 @@ namespace SignsOfLife.Tests
                 CommandHandler.HandleCommand("/changeres " + (width - 256) + " 600");
                 try { Assert.Equal(before - 256, NewHUD._newScrollSlots[0].X); }
                 finally { CommandHandler.HandleCommand("/changeres " + width + " 720"); }
+            });
+        }
+    
+        [Fact]
+        public void DeathAwayFromAXenolithDropsTheBackpack()
+        {
+            _g.InWorld(() =>
+            {
+                PlayerEntity p = SpaceGame._playerEntity;
+                p.DummyHasAlienDevice = false;
+                p.GetInventory().AddItemAutoStackRandom(GameFixture.Item("sol.apple_seed", 3));
+                p.Health = 0;
+                _g.RunFramesUntil(() => p.Dying);
+                _g.RunFramesUntil(() => !p.Dying);
+                Assert.True(p.Health > 0);
+                Assert.Equal(0, p.GetInventory().CountMatchingItemType(GameFixture.Item("sol.apple_seed").NewInventoryItemType));
             });
         }
     }
