@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Microsoft.Xna.Framework;
 using SignsOfLife.Entities.Items.HeldItems.Xenoid.Spells.SpellProjectiles;
 using SignsOfLife.Entities.Items.Weapons.Guns.Projectiles;
@@ -40,18 +41,23 @@ namespace SignsOfLife.Entities.Items.HeldItems.Xenoid.Spells
             AlienEnergyCostPerShot = cost;
         }
 
+        /// <summary>
+        /// Every real spell type; SpellType.NULL is none.
+        /// </summary>
         public static IEnumerable<SpellType> AllSpellTypes
         {
-            get { return (SpellType[])Enum.GetValues(typeof(SpellType)); }
+            get { return ((SpellType[])Enum.GetValues(typeof(SpellType))).Where(spellType => spellType != SpellType.NULL); }
         }
 
         /// <summary>
-        /// Null for SpellType.NULL.
+        /// SpellType.NULL, an unbound capsule's spell, is a blank spell without symbols; an
+        /// unknown type is null.
         /// </summary>
         public static Spell GetNewSpellBySpellType(SpellType spellType)
         {
             switch (spellType)
             {
+                case SpellType.NULL: return new Spell();
                 case SpellType.FIREBALL: return new Spell(spellType, XeniteSymbol.ELEMENT_HEAT, XeniteSymbol.ACTION_HARM, XeniteSymbol.TARGET_DUMBFIRE, "xenoid_tablet_icon_fireball", 3);
                 case SpellType.FIREBALL_SEEKING: return new Spell(spellType, XeniteSymbol.ELEMENT_HEAT, XeniteSymbol.ACTION_HARM, XeniteSymbol.TARGET_SEEKING, "xenoid_tablet_icon_fireballSeeking", 4);
                 case SpellType.ANIMATE_MATERIAL_GOLEM: return new Spell(spellType, XeniteSymbol.ELEMENT_MATTER, XeniteSymbol.ACTION_ANIMATE, XeniteSymbol.TARGET_DUMBFIRE, "xenoid_tablet_icon_golem", 5);
@@ -85,6 +91,10 @@ namespace SignsOfLife.Entities.Items.HeldItems.Xenoid.Spells
         /// </summary>
         public virtual bool AttemptCast(Map map, LivingEntity owner, Vector2 emitPoint, Vector2 directionVector, int seed, float damageMod)
         {
+            if (SpellType == SpellType.NULL)
+            {
+                return false;
+            }
             if (directionVector != Vector2.Zero)
             {
                 directionVector.Normalize();

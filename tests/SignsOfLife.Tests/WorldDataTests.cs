@@ -1,0 +1,244 @@
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Input;
+using SignsOfLife.Cutscenes;
+using SignsOfLife.Entities;
+using SignsOfLife.Entities.Items;
+using SignsOfLife.Entities.Items.Consumables;
+using SignsOfLife.Entities.Items.Furniture;
+using SignsOfLife.Entities.Items.HeldItems.Consumables;
+using SignsOfLife.IO;
+using SignsOfLife.Maps;
+using SignsOfLife.Prefabs.StaticPrefabs;
+using SignsOfLife.Tiles;
+using SignsOfLife.UI.Containers;
+using SignsOfLife.Utils;
+using SignsOfLife.Types;
+using SignsOfLife.UI;
+using SignsOfLife.UI.Gumps;
+using Xunit;
+
+namespace SignsOfLife.Tests
+{
+    /// <summary>Digging drops, farming, schematics, codex and prefabs in a new world.</summary>
+    [Collection("Game")]
+    public class WorldDataTests
+    {
+        private readonly GameFixture _g;
+        public WorldDataTests(GameFixture g) { _g = g; }
+
+        [Fact]
+        public void DugDirtAndOreReachTheBackpack()
+        {
+            _g.InWorld(() =>
+            {
+                PlayerEntity player = SpaceGame._playerEntity;
+                Map map = SpaceGame._map;
+                Container inventory = player.GetInventory();
+                int dirt = inventory.CountMatchingItemType(InventoryItemType.BLOCK_ITEM, 2);
+                int ore = inventory.CountMatchingItemType(InventoryItemType.COPPER_ORE);
+                int x, y;
+                StandOnOpenGround(player, map, out x, out y);
+                map.SetTileByID(x, y, 2, false);
+                Tile tile = map.GetTileUnsafe(x, y);
+                tile.OverlayType = OverlayType.COPPER_ORE;
+                map.SetTile(x, y, tile, true);
+                for (int i = 0; i < 5 && !map.GetTileUnsafe(x, y).IsAir(); i++)
+                    TileHandler.DamageTile(player, map, 100, x, y);
+                Assert.True(map.GetTileUnsafe(x, y).IsAir());
+                AutoPickUpFor(300, () => inventory.CountMatchingItemType(InventoryItemType.COPPER_ORE) > ore);
+                Assert.Equal(dirt + 1, inventory.CountMatchingItemType(InventoryItemType.BLOCK_ITEM, 2));
+                Assert.Equal(ore + 1, inventory.CountMatchingItemType(InventoryItemType.COPPER_ORE));
+            });
+        }
+
+        [Fact]
+        public void ThrownSeedTakesRootGrowsAndIsHarvested()
+        {
+            _g.InWorld(() =>
+            {
+                PlayerEntity player = SpaceGame._playerEntity;
+                Map map = SpaceGame._map;
+                int x, y;
+                StandOnOpenGround(player, map, out x, out y);
+                for (int dx = -8; dx <= 8; dx++)
+                {
+                    map.SetTileByID(x + dx, y, 2, false);
+                    for (int dy = 1; dy < 6; dy++)
+                        map.SetTileByID(x + dx, y - dy, 0, false);
+                }
+                int lettuce = player.GetInventory().CountMatchingItemType(InventoryItemType.FOOD_LETTUCE);
+                Assert.True(CommandHandler.HandleCommand("/item 555 2"));
+                Seed seed = (Seed)player.GetInventory().FindMatchingItem(InventoryItemType.SEED_LETTUCE);
+                int frames = 0;
+                _g.RunFramesUntil(() => ++frames > 2);
+                KeyBindingsHandler.PerformAction(BindableAction.SCROLL_SLOT_7, ActionState.PRESSED, player, new GameTime(), SpaceGame._hud, null, 0, 0);
+                _g.RunFramesUntil(() => player.HeldItem == seed || ++frames > 200);
+                Assert.Same(seed, player.HeldItem);
+                seed.PrimaryAttackStart(player);
+                seed.PrimaryAttackStop(player);
+                Seed planted = null;
+                _g.RunFramesUntil(() => (planted = player.CurChunk.NearbyItems.OfType<Seed>().FirstOrDefault(s => s._planted == 1)) != null || ++frames > 300);
+                Assert.NotNull(planted);
+                planted._growTimeRemainingMS = 1;
+                ConsumableLettuce crop = null;
+                _g.RunFramesUntil(() => (crop = player.CurChunk.NearbyItems.OfType<ConsumableLettuce>().FirstOrDefault()) != null || ++frames > 600);
+                Assert.NotNull(crop);
+                Assert.Equal(GrowthState.FRUITED_PLANTED, crop.GrowthState);
+                Assert.True(CommandHandler.HandleCommand("/growthstate 2"));
+                player.X = crop.CurGlobalCenter.X - player.Width / 2;
+                AutoPickUpFor(300, () => player.GetInventory().CountMatchingItemType(InventoryItemType.FOOD_LETTUCE) > lettuce);
+                Assert.Equal(lettuce + 1, player.GetInventory().CountMatchingItemType(InventoryItemType.FOOD_LETTUCE));
+            });
+        }
+
+        [Fact]
+        public void TestAllPrefabsCommandCreatesEveryType()
+        {
+            _g.InWorld(() =>
+            {
+                Assert.True(CommandHandler.HandleCommand("/testallprefabs"));
+                var placed = SpaceGame._map._chunks.Cast<Chunk>().SelectMany(c => c.StaticPrefabs).Select(p => p.StaticPrefabType).ToList();
+                Assert.Contains(StaticPrefabType.HEPH_SIGNAGE, placed);
+                Assert.Contains(StaticPrefabType.XENOSTONE_FUEL_STALK_0, placed);
+            });
+        }
+
+        [Fact]
+        public void CodexListsCreaturesByCategoryAndAClickedEntryShowsItsText()
+        {
+            _g.InWorld(() =>
+            {
+                Bestiary codex = SpaceGame._hud._bestiary;
+                Assert.True(CommandHandler.HandleCommand("/fillcodex"));
+                if (codex.Hidden)
+                    NewHUD.TouchedHUDButtonHelper("Bestiary", true);
+                TextBox list = codex._listTextBox;
+                Assert.Contains(list.ChatLines, l => l.IsCategory && l.ChatString == "Fauna");
+                FieldInfo shown = typeof(Bestiary).GetField("_displayingCreature", BindingFlags.NonPublic | BindingFlags.Instance);
+                for (int y = 92; y < 390 && shown.GetValue(codex) == null; y += 4)
+                {
+                    UIElement ui = SpaceGame._hud.getUIElementAtPoint((int)codex.X + 120, (int)codex.Y + y);
+                    Assert.Same(codex, ui);
+                    ui.MousePressed(120, y);
+                    ui.MouseUp(120, y);
+                }
+                var entity = (LivingEntity)shown.GetValue(codex);
+                Assert.NotNull(entity);
+                Assert.StartsWith("Codex entry: ", entity.GetAGISAnalyzeDescription());
+            });
+        }
+
+        [Fact]
+        public void ElevatorPlacedInAShaftLocksInAndCarriesThePlayerUp()
+        {
+            _g.InWorld(() =>
+            {
+                PlayerEntity player = SpaceGame._playerEntity;
+                Map map = SpaceGame._map;
+                int x, y;
+                StandOnOpenGround(player, map, out x, out y);
+                x += 8;
+                for (int dy = 1; dy <= 14; dy++)
+                    for (int dx = -6; dx <= 6; dx++)
+                        map.SetTileByID(x + dx, y - dy, dx == 0 ? (dy == 1 || dy == 10 ? 1303 : 1302) : 0, false);
+                var car = (Elevator)InventoryItemHandler.GetNewItemByItemType(InventoryItemType.FREIGHT_ELEVATOR);
+                car.X = x * 32 + 16 - car.Width / 2;
+                car.Y = (y - 1) * 32 - car.Height;
+                map.ManagedAddItem(car);
+                int frames = 0;
+                _g.RunFramesUntil(() => car._lockedIn || ++frames > 60);
+                Assert.True(car._lockedIn);
+                player.X = car.CurGlobalCenter.X - player.Width / 2;
+                player.Y = car.Y - player.Height - 2;
+                _g.RunFramesUntil(() => ++frames > 90);
+                float carY = car.Y;
+                Map.OverridePowerOn = true;
+                try
+                {
+                    _g.RunFramesUntil(() => ++frames > 92);
+                    car.MoveUp();
+                    _g.RunFramesUntil(() => car.Y < carY - 5 * 32 || ++frames > 600);
+                }
+                finally { Map.OverridePowerOn = false; }
+                Assert.True(car.Y < carY - 5 * 32);
+                Assert.InRange(player.Y + player.Height, car.Y - 8, car.Y + 8);
+            });
+        }
+
+        [Fact]
+        public void HephaestusIntroFindsTheBasesBedDispenserAndTerminalWhichGreets()
+        {
+            _g.InWorld(() =>
+            {
+                PlayerEntity player = SpaceGame._playerEntity;
+                Vector2 pos = player.Pos;
+                Map heph = SpaceGame.CreateNewMap("heph", MapSize.SMALL, MapGenType.HEPHAESTUS, 1, "sandbox", false);
+                var intro = new CS_HephaestusIntro(player, heph);
+                try
+                {
+                    intro.Start();
+                    Assert.True(player.IsMounted);
+                    Assert.Contains(heph._chunks.Cast<Chunk>().SelectMany(c => c.StaticPrefabs), p => p is SP_MaterialDispenser && p.State == "dispense");
+                    for (int i = 0; i < 6; i++)
+                        intro.Update(new GameTime(System.TimeSpan.Zero, System.TimeSpan.FromMilliseconds(500)));
+                    Assert.True(player.GetFlagValue("AGISPANELSAIDHELLO"));
+                }
+                finally
+                {
+                    player.Stand();
+                    player.Pos = pos;
+                    player.DoingIntroFlags = false;
+                    player.SetFlagValue("DOINGINTROMAP", false);
+                }
+            });
+        }
+
+        [Fact]
+        public void LoadedSchematicPastesAtThePointerAndKeepsTheGroundUnderKeepCells()
+        {
+            _g.InWorld(() =>
+            {
+                PlayerEntity player = SpaceGame._playerEntity;
+                Map map = SpaceGame._map;
+                int x, y;
+                StandOnOpenGround(player, map, out x, out y);
+                x += 4;
+                y -= 3;
+                map.SetTileByID(x, y, 3, false);
+                map.SetTileByID(x + 1, y, 3, false);
+                File.WriteAllText(Path.Combine(IOHandler.FullSchematicsPath, "keep.tileprefab"),
+                    "<Schematic TileWidth=\"1\" TileHeight=\"0\"><Row>999|0|False@999|0|False,13|0|False@0|0|False</Row></Schematic>");
+                int frames = 0;
+                _g.RunFramesUntil(() => ++frames > 2);
+                Vector2 screen = SpaceGame.GetCamera().WorldToScreen(new Vector2(x * 32 + 16, y * 32 + 16));
+                Mouse.SetPosition((int)screen.X, (int)screen.Y);
+                _g.RunFramesUntil(() => ++frames > 6);
+                Assert.True(CommandHandler.HandleCommand("/ls keep"));
+                Assert.Equal(3, map.GetTileID(x, y));
+                Assert.Equal(13, map.GetTileID(x + 1, y));
+            });
+        }
+
+        /// <summary>Puts the player on the surface at a column no structure stands on.</summary>
+        private static void StandOnOpenGround(PlayerEntity player, Map map, out int x, out int y)
+        {
+            x = Map.GetTileLocAtPoint(player.CurGlobalCenter).X;
+            while (map.IsTileOccupied(x, map.GetHighestBlock(x))) x += 3;
+            y = map.GetHighestBlock(x);
+            player.X = x * 32 + 16 - player.Width / 2;
+            player.Y = y * 32 - player.Height - 2;
+        }
+
+        private void AutoPickUpFor(int maxFrames, System.Func<bool> done)
+        {
+            int autoPickup = Settings.AutoPickup, frames = 0;
+            Settings.AutoPickup = 1;
+            SpaceGame._playerEntity.GiveMegIfNeeded(InventoryItemType.WRIST_LASER_GRAB);
+            _g.RunFramesUntil(() => done() || ++frames > maxFrames);
+            Settings.AutoPickup = autoPickup;
+        }
+    }
+}
