@@ -50,7 +50,6 @@ namespace SignsOfLife.Tests
         private static Hog SpawnHog()
         {
             CommandHandler.HandleCommand("/SPAWN hog");
-            var h0 = SpaceGame._map._livingEntityDictionary.Values.OfType<Hog>().Last(); h0.CurChunk.MoveMobToChunk(h0); // TEMP until 25
             return SpaceGame._map._livingEntityDictionary.Values.OfType<Hog>().Last();
         }
 

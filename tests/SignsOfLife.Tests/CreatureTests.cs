@@ -46,7 +46,7 @@ namespace SignsOfLife.Tests
             {
                 LivingEntity hog = Spawn("hog");
                 Chunk chunk = hog.CurChunk;
-                // As a melee weapon's hit does.
+                // As a melee weapon's hit on a rigged creature does.
                 ((RiggedEntity)hog).DamagedBoneByDirectDamage(SpaceGame._playerEntity, 1000f, hog.CurGlobalCenter, null, null, DamageType.PHYSICAL);
                 _g.RunFramesUntil(() => !chunk.Mobs.Contains(hog));
                 Assert.True(hog.IsDead);
@@ -69,10 +69,9 @@ namespace SignsOfLife.Tests
                 _g.RunFramesUntil(() => ++frames > 30);
                 SpaceGame._playerEntity.X = dog.X + 600;
                 float dx = SpaceGame._playerEntity.X - dog.X;
-                frames = 0;
-                _g.RunFramesUntil(() => ++frames > 120);
+                _g.RunFramesUntil(() => SpaceGame._playerEntity.X - dog.X < dx - 200);
                 Assert.Null(dog.Target);
-                Assert.True(SpaceGame._playerEntity.X - dog.X < dx);
+                Assert.True(SpaceGame._playerEntity.X - dog.X < dx - 200);
             });
         }
 
