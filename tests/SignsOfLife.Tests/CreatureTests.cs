@@ -1,4 +1,5 @@
 using System.Linq;
+using Microsoft.Xna.Framework;
 using SignsOfLife.Entities;
 using SignsOfLife.IO;
 using SignsOfLife.Maps;
@@ -36,6 +37,7 @@ namespace SignsOfLife.Tests
                 Map loaded = SpaceGame.LoadWorld("testworld");
                 Chunk chunk = loaded.GetChunk(hog.CurChunk.X, hog.CurChunk.Y);
                 Assert.Contains(chunk.Mobs.Concat(chunk.GetQueuedMobs()), m => m.LivingEntityType == LivingEntityType.HOG);
+                SpaceGame._map.RemoveMob(hog);
             });
         }
 
@@ -72,6 +74,7 @@ namespace SignsOfLife.Tests
                 _g.RunFramesUntil(() => SpaceGame._playerEntity.X - dog.X < dx - 200);
                 Assert.Null(dog.Target);
                 Assert.True(SpaceGame._playerEntity.X - dog.X < dx - 200);
+                SpaceGame._map.RemoveMob(dog);
             });
         }
 
@@ -80,9 +83,10 @@ namespace SignsOfLife.Tests
         {
             _g.InWorld(() =>
             {
-                // What /SPAWNCRAWLER retries until it succeeds (bounded here).
+                // What /SPAWNCRAWLER retries until it succeeds (bounded here), at the spawn point.
                 Map map = SpaceGame._map;
-                Assert.Contains(Enumerable.Range(0, 50), _ => map.MobSpawnHandler.AttemptSpawnMob(SpaceGame._playerEntity.CurGlobalCenter, map, map.WorldGenDetails, true));
+                Assert.Contains(Enumerable.Range(0, 50), _ => map.MobSpawnHandler.AttemptSpawnMob(map._spawnPoint - new Vector2(0, 40), map, map.WorldGenDetails, true));
+                map.RemoveMob(LivingEntity._livingEntityByID.Values.OrderBy(m => m.LivingEntityID).Last());
             });
         }
     }
