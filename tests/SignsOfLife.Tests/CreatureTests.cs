@@ -1,4 +1,5 @@
 using System.Linq;
+using Microsoft.Xna.Framework;
 using SignsOfLife.Entities;
 using SignsOfLife.IO;
 using SignsOfLife.Maps;
@@ -36,6 +37,7 @@ namespace SignsOfLife.Tests
                 Map loaded = SpaceGame.LoadWorld("testworld");
                 Chunk chunk = loaded.GetChunk(hog.CurChunk.X, hog.CurChunk.Y);
                 Assert.Contains(chunk.Mobs.Concat(chunk.GetQueuedMobs()), m => m.LivingEntityType == LivingEntityType.HOG);
+                SpaceGame._map.RemoveMob(hog);
             });
         }
 
@@ -46,7 +48,7 @@ namespace SignsOfLife.Tests
             {
                 LivingEntity hog = Spawn("hog");
                 Chunk chunk = hog.CurChunk;
-                // As a melee weapon's hit does.
+                // As a melee weapon's hit on a rigged creature does.
                 ((RiggedEntity)hog).DamagedBoneByDirectDamage(SpaceGame._playerEntity, 1000f, hog.CurGlobalCenter, null, null, DamageType.PHYSICAL);
                 _g.RunFramesUntil(() => !chunk.Mobs.Contains(hog));
                 Assert.True(hog.IsDead);
@@ -69,10 +71,10 @@ namespace SignsOfLife.Tests
                 _g.RunFramesUntil(() => ++frames > 30);
                 SpaceGame._playerEntity.X = dog.X + 600;
                 float dx = SpaceGame._playerEntity.X - dog.X;
-                frames = 0;
-                _g.RunFramesUntil(() => ++frames > 120);
+                _g.RunFramesUntil(() => SpaceGame._playerEntity.X - dog.X < dx - 200);
                 Assert.Null(dog.Target);
-                Assert.True(SpaceGame._playerEntity.X - dog.X < dx);
+                Assert.True(SpaceGame._playerEntity.X - dog.X < dx - 200);
+                SpaceGame._map.RemoveMob(dog);
             });
         }
 
@@ -81,9 +83,10 @@ namespace SignsOfLife.Tests
         {
             _g.InWorld(() =>
             {
-                // What /SPAWNCRAWLER retries until it succeeds (bounded here).
+                // What /SPAWNCRAWLER retries until it succeeds (bounded here), at the spawn point.
                 Map map = SpaceGame._map;
-                Assert.Contains(Enumerable.Range(0, 50), _ => map.MobSpawnHandler.AttemptSpawnMob(SpaceGame._playerEntity.CurGlobalCenter, map, map.WorldGenDetails, true));
+                Assert.Contains(Enumerable.Range(0, 50), _ => map.MobSpawnHandler.AttemptSpawnMob(map._spawnPoint - new Vector2(0, 40), map, map.WorldGenDetails, true));
+                map.RemoveMob(LivingEntity._livingEntityByID.Values.OrderBy(m => m.LivingEntityID).Last());
             });
         }
     }
