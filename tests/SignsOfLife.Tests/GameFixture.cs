@@ -104,7 +104,7 @@ namespace SignsOfLife.Tests
 
         /// <summary>
         /// Runs the action in the world after undoing what earlier tests left: the player alive, at
-        /// full health, standing free on the ground where the world started them, menus closed, the
+        /// full health, hands empty, standing free on the ground where the world started them, menus closed, the
         /// mouse at the screen's centre, and only the world's own creatures about.
         /// </summary>
         public void InWorld(Action action)
@@ -118,6 +118,7 @@ namespace SignsOfLife.Tests
                 if (p.IsMounted)
                     p.Stand();
                 p._playingOverrideAnimation = false;
+                p.ResetHeldItem();
                 p.Health = p.MaxHealth;
                 p.IsMenuOpen = false;
                 foreach (LivingEntity mob in SpaceGame._map._livingEntityDictionary.Values.ToList())
