@@ -104,8 +104,9 @@ namespace SignsOfLife.Tests
 
         /// <summary>
         /// Runs the action in the world after undoing what earlier tests left: the player alive, at
-        /// full health, hands empty, standing free on the ground where the world started them, menus closed, the
-        /// mouse at the screen's centre, and only the world's own creatures about.
+        /// full health, hands empty, standing free on the ground where the world started them,
+        /// menus closed, the mouse to their right (at the screen's centre it sits on the player and
+        /// flips their facing every frame), and only the world's own creatures about.
         /// </summary>
         public void InWorld(Action action)
         {
@@ -126,7 +127,7 @@ namespace SignsOfLife.Tests
                         SpaceGame._map.RemoveMob(mob);
                 SpaceGame._map.Teleport(p, _start);
                 p.VelX = p.VelY = p.DisruptTime = 0;
-                Microsoft.Xna.Framework.Input.Mouse.SetPosition(SpaceGame.GetGraphicsDevice().Viewport.Width / 2, SpaceGame.GetGraphicsDevice().Viewport.Height / 2);
+                Microsoft.Xna.Framework.Input.Mouse.SetPosition(SpaceGame.GetGraphicsDevice().Viewport.Width / 2 + 160, SpaceGame.GetGraphicsDevice().Viewport.Height / 2);
                 action();
             });
         }
