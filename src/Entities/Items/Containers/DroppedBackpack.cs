@@ -52,8 +52,7 @@ namespace SignsOfLife.Entities.Items.Containers
                 this.GetContainerUI().AddItemRandom(equipmentContents);
             }
 
-            // A copy: adding an item here takes it out of the inventory.
-            foreach (InventoryItem item in new List<InventoryItem>(playerEntity.GetInventory().Contents))
+            foreach (InventoryItem item in playerEntity.GetInventory().Contents)
             {
                 if(item.HiddenFromPlayer && !(item is CraftingSatchel) && !(item is BlockSatchel))
                 {
