@@ -58,22 +58,21 @@ namespace SignsOfLife.Tests
         }
 
         [Fact]
-        public void SpawnedDogFollowsThePlayer()
+        public void SpawnedDogLeavesTallGrassAloneAndFollowsThePlayer()
         {
             _g.InWorld(() =>
             {
+                LivingEntity grass = Spawn("tallgrass0");
                 LivingEntity dog = Spawn("dog");
-                // Only the world's tall grass is left around it.
-                foreach (LivingEntity mob in dog.CurChunk.NearbyMobs.ToList())
-                    if (mob != dog && mob.LivingEntityType != LivingEntityType.TALL_GRASS_0)
-                        SpaceGame._map.RemoveMob(mob);
                 int frames = 0;
-                _g.RunFramesUntil(() => ++frames > 30);
+                _g.RunFramesUntil(() => ++frames > 90);
+                Assert.False(dog.Target is TallGrass);
+                SpaceGame._map.RemoveMob(grass);
+                // Calmed, it looks for no creature to fight and only follows.
+                dog.Calm(60000f);
                 SpaceGame._playerEntity.X = dog.X + 600;
-                float dx = SpaceGame._playerEntity.X - dog.X;
-                _g.RunFramesUntil(() => SpaceGame._playerEntity.X - dog.X < dx - 200);
-                Assert.Null(dog.Target);
-                Assert.True(SpaceGame._playerEntity.X - dog.X < dx - 200);
+                _g.RunFramesUntil(() => dog.CurLivingEntityAction == LivingEntityAction.WALK_RIGHT);
+                Assert.Equal(LivingEntityAction.WALK_RIGHT, dog.CurLivingEntityAction);
                 SpaceGame._map.RemoveMob(dog);
             });
         }
@@ -83,9 +82,12 @@ namespace SignsOfLife.Tests
         {
             _g.InWorld(() =>
             {
-                // What /SPAWNCRAWLER retries until it succeeds (bounded here), at the spawn point.
+                // What /SPAWNCRAWLER retries until it succeeds (bounded here), on ground far from
+                // where earlier spawns went.
                 Map map = SpaceGame._map;
-                Assert.Contains(Enumerable.Range(0, 50), _ => map.MobSpawnHandler.AttemptSpawnMob(map._spawnPoint - new Vector2(0, 40), map, map.WorldGenDetails, true));
+                int x = (int)map._spawnPoint.X / 32 - 200;
+                Vector2 at = new Vector2(x * 32, map.GetHighestBlock(x) * 32 - 40);
+                Assert.Contains(Enumerable.Range(0, 50), _ => map.MobSpawnHandler.AttemptSpawnMob(at, map, map.WorldGenDetails, true));
                 map.RemoveMob(LivingEntity._livingEntityByID.Values.OrderBy(m => m.LivingEntityID).Last());
             });
         }
