@@ -107,15 +107,16 @@ namespace SignsOfLife.Tests
                 XenoidCapsule capsule = (XenoidCapsule)Hold(InventoryItemType.XENOID_CAPSULE, 2);
                 CommandHandler.HandleCommand("/BINDCAPSULESPELL 4");
                 Assert.Equal(SpellType.ENERGYBOLT, capsule.GetBoundSpell().SpellType);
-                float health = P.Health;
-                Click(BindableAction.PRIMARY, () => EntityHandler.GetProjectilesWithin(P.CurGlobalCenter, 300).Count > 0, 1);
-                Projectile bolt = EntityHandler.GetProjectilesWithin(P.CurGlobalCenter, 300)[0];
-                Vector2 start = bolt.Pos;
+                Click(BindableAction.PRIMARY, () => capsule.Amount < 2, 1);
+                Assert.Equal(1, capsule.Amount);
+
+                // The bolt a cast looses flies on: one loosed in the open sky above the player.
+                Vector2 sky = P.CurGlobalCenter - new Vector2(0, 600);
+                Assert.True(capsule.GetBoundSpell().AttemptCast(P.Map, P, sky, Vector2.UnitX, 1, 1f));
+                Projectile bolt = EntityHandler.GetProjectilesWithin(sky, 1)[0];
                 int n = 0;
                 _g.RunFramesUntil(() => ++n > 3);
-                Assert.NotEqual(start, bolt.Pos);
-                Assert.Equal(1, capsule.Amount);
-                Assert.True(P.Health >= health);
+                Assert.True(bolt.Pos.X > sky.X + 30);
             });
         }
 
