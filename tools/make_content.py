@@ -122,7 +122,7 @@ for path, anims in SCML.items():
 
 # Demina animations (.anim) and texture dictionaries (.tdict) under Content/Runtime/Base/, for every path the
 # code names (string constants of the same file resolved): one blank-textured bone per animation.
-anims, tdicts, held, own, aimed, ahead = set(), {}, set(), {}, {}, {}
+anims, tdicts, held, own, aimed, ahead, named, blade = set(), {}, set(), {}, {}, {}, {}, {}
 for src, text in sources.items():
     consts = dict(re.findall(r'(\w+)\s*=\s*@?"([^"]*)"', text))
     for arg in re.findall(r'GetAnimation\(([^()]*?)\)', text):
@@ -138,6 +138,9 @@ for src, text in sources.items():
                 aimed.setdefault(''.join(vals).replace('\\', '/'), set()).update(re.findall(r'GetGlobalBonePosition\(\w+, "(\w+)"', text))
             # A creature's melee bones (AddBoneCollisionPoint), thrust out ahead of it (rigs face left) at chest height.
             ahead.setdefault(''.join(vals).replace('\\', '/'), set()).update(re.findall(r'AddBoneCollisionPoint\("(\w+)"', text))
+            # Every animation carries the bones its file looks up: its *BoneName fields and GetBoneTransformIndex("name").
+            named.setdefault(''.join(vals).replace('\\', '/'), set()).update(
+                re.findall(r'\w*[Bb]one\w*\s*=\s*"(\w+)"', text) + re.findall(r'GetBoneTransformIndex\("(\w+)"\)', text))
 names_in = lambda t: set(re.findall(r'"([A-Za-z][\w\-]*)"', t))
 for path in {n for n in literals if re.fullmatch(r'[\w/ ]+(Dict|Map|_dict)', n) and '/' in n and not re.match('SpriteSheets/(?!Animations/)', n)}:
     # Subclasses pass their sprite names to the base class that loads the dictionary.
@@ -153,8 +156,11 @@ for folder, prefix in (('Sword', 'sword'), ('Spear', 'spear'), ('Axe', 'axe')):
     base = 'Animations/Weapons/Melee/%s/%s' % (folder, prefix)
     anims.update(base + s for s in ('_hold', '_idle', '_combo_1', '_combo_2'))
     held.update(base + s for s in ('_hold', '_idle', '_combo_1', '_combo_2'))
-    own.update({base + s: {prefix} for s in ('_hold', '_idle', '_combo_1', '_combo_2')})  # the blade, the weapon's collision bone
     tdicts[base + 'Dict'] = melee
+    # The blade is the bone named for the weapon kind (its collision bone); through the hit window it sweeps
+    # from the shoulder down to the feet just ahead of the player (the hold's +x is ahead, +y up).
+    for s in ('_hold', '_idle', '_combo_1', '_combo_2'):
+        blade[base + s] = [prefix]
 # Rigged structures: AddAnimations(prefix, states...) loads prefix + state; a prefix held in a variable is
 # one of the animation-path literals of the class or of the classes that derive from it.
 for path, text in sources.items():
@@ -229,9 +235,11 @@ for path in sorted(anims):
     # A bone whose position the item asks for (a muzzle, a spell's core) stands at arm's length along the aim.
     bones += [(n, 0, -48, 0) for n in sorted(aimed.get(path, set()) - {b[0] for b in bones})]
     bones += [(n, 0, -4, 12) for n in sorted(own.get(path, set()) - {b[0] for b in bones})]
+    bones += [(n, 0, 0, 0) for n in sorted(named.get(path, set()) - {b[0] for b in bones})]
     lunge = sorted(ahead.get(path, set()) - {b[0] for b in bones})
     key = lambda n, t: ('<Keyframe frame="%d" trigger="%s" hflip="False" vflip="False">' % (n, t)
-                        + ''.join(bone % b for b in bones + [(a, 0, -16 * n, -20) for a in lunge]) + '</Keyframe>')
+                        + ''.join(bone % b for b in bones + [(a, 0, -16 * n, -20) for a in lunge]
+                                                    + [(b, 0, 0, 60 - 48 * n) for b in blade.get(path, [])]) + '</Keyframe>')
     loops = any(w in path.lower() for w in LOOPING)
     # The player leaves the ground on jumpBegin's doJump; one-shot animations end on animationComplete, attacks
     # open and close their hit window, and one named for a trigger the code waits on raises it midway.
