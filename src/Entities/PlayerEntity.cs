@@ -462,8 +462,7 @@ namespace SignsOfLife.Entities
         private const float AIM_TURN_RATE_PER_MS = 0.015f, MAX_HEAD_TILT_RAD = 0.6f;
 
         /// <summary>
-        /// The local player faces the mouse, the arm aims at it (rotation 0 points straight ahead,
-        /// mirrored when facing left, as the held items turn it back into a direction) and the
+        /// The local player faces the mouse, the arm aims at it (rotation 0 points up) and the
         /// head tilts toward it; both ease toward their targets, and snap when the player turns.
         /// While an unequip animation plays the arm is left to the animation.
         /// </summary>
@@ -482,7 +481,7 @@ namespace SignsOfLife.Entities
 
             Vector2 shoulder = GetGlobalBonePosition(_frontUpperArmBoneName, Vector2.Zero);
             Vector2 toMouse = mousePos - shoulder;
-            float aim = FacingLeft ? (float)Math.Atan2(-toMouse.Y, -toMouse.X) : (float)Math.Atan2(toMouse.Y, toMouse.X);
+            float aim = (float)Math.Atan2(toMouse.Y, toMouse.X) + MathHelper.PiOver2;
             if (_limitedAimAngleTime > 0f)
             {
                 aim = MathHelper.Clamp(aim, -_limitedAimAngle, _limitedAimAngle);
