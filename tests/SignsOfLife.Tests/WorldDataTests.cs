@@ -32,15 +32,11 @@ namespace SignsOfLife.Tests
         [Fact]
         public void DugDirtAndOreReachTheBackpack()
         {
-            _g.InWorld(() =>
+            OnOpenGround(40, (player, map, x, y) =>
             {
-                PlayerEntity player = SpaceGame._playerEntity;
-                Map map = SpaceGame._map;
                 Container inventory = player.GetInventory();
                 int dirt = inventory.CountMatchingItemType(InventoryItemType.BLOCK_ITEM, 2);
                 int ore = inventory.CountMatchingItemType(InventoryItemType.COPPER_ORE);
-                int x, y;
-                StandOnOpenGround(player, map, out x, out y);
                 map.SetTileByID(x, y, 2, false);
                 Tile tile = map.GetTileUnsafe(x, y);
                 tile.OverlayType = OverlayType.COPPER_ORE;
@@ -57,12 +53,8 @@ namespace SignsOfLife.Tests
         [Fact]
         public void ThrownSeedTakesRootGrowsAndIsHarvested()
         {
-            _g.InWorld(() =>
+            OnOpenGround(90, (player, map, x, y) =>
             {
-                PlayerEntity player = SpaceGame._playerEntity;
-                Map map = SpaceGame._map;
-                int x, y;
-                StandOnOpenGround(player, map, out x, out y);
                 for (int dx = -8; dx <= 8; dx++)
                 {
                     map.SetTileByID(x + dx, y, 2, false);
@@ -77,13 +69,19 @@ namespace SignsOfLife.Tests
                 KeyBindingsHandler.PerformAction(BindableAction.SCROLL_SLOT_7, ActionState.PRESSED, player, new GameTime(), SpaceGame._hud, null, 0, 0);
                 _g.RunFramesUntil(() => player.HeldItem == seed || ++frames > 200);
                 Assert.Same(seed, player.HeldItem);
+                Vector2 aim = SpaceGame.GetCamera().WorldToScreen(player.CurGlobalCenter + new Vector2(96, -160));
+                Mouse.SetPosition((int)aim.X, (int)aim.Y);
+                _g.RunFramesUntil(() => true);
                 seed.PrimaryAttackStart(player);
+                seed.PrimaryAttackUpdate(new GameTime(System.TimeSpan.Zero, System.TimeSpan.FromMilliseconds(300)), player);
                 seed.PrimaryAttackStop(player);
                 Seed planted = null;
+                frames = 0;
                 _g.RunFramesUntil(() => (planted = player.CurChunk.NearbyItems.OfType<Seed>().FirstOrDefault(s => s._planted == 1)) != null || ++frames > 300);
                 Assert.NotNull(planted);
                 planted._growTimeRemainingMS = 1;
                 ConsumableLettuce crop = null;
+                frames = 0;
                 _g.RunFramesUntil(() => (crop = player.CurChunk.NearbyItems.OfType<ConsumableLettuce>().FirstOrDefault()) != null || ++frames > 600);
                 Assert.NotNull(crop);
                 Assert.Equal(GrowthState.FRUITED_PLANTED, crop.GrowthState);
@@ -99,10 +97,14 @@ namespace SignsOfLife.Tests
         {
             _g.InWorld(() =>
             {
+                var before = SpaceGame._map._chunks.Cast<Chunk>().SelectMany(c => c.StaticPrefabs).ToList();
                 Assert.True(CommandHandler.HandleCommand("/testallprefabs"));
-                var placed = SpaceGame._map._chunks.Cast<Chunk>().SelectMany(c => c.StaticPrefabs).Select(p => p.StaticPrefabType).ToList();
-                Assert.Contains(StaticPrefabType.HEPH_SIGNAGE, placed);
-                Assert.Contains(StaticPrefabType.XENOSTONE_FUEL_STALK_0, placed);
+                var placed = SpaceGame._map._chunks.Cast<Chunk>().SelectMany(c => c.StaticPrefabs).Except(before).Distinct().ToList();
+                SpaceGame._playerEntity.GiveMegIfNeeded(InventoryItemType.WRIST_LASER);
+                foreach (StaticPrefab prefab in placed)
+                    SpaceGame._map.RemoveStaticPrefab(prefab);
+                Assert.Contains(placed, p => p.StaticPrefabType == StaticPrefabType.HEPH_SIGNAGE);
+                Assert.Contains(placed, p => p.StaticPrefabType == StaticPrefabType.XENOSTONE_FUEL_STALK_0);
             });
         }
 
@@ -134,12 +136,8 @@ namespace SignsOfLife.Tests
         [Fact]
         public void ElevatorPlacedInAShaftLocksInAndCarriesThePlayerUp()
         {
-            _g.InWorld(() =>
+            OnOpenGround(140, (player, map, x, y) =>
             {
-                PlayerEntity player = SpaceGame._playerEntity;
-                Map map = SpaceGame._map;
-                int x, y;
-                StandOnOpenGround(player, map, out x, out y);
                 x += 8;
                 for (int dy = 1; dy <= 14; dy++)
                     for (int dx = -6; dx <= 6; dx++)
@@ -192,6 +190,8 @@ namespace SignsOfLife.Tests
                     player.Pos = pos;
                     player.DoingIntroFlags = false;
                     player.SetFlagValue("DOINGINTROMAP", false);
+                    foreach (LivingEntity mob in heph._chunks.Cast<Chunk>().SelectMany(c => c.Mobs).ToList())
+                        LivingEntity._livingEntityByID.Remove(mob.LivingEntityID);
                 }
             });
         }
@@ -199,12 +199,8 @@ namespace SignsOfLife.Tests
         [Fact]
         public void LoadedSchematicPastesAtThePointerAndKeepsTheGroundUnderKeepCells()
         {
-            _g.InWorld(() =>
+            OnOpenGround(190, (player, map, x, y) =>
             {
-                PlayerEntity player = SpaceGame._playerEntity;
-                Map map = SpaceGame._map;
-                int x, y;
-                StandOnOpenGround(player, map, out x, out y);
                 x += 4;
                 y -= 3;
                 map.SetTileByID(x, y, 3, false);
@@ -222,14 +218,39 @@ namespace SignsOfLife.Tests
             });
         }
 
-        /// <summary>Puts the player on the surface at a column no structure stands on.</summary>
-        private static void StandOnOpenGround(PlayerEntity player, Map map, out int x, out int y)
+        /// <summary>
+        /// Runs body in the world with the player on the surface near a column of its own to each
+        /// test, where no structure stands; the player and its backpack are put back afterwards.
+        /// </summary>
+        private void OnOpenGround(int column, System.Action<PlayerEntity, Map, int, int> body)
         {
-            x = Map.GetTileLocAtPoint(player.CurGlobalCenter).X;
-            while (map.IsTileOccupied(x, map.GetHighestBlock(x))) x += 3;
-            y = map.GetHighestBlock(x);
-            player.X = x * 32 + 16 - player.Width / 2;
-            player.Y = y * 32 - player.Height - 2;
+            _g.InWorld(() =>
+            {
+                PlayerEntity player = SpaceGame._playerEntity;
+                Map map = SpaceGame._map;
+                Vector2 pos = player.Pos;
+                var held = player.GetInventory().AllItemsRecursive();
+                int x = map.GetNumCols() / 2 + column;
+                while (map.IsTileOccupied(x, map.GetHighestBlock(x)) || FloraNear(map, x * 32)) x += 3;
+                int y = map.GetHighestBlock(x);
+                player.X = x * 32 + 16 - player.Width / 2;
+                player.Y = y * 32 - player.Height - 2;
+                try { body(player, map, x, y); }
+                finally
+                {
+                    player.Pos = pos;
+                    foreach (InventoryItem item in player.GetInventory().AllItemsRecursive().Except(held).ToList())
+                        item.getContainer().RemoveItem(item);
+                }
+            });
+        }
+
+        private static bool FloraNear(Map map, float px)
+        {
+            Chunk chunk = map.GetChunkAtPoint(new Vector2(px, map.GetHighestBlock((int)(px / 32)) * 32));
+            return chunk.NewTrees.Any(t => System.Math.Abs(t._trunkBase.Center.X - px) < 400)
+                || chunk.NearbyBushes.Any(b => System.Math.Abs(b.BaseCenter.X - px) < 400)
+                || chunk.NearbyItems.Any(i => System.Math.Abs(i.CurGlobalCenter.X - px) < 400);
         }
 
         private void AutoPickUpFor(int maxFrames, System.Func<bool> done)

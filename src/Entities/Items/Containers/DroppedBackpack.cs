@@ -52,7 +52,8 @@ namespace SignsOfLife.Entities.Items.Containers
                 this.GetContainerUI().AddItemRandom(equipmentContents);
             }
 
-            foreach (InventoryItem item in playerEntity.GetInventory().Contents)
+            // A copy is walked: AddItem takes each item out of the backpack it comes from.
+            foreach (InventoryItem item in new List<InventoryItem>(playerEntity.GetInventory().Contents))
             {
                 if(item.HiddenFromPlayer && !(item is CraftingSatchel) && !(item is BlockSatchel))
                 {
