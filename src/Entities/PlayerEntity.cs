@@ -246,11 +246,12 @@ namespace SignsOfLife.Entities
             "combatIdle", "combatWalk", "combatBackpedal", "combatAttackFwd", "manAttackHeavy", "manCrouchAttack",
             "shieldBash", "shieldFlinch", "shieldTransition", "backpack", "backpackEnter", "backpackExit", "recall",
             "recallEntry", "recallExit", "respawnerStepUp", "respawnerStepDown", "dieStomachBurst", "grappleAnchorWall",
-            "suspend", "suspendAscend", "suspendDescend", "getInBed", "inBed", "getOutBed", "getInChair", "getOutChair",
+            "suspend", "suspendAscend", "suspendDescend", "getInBed", "inBed", "getOutBed", "getInChair", "sit", "sitToilet", "getOutChair",
             "getInMedBay", "cStationMount", "cStationIncline", "cStationDismount", "ladderIdle", "ladderUp", "ladderDown",
             "ladderSlideDown", "ladderMidairSnap", "ladderDismountBelow", "ladderStandingMountAbove",
             "ladderStandingMountAbove_fast", "ladderStandingMountBelow", "ladderStandingDismountAbove",
-            "ladderStandingDismountAbove_fast", "ladderStandingDismountAbovePlatform", "ladderCrouchingDismountAbove"
+            "ladderStandingDismountAbove_fast", "ladderStandingDismountAbovePlatform", "ladderCrouchingDismountAbove",
+            "bandageSelf"
         };
 
         public PlayerEntity(float x, float y, int width, int height)
@@ -262,6 +263,7 @@ namespace SignsOfLife.Entities
             _itemTexture = ContentHandler.GetTexture("SpriteSheets/InventorySpriteSheet");
             _effectsTexture = ContentHandler.GetTexture(_effectTexturePath);
             LoadAnimations(_playerGender);
+            SetCrouchOffset(false);
             UpdateConfigValues();
             Energy = MaxEnergy;
             Stamina = MaxStamina;

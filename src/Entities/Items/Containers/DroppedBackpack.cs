@@ -52,7 +52,7 @@ namespace SignsOfLife.Entities.Items.Containers
                 this.GetContainerUI().AddItemRandom(equipmentContents);
             }
 
-            // A copy is walked: AddItem takes each item out of the backpack it comes from.
+            // A copy: adding an item here takes it out of the inventory.
             foreach (InventoryItem item in new List<InventoryItem>(playerEntity.GetInventory().Contents))
             {
                 if(item.HiddenFromPlayer && !(item is CraftingSatchel) && !(item is BlockSatchel))
