@@ -55,10 +55,10 @@ namespace SignsOfLife.Tests
         {
             OnOpenGround(90, (player, map, x, y) =>
             {
-                for (int dx = -8; dx <= 8; dx++)
+                for (int dx = -4; dx <= 24; dx++)
                 {
                     map.SetTileByID(x + dx, y, 2, false);
-                    for (int dy = 1; dy < 6; dy++)
+                    for (int dy = 1; dy < 9; dy++)
                         map.SetTileByID(x + dx, y - dy, 0, false);
                 }
                 int lettuce = player.GetInventory().CountMatchingItemType(InventoryItemType.FOOD_LETTUCE);
@@ -220,7 +220,8 @@ namespace SignsOfLife.Tests
 
         /// <summary>
         /// Runs body in the world with the player on the surface near a column of its own to each
-        /// test, where no structure stands; the player and its backpack are put back afterwards.
+        /// test, where no structure stands; the player, its backpack and the pointer are put back
+        /// afterwards.
         /// </summary>
         private void OnOpenGround(int column, System.Action<PlayerEntity, Map, int, int> body)
         {
@@ -229,6 +230,7 @@ namespace SignsOfLife.Tests
                 PlayerEntity player = SpaceGame._playerEntity;
                 Map map = SpaceGame._map;
                 Vector2 pos = player.Pos;
+                MouseState pointer = Mouse.GetState();
                 var held = player.GetInventory().AllItemsRecursive();
                 int x = map.GetNumCols() / 2 + column;
                 while (map.IsTileOccupied(x, map.GetHighestBlock(x)) || FloraNear(map, x * 32)) x += 3;
@@ -239,8 +241,11 @@ namespace SignsOfLife.Tests
                 finally
                 {
                     player.Pos = pos;
+                    Mouse.SetPosition(pointer.X, pointer.Y);
                     foreach (InventoryItem item in player.GetInventory().AllItemsRecursive().Except(held).ToList())
                         item.getContainer().RemoveItem(item);
+                    player.ResetHeldItem();
+                    NewHUD.CalculateSlots();
                 }
             });
         }
@@ -248,9 +253,9 @@ namespace SignsOfLife.Tests
         private static bool FloraNear(Map map, float px)
         {
             Chunk chunk = map.GetChunkAtPoint(new Vector2(px, map.GetHighestBlock((int)(px / 32)) * 32));
-            return chunk.NewTrees.Any(t => System.Math.Abs(t._trunkBase.Center.X - px) < 400)
-                || chunk.NearbyBushes.Any(b => System.Math.Abs(b.BaseCenter.X - px) < 400)
-                || chunk.NearbyItems.Any(i => System.Math.Abs(i.CurGlobalCenter.X - px) < 400);
+            return chunk.NewTrees.Any(t => System.Math.Abs(t._trunkBase.Center.X - px) < 900)
+                || chunk.NearbyBushes.Any(b => System.Math.Abs(b.BaseCenter.X - px) < 900)
+                || chunk.NearbyItems.Any(i => System.Math.Abs(i.CurGlobalCenter.X - px) < 900);
         }
 
         private void AutoPickUpFor(int maxFrames, System.Func<bool> done)
