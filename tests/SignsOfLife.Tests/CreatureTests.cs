@@ -16,8 +16,11 @@ namespace SignsOfLife.Tests
 
         private static LivingEntity Spawn(string name)
         {
+            // The newcomer in this world's list: IDs restart from the saved count on a load, and
+            // other maps a test made stay in the shared lookup.
+            var before = SpaceGame._map._livingEntityDictionary.Values.ToList();
             Assert.True(CommandHandler.HandleCommand("/SPAWN " + name));
-            return LivingEntity._livingEntityByID.Values.OrderBy(m => m.LivingEntityID).Last();
+            return SpaceGame._map._livingEntityDictionary.Values.Except(before).Single();
         }
 
         [Fact]
