@@ -104,9 +104,9 @@ namespace SignsOfLife.Tests
 
         /// <summary>
         /// Runs the action in the world after undoing what earlier tests left: the player alive, at
-        /// full health, hands empty, standing free on the ground where the world started them,
-        /// menus closed, the mouse to their right (at the screen's centre it sits on the player and
-        /// flips their facing every frame), and only the world's own creatures about.
+        /// full health and stamina, hands empty, standing free on the ground where the world
+        /// started them, menus closed, the mouse to their right (at the screen's centre it sits on
+        /// the player and flips their facing every frame), and only the world's own creatures about.
         /// </summary>
         public void InWorld(Action action)
         {
@@ -121,6 +121,7 @@ namespace SignsOfLife.Tests
                 p._playingOverrideAnimation = false;
                 p.ResetHeldItem();
                 p.Health = p.MaxHealth;
+                p.Stamina = p.MaxStamina;
                 p.IsMenuOpen = false;
                 foreach (LivingEntity mob in SpaceGame._map._livingEntityDictionary.Values.ToList())
                     if (!_worldMobs.Contains(mob.LivingEntityID) && !(mob is PlayerEntity) && mob.CurChunk != null)
