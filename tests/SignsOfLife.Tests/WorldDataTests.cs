@@ -173,6 +173,7 @@ namespace SignsOfLife.Tests
             {
                 PlayerEntity player = SpaceGame._playerEntity;
                 Vector2 pos = player.Pos;
+                Map world = SpaceGame._map;
                 Map heph = SpaceGame.CreateNewMap("heph", MapSize.SMALL, MapGenType.HEPHAESTUS, 1, "sandbox", false);
                 var intro = new CS_HephaestusIntro(player, heph);
                 try
@@ -186,6 +187,7 @@ namespace SignsOfLife.Tests
                 }
                 finally
                 {
+                    SpaceGame._map = world;
                     player.Stand();
                     player.Pos = pos;
                     player.DoingIntroFlags = false;
