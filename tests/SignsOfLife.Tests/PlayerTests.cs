@@ -53,10 +53,13 @@ namespace SignsOfLife.Tests
             {
                 PlayerEntity p = SpaceGame._playerEntity;
                 _g.RunFramesUntil(() => p.IsOnGround() && !p._rolling);
+                int presses = 0;
                 float Speed(ActionState crouch)
                 {
                     KeyBindingsHandler.PerformAction(BindableAction.CROUCH, crouch, p, new GameTime(), SpaceGame._hud, null, 0, 0);
-                    KeyBindingsHandler.PerformAction(BindableAction.RIGHT, ActionState.PRESSED, p, new GameTime(), SpaceGame._hud, null, 0, 0);
+                    // Presses a minute apart, so they are never a double tap (a dodge).
+                    var time = new GameTime(System.TimeSpan.FromMinutes(++presses), System.TimeSpan.Zero);
+                    KeyBindingsHandler.PerformAction(BindableAction.RIGHT, ActionState.PRESSED, p, time, SpaceGame._hud, null, 0, 0);
                     int n = 0;
                     _g.RunFramesUntil(() => ++n > 20);
                     KeyBindingsHandler.PerformAction(BindableAction.RIGHT, ActionState.RELEASED, p, new GameTime(), SpaceGame._hud, null, 0, 0);
