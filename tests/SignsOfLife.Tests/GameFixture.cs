@@ -129,6 +129,9 @@ namespace SignsOfLife.Tests
                 SpaceGame._map.Teleport(p, _start);
                 p.VelX = p.VelY = p.DisruptTime = 0;
                 Microsoft.Xna.Framework.Input.Mouse.SetPosition(SpaceGame.GetGraphicsDevice().Viewport.Width / 2 + 160, SpaceGame.GetGraphicsDevice().Viewport.Height / 2);
+                // One frame alive, so a death that ended in the last frame of an earlier test is over.
+                int frames = 0;
+                RunFramesUntil(() => ++frames > 1);
                 action();
             });
         }
