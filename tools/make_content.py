@@ -157,8 +157,8 @@ for folder, prefix in (('Sword', 'sword'), ('Spear', 'spear'), ('Axe', 'axe')):
     anims.update(base + s for s in ('_hold', '_idle', '_combo_1', '_combo_2'))
     held.update(base + s for s in ('_hold', '_idle', '_combo_1', '_combo_2'))
     tdicts[base + 'Dict'] = melee
-    # The blade is the bone named for the weapon kind (its collision bone); through the hit window it sweeps
-    # from the shoulder down to the feet just ahead of the player (the hold's +x is ahead, +y up).
+    # The blade is the bone named for the weapon kind (its collision bone); through the hit window it thrusts
+    # out from the shoulder along the aim (the hold's -x, as the aimed bones).
     for s in ('_hold', '_idle', '_combo_1', '_combo_2'):
         blade[base + s] = [prefix]
 # Rigged structures: AddAnimations(prefix, states...) loads prefix + state; a prefix held in a variable is
@@ -239,7 +239,7 @@ for path in sorted(anims):
     lunge = sorted(ahead.get(path, set()) - {b[0] for b in bones})
     key = lambda n, t: ('<Keyframe frame="%d" trigger="%s" hflip="False" vflip="False">' % (n, t)
                         + ''.join(bone % b for b in bones + [(a, 0, -16 * n, -20) for a in lunge]
-                                                    + [(b, 0, 0, 60 - 48 * n) for b in blade.get(path, [])]) + '</Keyframe>')
+                                                    + [(b, 0, 60 - 48 * n, 0) for b in blade.get(path, [])]) + '</Keyframe>')
     loops = any(w in path.lower() for w in LOOPING)
     # The player leaves the ground on jumpBegin's doJump; one-shot animations end on animationComplete, attacks
     # open and close their hit window, and one named for a trigger the code waits on raises it midway.

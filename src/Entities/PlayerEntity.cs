@@ -462,9 +462,10 @@ namespace SignsOfLife.Entities
         private const float AIM_TURN_RATE_PER_MS = 0.015f, MAX_HEAD_TILT_RAD = 0.6f;
 
         /// <summary>
-        /// The local player faces the mouse, the arm aims at it (rotation 0 points up) and the
-        /// head tilts toward it; both ease toward their targets, and snap when the player turns.
-        /// While an unequip animation plays the arm is left to the animation.
+        /// The local player faces the mouse, the arm aims at it (rotation 0 points straight ahead,
+        /// whichever way the player faces) and the head tilts toward it; both ease toward their
+        /// targets, and snap when the player turns. While an unequip animation plays the arm is
+        /// left to the animation.
         /// </summary>
         private void HandleRotation(GameTime gameTime, bool animTransition)
         {
@@ -481,7 +482,7 @@ namespace SignsOfLife.Entities
 
             Vector2 shoulder = GetGlobalBonePosition(_frontUpperArmBoneName, Vector2.Zero);
             Vector2 toMouse = mousePos - shoulder;
-            float aim = (float)Math.Atan2(toMouse.Y, toMouse.X) + MathHelper.PiOver2;
+            float aim = MathHelper.WrapAngle((float)Math.Atan2(toMouse.Y, toMouse.X) + (FacingLeft ? MathHelper.Pi : 0f));
             if (_limitedAimAngleTime > 0f)
             {
                 aim = MathHelper.Clamp(aim, -_limitedAimAngle, _limitedAimAngle);

@@ -107,8 +107,15 @@ namespace SignsOfLife.Tests
                 XenoidCapsule capsule = (XenoidCapsule)Hold(InventoryItemType.XENOID_CAPSULE, 2);
                 CommandHandler.HandleCommand("/BINDCAPSULESPELL 4");
                 Assert.Equal(SpellType.ENERGYBOLT, capsule.GetBoundSpell().SpellType);
+                // Aimed to the player's left, as the mouse does: the bolt flies toward the aim point.
+                Vector2 aim = P.CurGlobalCenter - new Vector2(300, 0);
+                Vector2 screen = SpaceGame.GetCamera().WorldToScreen(aim);
+                Microsoft.Xna.Framework.Input.Mouse.SetPosition((int)screen.X, (int)screen.Y);
+                _g.RunFramesUntil(() => Math.Abs(P.HoldRotation - P.DestHoldRotation) < 0.01f);
                 Click(BindableAction.PRIMARY, () => capsule.Amount < 2, 1);
                 Assert.Equal(1, capsule.Amount);
+                Projectile cast = EntityHandler.GetProjectilesWithin(P.CurGlobalCenter, 200)[0];
+                Assert.True(Vector2.Dot(Vector2.Normalize(cast.Velocity), Vector2.Normalize(aim - cast.Pos)) > 0.9f);
 
                 // The bolt a cast looses flies on: one loosed in the open sky above the player.
                 Vector2 sky = P.CurGlobalCenter - new Vector2(0, 600);
