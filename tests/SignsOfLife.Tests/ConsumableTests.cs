@@ -107,8 +107,8 @@ namespace SignsOfLife.Tests
                 XenoidCapsule capsule = (XenoidCapsule)Hold(InventoryItemType.XENOID_CAPSULE, 2);
                 CommandHandler.HandleCommand("/BINDCAPSULESPELL 4");
                 Assert.Equal(SpellType.ENERGYBOLT, capsule.GetBoundSpell().SpellType);
-                // Aimed to the player's left, as the mouse does: the bolt flies toward the aim point.
-                Vector2 aim = P.CurGlobalCenter - new Vector2(300, 0);
+                // Aimed up ahead, as the mouse does: the bolt flies toward the aim point.
+                Vector2 aim = P.CurGlobalCenter + new Vector2(300, -300);
                 Vector2 screen = SpaceGame.GetCamera().WorldToScreen(aim);
                 Microsoft.Xna.Framework.Input.Mouse.SetPosition((int)screen.X, (int)screen.Y);
                 _g.RunFramesUntil(() => Math.Abs(P.HoldRotation - P.DestHoldRotation) < 0.01f);
