@@ -52,8 +52,9 @@ namespace SignsOfLife.Tests
 
         private static Hog SpawnHog()
         {
+            var before = SpaceGame._map._livingEntityDictionary.Values.ToList();
             CommandHandler.HandleCommand("/SPAWN hog");
-            return SpaceGame._map._livingEntityDictionary.Values.OfType<Hog>().Last();
+            return SpaceGame._map._livingEntityDictionary.Values.Except(before).OfType<Hog>().Single();
         }
 
         [Fact]
