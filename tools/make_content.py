@@ -102,20 +102,28 @@ SCML = {  # .scml path under Content/ -> the animation names the code plays on i
     'Spriter/Xenoid/XenoidTotem/xenoidTotem': MOB + 'emerge retract single_action',
     'Spriter/GGTest/dingus': MOB,
     'Spriter/BuffMechingtonMk2/buffMechingtonMk2': MOB + 'chargeUp charge_release close_vent_chest dead fire jump_jet land lay_egg '
-        'open_vent_chest open_vent_head open_vent_tail roost stagger_chest',
+        'open_vent_chest open_vent_head open_vent_tail roost stagger_chest charge_buildUp fall hover stagger_head stagger_tail walk_2x '
+        'melee_scratch peck_ground melee_peck_windup explosive_peck',
     'Spriter/BuffMechingtonMk2/bmw_wingbeam_scml': 'idle fire',
     'Spriter/Structures/Environmental/LivingXenostone/livingXenostone': 'idle homeward',
     'Spriter/Structures/Environmental/XenostoneFuelStalk/xenostoneFuelStalk': 'charged depleted destroyed',
     'Runtime/Base/Spriter/plant': 'idle stump disturb fall_left fall_right',
     'Runtime/Base/Spriter/fx': 'play',
 }
+# One-shot animations (the code plays them once and acts on their Spriter event, raised as it ends; a
+# transition into an animation starts it at the progress of the one before):
+# path -> {animation: event}.
+SCML_ONCE = {'Spriter/BuffMechingtonMk2/buffMechingtonMk2': {'lay_egg': 'LayEgg'}}
 # A creature's placeholder art is a plain visible box (as the player's body is), so it can be seen in play.
 CREATURE_RGBA = (170, 70, 60, 255)
 for path, anims in SCML.items():
     full = 'Content/' + path + '.scml'
     png(os.path.join(os.path.dirname(full), 'blank.png'), rgba=CREATURE_RGBA if re.match('Spriter/(Creatures|Xenoid|BuffMechingtonMk2|GGTest)/', path) else (0, 0, 0, 0))
-    a = ''.join('<animation id="%d" name="%s" length="500"><mainline><key id="0"><object_ref id="0" timeline="0" key="0" z_index="0"/></key></mainline>'
-                '<timeline id="0" name="body"><key id="0"><object folder="0" file="0"/></key></timeline></animation>\n' % (i, n) for i, n in enumerate(anims.split()))
+    once = SCML_ONCE.get(path, {})
+    a = ''.join('<animation id="%d" name="%s" length="500"%s><mainline><key id="0"><object_ref id="0" timeline="0" key="0" z_index="0"/></key></mainline>'
+                '<timeline id="0" name="body"><key id="0"><object folder="0" file="0"/></key></timeline>%s</animation>\n'
+                % ((i, n, ' looping="false"', '<eventline id="0" name="%s"><key id="0" time="500"/></eventline>' % once[n]) if n in once else (i, n, '', ''))
+                for i, n in enumerate(anims.split()))
     with open(full, 'w') as f:
         f.write('<spriter_data><folder id="0"><file id="0" name="blank.png" width="16" height="16"/></folder><tag_list/><atlas/>\n'
                 '<entity id="0" name="%s">\n%s</entity></spriter_data>\n' % (os.path.basename(path), a))

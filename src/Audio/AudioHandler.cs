@@ -543,6 +543,11 @@ namespace SignsOfLife.Audio
         /// </summary>
         public static void PlaySongOnBoombox(Boombox boombox, string cueString)
         {
+            if (!SpaceGame.AUDIO_ENABLED)
+            {
+                return;
+            }
+
             _boomboxTimeMS = 0.0f;
             _curActiveBoombox = boombox;
             _curActiveBoomboxCue = GetCue(cueString);

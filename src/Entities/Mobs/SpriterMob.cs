@@ -368,7 +368,7 @@ namespace SignsOfLife.Entities.Mobs
                 return CurGlobalCenter;
             Vector2 anchor = new Vector2(X + Width / 2 + _animationOffsetX, Y + Height + _animationOffsetY);
             Vector2 position = SpriterUtils.GetSpriterGlobalBonePosition(_animator, boneName, anchor);
-            if (position == anchor && SpriterUtils.GetSpriterBoneDataByName(_animator, boneName) == null && !_animator.FrameData.PointData.ContainsKey(boneName))
+            if (position == Vector2.Zero && SpriterUtils.GetSpriterBoneDataByName(_animator, boneName) == null && !_animator.FrameData.PointData.ContainsKey(boneName))
                 return CurGlobalCenter;
             if (offset != Vector2.Zero)
             {
