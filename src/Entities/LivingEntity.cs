@@ -867,9 +867,6 @@ namespace SignsOfLife.Entities
         /// </summary>
         public virtual void DamagedByDirectDamage(DynamicEntity entityDamager, float damage, Vector2 collisionPoint, float criticalMultiplier, DamageType damageType, Bone bone, string boneName, float armorPiercingPercent)
         {
-            if (damageType == DamageType.FALL)
-                damage *= _livingEntityStatusEffects.FallDamageModifier;
-
             DealDamage(damage * criticalMultiplier, 0f, armorPiercingPercent, entityDamager, damageType, collisionPoint, bone, boneName);
             DamagedByEntity(entityDamager);
         }

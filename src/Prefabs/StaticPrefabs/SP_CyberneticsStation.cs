@@ -86,6 +86,7 @@ namespace SignsOfLife.Prefabs.StaticPrefabs
             else if (current != "idle" && current != "reclined" && _patient == SpaceGame._playerEntity)
             {
                 SetState("reclined", false);
+                SpaceGame._hud._cyberneticsWindow.InstallPendingImplant();
                 SpaceGame._hud._cyberneticsWindow.FinishedSurgeryAction();
             }
         }
