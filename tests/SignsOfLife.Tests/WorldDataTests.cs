@@ -210,10 +210,17 @@ namespace SignsOfLife.Tests
                 File.WriteAllText(Path.Combine(IOHandler.FullSchematicsPath, "keep.tileprefab"),
                     "<Schematic TileWidth=\"1\" TileHeight=\"0\"><Row>999|0|False@999|0|False,13|0|False@0|0|False</Row></Schematic>");
                 int frames = 0;
-                _g.RunFramesUntil(() => ++frames > 2);
-                Vector2 screen = SpaceGame.GetCamera().WorldToScreen(new Vector2(x * 32 + 16, y * 32 + 16));
+                Vector2 target = new Vector2(x * 32 + 16, y * 32 + 16), screen = Vector2.Zero;
+                // the camera still follows the moved player: point once it stands still
+                _g.RunFramesUntil(() =>
+                {
+                    Vector2 last = screen;
+                    screen = SpaceGame.GetCamera().WorldToScreen(target);
+                    return ++frames > 2 && screen == last;
+                });
                 Mouse.SetPosition((int)screen.X, (int)screen.Y);
-                _g.RunFramesUntil(() => ++frames > 6);
+                frames = 0;
+                _g.RunFramesUntil(() => ++frames > 4);
                 Assert.True(CommandHandler.HandleCommand("/ls keep"));
                 Assert.Equal(3, map.GetTileID(x, y));
                 Assert.Equal(13, map.GetTileID(x + 1, y));
