@@ -190,14 +190,19 @@ tdicts.setdefault('Animations/HumanMale/humanMale_Dict', set()).update(
     | set().union(*(names_in(t) for p, t in sources.items() if '/Items/Armor/' in p.replace(os.sep, '/')))  # armour draws from it too
     | set(re.findall(r'"(bandage_\w+)"', player)))  # and the bandages wrapped over its parts
 BASE = 'Content/Runtime/Base/'
-def tdict(path, names, png_name='blank.png', rgba=None, size=16, origin=(8, 8)):
-    png(os.path.join(os.path.dirname(path), png_name), size, size, rgba or ((200, 160, 120, 255) if '/HumanMale/' in path else (0, 0, 0, 0)))
+def tdict(path, names, png_name='blank.png', rgba=None, size=16, origin=(8, 8), wide=False):
+    png(os.path.join(os.path.dirname(path), png_name), size * len(names | {'blank'}) if wide else size, size,
+        rgba or ((200, 160, 120, 255) if '/HumanMale/' in path else (0, 0, 0, 0)))
     with open(path, 'w') as f:
         f.write('<TextureDictionary><TexturePath>%s</TexturePath>\n' % png_name + ''.join(
             '<Texture name="%s"><X>%d</X><Y>0</Y><Width>%d</Width><Height>%d</Height><OriginX>%d</OriginX><OriginY>%d</OriginY></Texture>\n'
             % ((n, size * i, size, size) + origin) for i, n in enumerate(sorted(names | {'blank'}))) + '</TextureDictionary>\n')  # distinct regions: code keys on them
+# A shield's board is drawn from its dictionary, a flat visible sheet as wide as its entries, each a board big enough
+# to cover a charging creature's tusks: a hit on the raised shield is tested on its pixels (AdditionalRig.IsAtPoint).
+SKINS = {'Animations/Shields/': ('Animations/Shields/shieldDict', {'shield_wooden': 'shield_wooden'})}
+BOARD = {'rgba': (150, 110, 60, 255), 'size': 48, 'origin': (24, 24), 'wide': True}
 for path, names in tdicts.items():
-    tdict(BASE + path + '.tdict', names)
+    tdict(BASE + path + '.tdict', names, **(BOARD if path in [d for d, _ in SKINS.values()] else {}))
 tdict(BASE + 'blank.tdict', set())
 # Creatures stand a 32-pixel box on their rig's root.
 tdict(BASE + 'creature.tdict', set(), 'creature.png', CREATURE_RGBA, 32, (16, 32))
@@ -229,8 +234,12 @@ for path in sorted(anims):
     tex = BASE + ('Animations/HumanMale/humanMale_Dict.tdict' if '/HumanMale/' in path else
                   'creature.tdict' if path.startswith(CREATURE_ANIMS) and path not in held else 'blank.tdict')
     rel = os.path.relpath(tex, os.path.dirname(full)).replace(os.sep, '/')
-    bone = ('<Bone name="%s"><ParentIndex>%d</ParentIndex><TextureIndex>0</TextureIndex>'
-            '<Position><X>%d</X><Y>%d</Y></Position><Rotation>0</Rotation><Scale><X>1</X><Y>1</Y></Scale></Bone>')
+    skin = next((s for d, s in SKINS.items() if path.startswith(d)), None)
+    textures = '<Texture dictionary="%s" name="blank"/>' % rel + ''.join(
+        '<Texture dictionary="%s.tdict" name="%s"/>' % (os.path.basename(skin[0]), t) for t in (skin[1].values() if skin else ()))
+    bone = lambda b: ('<Bone name="%s"><ParentIndex>%d</ParentIndex><TextureIndex>%d</TextureIndex>'
+                      '<Position><X>%d</X><Y>%d</Y></Position><Rotation>0</Rotation><Scale><X>1</X><Y>1</Y></Scale></Bone>'
+                      % (b[:2] + (1 + list(skin[1]).index(b[0]) if skin and b[0] in skin[1] else 0,) + b[2:]))
     bones = [('root', -1, 0, 0)] + ([(n, 0, x, y) for n, x, y in RIG] if '/HumanMale/' in path or path in held else [])
     # A bone whose position the item asks for (a muzzle, a spell's core) stands at arm's length along the aim.
     bones += [(n, 0, -48, 0) for n in sorted(aimed.get(path, set()) - {b[0] for b in bones})]
@@ -238,7 +247,7 @@ for path in sorted(anims):
     bones += [(n, 0, 0, 0) for n in sorted(named.get(path, set()) - {b[0] for b in bones})]
     lunge = sorted(ahead.get(path, set()) - {b[0] for b in bones})
     key = lambda n, t: ('<Keyframe frame="%d" trigger="%s" hflip="False" vflip="False">' % (n, t)
-                        + ''.join(bone % b for b in bones + [(a, 0, -16 * n, -20) for a in lunge]
+                        + ''.join(bone(b) for b in bones + [(a, 0, -16 * n, -20) for a in lunge]
                                                     + [(b, 0, 60 - 48 * n, 0) for b in blade.get(path, [])]) + '</Keyframe>')
     loops = any(w in path.lower() for w in LOOPING)
     # The player leaves the ground on jumpBegin's doJump; one-shot animations end on animationComplete, attacks
@@ -251,8 +260,8 @@ for path in sorted(anims):
         trig.update({3: t for t in sorted(TRIGGERS) if len(t) > 3 and t.lower() in name})
     trig = dict(KEYFRAMES.get(path, trig))
     with open(full, 'w') as f:
-        f.write('<Animation><FrameRate>12</FrameRate><LoopFrame>%d</LoopFrame>%s<Texture dictionary="%s" name="blank"/></Animation>\n'
-                % (0 if loops else -1, ''.join(key(n, t) for n, t in sorted(trig.items())), rel))
+        f.write('<Animation><FrameRate>12</FrameRate><LoopFrame>%d</LoopFrame>%s%s</Animation>\n'
+                % (0 if loops else -1, ''.join(key(n, t) for n, t in sorted(trig.items())), textures))
 
 # Every PNG a JSON content file names.
 for path in glob.glob('Content/Runtime/Base/**/*.json', recursive=True):

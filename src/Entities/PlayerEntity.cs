@@ -260,6 +260,9 @@ namespace SignsOfLife.Entities
             _inventory = new Inventory(this, 0, 0);
             _equipment = new Equipment(this);
             _aiEntity = new AIEntity(this);
+            // The player's rig is drawn mirrored while not flipped (DrawInWorld), the reverse of a
+            // creature's, so its bones and attached rigs are placed the same way.
+            ReversedDirection = true;
             _itemTexture = ContentHandler.GetTexture("SpriteSheets/InventorySpriteSheet");
             _effectsTexture = ContentHandler.GetTexture(_effectTexturePath);
             LoadAnimations(_playerGender);
@@ -365,6 +368,7 @@ namespace SignsOfLife.Entities
         {
             _heldItem = null;
             _nextHeldItem = null;
+            _heldItemRig = null;
         }
 
         /// <summary>

@@ -251,6 +251,13 @@ namespace SignsOfLife.Entities.Items.HeldItems.Melee.Shields
             this._curPlayerEntity = playerEntity;
         }
 
+        public override void Unequipped()
+        {
+            base.Unequipped();
+
+            this._curPlayerEntity._heldItemRig = null;
+        }
+
         public override void UpdateQuickSlot(GameTime gameTime, Map map, PlayerEntity playerEntity)
         {
             base.UpdateQuickSlot(gameTime, map, playerEntity);
@@ -406,6 +413,14 @@ namespace SignsOfLife.Entities.Items.HeldItems.Melee.Shields
             {
                 rotation = (playerEntity.PointRotation);
             }
+
+            // While raised, hits are tested on the shield's own rig first (a block).
+            if (playerEntity._heldItemRig == null)
+            {
+                playerEntity._heldItemRig = new AdditionalRig(playerEntity, playerEntity._frontUpperArmBoneName, this._holdAnimationPlayer, rotation, new string[] { "origin", "man_upperarm_front", "man_forearm_front", "man_upperarm_back", "man_forearm_back", "man_hand_front", "man_hand_back" }, Vector2.Zero);
+                playerEntity._heldItemRig._textureBoundReplacementDict = this._textureBoundReplacementDict;
+            }
+            playerEntity._heldItemRig.SetRotation(rotation);
         }
 
         public override void PrimaryAttackUpdate(GameTime gameTime, PlayerEntity playerEntity)
@@ -469,6 +484,9 @@ namespace SignsOfLife.Entities.Items.HeldItems.Melee.Shields
             {
                 this._holdAnimationPlayer.TransitionToAnimation("lower", 0.25f);
             }
+
+            if (!this._holding)
+                playerEntity._heldItemRig = null;
 
             this._holding = false;
         }
