@@ -48,6 +48,8 @@ namespace SignsOfLife.Tests
                 Assert.Equal(health - hog._meleeDamage * shield.DamageModifier, p.Health, 1);
                 KeyBindingsHandler.PerformAction(BindableAction.SHIELD_BLOCK, ActionState.RELEASED, p, new GameTime(), SpaceGame._hud, null, 0, 0);
                 p.Equipment.EquipShield(null);
+                p.EquipHeldItem(null, false);
+                _g.RunFramesUntil(() => p._displayingHeldItem == null);
             });
         }
     }
