@@ -9,6 +9,7 @@ using SignsOfLife.Entities.HeldItems;
 using SignsOfLife.Entities.Items;
 using SignsOfLife.Entities.Items.Accessories;
 using SignsOfLife.Entities.Items.Armor;
+using SignsOfLife.Entities.Items.HeldItems.Melee.Shields;
 using SignsOfLife.IO;
 using SignsOfLife.Maps;
 using SignsOfLife.Prefabs.StaticPrefabs;
@@ -474,6 +475,24 @@ namespace SignsOfLife
                 {
                     ReturnGrabbedItem();
                     ((ArmorItem)item).Use(player, hud, map);
+                }
+                else if (to == hud.getEquipWindow() && item is Shield shield)
+                {
+                    // As a dropped backpack puts one back: the shield sits centred in its slot and
+                    // is worn; a shield worn before goes back to the inventory.
+                    ReturnGrabbedItem();
+                    from.RemoveItem(item);
+                    Shield worn = player.Equipment.Shield;
+                    if (worn != null)
+                    {
+                        to.RemoveItem(worn);
+                        player.GetInventory().AddItemRandom(worn, false);
+                    }
+                    Rectangle slot = hud.getEquipWindow()._equipShieldBounds;
+                    shield.LocalX = slot.X + slot.Width / 2 - shield.Width / 2;
+                    shield.LocalY = slot.Y + slot.Height / 2 - shield.Height / 2;
+                    to.AddItem(shield);
+                    player.Equipment.EquipShield(shield);
                 }
                 else if (to == hud.getEquipWindow() && item is Accessory)
                 {
