@@ -535,6 +535,7 @@ namespace SignsOfLife
             {
                 taken = prefab.ItemDroppedOnMe(item, globalMouse);
             }
+            Vector2 worldPos = SpaceGame.GetCamera().ScreenToWorld(new Vector2(from.X + item.LocalX, from.Y + item.LocalY));
             ReturnGrabbedItem();
             if (taken || _hackyReturnValue)
             {
@@ -545,7 +546,6 @@ namespace SignsOfLife
                 return;
             }
 
-            Vector2 worldPos = SpaceGame.GetCamera().ScreenToWorld(new Vector2(mx - _originLocalGrabPosition.X, my - _originLocalGrabPosition.Y));
             if (GeomUtils.distance(globalMouse.X, globalMouse.Y, player.CurGlobalCenter.X, player.CurGlobalCenter.Y) <= player.GrabRange &&
                 map.CanEntityFitPrecise(item, worldPos) &&
                 map.IsLineOfSight(player._laserGlobalCenter, globalMouse, null, false))
@@ -661,6 +661,10 @@ namespace SignsOfLife
             {
                 _grabbedItem.LocalX = (int)(mx - _grabbedItemContainer.X - _originLocalGrabPosition.X);
                 _grabbedItem.LocalY = (int)(my - _grabbedItemContainer.Y - _originLocalGrabPosition.Y);
+                if (ui == null)
+                {
+                    _grabbedItem.DraggingOverWorld(map, _grabbedItemContainer, _grabbedItem);
+                }
             }
 
             if (LeftReleased())
