@@ -5,6 +5,7 @@ using SignsOfLife.Entities;
 using SignsOfLife.Entities.Items;
 using SignsOfLife.Entities.Items.Furniture;
 using SignsOfLife.Maps;
+using SignsOfLife.UI;
 using Xunit;
 
 namespace SignsOfLife.Tests
@@ -35,11 +36,15 @@ namespace SignsOfLife.Tests
                 player.X = car.CurGlobalCenter.X - player.Width / 2;
                 player.Y = car.Y - player.Height - 2;
                 int frames = 0;
+                var hidden = new System.Collections.Generic.List<UIElement>();
                 _g.RunFramesUntil(() => ++frames > 30);
                 Map.OverridePowerOn = true;
                 try
                 {
                     Vector2 target = SpaceGame.GetCamera().WorldToScreen(new Vector2(x * 32 + 16, (y - 7) * 32 + 16));
+                    // A window an earlier test left open there would take the click.
+                    for (UIElement ui; (ui = SpaceGame._hud.getUIElementAtPoint((int)target.X, (int)target.Y)) != null; hidden.Add(ui))
+                        ui.Hidden = true;
                     GameInput._currentMouseState = new MouseState((int)target.X, (int)target.Y, 0, ButtonState.Released, ButtonState.Released, ButtonState.Pressed, ButtonState.Released, ButtonState.Released);
                     car.Update(new GameTime(TimeSpan.Zero, TimeSpan.FromMilliseconds(16)), map);
                     _g.RunFramesUntil(() => car.Y <= (y - 7) * 32 || ++frames > 400);
@@ -49,6 +54,7 @@ namespace SignsOfLife.Tests
                 finally
                 {
                     Map.OverridePowerOn = false;
+                    hidden.ForEach(ui => ui.Hidden = false);
                     map.RemoveItemFromWorld(car);
                     player.Pos = pos;
                 }
