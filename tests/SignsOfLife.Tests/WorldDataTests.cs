@@ -141,7 +141,7 @@ namespace SignsOfLife.Tests
                 x += 8;
                 for (int dy = 1; dy <= 14; dy++)
                     for (int dx = -6; dx <= 6; dx++)
-                        map.SetTileByID(x + dx, y - dy, dx == 0 ? (dy == 1 || dy == 10 ? 1303 : 1302) : 0, false);
+                        map.SetTileByID(x + dx, y - dy, dx == 0 ? (dy == 1 || dy == 10 ? 1301 : 1300) : 0, false);
                 var car = (Elevator)InventoryItemHandler.GetNewItemByItemType(InventoryItemType.FREIGHT_ELEVATOR);
                 car.X = x * 32 + 16 - car.Width / 2;
                 car.Y = (y - 1) * 32 - car.Height;
