@@ -84,11 +84,14 @@ namespace SignsOfLife.Tests
                 int count = player.GetInventory().CountMatchingItemType(type) + 6;
                 player.GetInventory().AddItemAutoStackRandom(GameFixture.Item("sol.peach_seed", 6));
                 Assert.Equal(count, player.GetInventory().CountMatchingItemType(type));
+                var stack = player.GetInventory().Contents.First(i => i.NewInventoryItemType == type);
                 Assert.True(SaveHandler.TryForceSave());
                 PlayerEntity loaded = SaveHandler.RetrievePlayerEntity(player.PlayerId);
                 Assert.Equal("Tester", loaded.Name);
                 Assert.Equal("testworld", loaded.LastMapName);
                 Assert.Equal(count, loaded.GetInventory().CountMatchingItemType(type));
+                var back = loaded.GetInventory().Contents.First(i => i.NewInventoryItemType == type);
+                Assert.Equal((stack.LocalX, stack.LocalY), (back.LocalX, back.LocalY));
             });
         }
 

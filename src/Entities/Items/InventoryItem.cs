@@ -726,8 +726,9 @@ namespace SignsOfLife.Entities.Items
 
         public virtual void WriteXMLAttributes(XmlWriter xmlWriter)
         {
-            WriteAttribute(xmlWriter, "X", X.ToString(CultureInfo.InvariantCulture));
-            WriteAttribute(xmlWriter, "Y", Y.ToString(CultureInfo.InvariantCulture));
+            // an item in a container keeps its place in the window
+            WriteAttribute(xmlWriter, "X", (IsInWorld ? X : LocalX).ToString(CultureInfo.InvariantCulture));
+            WriteAttribute(xmlWriter, "Y", (IsInWorld ? Y : LocalY).ToString(CultureInfo.InvariantCulture));
             WriteAttribute(xmlWriter, "Amount", _amount.ToString(CultureInfo.InvariantCulture));
             WriteAttribute(xmlWriter, "Guid", InventoryItemGuid.ToString());
             if (HueColor != Color.Transparent)
@@ -756,12 +757,12 @@ namespace SignsOfLife.Entities.Items
             XAttribute attribute = itemXMLData.Attribute("X");
             if (attribute != null)
             {
-                X = float.Parse(attribute.Value, CultureInfo.InvariantCulture);
+                X = LocalX = float.Parse(attribute.Value, CultureInfo.InvariantCulture);
             }
             attribute = itemXMLData.Attribute("Y");
             if (attribute != null)
             {
-                Y = float.Parse(attribute.Value, CultureInfo.InvariantCulture);
+                Y = LocalY = float.Parse(attribute.Value, CultureInfo.InvariantCulture);
             }
             DisplayPos = Pos;
             attribute = itemXMLData.Attribute("Amount");
