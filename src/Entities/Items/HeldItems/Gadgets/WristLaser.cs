@@ -52,9 +52,9 @@ namespace SignsOfLife.Entities.Items.HeldItems.Gadgets
 
             IntPoint? hitTile = null;
             _beamEnd = _beamStart + direction * length;
-            for (float travelled = 0; travelled <= length; travelled += TRACE_STEP)
+            for (float travelled = 0; travelled < length + TRACE_STEP; travelled += TRACE_STEP)
             {
-                Vector2 point = _beamStart + direction * travelled;
+                Vector2 point = _beamStart + direction * Math.Min(travelled, length);
                 if (!map.GetTileAtPoint(point).IsAir())
                 {
                     hitTile = Map.GetTileLocAtPoint(point);
