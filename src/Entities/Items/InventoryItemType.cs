@@ -309,6 +309,7 @@ namespace SignsOfLife.Entities.Items
         GHOST_HIDE_TORSO = 302,
         GLOWSTICK = 303,
         GOLD_INGOT = 304,
+        GOLD_ORE = 15006,
         GRANITE_AXE = 305,
         GRENADE_LAUNCHER = 306,
         GREY_ROCK = 307,
