@@ -161,6 +161,9 @@ for folder, prefix in (('Sword', 'sword'), ('Spear', 'spear'), ('Axe', 'axe')):
     # out from the shoulder along the aim (the hold's -x, as the aimed bones).
     for s in ('_hold', '_idle', '_combo_1', '_combo_2'):
         blade[base + s] = [prefix]
+# The hoe's blade strikes out along the aim the same way, into the ground the player points at.
+for s in ('_default', '_swing'):
+    blade['Animations/Weapons/Melee/Tools/hoe/hoe' + s] = ['hoe']
 # Rigged structures: AddAnimations(prefix, states...) loads prefix + state; a prefix held in a variable is
 # one of the animation-path literals of the class or of the classes that derive from it.
 for path, text in sources.items():
@@ -236,6 +239,7 @@ for path in sorted(anims):
     bones += [(n, 0, -48, 0) for n in sorted(aimed.get(path, set()) - {b[0] for b in bones})]
     bones += [(n, 0, -4, 12) for n in sorted(own.get(path, set()) - {b[0] for b in bones})]
     bones += [(n, 0, 0, 0) for n in sorted(named.get(path, set()) - {b[0] for b in bones})]
+    bones = [b for b in bones if b[0] not in blade.get(path, [])]  # a blade bone is keyed below
     lunge = sorted(ahead.get(path, set()) - {b[0] for b in bones})
     key = lambda n, t: ('<Keyframe frame="%d" trigger="%s" hflip="False" vflip="False">' % (n, t)
                         + ''.join(bone % b for b in bones + [(a, 0, -16 * n, -20) for a in lunge]
