@@ -85,12 +85,12 @@ namespace SignsOfLife.Tests
         {
             _g.InWorld(() =>
             {
-                // What /SPAWNCRAWLER retries until it succeeds (bounded here), on ground far from
-                // where earlier spawns went.
+                // What /SPAWNCRAWLER retries until it succeeds (bounded here; few samples find open
+                // ground), on ground far from where earlier spawns went.
                 Map map = SpaceGame._map;
                 int x = (int)map._spawnPoint.X / 32 - 200;
                 Vector2 at = new Vector2(x * 32, map.GetHighestBlock(x) * 32 - 40);
-                Assert.Contains(Enumerable.Range(0, 50), _ => map.MobSpawnHandler.AttemptSpawnMob(at, map, map.WorldGenDetails, true));
+                Assert.Contains(Enumerable.Range(0, 500), _ => map.MobSpawnHandler.AttemptSpawnMob(at, map, map.WorldGenDetails, true));
                 map.RemoveMob(LivingEntity._livingEntityByID.Values.OrderBy(m => m.LivingEntityID).Last());
             });
         }
