@@ -61,7 +61,7 @@ namespace SignsOfLife.Tests
                     var time = new GameTime(System.TimeSpan.FromMinutes(++presses), System.TimeSpan.Zero);
                     KeyBindingsHandler.PerformAction(BindableAction.RIGHT, ActionState.PRESSED, p, time, SpaceGame._hud, null, 0, 0);
                     int n = 0;
-                    _g.RunFramesUntil(() => ++n > 20);
+                    _g.RunFramesUntil(() => ++n > 20 && p.IsOnGround() && !p._rolling);
                     KeyBindingsHandler.PerformAction(BindableAction.RIGHT, ActionState.RELEASED, p, new GameTime(), SpaceGame._hud, null, 0, 0);
                     return p.Speed;
                 }
