@@ -54,6 +54,7 @@ namespace SignsOfLife.Tests
                 Drag(new Vector2(window.X + window._equipShieldBounds.Center.X, window.Y + window._equipShieldBounds.Center.Y), new Vector2(200, 200));
                 Assert.Null(p.Equipment.Shield);
                 Assert.Same(bag, shield.getContainer());
+                bag.Hidden = window.Hidden = true;
             });
         }
     }
