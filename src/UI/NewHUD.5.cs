@@ -185,6 +185,12 @@ namespace SignsOfLife.UI
                 _crosshairCircleAlpha = Math.Max(0f, _crosshairCircleAlpha - GLOW_FADE_PER_MS * elapsedMS);
             }
 
+            // Damage numbers rise and fade over their life, then go.
+            if (SpaceGame._curGameTime != null)
+                foreach (FloatingText floatingText in _floatingDamages)
+                    floatingText.Update(SpaceGame._curGameTime);
+            _floatingDamages.RemoveAll(floatingText => floatingText._isDead);
+
             if (_activePlayerEntity == null)
                 return;
 

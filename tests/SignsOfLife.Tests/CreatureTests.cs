@@ -89,7 +89,15 @@ namespace SignsOfLife.Tests
                 // ground), on ground far from where earlier spawns went.
                 Map map = SpaceGame._map;
                 int x = (int)map._spawnPoint.X / 32 - 200;
-                Vector2 at = new Vector2(x * 32, map.GetHighestBlock(x) * 32 - 40);
+                int y = map.GetHighestBlock(x);
+                // ground of the spawn group's tile, whatever the biome there
+                for (int dx = -15; dx <= 15; dx++)
+                {
+                    map.SetTileByID(x + dx, y, 2, false);
+                    for (int dy = 1; dy < 9; dy++)
+                        map.SetTileByID(x + dx, y - dy, 0, false);
+                }
+                Vector2 at = new Vector2(x * 32, y * 32 - 40);
                 Assert.Contains(Enumerable.Range(0, 500), _ => map.MobSpawnHandler.AttemptSpawnMob(at, map, map.WorldGenDetails, true));
                 map.RemoveMob(LivingEntity._livingEntityByID.Values.OrderBy(m => m.LivingEntityID).Last());
             });

@@ -74,6 +74,21 @@ namespace SignsOfLife.Tests
         }
     
         [Fact]
+        public void DamageNumbersFadeAndGo()
+        {
+            _g.InWorld(() =>
+            {
+                var shown = (System.Collections.IList)typeof(NewHUD).GetField("_floatingDamages",
+                    System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null);
+                NewHUD.AddFloatingText(SpaceGame._map, SpaceGame._playerEntity.CurGlobalCenter, 5, Color.Red);
+                Assert.NotEmpty(shown);
+                DateTime end = DateTime.Now.AddSeconds(10);
+                _g.RunFramesUntil(() => shown.Count == 0 || DateTime.Now > end);
+                Assert.Empty(shown);
+            });
+        }
+
+        [Fact]
         public void HostilitySurvivesASave()
         {
             _g.InWorld(() =>
