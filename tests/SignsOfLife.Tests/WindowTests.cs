@@ -6,6 +6,7 @@ using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using SignsOfLife.Entities;
 using SignsOfLife.Entities.Items;
+using SignsOfLife.Entities.Items.HeldItems.Melee.Shields;
 using SignsOfLife.States;
 using SignsOfLife.UI;
 using SignsOfLife.UI.Containers;
@@ -137,6 +138,28 @@ namespace SignsOfLife.Tests
                 Drag(At(window, helmet), new Vector2(200, 200));
                 Assert.Null(p.Equipment.Helmet);
                 Assert.Same(bag, helmet.getContainer());
+            });
+        }
+
+        [Fact]
+        public void ShieldDroppedOnTheEquipWindowIsWornAndDraggedBackComesOff()
+        {
+            _g.InWorld(() =>
+            {
+                PlayerEntity p = SpaceGame._playerEntity;
+                Inventory bag = OpenBag();
+                CommandHandler.HandleCommand("/ITEM 673");
+                InventoryItem shield = bag.Contents.Find(i => i is Shield);
+                var window = SpaceGame._hud._equipWindow;
+                window.Hidden = false;
+                window.X = 600;
+                window.Y = 0;
+                Drag(At(bag, shield), new Vector2(window.X + 10, window.Y + 10));
+                Assert.Same(shield, p.Equipment.Shield);
+                Drag(At(window, shield), new Vector2(200, 200));
+                Assert.Null(p.Equipment.Shield);
+                Assert.Same(bag, shield.getContainer());
+                bag.Hidden = window.Hidden = true;
             });
         }
     }
