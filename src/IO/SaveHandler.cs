@@ -752,6 +752,21 @@ namespace SignsOfLife.IO
         }
 
         /// <summary>
+        /// The newest character whose row was saved on this world; the last created character
+        /// when none was.
+        /// </summary>
+        public static int GetPlayerIdOnWorld(MapData mapData)
+        {
+            using (SqliteConnection cn = OpenPlayers())
+            using (SqliteCommand cmd = CreateCommand(cn, null, "SELECT MAX(PlayerId) FROM players WHERE UniverseName=@universeName AND MapName=@mapName;",
+                new SQLiteParameter("@universeName", mapData._universeName), new SQLiteParameter("@mapName", mapData._mapName)))
+            {
+                object playerId = cmd.ExecuteScalar();
+                return playerId is long ? (int)(long)playerId : Settings.LastPlayerID;
+            }
+        }
+
+        /// <summary>
         /// The saved player with this ID, or null when there is none.
         /// </summary>
         public static PlayerEntity RetrievePlayerEntity(int playerId)

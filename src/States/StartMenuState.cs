@@ -604,7 +604,7 @@ namespace SignsOfLife.States
         }
 
         /// <summary>
-        /// Lists the saved worlds; picking one loads it with the last played character.
+        /// Lists the saved worlds; picking one loads it with the character saved on it.
         /// </summary>
         private class LoadGameMenu : SubMenu
         {
@@ -655,7 +655,7 @@ namespace SignsOfLife.States
                     return;
                 }
                 SaveHandler.UniverseName = mapData._universeName;
-                PlayerEntity player = SaveHandler.RetrievePlayerEntity(Settings.LastPlayerID);
+                PlayerEntity player = SaveHandler.RetrievePlayerEntity(SaveHandler.GetPlayerIdOnWorld(mapData));
                 if (player == null)
                 {
                     _state.AddPopup(new PromptMenu("No saved character was found. Start a new game to create one."));
