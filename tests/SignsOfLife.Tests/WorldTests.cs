@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using System.Reflection;
+using Microsoft.Xna.Framework;
 using SignsOfLife.Entities;
 using SignsOfLife.IO;
 using SignsOfLife.Maps;
@@ -60,12 +61,7 @@ namespace SignsOfLife.Tests
                 int id = map.GetTileID(x, y) == 2 ? 3 : 2;
                 map.SetTileByID(x, y, id, false);
                 Assert.True(SaveHandler.TryForceSave());
-                // As the main menu's Load Game list does when the world's button is pressed.
-                var menuState = new StartMenuState();
-                var menu = (StartMenuState.SubMenu)Activator.CreateInstance(typeof(StartMenuState).GetNestedType("LoadGameMenu", BindingFlags.NonPublic), menuState);
-                menuState.OpenMenu(menu);
-                menu.GetType().GetMethod("ButtonPressed", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(menu, new object[] { "testworld" });
-                _g.RunFramesUntil(() => SpaceGame.GetState() is GameState && SpaceGame._map != map);
+                LoadFromMenu("testworld");
                 Map loaded = SpaceGame._map;
                 Assert.NotSame(map, loaded);
                 Assert.Equal(id, loaded.GetTileID(x, y));
@@ -93,6 +89,48 @@ namespace SignsOfLife.Tests
                 var back = loaded.GetInventory().Contents.First(i => i.NewInventoryItemType == type);
                 Assert.Equal((stack.LocalX, stack.LocalY), (back.LocalX, back.LocalY));
             });
+        }
+
+        [Fact]
+        public void LoadGamePutsTheCharacterSavedOnTheWorldWhereTheyWere()
+        {
+            _g.InWorld(() =>
+            {
+                PlayerEntity tester = SpaceGame._playerEntity;
+                SpaceGame._map.Teleport(tester, tester.Pos + new Vector2(320, 0));
+                Assert.True(SaveHandler.TryForceSave());
+                float savedX = tester.X;
+                // A later new game: another character on a Hephaestus world of its own.
+                var other = new PlayerEntity(0, 0, 37, 112) { PlayerId = ++Settings.LastPlayerID, PlayerUUID = Guid.NewGuid(), Name = "Other" };
+                other.SetSkinColor(SkinColor.FAIR);
+                other.SetHairColor(HairColor.BROWN);
+                other.SetFaceVariation("1");
+                other.SetHairVariation("hair_male_short");
+                other._hasDoneIntro = true;
+                other.SetFlagValue("HASAIACTIVATOR", true);
+                var loading = new MapLoadingState(true);
+                SpaceGame.SetState(loading);
+                SpaceGame._playerEntity = other;
+                loading.CreateNewMap("testheph", MapSize.SMALL, MapGenType.HEPHAESTUS, 1, true);
+                _g.RunFramesUntil(() => SpaceGame.GetState() is GameState || SpaceGame.DEBUG_EXCEPTION != null);
+                Assert.Equal(MapGenType.HEPHAESTUS, SpaceGame._map.MapGenType);
+                LoadFromMenu("testworld");
+                PlayerEntity loaded = SpaceGame._playerEntity;
+                Assert.Equal(tester.PlayerId, loaded.PlayerId);
+                Assert.Equal(savedX, loaded.X, 1);
+                Assert.False(loaded.GetFlagValue("HASAIACTIVATOR"));
+            });
+        }
+
+        /// <summary>As the main menu's Load Game list does when the world's button is pressed.</summary>
+        private void LoadFromMenu(string worldName)
+        {
+            Map map = SpaceGame._map;
+            var menuState = new StartMenuState();
+            var menu = (StartMenuState.SubMenu)Activator.CreateInstance(typeof(StartMenuState).GetNestedType("LoadGameMenu", BindingFlags.NonPublic), menuState);
+            menuState.OpenMenu(menu);
+            menu.GetType().GetMethod("ButtonPressed", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(menu, new object[] { worldName });
+            _g.RunFramesUntil(() => SpaceGame.GetState() is GameState && SpaceGame._map != map);
         }
 
         [Fact]
