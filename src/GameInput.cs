@@ -695,6 +695,11 @@ namespace SignsOfLife
                 if (_pressedElement != null)
                 {
                     _pressedElement.MouseUp(mx - _pressedElement.X, my - _pressedElement.Y);
+                    // Its close button marks the element for removal from the HUD.
+                    if (_pressedElement.IsRemoving)
+                    {
+                        hud.RemoveElement(_pressedElement);
+                    }
                     _pressedElement = null;
                 }
                 _draggingElement = null;

@@ -68,6 +68,11 @@ namespace SignsOfLife.Entities.Items
             {
                 openLocation = new Vector2(SpaceGame._playerEntity._inventory.X, SpaceGame._playerEntity._inventory.Y);
             }
+            // Windows are drawn only in menu mode, so opening one opens the menu.
+            if (!playerEntity.IsMenuOpen)
+            {
+                playerEntity.IsMenuOpen = true;
+            }
             Open(openLocation);
         }
 
