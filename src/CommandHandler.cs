@@ -863,6 +863,8 @@ namespace SignsOfLife
                 // the old instance.
                 SpaceGame._creativeContainer.Close(SpaceGame._hud, true);
                 SpaceGame._creativeContainer = new CreativeContainer();
+                SpaceGame._hud.AddUIElement(SpaceGame._creativeContainer);
+                SpaceGame._creativeContainer.Hidden = true;
             }
             else if (firstCommand == "/GHOST")
             {
