@@ -42,8 +42,10 @@ keys = sorted(n for n in literals | data_names if re.fullmatch(r'[A-Za-z][\w\-]*
 cell = (0, 0, 32, 32)
 maps = {n for n in literals if re.fullmatch(r'SpriteSheets/(?!Animations/)[\w/]+(Map|Dict)', n)}
 maps |= {'SpriteSheets/Biomes/bgDefaultTextureMap', 'SpriteSheets/Biomes/woodlandBackgroundMap'}
+# The beam strip Graphics.DrawLaser stretches (beams, the Selection Tool's rectangle) is a visible cell of its own.
+LASER = ('SpriteSheets/EffectsSpriteSheet', 'laser', (32, 0, 32, 32), (255, 255, 255, 255))
 for m in sorted(maps):
-    xnb.sprite_map('Content/' + m + '.xnb', {k: cell for k in keys})
+    xnb.sprite_map('Content/' + m + '.xnb', {k: LASER[2] if (m, k) == (LASER[0] + 'Map', LASER[1]) else cell for k in keys})
 
 CONTAINER_GUMPS = re.findall(r'<textureName>([^<]+)<', open('Content/XML/ContainerGumpData.xml').read())
 textures = {n for n in literals if re.fullmatch(r'(Sprites|SpriteSheets|Cursors|Decals)/[\w/]+', n) and not re.search('(Map|Dict)$', n)}
@@ -71,9 +73,11 @@ for t in sorted(textures):
     size = 16 if t.startswith('Cursors/') else 1 if t in ('greenpixel', 'Sprites/whiteSquare', 'Sprites/blackSquare', 'Sprites/red') else 64
     # Container windows take their size from their texture: room for the item grid and, for the
     # backpack, the pouch buttons Inventory places around it.
-    w, h = {'Sprites/ContainerGumps/backpack': (480, 460), 'Sprites/ContainerGumps/simple_inventory_primary_clean': (450, 420)}.get(
+    # The xenite artifact window reaches to its dials (x 236-504), Capsule slot (480-530) and Bind button (y 300-332).
+    w, h = {'Sprites/ContainerGumps/backpack': (480, 460), 'Sprites/ContainerGumps/simple_inventory_primary_clean': (450, 420),
+            'Sprites/ContainerGumps/xenite_artifact_gump': (550, 350)}.get(
         t, (290, 280) if t.startswith('Sprites/ContainerGumps/') else GUMPS.get(t[14:], (size, size)) if t.startswith('Sprites/Gumps/') else (size, size))
-    xnb.texture('Content/' + t + '.xnb', w, h, colour)
+    xnb.texture('Content/' + t + '.xnb', w, h, colour, [LASER[2:]] if t == LASER[0] else [])
 
 # Particle effects the code triggers: one small fading cone of grey specks each.
 PFX = ('<ParticleEffect Name="%s"><ConeEmitter Budget="16" Term="0.5" ReleaseQuantity="2" ReleaseSpeed="40 20" ReleaseScale="4 2" '
@@ -198,7 +202,7 @@ tdicts.setdefault('Animations/HumanMale/humanMale_Dict', set()).update(
     | {'%s_head_%s_%s' % (g, c, f) for g in ('male', 'female') for c in TINTS for f in '123'}
     | {h + '_' + c for h in literals if re.fullmatch(r'hair_(?:male|female)_\w+', h) for c in TINTS}
     | {'male_%s_%s' % (h, c) for h in literals if re.fullmatch(r'facialhair_\w+', h) for c in TINTS}  # base + variation + hair colour
-    | set().union(*(names_in(t) for p, t in sources.items() if '/Items/Armor/' in p.replace(os.sep, '/')))  # armour draws from it too
+    | set().union(*(names_in(t) for p, t in sources.items() if re.search('/Items/(Armor|Equipment)/', p.replace(os.sep, '/'))))  # armour and backpacks draw from it too
     | set(re.findall(r'"(bandage_\w+)"', player)))  # and the bandages wrapped over its parts
 BASE = 'Content/Runtime/Base/'
 def tdict(path, names, png_name='blank.png', rgba=None, size=16, origin=(8, 8), wide=False):

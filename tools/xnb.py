@@ -22,8 +22,13 @@ def _xnb(path, readers, body):
     with open(path, 'wb') as f:
         f.write(b'XNBd' + bytes([5, 0]) + struct.pack('<I', 10 + len(data)) + data)
 
-def texture(path, w=1, h=1, rgba=(0, 0, 0, 0)):
-    pixels = bytes(rgba) * (w * h)
+def texture(path, w=1, h=1, rgba=(0, 0, 0, 0), cells=()):
+    """A flat-colour texture; cells lists ((x, y, w, h), rgba) regions painted over it."""
+    pixels = bytearray(bytes(rgba) * (w * h))
+    for (cx, cy, cw, ch), c in cells:
+        for y in range(cy, cy + ch):
+            pixels[4 * (y * w + cx):4 * (y * w + cx + cw)] = bytes(c) * cw
+    pixels = bytes(pixels)
     body = struct.pack('<iIIiI', 0, w, h, 1, len(pixels)) + pixels
     _xnb(path, ['Microsoft.Xna.Framework.Content.Texture2DReader'], body)
 
