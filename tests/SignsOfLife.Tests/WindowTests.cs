@@ -6,10 +6,15 @@ using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using SignsOfLife.Entities;
 using SignsOfLife.Entities.Items;
+using SignsOfLife.Entities.Items.Armor;
 using SignsOfLife.Entities.Items.HeldItems.Melee.Shields;
+using SignsOfLife.Entities.Items.HeldItems.Xenoid;
+using SignsOfLife.Entities.Items.HeldItems.Xenoid.Spells;
+using SignsOfLife.Entities.Items.Materials;
 using SignsOfLife.States;
 using SignsOfLife.UI;
 using SignsOfLife.UI.Containers;
+using SignsOfLife.UI.Gumps;
 using Xunit;
 
 namespace SignsOfLife.Tests
@@ -160,6 +165,102 @@ namespace SignsOfLife.Tests
                 Assert.Null(p.Equipment.Shield);
                 Assert.Same(bag, shield.getContainer());
                 bag.Hidden = window.Hidden = true;
+            });
+        }
+        /// <summary>A dresser set down beside the player and right-clicked in the world, the menu closed.</summary>
+        private Container RightClickDresser()
+        {
+            PlayerEntity p = SpaceGame._playerEntity;
+            var dresser = (ContainerItem)InventoryItemHandler.GetNewItemByItemType(InventoryItemType.TECH_DRESSER);
+            dresser.X = p.CurGlobalCenter.X + 20;
+            dresser.Y = p.Y + p.Height - dresser.Height;
+            SpaceGame._map.ManagedAddItem(dresser);
+            int frames = 0;
+            _g.RunFramesUntil(() => ++frames > 2);
+            Mouse(640, 600, false);
+            ((GameState)SpaceGame.GetState())._input.UseAtPoint(p, dresser.CurGlobalCenter);
+            return dresser.GetContainerUI();
+        }
+
+        [Fact]
+        public void RightClickedDresserShowsItsWindowAtOnceAndItsCloseButtonClosesIt()
+        {
+            _g.InWorld(() =>
+            {
+                Container window = RightClickDresser();
+                Assert.True(SpaceGame._playerEntity.IsMenuOpen);
+                Assert.Contains(window, SpaceGame._hud._tempUIElements);
+                window.IsSimple = false;
+                Vector2 x = new Vector2(window.X, window.Y) + window.CloseButtonCenter - new Vector2(8, 8);
+                Mouse((int)x.X, (int)x.Y, true);
+                Mouse((int)x.X, (int)x.Y, false);
+                Assert.DoesNotContain(window, SpaceGame._hud._UIElements);
+                SpaceGame._map.RemoveItemFromWorld(window.GetPhysicalItem());
+            });
+        }
+
+        [Fact]
+        public void FirstCreativePressAfterRcShowsTheNewShelf()
+        {
+            _g.InWorld(() =>
+            {
+                CommandHandler.HandleCommand("/RC");
+                SpaceGame._playerEntity.IsMenuOpen = true;
+                NewHUD.TouchedHUDButtonHelper("Creative", false);
+                CreativeContainer shelf = SpaceGame._creativeContainer;
+                Assert.False(shelf.Hidden);
+                Assert.Contains(shelf, SpaceGame._hud._UIElements);
+                shelf.Hidden = true;
+            });
+        }
+
+        [Fact]
+        public void CapsuleDroppedOnTheArtifactsSlotIsBoundByItsBindButton()
+        {
+            _g.InWorld(() =>
+            {
+                PlayerEntity p = SpaceGame._playerEntity;
+                Inventory bag = OpenBag();
+                var mnemonic = (AlienMnemonic)InventoryItemHandler.GetNewItemByItemType(InventoryItemType.ALIEN_MNEMONIC);
+                p._keyItemPouch.GetContainerUI().AddItem(mnemonic);
+                Spell fireball = Spell.GetNewSpellBySpellType(SpellType.FIREBALL);
+                mnemonic.AddSpell(fireball);
+                CommandHandler.HandleCommand("/ITEM 702");
+                InventoryItem capsule = bag.Contents.Find(i => i is XenoidCapsule);
+                NewHUD.TouchedHUDButtonHelper("Artifact", false);
+                var gump = (GUMP_XeniteArtifact)mnemonic.GetContainerUI();
+                gump.X = 480;
+                gump.Y = 0;
+                Drag(At(bag, capsule), new Vector2(gump.X + 505, gump.Y + 265));
+                Assert.Same(gump, capsule.getContainer());
+                gump._elementDial.SetDestSelectedSymbol(fireball.XeniteSymbolElement);
+                gump._actionDial.SetDestSelectedSymbol(fireball.XeniteSymbolAction);
+                gump._targetDial.SetDestSelectedSymbol(fireball.XeniteSymbolTarget);
+                foreach (bool down in new[] { false, true, false })
+                {
+                    Mouse((int)gump.X + 494, (int)gump.Y + 316, down);
+                    gump.Update(new GameTime(), SpaceGame._hud);
+                }
+                Assert.Equal(SpellType.FIREBALL, ((XenoidCapsule)capsule).GetBoundSpell().SpellType);
+                gump.RemoveItem(capsule);
+                mnemonic.getContainer().RemoveItem(mnemonic);
+                SpaceGame._hud.RemoveAllTempUIElements();
+            });
+        }
+
+        [Fact]
+        public void LeatherBackpackFromTheItemCommandIsWornOnRightClick()
+        {
+            _g.InWorld(() =>
+            {
+                PlayerEntity p = SpaceGame._playerEntity;
+                Inventory bag = OpenBag();
+                CommandHandler.HandleCommand("/ITEM 51");
+                var pack = (ArmorItem)bag.Contents.Find(i => i.NewInventoryItemType == InventoryItemType.BACKPACK);
+                pack.Use(p, SpaceGame._hud, SpaceGame._map);
+                Assert.Same(pack, p.Equipment.Back);
+                pack.Use(p, SpaceGame._hud, SpaceGame._map);
+                bag.Hidden = true;
             });
         }
     }
