@@ -4,6 +4,7 @@ using System.Xml;
 using System.Xml.Linq;
 using Microsoft.Xna.Framework;
 using SignsOfLife.UI.Gumps;
+using SignsOfLife.XML;
 
 namespace SignsOfLife.Entities.Items
 {
@@ -37,7 +38,11 @@ namespace SignsOfLife.Entities.Items
         public void SetTextID(int id)
         {
             _gumpDatapad.SetTextID(this, id);
-            _gumpDatapad.CleanText();
+            // An id without text data leaves the text unset (an empty datapad).
+            if (Config.GetDatapadTextDataByID(id) != null)
+            {
+                _gumpDatapad.CleanText();
+            }
             Name = BestiaryTitle != "UNDEFINED" ? BestiaryTitle : "Datapad";
         }
 
@@ -52,7 +57,10 @@ namespace SignsOfLife.Entities.Items
             _gumpDatapad.X = center.X - _gumpDatapad.Width / 2f;
             _gumpDatapad.Y = center.Y - _gumpDatapad.Height / 2f;
             SpaceGame._hud.AddTempUIElement(_gumpDatapad);
-            SpaceGame._hud._bestiary.AddDatapad(this);
+            if (Config.GetDatapadTextDataByID(GetTextID()) != null)
+            {
+                SpaceGame._hud._bestiary.AddDatapad(this);
+            }
         }
 
         public override void WriteXMLAttributes(XmlWriter xmlWriter)
