@@ -1,4 +1,5 @@
 using Microsoft.Xna.Framework;
+using SignsOfLife.Entities.Items.Containers;
 using SignsOfLife.Particles;
 using SignsOfLife.UI.Gumps;
 
@@ -16,13 +17,18 @@ namespace SignsOfLife.Prefabs.StaticPrefabs
         private static int[,] _tileData = new int[1, 2] { { 0, 0 } };
 
         public GUMP_Campfire _campfireGump;
+        private CampfireSatchel _campfireSatchel;
         public bool _lit;
         private float _emberTimerMS;
 
         public SP_Campfire() : base("Campfire", _tileData, StaticPrefabType.CAMPFIRE)
         {
             AddAnimations("Animations/Prefabs/StaticPrefabs/Campfire/campfire_", "unlit", "lit", "expired");
-            _campfireGump = new GUMP_Campfire(this);
+            // The satchel is the gump's physical item, standing in the world with the campfire,
+            // which the refining window asks for before it lights and cooks.
+            _campfireSatchel = new CampfireSatchel(this);
+            _campfireSatchel.IsInWorld = true;
+            _campfireGump = _campfireSatchel.GetContainerUI() as GUMP_Campfire;
             HasCursorOverride = true;
             State = "unlit";
             Description = "A ring of stones to burn wood in. Food can be cooked over it.";
@@ -43,6 +49,8 @@ namespace SignsOfLife.Prefabs.StaticPrefabs
             {
                 SpaceGame._playerEntity.IsMenuOpen = true;
             }
+            // The HUD closes the window once the player is out of reach of its physical item.
+            _campfireSatchel.CurGlobalCenter = GlobalCenter;
             SpaceGame._hud.AddTempUIElement(_campfireGump);
         }
 
