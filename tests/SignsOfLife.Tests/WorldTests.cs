@@ -2,10 +2,12 @@ using System;
 using System.Linq;
 using System.Reflection;
 using SignsOfLife.Entities;
+using SignsOfLife.Entities.Items;
 using SignsOfLife.IO;
 using SignsOfLife.Maps;
 using SignsOfLife.States;
 using SignsOfLife.UI;
+using SignsOfLife.UI.Gumps;
 using SignsOfLife.XML;
 using Xunit;
 
@@ -92,6 +94,25 @@ namespace SignsOfLife.Tests
                 Assert.Equal(count, loaded.GetInventory().CountMatchingItemType(type));
                 var back = loaded.GetInventory().Contents.First(i => i.NewInventoryItemType == type);
                 Assert.Equal((stack.LocalX, stack.LocalY), (back.LocalX, back.LocalY));
+            });
+        }
+
+        [Fact]
+        public void DatapadWithoutTextOpensEmptyAndLoadsBackAfterASave()
+        {
+            _g.InWorld(() =>
+            {
+                PlayerEntity player = SpaceGame._playerEntity;
+                CommandHandler.HandleCommand("/ITEM 147");
+                Datapad datapad = player.GetInventory().Contents.OfType<Datapad>().Last();
+                // Right-clicked in the backpack: its (empty) window opens.
+                datapad.Use(player);
+                UIElement window = SpaceGame._hud._tempUIElements.OfType<GumpDatapad>().Single();
+                Assert.True(SaveHandler.TryForceSave());
+                PlayerEntity loaded = SaveHandler.RetrievePlayerEntity(player.PlayerId);
+                Assert.Contains(loaded.GetInventory().Contents, i => i is Datapad d && d.GetTextID() == -1);
+                player.GetInventory().RemoveItem(datapad);
+                SpaceGame._hud.RemoveTempUIElement(window);
             });
         }
 

@@ -1,0 +1,85 @@
+using System;
+using System.Linq;
+using System.Reflection;
+using SignsOfLife.Entities;
+using SignsOfLife.Entities.Items;
+using SignsOfLife.Maps;
+using SignsOfLife.Prefabs.StaticPrefabs;
+using SignsOfLife.UI;
+using SignsOfLife.UI.Gumps;
+using SignsOfLife.Utils;
+using Xunit;
+
+namespace SignsOfLife.Tests
+{
+    /// <summary>Smelting and cooking stations lit with a firestarter: the furnace and the campfire.</summary>
+    [Collection("Game")]
+    public class StationTests
+    {
+        private readonly GameFixture _g;
+        public StationTests(GameFixture g) { _g = g; }
+
+        private static PlayerEntity P => SpaceGame._playerEntity;
+
+        /// <summary>One item dropped into the window at a slot's corner (local position).</summary>
+        private static void Put(GUMP_Refining gump, InventoryItemType type, int x, int y)
+        {
+            InventoryItem item = InventoryItemHandler.GetNewItemByItemType(type);
+            item.LocalX = x;
+            item.LocalY = y;
+            gump.AddItem(item);
+        }
+
+        /// <summary>Presses the window's light button and runs frames until the result slot holds the expected item.</summary>
+        private InventoryItem LightAndWait(GUMP_Refining gump, InventoryItemType result)
+        {
+            typeof(GUMP_Refining).GetMethod("RefineButtonPressed", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(gump, new object[] { null, EventArgs.Empty });
+            int n = 0;
+            _g.RunFramesUntil(() => ++n > 900 || gump.Contents.Any(i => i.NewInventoryItemType == result));
+            SpaceGame._hud.RemoveTempUIElement(gump);
+            return gump.Contents.FirstOrDefault(i => i.NewInventoryItemType == result);
+        }
+
+        [Fact]
+        public void CopperOreSmeltsToAnIngotInAFurnaceLitWithAFirestarter()
+        {
+            _g.InWorld(() =>
+            {
+                var furnace = (SmeltingFurnace)InventoryItemHandler.GetNewItemByItemType(InventoryItemType.SMELTING_FURNACE);
+                furnace.X = P.X + 48;
+                furnace.Y = P.Y;
+                SpaceGame._map.ManagedAddItem(furnace);
+                P.IsMenuOpen = true;
+                furnace.Use(P);
+                var gump = (GUMP_SmeltingFurnace)furnace.GetContainerUI();
+                // Material, fuel and firestarter slots.
+                Put(gump, InventoryItemType.COPPER_ORE, 92, 51);
+                Put(gump, InventoryItemType.COAL, 278, 149);
+                Put(gump, InventoryItemType.FIRESTARTER, 278, 223);
+                Assert.NotNull(LightAndWait(gump, InventoryItemType.COPPER_INGOT));
+                Assert.DoesNotContain(gump.Contents, i => i.NewInventoryItemType == InventoryItemType.COPPER_ORE);
+                SpaceGame._map.RemoveItemFromWorld(furnace);
+            });
+        }
+
+        [Fact]
+        public void TruffleCooksAtACampfireLitWithAFirestarter()
+        {
+            _g.InWorld(() =>
+            {
+                IntPoint tile = Map.GetTileLocAtPoint(P.CurGlobalCenter.X, P.CurGlobalCenter.Y);
+                var campfire = new SP_Campfire();
+                SpaceGame._map.AddStaticPrefab(campfire, new IntPoint(tile.X + 2, tile.Y));
+                campfire.RightClicked(campfire.X, campfire.Y);
+                GUMP_Campfire gump = campfire._campfireGump;
+                Put(gump, InventoryItemType.FUNGI_TRUFFLE, 82, 25);
+                Put(gump, InventoryItemType.FIRESTARTER, 225, 51);
+                Put(gump, InventoryItemType.COAL, 226, 117);
+                Assert.NotNull(LightAndWait(gump, InventoryItemType.COOKED_TRUFFLE));
+                Assert.Equal("lit", campfire.State);
+                P.GiveMegIfNeeded(InventoryItemType.WRIST_LASER);
+                SpaceGame._map.RemoveStaticPrefab(campfire);
+            });
+        }
+    }
+}
