@@ -3,10 +3,12 @@ using System.Linq;
 using System.Reflection;
 using Microsoft.Xna.Framework;
 using SignsOfLife.Entities;
+using SignsOfLife.Entities.Items;
 using SignsOfLife.IO;
 using SignsOfLife.Maps;
 using SignsOfLife.States;
 using SignsOfLife.UI;
+using SignsOfLife.UI.Gumps;
 using SignsOfLife.XML;
 using Xunit;
 
@@ -131,6 +133,25 @@ namespace SignsOfLife.Tests
             menuState.OpenMenu(menu);
             menu.GetType().GetMethod("ButtonPressed", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(menu, new object[] { worldName });
             _g.RunFramesUntil(() => SpaceGame.GetState() is GameState && SpaceGame._map != map);
+        }
+
+        [Fact]
+        public void DatapadWithoutTextOpensEmptyAndLoadsBackAfterASave()
+        {
+            _g.InWorld(() =>
+            {
+                PlayerEntity player = SpaceGame._playerEntity;
+                CommandHandler.HandleCommand("/ITEM 147");
+                Datapad datapad = player.GetInventory().Contents.OfType<Datapad>().Last();
+                // Right-clicked in the backpack: its (empty) window opens.
+                datapad.Use(player);
+                UIElement window = SpaceGame._hud._tempUIElements.OfType<GumpDatapad>().Single();
+                Assert.True(SaveHandler.TryForceSave());
+                PlayerEntity loaded = SaveHandler.RetrievePlayerEntity(player.PlayerId);
+                Assert.Contains(loaded.GetInventory().Contents, i => i is Datapad d && d.GetTextID() == -1);
+                player.GetInventory().RemoveItem(datapad);
+                SpaceGame._hud.RemoveTempUIElement(window);
+            });
         }
 
         [Fact]
