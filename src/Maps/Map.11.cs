@@ -529,13 +529,15 @@ namespace SignsOfLife.Maps
         }
 
         /// <summary>
-        /// Empties the rectangle between the two global corners: foreground and modifiable
-        /// background tiles, the static prefabs and the items inside it.
+        /// Empties the tiles whose centres lie in the rectangle between the two global corners,
+        /// both included (/CLEAR hands the first and last tiles' centres, the world generator the
+        /// first tile's corner and the corner after the last): foreground and modifiable
+        /// background tiles, the static prefabs and the items over those tiles.
         /// </summary>
         public void ClearBounds(Vector2 topLeftGlobalPosition, Vector2 bottomRightGlobalPosition)
         {
             IntPoint topLeft = GetTileLocAtPoint(topLeftGlobalPosition);
-            IntPoint bottomRight = GetTileLocAtPoint(bottomRightGlobalPosition);
+            IntPoint bottomRight = GetTileLocAtPoint(bottomRightGlobalPosition + new Vector2(16, 16));
             for (int x = topLeft.X; x < bottomRight.X; x++)
             {
                 int loopedX = MathUtils.LoopInt(WORLD_GEN_WIDTH, x);
@@ -551,8 +553,8 @@ namespace SignsOfLife.Maps
                 }
             }
 
-            Rectangle bounds = new Rectangle((int)topLeftGlobalPosition.X, (int)topLeftGlobalPosition.Y,
-                (int)(bottomRightGlobalPosition.X - topLeftGlobalPosition.X), (int)(bottomRightGlobalPosition.Y - topLeftGlobalPosition.Y));
+            Rectangle bounds = new Rectangle(topLeft.X * 32, topLeft.Y * 32,
+                (bottomRight.X - topLeft.X) * 32, (bottomRight.Y - topLeft.Y) * 32);
             foreach (Chunk chunk in _chunks)
             {
                 foreach (InventoryItem item in chunk.InventoryItems.ToList())

@@ -99,6 +99,27 @@ namespace SignsOfLife.Tests
         }
 
         [Fact]
+        public void ClearEmptiesTheWholeSelectionOfTheHeldSelectionTool()
+        {
+            _g.InWorld(() =>
+            {
+                var tool = Assert.IsType<SelectUtilityTool>(Hold(4, "/item 723"));
+                Map map = SpaceGame._playerEntity._map;
+                IntPoint at = Map.GetTileLocAtPoint(SpaceGame._playerEntity.CurGlobalCenter);
+                // Dirt over 6x5 tiles; a 4x3 selection inside it is cleared, the ring around stays.
+                for (int x = at.X + 2; x <= at.X + 7; x++)
+                    for (int y = at.Y - 9; y <= at.Y - 5; y++)
+                        map.SetTileByID(x, y, 2, true);
+                tool._startSelection = new IntPoint(at.X + 3, at.Y - 8);
+                tool._endSelection = new IntPoint(at.X + 6, at.Y - 6);
+                CommandHandler.HandleCommand("/clear");
+                for (int x = at.X + 2; x <= at.X + 7; x++)
+                    for (int y = at.Y - 9; y <= at.Y - 5; y++)
+                        Assert.Equal(x > at.X + 2 && x < at.X + 7 && y > at.Y - 9 && y < at.Y - 5 ? 0 : 2, map.GetTileSafe(x, y).TileID);
+            });
+        }
+
+        [Fact]
         public void LeftClickWithABlockHeldPlacesItBesideThePlayer()
         {
             _g.InWorld(() =>
