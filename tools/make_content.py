@@ -238,6 +238,11 @@ TRIGGERS = {t for x in sources.values() for t in re.findall(r'TriggerString\s*==
     r'case "(\w+)":', ''.join(re.findall(r'switch \(e\.TriggerString\)(.*?)\n\s*\}\n', x, re.S)))} - {'animationComplete'}
 ATTACKS = re.compile('attack|atk|combo|bash|slam|kick|stomp|strike|swing|bite|whip')
 LOOPING = ('idle', 'walk', 'run', 'hold', 'default', 'loop', 'fly', 'float', 'crawl', 'sleep', 'dance', 'rockout')
+# A top dismount ends by moving the player by man_pelvis's place (authored facing left): from the climb's last rung
+# (feet 3 px into the row below the ladder tile) onto the ledge beside the ladder's top, onto the top, or crouched
+# beside it (PlayerEntity's dismount spots). The rig's root carries the body there, the pelvis 10 below it.
+DISMOUNTS = {'ladderStandingDismountAbove': (-50, -99), 'ladderStandingDismountAbove_fast': (-50, -99),
+             'ladderStandingDismountAbovePlatform': (-18, -99), 'ladderCrouchingDismountAbove': (-44, -75)}
 for path in sorted(anims):
     full = BASE + path + '.anim'
     os.makedirs(os.path.dirname(full), exist_ok=True)
@@ -258,8 +263,10 @@ for path in sorted(anims):
     bones += [(n, 0, 0, 0) for n in sorted(named.get(path, set()) - {b[0] for b in bones})]
     bones = [b for b in bones if b[0] not in blade.get(path, [])]  # a blade bone is keyed below
     lunge = sorted(ahead.get(path, set()) - {b[0] for b in bones})
+    lift = DISMOUNTS.get(os.path.basename(path).replace('humanMale_', '')) if '/HumanMale/' in path else None
+    at = lambda n: [('root', -1, lift[0] * n // 6, (lift[1] - 10) * n // 6)] + bones[1:] if lift else bones
     key = lambda n, t: ('<Keyframe frame="%d" trigger="%s" hflip="False" vflip="False">' % (n, t)
-                        + ''.join(bone(b) for b in bones + [(a, 0, -16 * n, -20) for a in lunge]
+                        + ''.join(bone(b) for b in at(n) + [(a, 0, -16 * n, -20) for a in lunge]
                                                     + [(b, 0, 60 - 48 * n, 0) for b in blade.get(path, [])]) + '</Keyframe>')
     loops = any(w in path.lower() for w in LOOPING)
     # The player leaves the ground on jumpBegin's doJump; one-shot animations end on animationComplete, attacks

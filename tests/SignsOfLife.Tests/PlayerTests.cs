@@ -74,6 +74,31 @@ namespace SignsOfLife.Tests
         }
     
         [Fact]
+        public void HoldingClimbTakesASixTileLadderOntoTheLedgeBesideItsTop()
+        {
+            _g.InWorld(() =>
+            {
+                PlayerEntity p = SpaceGame._playerEntity;
+                Map map = p._map;
+                // Away from the start: a floor, a steel ladder of 6 tiles and a dirt ledge left of
+                // its top, in open air. The ladder faces left, so the player climbs on its right.
+                IntPoint at = Map.GetTileLocAtPoint(p.CurGlobalCenter);
+                int ladder = at.X - 30, floor = at.Y, top = floor - 6;
+                for (int x = ladder - 2; x <= ladder + 3; x++)
+                    for (int y = top - 6; y <= floor; y++)
+                        map.SetTileByID(x, y, y == floor || (x == ladder - 1 && y >= top) ? 2 : x == ladder && y >= top ? 201 : 0, true);
+                SpaceGame._map.Teleport(p, new Vector2(ladder * 32 + 18, floor * 32 - p.Height));
+                KeyBindingsHandler.PerformAction(BindableAction.CLIMB, ActionState.PRESSED, p, new GameTime(), SpaceGame._hud, null, 0, 0);
+                int n = 0;
+                _g.RunFramesUntil(() => ++n > 400 || (p.Y + p.Height <= top * 32 + 1 && p.IsOnGround()));
+                KeyBindingsHandler.PerformAction(BindableAction.CLIMB, ActionState.RELEASED, p, new GameTime(), SpaceGame._hud, null, 0, 0);
+                Assert.InRange(p.Y + p.Height, top * 32 - 1, top * 32 + 1);
+                Assert.Equal(ladder - 1, Map.GetTileLocAtPoint(p.CurGlobalCenter).X);
+                Assert.True(p.IsOnGround());
+            });
+        }
+
+        [Fact]
         public void DamageNumbersFadeAndGo()
         {
             _g.InWorld(() =>
