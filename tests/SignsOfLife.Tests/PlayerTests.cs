@@ -99,6 +99,26 @@ namespace SignsOfLife.Tests
         }
 
         [Fact]
+        public void ALadderTopHoldsThePlayerLikeAFloor()
+        {
+            _g.InWorld(() =>
+            {
+                PlayerEntity p = SpaceGame._playerEntity;
+                Map map = p._map;
+                // Two steel ladder columns 4 tiles high on a floor; the player drops onto their top.
+                IntPoint at = Map.GetTileLocAtPoint(p.CurGlobalCenter);
+                int ladder = at.X - 40, floor = at.Y, top = floor - 4;
+                for (int x = ladder - 1; x <= ladder + 2; x++)
+                    for (int y = top - 8; y <= floor; y++)
+                        map.SetTileByID(x, y, y == floor ? 2 : (x == ladder || x == ladder + 1) && y >= top ? 201 : 0, true);
+                SpaceGame._map.Teleport(p, new Vector2(ladder * 32 + 12, top * 32 - p.Height - 64));
+                int n = 0;
+                _g.RunFramesUntil(() => ++n > 200 || (n > 5 && p.IsOnGround()));
+                Assert.InRange(p.Y + p.Height, top * 32 - 1, top * 32 + 1);
+            });
+        }
+
+        [Fact]
         public void DamageNumbersFadeAndGo()
         {
             _g.InWorld(() =>
