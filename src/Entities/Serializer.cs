@@ -9,6 +9,7 @@ using Microsoft.Xna.Framework.Graphics;
 using SignsOfLife.Entities.HeldItems;
 using SignsOfLife.Entities.Items;
 using SignsOfLife.Entities.Items.Containers;
+using SignsOfLife.UI;
 using SignsOfLife.UI.Containers;
 
 namespace SignsOfLife.Entities
@@ -39,6 +40,10 @@ namespace SignsOfLife.Entities
                 xmlWriter.WriteAttributeString("Name", player.Name ?? "");
                 xmlWriter.WriteAttributeString("Health", player.Health.ToString(CultureInfo.InvariantCulture));
                 xmlWriter.WriteAttributeString("LastMapName", player.LastMapName ?? "");
+                if (player == SpaceGame._playerEntity)
+                {
+                    ManualSlotCSV = GetManualSlotCSV();
+                }
                 if (ManualSlotCSV != null)
                 {
                     xmlWriter.WriteAttributeString("ManualSlotCSV", ManualSlotCSV);
@@ -80,6 +85,21 @@ namespace SignsOfLife.Entities
                 xmlWriter.WriteEndElement();
             }
             return builder.ToString();
+        }
+
+        /// <summary>
+        /// The hotbar mode, then each manual slot's item GUID and item type ("0,0" when empty),
+        /// every entry followed by a comma, as NewHUD.ParseManualScrollSlotCSV reads them back.
+        /// </summary>
+        private static string GetManualSlotCSV()
+        {
+            StringBuilder csv = new StringBuilder((int)NewHUD.ScrollSlotState + ",");
+            foreach (NewScrollSlot scrollSlot in NewHUD._manualScrollSlots)
+            {
+                InventoryItem item = scrollSlot.SelectedItem;
+                csv.Append(item == null ? "0,0," : item.InventoryItemGuid + "," + (int)item.NewInventoryItemType + ",");
+            }
+            return csv.ToString();
         }
 
         /// <summary>
