@@ -343,13 +343,17 @@ namespace SignsOfLife.Entities
 
         /// <summary>
         /// Queues the item to be taken in hand; the swap happens in the update once the arm has
-        /// lowered (or at once when nothing is held). Null puts the held item away.
+        /// lowered (or at once when nothing is held). Null puts the held item away. Asking again
+        /// for the item already queued keeps its wait, so the forced switch still comes.
         /// </summary>
         public void EquipHeldItem(HeldItem heldItem, bool notifyNetwork)
         {
+            if (heldItem != _nextHeldItem)
+            {
+                _forceSwitchTimeout = 500f;
+            }
             _nextHeldItem = heldItem;
             holstered = heldItem == null;
-            _forceSwitchTimeout = 500f;
             if (notifyNetwork && IsLocalPlayer)
             {
                 SendStateUpdate = true;
