@@ -497,7 +497,10 @@ namespace SignsOfLife.Entities
             }
             if (!animTransition)
             {
-                DestHoldRotation = aim;
+                // While an item is put away the arm lowers to rest (70 degrees below ahead),
+                // where the update makes the switch.
+                bool switching = _nextHeldItem != _heldItem || _nextQuickSlotHeldItem != _quickSlotHeldItem;
+                DestHoldRotation = switching ? MathHelper.ToRadians(FacingLeft ? -70f : 70f) : aim;
             }
             float headTilt = MathHelper.Clamp((float)Math.Atan2(toMouse.Y, Math.Abs(toMouse.X)), -MAX_HEAD_TILT_RAD, MAX_HEAD_TILT_RAD);
             DestHeadRotation = FacingLeft ? -headTilt : headTilt;
@@ -605,9 +608,30 @@ namespace SignsOfLife.Entities
             }
         }
 
+        /// <summary>
+        /// The item of a pressed quick slot is taken up and updated until its quick use ends
+        /// (QuickUsing cleared after it was taken up, or the item gone from the slot); then the
+        /// slot lets go and the item is put away.
+        /// </summary>
         private void HandleQuickSlots(GameTime gameTime)
         {
-            if (_quickSlotHeldItem != null)
+            if (IsLocalPlayer)
+            {
+                _nextQuickSlotHeldItem = null;
+                foreach (QuickSlot quickSlot in NewHUD._quickSlots)
+                {
+                    HeldItem item = quickSlot.GetItem();
+                    if (quickSlot.Active && item != null && (item.QuickUsing || item != _quickSlotHeldItem))
+                    {
+                        _nextQuickSlotHeldItem = item;
+                    }
+                    else
+                    {
+                        quickSlot.Active = false;
+                    }
+                }
+            }
+            if (_quickSlotHeldItem != null && _quickSlotHeldItem == _nextQuickSlotHeldItem)
             {
                 _quickSlotHeldItem.UpdateQuickSlot(gameTime, _map, this);
             }
