@@ -10,6 +10,7 @@ using SignsOfLife.Entities.Items.HeldItems.Xenoid.Spells;
 using SignsOfLife.Entities.Items.Materials;
 using SignsOfLife.Entities.StatusEffects;
 using SignsOfLife.IO;
+using SignsOfLife.UI;
 using Xunit;
 
 namespace SignsOfLife.Tests
@@ -76,6 +77,38 @@ namespace SignsOfLife.Tests
                     Assert.Equal(1, bandage.Amount);
                     Assert.DoesNotContain(P._statusEffects, e => e.EffectType == StatusEffectType.BLEED);
                 }
+            });
+        }
+
+        [Fact]
+        public void TheHandEmptiesWhenTheLastBandageIsUsed()
+        {
+            _g.InWorld(() =>
+            {
+                HeldItem bandage = Hold(InventoryItemType.BANDAGE_CLOTH, 1);
+                P.AddStatusEffect(StatusEffect.GetStatusEffectByType(StatusEffectType.BLEED, P, 60000f, 1f, false));
+                Click(BindableAction.PRIMARY, () => P.GetInventory().FindMatchingItem(bandage, true) == null);
+                // The used-up bandage leaves the hand within the forced switch's half second.
+                TimeSpan gone = SpaceGame._curGameTime.TotalGameTime;
+                _g.RunFramesUntil(() => P.HeldItem == null);
+                Assert.True(SpaceGame._curGameTime.TotalGameTime - gone < TimeSpan.FromSeconds(1));
+            });
+        }
+
+        [Fact]
+        public void ABandageUsedFromTheQuickSlotIsUsedUp()
+        {
+            _g.InWorld(() =>
+            {
+                HeldItem bandage = Hold(InventoryItemType.BANDAGE_CLOTH, 3);
+                NewHUD._quickSlots[0].SetItem(bandage);
+                KeyBindingsHandler.PerformAction(BindableAction.QUICK_SLOT_1, ActionState.PRESSED, P, new GameTime(), SpaceGame._hud, null, 0, 0);
+                KeyBindingsHandler.PerformAction(BindableAction.QUICK_SLOT_1, ActionState.RELEASED, P, new GameTime(), SpaceGame._hud, null, 0, 0);
+                _g.RunFramesUntil(() => bandage.Amount < 3);
+                _g.RunFramesUntil(() => P._quickSlotHeldItem == null);
+                NewHUD._quickSlots[0].SetItem(null);
+                Assert.Equal(2, bandage.Amount);
+                Assert.Null(P._quickSlotHeldItem);
             });
         }
 

@@ -123,6 +123,37 @@ namespace SignsOfLife.Tests
         }
 
         [Fact]
+        public void ManualHotbarSlotsComeBackAfterALoad()
+        {
+            _g.InWorld(() =>
+            {
+                PlayerEntity p = SpaceGame._playerEntity;
+                HeldItem sword = Hold(2, "/item 135", "/item 225 3");
+                InventoryItem apples = p.GetInventory().Contents.First(i => i.Name == "Apple");
+                NewHUD.ScrollSlotState = ScrollSlotState.MANUAL;
+                // As a drop on a manual slot does: the first (label 7) and the last (label 1).
+                foreach (var (slot, item) in new[] { (NewHUD._manualScrollSlots[0], apples), (NewHUD._manualScrollSlots[6], (InventoryItem)sword) })
+                {
+                    slot.Contents.Clear();
+                    slot.AddItem(item);
+                    slot.SelectedItem = item;
+                }
+                Assert.True(SaveHandler.TryForceSave());
+                PlayerEntity loaded = SaveHandler.RetrievePlayerEntity(p.PlayerId);
+                NewHUD.ScrollSlotState = ScrollSlotState.AUTOMATIC;
+                foreach (NewScrollSlot slot in NewHUD._manualScrollSlots)
+                {
+                    slot.Contents.Clear();
+                    slot.SelectedItem = null;
+                }
+                NewHUD.ParseManualScrollSlotCSV(loaded.Serializer.ManualSlotCSV);
+                var back = (NewHUD.ScrollSlotState, NewHUD._manualScrollSlots[0].SelectedItem, NewHUD._manualScrollSlots[6].SelectedItem);
+                NewHUD.ScrollSlotState = ScrollSlotState.AUTOMATIC;
+                Assert.Equal((ScrollSlotState.MANUAL, apples, (InventoryItem)sword), back);
+            });
+        }
+
+        [Fact]
         public void ZUsesTheItemInTheThirdQuickSlot()
         {
             _g.InWorld(() =>
