@@ -120,9 +120,13 @@ for path, anims in SCML.items():
     full = 'Content/' + path + '.scml'
     png(os.path.join(os.path.dirname(full), 'blank.png'), rgba=CREATURE_RGBA if re.match('Spriter/(Creatures|Xenoid|BuffMechingtonMk2|GGTest)/', path) else (0, 0, 0, 0))
     once = SCML_ONCE.get(path, {})
+    # A creature's body stands on its feet at the size its code gives it ("path", width, height), so a
+    # bite or a blade finds it where it is drawn, not in a 16x16 box under its feet.
+    size = next((m for t in sources.values() for m in [re.search(r'"%s", (\d+), (\d+)' % path, t)] if m), None)
+    body = ' pivot_x="0.5" pivot_y="0" scale_x="%g" scale_y="%g"' % (int(size[1]) / 16, int(size[2]) / 16) if size else ''
     a = ''.join('<animation id="%d" name="%s" length="500"%s><mainline><key id="0"><object_ref id="0" timeline="0" key="0" z_index="0"/></key></mainline>'
-                '<timeline id="0" name="body"><key id="0"><object folder="0" file="0"/></key></timeline>%s</animation>\n'
-                % ((i, n, ' looping="false"', '<eventline id="0" name="%s"><key id="0" time="500"/></eventline>' % once[n]) if n in once else (i, n, '', ''))
+                '<timeline id="0" name="body"><key id="0"><object folder="0" file="0"%s/></key></timeline>%s</animation>\n'
+                % ((i, n, ' looping="false"', body, '<eventline id="0" name="%s"><key id="0" time="500"/></eventline>' % once[n]) if n in once else (i, n, '', body, ''))
                 for i, n in enumerate(anims.split()))
     with open(full, 'w') as f:
         f.write('<spriter_data><folder id="0"><file id="0" name="blank.png" width="16" height="16"/></folder><tag_list/><atlas/>\n'

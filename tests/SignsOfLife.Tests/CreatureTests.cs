@@ -80,6 +80,40 @@ namespace SignsOfLife.Tests
             });
         }
 
+        /// <summary>The player on flat open ground, far from where the world started them.</summary>
+        private static void OnFlatGround()
+        {
+            Map map = SpaceGame._map;
+            int x = (int)map._spawnPoint.X / 32 + 100;
+            int y = map.GetHighestBlock(x);
+            for (int dx = -30; dx <= 30; dx++)
+            {
+                map.SetTileByID(x + dx, y, 2, false);
+                for (int dy = 1; dy < 6; dy++)
+                    map.SetTileByID(x + dx, y - dy, 0, false);
+            }
+            map.Teleport(SpaceGame._playerEntity, new Vector2(x * 32, y * 32 - SpaceGame._playerEntity.Height));
+        }
+
+        [Fact]
+        public void DogsBiteHurtsTheHoundItFights()
+        {
+            _g.InWorld(() =>
+            {
+                OnFlatGround();
+                // It stands beside the dog, as the hounds at the landing site do.
+                LivingEntity hound = Spawn("ruinshound");
+                hound.PooBrain = true;
+                LivingEntity dog = Spawn("dog");
+                int frames = 0;
+                _g.RunFramesUntil(() => hound.Health < hound.MaxHealth || ++frames > 300);
+                Assert.Equal(hound, dog.Target);
+                Assert.True(hound.Health < hound.MaxHealth);
+                SpaceGame._map.RemoveMob(dog);
+                SpaceGame._map.RemoveMob(hound);
+            });
+        }
+
         [Fact]
         public void NewWorldSpawnHandlerSpawnsNearThePlayer()
         {
