@@ -115,6 +115,31 @@ namespace SignsOfLife.Tests
         }
 
         [Fact]
+        public void DogLeavesAFightItCannotEndToFollowThePlayer()
+        {
+            _g.InWorld(() =>
+            {
+                OnFlatGround();
+                LivingEntity hound = Spawn("ruinshound");
+                hound.PooBrain = true;
+                hound.Health = hound.MaxHealth = 100000;
+                LivingEntity dog = Spawn("dog");
+                _g.RunFramesUntil(() => dog.Target == hound);
+                // The player walks away.
+                PlayerEntity p = SpaceGame._playerEntity;
+                float x = dog.X, walkTo = p.X + 600;
+                KeyBindingsHandler.PerformAction(BindableAction.RIGHT, ActionState.PRESSED, p, new GameTime(), SpaceGame._hud, null, 0, 0);
+                _g.RunFramesUntil(() => p.X > walkTo);
+                KeyBindingsHandler.PerformAction(BindableAction.RIGHT, ActionState.RELEASED, p, new GameTime(), SpaceGame._hud, null, 0, 0);
+                _g.RunFramesUntil(() => dog.X > x + 200);
+                Assert.True(dog.X > x + 200);
+                Assert.Null(dog.Target);
+                SpaceGame._map.RemoveMob(dog);
+                SpaceGame._map.RemoveMob(hound);
+            });
+        }
+
+        [Fact]
         public void NewWorldSpawnHandlerSpawnsNearThePlayer()
         {
             _g.InWorld(() =>

@@ -1005,6 +1005,11 @@ namespace SignsOfLife.Entities.Mobs {
             }
 
             PlayerEntity owner = Owner as PlayerEntity;
+            // An owned creature keeps by its owner: left 300 px behind, it calms (drops its fight
+            // and follows), and it takes up fights only within the 150 px it follows at.
+            if (owner != null && !GeomUtils.isWithin(owner.CurGlobalCenter, CurGlobalCenter, 300f)) {
+                Calm(_checkForTargetTime);
+            }
             _curCheckForTargetTime += gameTime.ElapsedGameTime.Milliseconds;
             if (_curCheckForTargetTime >= _checkForTargetTime) {
                 _curCheckForTargetTime = 0;
@@ -1012,7 +1017,7 @@ namespace SignsOfLife.Entities.Mobs {
                     Target = null;
                 }
                 if (Target == null && !IsCalm && (HostileToPlayer || owner != null)) {
-                    Target = FindTarget(ViewRange, owner == null, owner != null);
+                    Target = FindTarget(owner != null ? 150f : ViewRange, owner == null, owner != null);
                 }
                 AIState = Target != null ? AIState.ANGRY : AIState.IDLE;
             }
