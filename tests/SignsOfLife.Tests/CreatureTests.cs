@@ -80,6 +80,65 @@ namespace SignsOfLife.Tests
             });
         }
 
+        /// <summary>The player on flat open ground, far from where the world started them.</summary>
+        private static void OnFlatGround()
+        {
+            Map map = SpaceGame._map;
+            int x = (int)map._spawnPoint.X / 32 + 100;
+            int y = map.GetHighestBlock(x);
+            for (int dx = -30; dx <= 30; dx++)
+            {
+                map.SetTileByID(x + dx, y, 2, false);
+                for (int dy = 1; dy < 6; dy++)
+                    map.SetTileByID(x + dx, y - dy, 0, false);
+            }
+            map.Teleport(SpaceGame._playerEntity, new Vector2(x * 32, y * 32 - SpaceGame._playerEntity.Height));
+        }
+
+        [Fact]
+        public void DogsBiteHurtsTheHoundItFights()
+        {
+            _g.InWorld(() =>
+            {
+                OnFlatGround();
+                // It stands beside the dog, as the hounds at the landing site do.
+                LivingEntity hound = Spawn("ruinshound");
+                hound.PooBrain = true;
+                LivingEntity dog = Spawn("dog");
+                int frames = 0;
+                _g.RunFramesUntil(() => hound.Health < hound.MaxHealth || ++frames > 300);
+                Assert.Equal(hound, dog.Target);
+                Assert.True(hound.Health < hound.MaxHealth);
+                SpaceGame._map.RemoveMob(dog);
+                SpaceGame._map.RemoveMob(hound);
+            });
+        }
+
+        [Fact]
+        public void DogLeavesAFightItCannotEndToFollowThePlayer()
+        {
+            _g.InWorld(() =>
+            {
+                OnFlatGround();
+                LivingEntity hound = Spawn("ruinshound");
+                hound.PooBrain = true;
+                hound.Health = hound.MaxHealth = 100000;
+                LivingEntity dog = Spawn("dog");
+                _g.RunFramesUntil(() => dog.Target == hound);
+                // The player walks away.
+                PlayerEntity p = SpaceGame._playerEntity;
+                float x = dog.X, walkTo = p.X + 600;
+                KeyBindingsHandler.PerformAction(BindableAction.RIGHT, ActionState.PRESSED, p, new GameTime(), SpaceGame._hud, null, 0, 0);
+                _g.RunFramesUntil(() => p.X > walkTo);
+                KeyBindingsHandler.PerformAction(BindableAction.RIGHT, ActionState.RELEASED, p, new GameTime(), SpaceGame._hud, null, 0, 0);
+                _g.RunFramesUntil(() => dog.X > x + 200);
+                Assert.True(dog.X > x + 200);
+                Assert.Null(dog.Target);
+                SpaceGame._map.RemoveMob(dog);
+                SpaceGame._map.RemoveMob(hound);
+            });
+        }
+
         [Fact]
         public void NewWorldSpawnHandlerSpawnsNearThePlayer()
         {
