@@ -144,7 +144,7 @@ namespace SignsOfLife.Tests
                 Vector2 aim = P.CurGlobalCenter + new Vector2(300, -300);
                 Vector2 screen = SpaceGame.GetCamera().WorldToScreen(aim);
                 Microsoft.Xna.Framework.Input.Mouse.SetPosition((int)screen.X, (int)screen.Y);
-                _g.RunFramesUntil(() => Math.Abs(P.HoldRotation - P.DestHoldRotation) < 0.01f);
+                _g.RunFramesUntil(() => Math.Abs(MathHelper.WrapAngle(P.HoldRotation - P.DestHoldRotation)) < 0.01f);
                 Click(BindableAction.PRIMARY, () => capsule.Amount < 2, 1);
                 Assert.Equal(1, capsule.Amount);
                 Projectile cast = EntityHandler.GetProjectilesWithin(P.CurGlobalCenter, 200)[0];
