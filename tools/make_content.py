@@ -137,7 +137,7 @@ for path, anims in SCML.items():
 anims, tdicts, held, own, aimed, ahead, named, blade = set(), {}, set(), {}, {}, {}, {}, {}
 for src, text in sources.items():
     consts = dict(re.findall(r'(\w+)\s*=\s*@?"([^"]*)"', text))
-    for arg in re.findall(r'GetAnimation\(([^()]*?)\)', text):
+    for arg in re.findall(r'GetAnimation\s*\(([^()]*?)\)', text):
         parts = [p.strip() for p in arg.split('+')]
         vals = [p.lstrip('@')[1:-1] if p.lstrip('@').startswith('"') else consts.get(p.split('.')[-1]) for p in parts]
         if all(v is not None for v in vals) and ''.join(vals).strip():
@@ -202,7 +202,8 @@ tdicts.setdefault('Animations/HumanMale/humanMale_Dict', set()).update(
     | {'%s_head_%s_%s' % (g, c, f) for g in ('male', 'female') for c in TINTS for f in '123'}
     | {h + '_' + c for h in literals if re.fullmatch(r'hair_(?:male|female)_\w+', h) for c in TINTS}
     | {'male_%s_%s' % (h, c) for h in literals if re.fullmatch(r'facialhair_\w+', h) for c in TINTS}  # base + variation + hair colour
-    | set().union(*(names_in(t) for p, t in sources.items() if re.search('/Items/(Armor|Equipment)/', p.replace(os.sep, '/'))))  # armour and backpacks draw from it too
+    | set().union(*(names_in(t) for p, t in sources.items() if re.search('/Items/(Armor|Equipment)/', p.replace(os.sep, '/'))
+                    or re.search(r'class \w+\s*:\s*BackArmor\b', t)))  # armour and back gear draw from it too
     | set(re.findall(r'"(bandage_\w+)"', player)))  # and the bandages wrapped over its parts
 BASE = 'Content/Runtime/Base/'
 def tdict(path, names, png_name='blank.png', rgba=None, size=16, origin=(8, 8), wide=False):
