@@ -116,6 +116,34 @@ namespace SignsOfLife.Tests
         }
 
         [Fact]
+        public void XenoidDoubleJumpPackGivesASecondJumpInTheAir()
+        {
+            _g.InWorld(() =>
+            {
+                PlayerEntity p = SpaceGame._playerEntity;
+                void Jump(ActionState state) =>
+                    KeyBindingsHandler.PerformAction(BindableAction.JUMP, state, p, new GameTime(), SpaceGame._hud, null, 0, 0);
+                p.GetInventory().ClearContentsSafe();
+                CommandHandler.HandleCommand("/ITEM " + (int)InventoryItemType.XENOID_DOUBLE_JUMP_BACKPACK);
+                var pack = (XenoidDoubleJumpBackpack)p.GetInventory().Contents.Find(i => i is XenoidDoubleJumpBackpack);
+                pack.Use(p, SpaceGame._hud, SpaceGame._map);
+                _g.RunFramesUntil(() => p.IsOnGround());
+                Jump(ActionState.PRESSED);
+                _g.RunFramesUntil(() => !p.IsOnGround());
+                Jump(ActionState.RELEASED);
+                _g.RunFramesUntil(() => p.VelY >= 0);
+                float apex = p.Y, top = p.Y;
+                Jump(ActionState.PRESSED);
+                int frames = 0;
+                _g.RunFramesUntil(() => { top = System.Math.Min(top, p.Y); return ++frames > 1 && p.VelY > 0; });
+                Jump(ActionState.RELEASED);
+                pack.unEquipPlayer(p, false);
+                SpaceGame._hud.getEquipWindow().RemoveItem(pack, true, -1, false);
+                Assert.True(top < apex - 16);
+            });
+        }
+
+        [Fact]
         public void DoubleTappingADirectionDodgesButSlowTapsDoNot()
         {
             _g.InWorld(() =>

@@ -15,6 +15,7 @@ namespace SignsOfLife.Entities.Items
         public bool _pressing;
         public bool _doubleJumpAvailable = true;
         bool _leftGroundSinceJump;
+        bool _wasHoldingSpace;
 
         public XenoidDoubleJumpBackpack() : base("xenoid_doublejump_back", "xenoid_doublejump_back", "Xenoid Double Jump Pack")
         {
@@ -25,6 +26,10 @@ namespace SignsOfLife.Entities.Items
         public override void UpdateEquipped(GameTime gameTime, PlayerEntity playerEntity)
         {
             base.UpdateEquipped(gameTime, playerEntity);
+            // The player jumps (and sets _pressing) only from the ground, so a press in mid-air
+            // is seen here as jump held now and not at the last update.
+            bool pressedInAir = playerEntity.HoldingSpace && !_wasHoldingSpace;
+            _wasHoldingSpace = playerEntity.HoldingSpace;
             if (playerEntity.IsOnGround())
             {
                 _doubleJumpAvailable = true;
@@ -39,7 +44,7 @@ namespace SignsOfLife.Entities.Items
                 _pressing = false;
                 return;
             }
-            if (_pressing && _doubleJumpAvailable && playerEntity.DisruptTime <= 0)
+            if (pressedInAir && _doubleJumpAvailable && playerEntity.DisruptTime <= 0)
             {
                 _doubleJumpAvailable = false;
                 playerEntity.VelY = -DOUBLE_JUMP_SPEED;
