@@ -39,6 +39,7 @@ data_names.update('tree_%s_%s' % (t.lower(), p) for t in re.search(r'enum TreeSp
 data_names.update('heph_signage_%d' % i for i in range(10))  # SP_Signage's "heph_signage_" + index
 
 keys = sorted(n for n in literals | data_names if re.fullmatch(r'[A-Za-z][\w\-]*(?: [\w\-]+)?', n) and re.search('[a-z]', n))
+keys.append('LED')  # MaterialLED's sprite key is upper case
 cell = (0, 0, 32, 32)
 maps = {n for n in literals if re.fullmatch(r'SpriteSheets/(?!Animations/)[\w/]+(Map|Dict)', n)}
 maps |= {'SpriteSheets/Biomes/bgDefaultTextureMap', 'SpriteSheets/Biomes/woodlandBackgroundMap'}
