@@ -105,8 +105,9 @@ namespace SignsOfLife.Entities
         #region Animations
 
         /// <summary>
-        /// Adds an animation to the rig. The bones of the first animation become the places that
-        /// status effect particles come from.
+        /// Adds an animation to the rig. Up to five bones of the first animation, spread over the
+        /// rig, become the places that status effect particles come from: each status effect
+        /// reserves five particle IDs, one per emit bone.
         /// </summary>
         public void AddAnimation(string name, Animation animation)
         {
@@ -116,7 +117,8 @@ namespace SignsOfLife.Entities
 
             if (_particleEmitBoneIDs.Count == 0 && animation.Keyframes.Count > 0)
             {
-                for (int i = 0; i < animation.Keyframes[0].Bones.Count; i++)
+                int boneCount = animation.Keyframes[0].Bones.Count;
+                for (int i = 0; i < boneCount; i += (boneCount + 4) / 5)
                 {
                     _particleEmitBoneIDs.Add(i);
                 }
