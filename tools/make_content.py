@@ -124,8 +124,11 @@ for path, anims in SCML.items():
     full = 'Content/' + path + '.scml'
     png(os.path.join(os.path.dirname(full), 'blank.png'), rgba=CREATURE_RGBA if re.match('Spriter/(Creatures|Xenoid|BuffMechingtonMk2|GGTest)/', path) else (0, 0, 0, 0))
     once = SCML_ONCE.get(path, {})
-    a = ''.join('<animation id="%d" name="%s" length="500"%s><mainline><key id="0"><object_ref id="0" timeline="0" key="0" z_index="0"/></key></mainline>'
-                '<timeline id="0" name="body"><key id="0"><object folder="0" file="0"/></key></timeline>%s</animation>\n'
+    # Each key has a root bone, as every Spriter rig has (burning picks a random bone ref of the first key).
+    a = ''.join('<animation id="%d" name="%s" length="500"%s><mainline><key id="0"><bone_ref id="0" timeline="1" key="0"/>'
+                '<object_ref id="0" timeline="0" key="0" z_index="0"/></key></mainline>'
+                '<timeline id="0" name="body"><key id="0"><object folder="0" file="0"/></key></timeline>'
+                '<timeline id="1" name="root" object_type="bone"><key id="0"><bone x="0" y="0"/></key></timeline>%s</animation>\n'
                 % ((i, n, ' looping="false"', '<eventline id="0" name="%s"><key id="0" time="500"/></eventline>' % once[n]) if n in once else (i, n, '', ''))
                 for i, n in enumerate(anims.split()))
     with open(full, 'w') as f:
