@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Xml.Linq;
 using Microsoft.Xna.Framework;
 using SignsOfLife.Entities;
@@ -124,6 +125,28 @@ namespace SignsOfLife.Tests
                 int n = 0;
                 _g.RunFramesUntil(() => ++n > 3);
                 Assert.True(bolt.Pos.X > sky.X + 30);
+            });
+        }
+
+        [Fact]
+        public void ACastFireballBurnsThePlayerAndAHoundBeside()
+        {
+            _g.InWorld(() =>
+            {
+                // Away from the start, where a structure blocks the blast's line of sight.
+                CommandHandler.HandleCommand("/tp right 40");
+                _g.RunFramesUntil(() => P.IsOnGround());
+                var before = P.Map._livingEntityDictionary.Keys.ToList();
+                CommandHandler.HandleCommand("/SPAWN RUINSHOUND");
+                LivingEntity hound = P.Map._livingEntityDictionary.Values.Single(m => !before.Contains(m.LivingEntityID));
+                Spell fireball = Spell.GetNewSpellBySpellType(SpellType.FIREBALL);
+                Assert.True(fireball.AttemptCast(P.Map, P, P.CurGlobalCenter, Vector2.UnitY, 1, 1f));
+                _g.RunFramesUntil(() => P._statusEffects.Exists(e => e.EffectType == StatusEffectType.FIRE));
+                float health = P.Health, houndHealth = hound.Health;
+                int n = 0;
+                _g.RunFramesUntil(() => ++n > 30);
+                Assert.True(P.Health < health);
+                Assert.True(hound.Health < houndHealth);
             });
         }
 
