@@ -129,8 +129,11 @@ for path, anims in SCML.items():
     # bite or a blade finds it where it is drawn, not in a 16x16 box under its feet.
     size = next((m for t in sources.values() for m in [re.search(r'"%s", (\d+), (\d+)' % path, t)] if m), None)
     body = ' pivot_x="0.5" pivot_y="0" scale_x="%g" scale_y="%g"' % (int(size[1]) / 16, int(size[2]) / 16) if size else ''
-    a = ''.join('<animation id="%d" name="%s" length="500"%s><mainline><key id="0"><object_ref id="0" timeline="0" key="0" z_index="0"/></key></mainline>'
-                '<timeline id="0" name="body"><key id="0"><object folder="0" file="0"%s/></key></timeline>%s</animation>\n'
+    # Each key has a root bone, as every Spriter rig has (burning picks a random bone ref of the first key).
+    a = ''.join('<animation id="%d" name="%s" length="500"%s><mainline><key id="0"><bone_ref id="0" timeline="1" key="0"/>'
+                '<object_ref id="0" timeline="0" key="0" z_index="0"/></key></mainline>'
+                '<timeline id="0" name="body"><key id="0"><object folder="0" file="0"%s/></key></timeline>'
+                '<timeline id="1" name="root" object_type="bone"><key id="0"><bone x="0" y="0"/></key></timeline>%s</animation>\n'
                 % ((i, n, ' looping="false"', body, '<eventline id="0" name="%s"><key id="0" time="500"/></eventline>' % once[n]) if n in once else (i, n, '', body, ''))
                 for i, n in enumerate(anims.split()))
     with open(full, 'w') as f:
