@@ -180,6 +180,9 @@ namespace SignsOfLife.Tests
                 _g.RunFramesUntil(() => ++n > 30);
                 Assert.True(P.Health < health);
                 Assert.True(hound.Health < houndHealth);
+                P.Map.RemoveMob(hound);
+                P.ClearNegativeStatusEffects();
+                P.Health = P.MaxHealth;
             });
         }
 
