@@ -577,9 +577,9 @@ namespace SignsOfLife
 		public PlayerEntity GetPlayer() { return _player; }
 
 		/// <summary>
-		/// Recipe counts are refreshed for every container. Quick slots and carried weight are
-		/// recalculated only when this is the player's own backpack; base.UnDirty runs last, after
-		/// those refreshes.
+		/// Recipe counts are refreshed for every container. Hotbar slots (manual ones emptied of
+		/// items that left) and carried weight are recalculated only when this is the player's own
+		/// backpack; base.UnDirty runs last, after those refreshes.
 		/// </summary>
 		public override void UnDirty()
 		{
@@ -588,6 +588,7 @@ namespace SignsOfLife
 			if (SpaceGame._playerEntity.GetInventory() == this)
 			{
 				NewHUD.CalculateSlots();
+				NewHUD.VerifyManualSlots();
 				CurItemWeight = CalculateWeight();
 			}
 			base.UnDirty();

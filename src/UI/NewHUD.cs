@@ -410,6 +410,9 @@ namespace SignsOfLife.UI
 			ParseManualScrollSlotCSV(_activePlayerEntity.Serializer.ManualSlotCSV);
 
 			CalculateQuickSlotPositions();
+			// The quick slots take back the loaded player's items; QuickSlot index 0 saves as E, 1 as Q.
+			_quickSlots[0].SetItem(_activePlayerEntity.Serializer._qsItemE);
+			_quickSlots[1].SetItem(_activePlayerEntity.Serializer._qsItemQ);
 			CalculateTooltipRegions();
 		}
 

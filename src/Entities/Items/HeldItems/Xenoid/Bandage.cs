@@ -7,6 +7,7 @@ using Lidgren.Network;
 using SignsOfLife.Entities.HeldItems;
 using SignsOfLife.Particles;
 using SignsOfLife.Network;
+using SignsOfLife.UI;
 using ProjectMercury;
 
 namespace SignsOfLife.Entities.Items.HeldItems.Xenoid
@@ -86,6 +87,14 @@ namespace SignsOfLife.Entities.Items.HeldItems.Xenoid
                         if (getContainer() != null)
                         {
                             getContainer().RemoveItem(this, true, -1, false);
+                        }
+                        // As with the last potion, no quick slot keeps pointing at the used-up bandage.
+                        foreach (QuickSlot quickSlot in NewHUD._quickSlots)
+                        {
+                            if (quickSlot.GetItem() == this)
+                            {
+                                quickSlot.SetItem(null);
+                            }
                         }
                     }
                 }
