@@ -113,6 +113,23 @@ namespace SignsOfLife.Tests
         }
 
         [Fact]
+        public void TheLastBandageUsedFromTheQuickSlotLeavesTheSlot()
+        {
+            _g.InWorld(() =>
+            {
+                HeldItem bandage = Hold(InventoryItemType.BANDAGE_CLOTH, 1);
+                NewHUD._quickSlots[0].SetItem(bandage);
+                KeyBindingsHandler.PerformAction(BindableAction.QUICK_SLOT_1, ActionState.PRESSED, P, new GameTime(), SpaceGame._hud, null, 0, 0);
+                KeyBindingsHandler.PerformAction(BindableAction.QUICK_SLOT_1, ActionState.RELEASED, P, new GameTime(), SpaceGame._hud, null, 0, 0);
+                _g.RunFramesUntil(() => P.GetInventory().FindMatchingItem(bandage, true) == null);
+                HeldItem left = NewHUD._quickSlots[0].GetItem();
+                NewHUD._quickSlots[0].SetItem(null);
+                Assert.Null(P.GetInventory().FindMatchingItem(bandage, true));
+                Assert.Null(left);
+            });
+        }
+
+        [Fact]
         public void AThrownSpikePotionLaysSpikes()
         {
             _g.InWorld(() =>

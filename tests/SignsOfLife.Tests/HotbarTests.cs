@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Reflection;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
 using SignsOfLife.Entities;
@@ -9,6 +10,7 @@ using SignsOfLife.Entities.Items.HeldItems;
 using SignsOfLife.Entities.Items.HeldItems.BuildUtilityTools;
 using SignsOfLife.IO;
 using SignsOfLife.Maps;
+using SignsOfLife.States;
 using SignsOfLife.UI;
 using SignsOfLife.Utils;
 using Xunit;
@@ -171,6 +173,50 @@ namespace SignsOfLife.Tests
                 var back = (NewHUD.ScrollSlotState, NewHUD._manualScrollSlots[0].SelectedItem, NewHUD._manualScrollSlots[6].SelectedItem);
                 NewHUD.ScrollSlotState = ScrollSlotState.AUTOMATIC;
                 Assert.Equal((ScrollSlotState.MANUAL, apples, (InventoryItem)sword), back);
+            });
+        }
+
+        [Fact]
+        public void AQuickSlotItemComesBackAfterQuitAndLoad()
+        {
+            _g.InWorld(() =>
+            {
+                PlayerEntity p = SpaceGame._playerEntity;
+                var bandage = (HeldItem)InventoryItemHandler.GetNewItemByItemType(InventoryItemType.BANDAGE_CLOTH);
+                p.GetInventory().AddItemAutoStackRandom(bandage);
+                NewHUD._quickSlots[0].SetItem(bandage);
+                Assert.True(SaveHandler.TryForceSave());
+                // As the main menu's Load Game list does when the world's button is pressed.
+                Map map = SpaceGame._map;
+                var menuState = new StartMenuState();
+                var menu = (StartMenuState.SubMenu)Activator.CreateInstance(typeof(StartMenuState).GetNestedType("LoadGameMenu", BindingFlags.NonPublic), menuState);
+                menuState.OpenMenu(menu);
+                menu.GetType().GetMethod("ButtonPressed", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(menu, new object[] { "testworld" });
+                _g.RunFramesUntil(() => SpaceGame.GetState() is GameState && SpaceGame._map != map);
+                HeldItem back = NewHUD._quickSlots[0].GetItem();
+                NewHUD._quickSlots[0].SetItem(null);
+                Assert.Equal(bandage.InventoryItemGuid, back?.InventoryItemGuid);
+                Assert.Same(back, SpaceGame._playerEntity.GetInventory().FindMatchingItem(back, true));
+            });
+        }
+
+        [Fact]
+        public void AManualSlotEmptiesWhenItsItemLeavesTheBackpack()
+        {
+            _g.InWorld(() =>
+            {
+                PlayerEntity p = SpaceGame._playerEntity;
+                CommandHandler.HandleCommand("/item 225 3");
+                InventoryItem apples = p.GetInventory().Contents.First(i => i.Name == "Apple");
+                NewScrollSlot slot = NewHUD._manualScrollSlots[0];
+                // As a drop on a manual slot does; then the apples are taken out, as a drop in the world does.
+                slot.Contents.Clear();
+                slot.AddItem(apples);
+                slot.SelectedItem = apples;
+                p.GetInventory().RemoveItem(apples);
+                int n = 0;
+                _g.RunFramesUntil(() => slot.SelectedItem == null || ++n > 5);
+                Assert.Null(slot.SelectedItem);
             });
         }
 
