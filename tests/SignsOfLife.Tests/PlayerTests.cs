@@ -67,8 +67,9 @@ namespace SignsOfLife.Tests
                 }
                 float walking = Speed(ActionState.RELEASED);
                 float crouching = Speed(ActionState.PRESSED);
-                Assert.True(p.isCrouched);
+                bool crouched = p.isCrouched;
                 Speed(ActionState.RELEASED);
+                Assert.True(crouched);
                 Assert.True(crouching < walking);
             });
         }
