@@ -81,7 +81,7 @@ namespace SignsOfLife.Tests
         }
 
         /// <summary>The player on flat open ground, far from where the world started them.</summary>
-        private static void OnFlatGround()
+        internal static void OnFlatGround()
         {
             Map map = SpaceGame._map;
             int x = (int)map._spawnPoint.X / 32 + 100;

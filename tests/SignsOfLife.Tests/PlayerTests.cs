@@ -52,6 +52,7 @@ namespace SignsOfLife.Tests
             _g.InWorld(() =>
             {
                 PlayerEntity p = SpaceGame._playerEntity;
+                CreatureTests.OnFlatGround();
                 _g.RunFramesUntil(() => p.IsOnGround() && !p._rolling);
                 int presses = 0;
                 float Speed(ActionState crouch)
