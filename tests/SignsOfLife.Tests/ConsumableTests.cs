@@ -66,6 +66,25 @@ namespace SignsOfLife.Tests
         }
 
         [Fact]
+        public void AnEatenPumpkinHealsOverTimeAndIsUsedUp()
+        {
+            _g.InWorld(() =>
+            {
+                HeldItem pumpkin = Hold(InventoryItemType.FRUIT_SMALL_PUMPKIN, 1);
+                CommandHandler.HandleCommand("/HUNGRY");
+                P.Health = P.MaxHealth / 2;
+                Click(BindableAction.PRIMARY, () => P.GetInventory().FindMatchingItem(pumpkin, true) == null);
+                Assert.Null(P.GetInventory().FindMatchingItem(pumpkin, true));
+                // Its heal (3 a second) outpaces the well-fed trickle a full stomach gives.
+                float health = P.Health;
+                TimeSpan start = SpaceGame._curGameTime.TotalGameTime;
+                _g.RunFramesUntil(() => SpaceGame._curGameTime.TotalGameTime - start > TimeSpan.FromSeconds(2));
+                Assert.True(P.Health - health > 4f);
+                P.Health = P.MaxHealth;
+            });
+        }
+
+        [Fact]
         public void BothBandagesStopTheBleedingAndAreUsedUp()
         {
             _g.InWorld(() =>
