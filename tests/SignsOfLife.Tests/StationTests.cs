@@ -81,5 +81,35 @@ namespace SignsOfLife.Tests
                 SpaceGame._map.RemoveStaticPrefab(campfire);
             });
         }
+
+        private static SP_Campfire PlaceCampfire(IntPoint tile)
+        {
+            var campfire = new SP_Campfire();
+            SpaceGame._map.AddStaticPrefab(campfire, tile);
+            return campfire;
+        }
+
+        [Fact]
+        public void ACampfireKeepsCookingWithItsWindowClosed()
+        {
+            _g.InWorld(() =>
+            {
+                IntPoint tile = Map.GetTileLocAtPoint(P.CurGlobalCenter.X, P.CurGlobalCenter.Y);
+                SP_Campfire campfire = PlaceCampfire(new IntPoint(tile.X + 2, tile.Y));
+                campfire.RightClicked(campfire.X, campfire.Y);
+                GUMP_Campfire gump = campfire._campfireGump;
+                Put(gump, InventoryItemType.FUNGI_GREY_MUSHROOM, 82, 25);
+                Put(gump, InventoryItemType.FIRESTARTER, 225, 51);
+                Put(gump, InventoryItemType.COAL, 226, 117);
+                typeof(GUMP_Refining).GetMethod("RefineButtonPressed", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(gump, new object[] { null, EventArgs.Empty });
+                // Closed at once: only the chunk's passing time can cook it (5 s).
+                SpaceGame._hud.RemoveTempUIElement(gump);
+                DateTime end = DateTime.Now.AddSeconds(12);
+                _g.RunFramesUntil(() => DateTime.Now > end || gump.Contents.Any(i => i.NewInventoryItemType == InventoryItemType.COOKED_GREY_MUSHROOM));
+                Assert.Contains(gump.Contents, i => i.NewInventoryItemType == InventoryItemType.COOKED_GREY_MUSHROOM);
+                P.GiveMegIfNeeded(InventoryItemType.WRIST_LASER);
+                SpaceGame._map.RemoveStaticPrefab(campfire);
+            });
+        }
     }
 }

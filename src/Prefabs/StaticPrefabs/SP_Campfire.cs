@@ -1,3 +1,4 @@
+using System;
 using Microsoft.Xna.Framework;
 using SignsOfLife.Entities.Items.Containers;
 using SignsOfLife.Particles;
@@ -52,6 +53,19 @@ namespace SignsOfLife.Prefabs.StaticPrefabs
             // The HUD closes the window once the player is out of reach of its physical item.
             _campfireSatchel.CurGlobalCenter = GlobalCenter;
             SpaceGame._hud.AddTempUIElement(_campfireGump);
+        }
+
+        /// <summary>
+        /// The chunk hands on the time since its last update; the window cooks only while it is
+        /// open, so a closed campfire catches up here, as the furnace does.
+        /// </summary>
+        public override void TimePassed(int passedTimeMS)
+        {
+            base.TimePassed(passedTimeMS);
+            if (!SpaceGame._hud.IsTempUIElement(_campfireGump))
+            {
+                _campfireGump.HandlePassedTime(TimeSpan.FromMilliseconds(passedTimeMS));
+            }
         }
 
         public override void Update(GameTime gameTime)

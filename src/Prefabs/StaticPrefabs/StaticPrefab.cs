@@ -574,7 +574,7 @@ namespace SignsOfLife.Prefabs.StaticPrefabs {
         /// <summary>
         /// Real milliseconds since the chunk last updated; a long gap means the chunk was asleep.
         /// </summary>
-        public void TimePassed(int passedTimeMS) {
+        public virtual void TimePassed(int passedTimeMS) {
             if (HandlesExtendedTimeAway && passedTimeMS >= EXTENDED_TIME_AWAY_MS) {
                 ExtendedTimePassed(passedTimeMS * TimeSpan.TicksPerMillisecond);
             }
