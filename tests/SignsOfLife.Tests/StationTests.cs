@@ -3,8 +3,10 @@ using System.Linq;
 using System.Reflection;
 using SignsOfLife.Entities;
 using SignsOfLife.Entities.Items;
+using SignsOfLife.IO;
 using SignsOfLife.Maps;
 using SignsOfLife.Prefabs.StaticPrefabs;
+using SignsOfLife.States;
 using SignsOfLife.UI;
 using SignsOfLife.UI.Gumps;
 using SignsOfLife.Utils;
@@ -109,6 +111,34 @@ namespace SignsOfLife.Tests
                 Assert.Contains(gump.Contents, i => i.NewInventoryItemType == InventoryItemType.COOKED_GREY_MUSHROOM);
                 P.GiveMegIfNeeded(InventoryItemType.WRIST_LASER);
                 SpaceGame._map.RemoveStaticPrefab(campfire);
+            });
+        }
+
+        [Fact]
+        public void ACampfiresItemsAndLitStateLoadBackAfterASave()
+        {
+            _g.InWorld(() =>
+            {
+                IntPoint tile = Map.GetTileLocAtPoint(P.CurGlobalCenter.X, P.CurGlobalCenter.Y);
+                tile = new IntPoint(tile.X + 2, tile.Y);
+                SP_Campfire campfire = PlaceCampfire(tile);
+                Put(campfire._campfireGump, InventoryItemType.FUNGI_TRUFFLE, 82, 25);
+                Put(campfire._campfireGump, InventoryItemType.COAL, 226, 117);
+                campfire.SetState("lit", false);
+                Assert.True(SaveHandler.TryForceSave());
+                // As the main menu's Load Game list does when the world's button is pressed.
+                Map map = SpaceGame._map;
+                var menuState = new StartMenuState();
+                var menu = (StartMenuState.SubMenu)Activator.CreateInstance(typeof(StartMenuState).GetNestedType("LoadGameMenu", BindingFlags.NonPublic), menuState);
+                menuState.OpenMenu(menu);
+                menu.GetType().GetMethod("ButtonPressed", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(menu, new object[] { "testworld" });
+                _g.RunFramesUntil(() => SpaceGame.GetState() is GameState && SpaceGame._map != map);
+                var back = (SP_Campfire)SpaceGame._map.GetStaticPrefabAtTile(tile, StaticPrefabType.CAMPFIRE);
+                P.GiveMegIfNeeded(InventoryItemType.WRIST_LASER);
+                SpaceGame._map.RemoveStaticPrefab(back);
+                Assert.Equal("lit", back.State);
+                Assert.Equal(new[] { InventoryItemType.FUNGI_TRUFFLE, InventoryItemType.COAL }, back._campfireGump.Contents.Select(i => i.NewInventoryItemType));
+                Assert.Contains(back._campfireGump.Contents, i => i.NewInventoryItemType == InventoryItemType.FUNGI_TRUFFLE && i.LocalX == 82 && i.LocalY == 25);
             });
         }
     }

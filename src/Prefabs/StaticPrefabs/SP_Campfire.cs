@@ -1,5 +1,9 @@
 using System;
+using System.Globalization;
+using System.Xml;
+using System.Xml.Linq;
 using Microsoft.Xna.Framework;
+using SignsOfLife.Entities.Items;
 using SignsOfLife.Entities.Items.Containers;
 using SignsOfLife.Particles;
 using SignsOfLife.UI.Gumps;
@@ -65,6 +69,36 @@ namespace SignsOfLife.Prefabs.StaticPrefabs
             if (!SpaceGame._hud.IsTempUIElement(_campfireGump))
             {
                 _campfireGump.HandlePassedTime(TimeSpan.FromMilliseconds(passedTimeMS));
+            }
+        }
+
+        /// <summary>
+        /// The items in the campfire's slots are saved with it, in the form the chunk gives its
+        /// world items.
+        /// </summary>
+        public override void WriteXMLElements(XmlWriter xmlWriter)
+        {
+            base.WriteXMLElements(xmlWriter);
+            foreach (InventoryItem item in _campfireGump.Contents)
+            {
+                xmlWriter.WriteStartElement("inventoryItem");
+                xmlWriter.WriteAttributeString("NewInventoryItemType", ((int)item.NewInventoryItemType).ToString(CultureInfo.InvariantCulture));
+                item.WriteXMLAttributes(xmlWriter);
+                xmlWriter.WriteEndElement();
+            }
+        }
+
+        public override void ReadXMLElements(XElement itemXMLData)
+        {
+            base.ReadXMLElements(itemXMLData);
+            foreach (XElement itemElement in itemXMLData.Elements("inventoryItem"))
+            {
+                InventoryItem item = InventoryItemHandler.GetNewItemByItemTypeID(int.Parse(itemElement.Attribute("NewInventoryItemType").Value, CultureInfo.InvariantCulture));
+                if (item != null)
+                {
+                    item.ReadXMLAttributes(itemElement);
+                    _campfireGump.AddItem(item);
+                }
             }
         }
 
