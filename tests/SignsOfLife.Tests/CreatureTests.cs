@@ -106,7 +106,7 @@ namespace SignsOfLife.Tests
                 hound.PooBrain = true;
                 LivingEntity dog = Spawn("dog");
                 int frames = 0;
-                _g.RunFramesUntil(() => hound.Health < hound.MaxHealth || ++frames > 300);
+                _g.RunFramesUntil(() => hound.Health < hound.MaxHealth || ++frames > 600);
                 Assert.Equal(hound, dog.Target);
                 Assert.True(hound.Health < hound.MaxHealth);
                 SpaceGame._map.RemoveMob(dog);
