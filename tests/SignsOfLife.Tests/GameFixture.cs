@@ -48,6 +48,17 @@ namespace SignsOfLife.Tests
             });
         }
 
+        /// <summary>As the main menu's Load Game list does when the world's button is pressed.</summary>
+        public void LoadFromMenu(string worldName)
+        {
+            Map map = SpaceGame._map;
+            var menuState = new StartMenuState();
+            var menu = (StartMenuState.SubMenu)Activator.CreateInstance(typeof(StartMenuState).GetNestedType("LoadGameMenu", BindingFlags.NonPublic), menuState);
+            menuState.OpenMenu(menu);
+            menu.GetType().GetMethod("ButtonPressed", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(menu, new object[] { worldName });
+            RunFramesUntil(() => SpaceGame.GetState() is GameState && SpaceGame._map != map);
+        }
+
         public void RunFramesUntil(Func<bool> done)
         {
             DateTime end = DateTime.Now.AddMinutes(1);

@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using System.Reflection;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
 using SignsOfLife.Entities;
@@ -10,7 +9,6 @@ using SignsOfLife.Entities.Items.HeldItems;
 using SignsOfLife.Entities.Items.HeldItems.BuildUtilityTools;
 using SignsOfLife.IO;
 using SignsOfLife.Maps;
-using SignsOfLife.States;
 using SignsOfLife.UI;
 using SignsOfLife.Utils;
 using Xunit;
@@ -186,13 +184,7 @@ namespace SignsOfLife.Tests
                 p.GetInventory().AddItemAutoStackRandom(bandage);
                 NewHUD._quickSlots[0].SetItem(bandage);
                 Assert.True(SaveHandler.TryForceSave());
-                // As the main menu's Load Game list does when the world's button is pressed.
-                Map map = SpaceGame._map;
-                var menuState = new StartMenuState();
-                var menu = (StartMenuState.SubMenu)Activator.CreateInstance(typeof(StartMenuState).GetNestedType("LoadGameMenu", BindingFlags.NonPublic), menuState);
-                menuState.OpenMenu(menu);
-                menu.GetType().GetMethod("ButtonPressed", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(menu, new object[] { "testworld" });
-                _g.RunFramesUntil(() => SpaceGame.GetState() is GameState && SpaceGame._map != map);
+                _g.LoadFromMenu("testworld");
                 HeldItem back = NewHUD._quickSlots[0].GetItem();
                 NewHUD._quickSlots[0].SetItem(null);
                 Assert.Equal(bandage.InventoryItemGuid, back?.InventoryItemGuid);

@@ -6,7 +6,6 @@ using SignsOfLife.Entities.Items;
 using SignsOfLife.IO;
 using SignsOfLife.Maps;
 using SignsOfLife.Prefabs.StaticPrefabs;
-using SignsOfLife.States;
 using SignsOfLife.UI;
 using SignsOfLife.UI.Gumps;
 using SignsOfLife.Utils;
@@ -126,13 +125,7 @@ namespace SignsOfLife.Tests
                 Put(campfire._campfireGump, InventoryItemType.COAL, 226, 117);
                 campfire.SetState("lit", false);
                 Assert.True(SaveHandler.TryForceSave());
-                // As the main menu's Load Game list does when the world's button is pressed.
-                Map map = SpaceGame._map;
-                var menuState = new StartMenuState();
-                var menu = (StartMenuState.SubMenu)Activator.CreateInstance(typeof(StartMenuState).GetNestedType("LoadGameMenu", BindingFlags.NonPublic), menuState);
-                menuState.OpenMenu(menu);
-                menu.GetType().GetMethod("ButtonPressed", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(menu, new object[] { "testworld" });
-                _g.RunFramesUntil(() => SpaceGame.GetState() is GameState && SpaceGame._map != map);
+                _g.LoadFromMenu("testworld");
                 var back = (SP_Campfire)SpaceGame._map.GetStaticPrefabAtTile(tile, StaticPrefabType.CAMPFIRE);
                 P.GiveMegIfNeeded(InventoryItemType.WRIST_LASER);
                 SpaceGame._map.RemoveStaticPrefab(back);

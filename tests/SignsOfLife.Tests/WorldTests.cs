@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using System.Reflection;
 using Microsoft.Xna.Framework;
 using SignsOfLife.Entities;
 using SignsOfLife.Entities.Items;
@@ -63,7 +62,7 @@ namespace SignsOfLife.Tests
                 int id = map.GetTileID(x, y) == 2 ? 3 : 2;
                 map.SetTileByID(x, y, id, false);
                 Assert.True(SaveHandler.TryForceSave());
-                LoadFromMenu("testworld");
+                _g.LoadFromMenu("testworld");
                 Map loaded = SpaceGame._map;
                 Assert.NotSame(map, loaded);
                 Assert.Equal(id, loaded.GetTileID(x, y));
@@ -116,23 +115,12 @@ namespace SignsOfLife.Tests
                 loading.CreateNewMap("testheph", MapSize.SMALL, MapGenType.HEPHAESTUS, 1, true);
                 _g.RunFramesUntil(() => SpaceGame.GetState() is GameState || SpaceGame.DEBUG_EXCEPTION != null);
                 Assert.Equal(MapGenType.HEPHAESTUS, SpaceGame._map.MapGenType);
-                LoadFromMenu("testworld");
+                _g.LoadFromMenu("testworld");
                 PlayerEntity loaded = SpaceGame._playerEntity;
                 Assert.Equal(tester.PlayerId, loaded.PlayerId);
                 Assert.Equal(savedX, loaded.X, 1);
                 Assert.False(loaded.GetFlagValue("HASAIACTIVATOR"));
             });
-        }
-
-        /// <summary>As the main menu's Load Game list does when the world's button is pressed.</summary>
-        private void LoadFromMenu(string worldName)
-        {
-            Map map = SpaceGame._map;
-            var menuState = new StartMenuState();
-            var menu = (StartMenuState.SubMenu)Activator.CreateInstance(typeof(StartMenuState).GetNestedType("LoadGameMenu", BindingFlags.NonPublic), menuState);
-            menuState.OpenMenu(menu);
-            menu.GetType().GetMethod("ButtonPressed", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(menu, new object[] { worldName });
-            _g.RunFramesUntil(() => SpaceGame.GetState() is GameState && SpaceGame._map != map);
         }
 
         [Fact]

@@ -1,8 +1,8 @@
 using System;
-using System.Globalization;
 using System.Xml;
 using System.Xml.Linq;
 using Microsoft.Xna.Framework;
+using SignsOfLife.Entities;
 using SignsOfLife.Entities.Items;
 using SignsOfLife.Entities.Items.Containers;
 using SignsOfLife.Particles;
@@ -81,10 +81,7 @@ namespace SignsOfLife.Prefabs.StaticPrefabs
             base.WriteXMLElements(xmlWriter);
             foreach (InventoryItem item in _campfireGump.Contents)
             {
-                xmlWriter.WriteStartElement("inventoryItem");
-                xmlWriter.WriteAttributeString("NewInventoryItemType", ((int)item.NewInventoryItemType).ToString(CultureInfo.InvariantCulture));
-                item.WriteXMLAttributes(xmlWriter);
-                xmlWriter.WriteEndElement();
+                Serializer.WriteItem(xmlWriter, item);
             }
         }
 
@@ -93,10 +90,9 @@ namespace SignsOfLife.Prefabs.StaticPrefabs
             base.ReadXMLElements(itemXMLData);
             foreach (XElement itemElement in itemXMLData.Elements("inventoryItem"))
             {
-                InventoryItem item = InventoryItemHandler.GetNewItemByItemTypeID(int.Parse(itemElement.Attribute("NewInventoryItemType").Value, CultureInfo.InvariantCulture));
+                InventoryItem item = Serializer.ReadItem(itemElement);
                 if (item != null)
                 {
-                    item.ReadXMLAttributes(itemElement);
                     _campfireGump.AddItem(item);
                 }
             }
