@@ -16,17 +16,6 @@ namespace SignsOfLife.Entities.Items.Equipment
 		{
 			NewInventoryItemType = InventoryItemType.BACKPACK;
 		}
-
-		/// <summary>
-		/// Left empty so equipping and unequipping apply no base class behaviour.
-		/// </summary>
-		public override void equipPlayer (PlayerEntity playerEntity, bool notifyNetwork)
-		{
-		}
-
-		public override void unEquipPlayer (PlayerEntity playerEntity, bool notifyNetwork)
-		{
-		}
 	}
 
 	/// <summary>
