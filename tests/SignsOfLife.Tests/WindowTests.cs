@@ -11,6 +11,7 @@ using SignsOfLife.Entities.Items.HeldItems.Melee.Shields;
 using SignsOfLife.Entities.Items.HeldItems.Xenoid;
 using SignsOfLife.Entities.Items.HeldItems.Xenoid.Spells;
 using SignsOfLife.Entities.Items.Materials;
+using SignsOfLife.IO;
 using SignsOfLife.States;
 using SignsOfLife.UI;
 using SignsOfLife.UI.Containers;
@@ -260,6 +261,30 @@ namespace SignsOfLife.Tests
                 pack.Use(p, SpaceGame._hud, SpaceGame._map);
                 Assert.Same(pack, p.Equipment.Back);
                 pack.Use(p, SpaceGame._hud, SpaceGame._map);
+                bag.Hidden = true;
+            });
+        }
+
+        [Fact]
+        public void LeatherBackpackWornInPlaceOfTheGliderIsSavedAndTheGliderPutsItInTheBag()
+        {
+            _g.InWorld(() =>
+            {
+                PlayerEntity p = SpaceGame._playerEntity;
+                Inventory bag = OpenBag();
+                CommandHandler.HandleCommand("/ITEM 50");
+                CommandHandler.HandleCommand("/ITEM 51");
+                var glider = (ArmorItem)bag.Contents.Find(i => i.NewInventoryItemType == InventoryItemType.BACKGLIDER);
+                var pack = (ArmorItem)bag.Contents.Find(i => i.NewInventoryItemType == InventoryItemType.BACKPACK);
+                glider.Use(p, SpaceGame._hud, SpaceGame._map);
+                pack.Use(p, SpaceGame._hud, SpaceGame._map);
+                Assert.Same(pack, p.Equipment.Back);
+                Assert.True(SaveHandler.TryForceSave());
+                Assert.Equal(InventoryItemType.BACKPACK, SaveHandler.RetrievePlayerEntity(p.PlayerId).Equipment.Back?.NewInventoryItemType);
+                glider.Use(p, SpaceGame._hud, SpaceGame._map);
+                Assert.Same(glider, p.Equipment.Back);
+                Assert.Same(bag, pack.getContainer());
+                SpaceGame._hud._equipWindow.RemoveItem(glider);
                 bag.Hidden = true;
             });
         }
