@@ -242,25 +242,31 @@ namespace SignsOfLife.UI
         public static void CalculateQuickSlotPositions()
         {
             BindableAction[] keys = { BindableAction.QUICK_SLOT_1, BindableAction.QUICK_SLOT_2, BindableAction.QUICK_SLOT_3 };
-            if (_quickSlots.Count != keys.Length)
-            {
-                _quickSlots.Clear();
-                for (int i = 0; i < keys.Length; i++)
-                {
-                    _quickSlots.Add(new QuickSlot(ContentHandler.SpriteFont, _slotBoxUnSelectedBounds, _slotBoxSelectedBounds, Vector2.Zero,
-                        KeyBindingsHandler.GetBoundString(keys[i]), i));
-                }
-            }
+            // Each slot places its label and item from the position it is made with, so the slots
+            // are made anew at their places; a slot made before hands on its item and state.
+            List<QuickSlot> oldSlots = new List<QuickSlot>(_quickSlots);
+            _quickSlots.Clear();
 
             float y = _slotHolderRightBounds.Height;
             float x = SpaceGame.SCREEN_WIDTH - _quickSlotHolderRight.Width + _LOWRESOFFSET;
             _quickSlotHolderPositions.Clear();
             _quickSlotHolderPositions.Add(new Vector2(x, y));
-            for (int i = 0; i < _quickSlots.Count; i++)
+            for (int i = 0; i < keys.Length; i++)
             {
                 x -= _quickSlotHolderMiddle.Width;
                 _quickSlotHolderPositions.Add(new Vector2(x, y));
-                _quickSlots[i].Position = new Vector2(x + (_quickSlotHolderMiddle.Width - _quickSlots[i].Width) / 2, y + (_quickSlotHolderMiddle.Height - _quickSlots[i].Height) / 2);
+                QuickSlot quickSlot = new QuickSlot(ContentHandler.SpriteFont, _slotBoxUnSelectedBounds, _slotBoxSelectedBounds,
+                    new Vector2(x + (_quickSlotHolderMiddle.Width - _slotBoxUnSelectedBounds.Width) / 2, y + (_quickSlotHolderMiddle.Height - _slotBoxUnSelectedBounds.Height) / 2),
+                    KeyBindingsHandler.GetBoundString(keys[i]), i);
+                if (i < oldSlots.Count)
+                {
+                    quickSlot.SetItem(oldSlots[i].GetItem());
+                    quickSlot.Active = oldSlots[i].Active;
+                    quickSlot.PressedDateTime = oldSlots[i].PressedDateTime;
+                    if (_clickedQuickSlot == oldSlots[i])
+                        _clickedQuickSlot = quickSlot;
+                }
+                _quickSlots.Add(quickSlot);
             }
             _quickSlotHolderPositions.Add(new Vector2(x - _quickSlotHolderLeft.Width, y));
         }

@@ -370,6 +370,8 @@ namespace SignsOfLife.UI
 
 			_newScrollSlots.Clear();
 			_manualScrollSlots.Clear();
+			// A new game's quick slots take only its own player's items (below), none from the last game.
+			_quickSlots.Clear();
 
 			// Add all of the new scrollSlots first
 
