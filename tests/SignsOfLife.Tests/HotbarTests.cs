@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Reflection;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
 using SignsOfLife.Entities;
@@ -209,6 +210,28 @@ namespace SignsOfLife.Tests
                 int n = 0;
                 _g.RunFramesUntil(() => slot.SelectedItem == null || ++n > 5);
                 Assert.Null(slot.SelectedItem);
+            });
+        }
+
+        [Fact]
+        public void QuickSlotsDrawTheirItemsInsideThemselvesAfterEachLayout()
+        {
+            _g.InWorld(() =>
+            {
+                var bandage = (HeldItem)InventoryItemHandler.GetNewItemByItemType(InventoryItemType.BANDAGE_CLOTH);
+                SpaceGame._playerEntity.GetInventory().AddItemAutoStackRandom(bandage);
+                NewHUD._quickSlots[0].SetItem(bandage);
+                object Field(QuickSlot slot, string name) => typeof(QuickSlot).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(slot);
+                // Each icon inside its own slot, and the Q, E and Z labels apart.
+                bool Placed() => NewHUD._quickSlots.All(s => Field(s, "_itemDrawPosition") is Vector2 at && s.IsAtPoint(at.X, at.Y))
+                    && NewHUD._quickSlots.Select(s => Field(s, "_labelPosition")).Distinct().Count() == 3;
+                int width = SpaceGame.SCREEN_WIDTH, height = SpaceGame.SCREEN_HEIGHT;
+                bool begun = Placed();
+                CommandHandler.HandleCommand("/CHANGERES 1024 768");
+                var changed = (Placed(), NewHUD._quickSlots[0].GetItem());
+                CommandHandler.HandleCommand("/CHANGERES " + width + " " + height);
+                NewHUD._quickSlots[0].SetItem(null);
+                Assert.Equal((true, true, bandage), (begun, changed.Item1, changed.Item2));
             });
         }
 
