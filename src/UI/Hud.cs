@@ -6,6 +6,8 @@ using Microsoft.Xna.Framework.Input;
 using SignsOfLife.Crafting;
 using SignsOfLife.Entities;
 using SignsOfLife.Entities.Items;
+using SignsOfLife.Entities.Items.Accessories;
+using SignsOfLife.Entities.Items.Armor;
 using SignsOfLife.Maps;
 using SignsOfLife.UI.Containers;
 using SignsOfLife.UI.Gumps;
@@ -746,6 +748,18 @@ class Hud
         _playerEntity = playerEntity;
         // The player's inventory is added first, so every window added later is drawn above it.
         _UIElements.Add(_playerEntity._inventory);
+        // The worn items go into the equip window, as wearing them put them there: armour and the
+        // shield centred in their slots, accessories where their slot placed them.
+        foreach (InventoryItem item in _equipWindow.GetAllEquipment())
+        {
+            if (!(item is Accessory))
+            {
+                Rectangle slot = item is ArmorItem armor ? _equipWindow.GetEquipSlotBounds(armor.EquipSlot) : _equipWindow._equipShieldBounds;
+                item.LocalX = slot.X + slot.Width / 2 - item.Width / 2;
+                item.LocalY = slot.Y + slot.Height / 2 - item.Height / 2;
+            }
+            _equipWindow.AddItem(item);
+        }
     }
     public void AddTempUIElement(UIElement uiElement)
     {

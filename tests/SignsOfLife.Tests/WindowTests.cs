@@ -288,5 +288,25 @@ namespace SignsOfLife.Tests
                 bag.Hidden = true;
             });
         }
+
+        [Fact]
+        public void GliderWornWhenSavedIsInTheEquipWindowAfterLoad()
+        {
+            _g.InWorld(() =>
+            {
+                PlayerEntity p = SpaceGame._playerEntity;
+                Inventory bag = OpenBag();
+                CommandHandler.HandleCommand("/ITEM 50");
+                var glider = (ArmorItem)bag.Contents.Find(i => i.NewInventoryItemType == InventoryItemType.BACKGLIDER);
+                glider.Use(p, SpaceGame._hud, SpaceGame._map);
+                Assert.True(SaveHandler.TryForceSave());
+                _g.LoadFromMenu("testworld");
+                InventoryItem worn = SpaceGame._playerEntity.Equipment.Back;
+                Container holder = worn?.getContainer();
+                SpaceGame._hud._equipWindow.RemoveItem(worn);
+                Assert.Equal(InventoryItemType.BACKGLIDER, worn?.NewInventoryItemType);
+                Assert.Same(SpaceGame._hud._equipWindow, holder);
+            });
+        }
     }
 }
