@@ -760,6 +760,16 @@ class Hud
             }
             _equipWindow.AddItem(item);
         }
+        // Installed implants go into the cybernetics window centred in their slots, as surgery put
+        // them there; SetImplant locks the armour slots they cover and shows their toggles again.
+        foreach (CyberneticImplant implant in _cyberneticsWindow.GetAllCybernetics(playerEntity))
+        {
+            Rectangle slot = CyberneticsWindow.GetSlotBounds(implant.EquipSlot);
+            implant.LocalX = slot.X + slot.Width / 2 - implant.Width / 2;
+            implant.LocalY = slot.Y + slot.Height / 2 - implant.Height / 2;
+            _cyberneticsWindow.AddItem(implant);
+            CyberneticsWindow.SetImplant(playerEntity, implant, implant.EquipSlot);
+        }
     }
     public void AddTempUIElement(UIElement uiElement)
     {

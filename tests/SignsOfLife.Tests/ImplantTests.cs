@@ -2,10 +2,13 @@ using SignsOfLife.Entities;
 using SignsOfLife.Entities.Items;
 using SignsOfLife.Entities.Items.Armor;
 using SignsOfLife.Entities.Player;
+using SignsOfLife.IO;
 using SignsOfLife.Maps;
 using SignsOfLife.Prefabs.StaticPrefabs;
+using SignsOfLife.UI.Containers;
 using SignsOfLife.UI.Gumps;
 using SignsOfLife.Utils;
+using SignsOfLife.XML;
 using Xunit;
 
 namespace SignsOfLife.Tests
@@ -75,6 +78,34 @@ namespace SignsOfLife.Tests
                 CommandHandler.HandleCommand("/CLEARCYBERNETICS");
                 window.CleanUp();
                 window.Hidden = true;
+            });
+        }
+
+        [Fact]
+        public void AnImplantInstalledWhenSavedIsInTheCyberneticsWindowAfterLoad()
+        {
+            _g.InWorld(() =>
+            {
+                // A legs implant item as a mod's data adds it, so the save can name it.
+                var data = new CyberneticImplant { EquipSlot = EquipSlot.CYBERNETIC_LEGS, Texture = ContentHandler.GetTexture("SpriteSheets/InventorySpriteSheet") };
+                data.NewInventoryItemType = (InventoryItemType)987654321;
+                Config._dataInventoryItemByID[987654321] = data;
+                var implant = (CyberneticImplant)InventoryItemHandler.GetNewItemByItemType(data.NewInventoryItemType);
+                P.GetInventory().AddItemRandom(implant);
+                implant.Use(P, SpaceGame._hud, P.Map);
+                SpaceGame._hud._cyberneticsWindow.InstallImplant(P, implant);
+                Assert.True(SaveHandler.TryForceSave());
+                _g.LoadFromMenu("testworld");
+                CyberneticsWindow window = SpaceGame._hud._cyberneticsWindow;
+                InventoryItem installed = P.Equipment.LegsImplant;
+                Container holder = installed?.getContainer();
+                CommandHandler.HandleCommand("/CLEARCYBERNETICS");
+                window.CleanUp();
+                window.Hidden = true;
+                Assert.True(SaveHandler.TryForceSave());
+                Config._dataInventoryItemByID.Remove(987654321);
+                Assert.Equal(data.NewInventoryItemType, installed?.NewInventoryItemType);
+                Assert.Same(window, holder);
             });
         }
     }
