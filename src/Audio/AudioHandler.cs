@@ -472,7 +472,7 @@ namespace SignsOfLife.Audio
                             catch (Exception e)
                             {
                                 Logger.WriteLine("Song Null: " + e.ToString());
-                                SpaceGame.MUSIC_PROBLEM_DETECTED = false;
+                                SpaceGame.MUSIC_PROBLEM_DETECTED = true;
                             }
                         }
                     }
@@ -555,6 +555,13 @@ namespace SignsOfLife.Audio
             _boomboxAudioEmitter = new AudioEmitter();
 
             _boomboxAudioListener = PlayPositionalSoundFX(_curActiveBoomboxCue, _boomboxAudioEmitter); // Kickstart it
+            if (_boomboxAudioListener == null)
+            {
+                _curActiveBoombox = null;
+                _curActiveBoomboxCue = null;
+                _boomboxAudioEmitter = null;
+                return;
+            }
 
             _curActiveBoomboxCue.Stop(AudioStopOptions.Immediate);
             _curActiveBoomboxCue.Play();
@@ -735,7 +742,7 @@ namespace SignsOfLife.Audio
             {
                 if (cue.IsPlaying)
                 {
-                    cue.Stop(audioStopOptions);
+                    cue.Pause();
                 }
             }
         }
