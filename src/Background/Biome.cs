@@ -562,7 +562,7 @@ namespace SignsOfLife.Background
                 currentTries = 0;
                 superValid = false;
                 // Each bush gets up to 20 rejected positions before its slot is given up.
-                // Non-grass columns do not add to the try count.
+                // Non-grass columns also add to the try count.
                 while (!superValid && currentTries < maxTries)
                 {
                     // Get a random point
@@ -570,6 +570,7 @@ namespace SignsOfLife.Background
                     int y = map.GetHighestBlock(x);
                     if (map.GetTileUnsafe(x, y).TileID != 2) // Don't place trees underground rn, just on grass
                     {
+                        currentTries++;
                         continue;
                     }
 
@@ -712,8 +713,8 @@ namespace SignsOfLife.Background
         private bool GenerateTree(Map map, string uniqueTreeID, int numTries)
         {
             int cols = map.GetNumCols();
-            // The loop counter goes up only when a spot is rejected for crowding. A non-grass
-            // column retries without using up a try.
+            // The loop counter goes up when a spot is rejected for crowding. A non-grass
+            // column also uses up a try.
             for (int i = 0; i < numTries; )
             {
                 // Get a random point
@@ -721,6 +722,7 @@ namespace SignsOfLife.Background
                 int y = map.GetHighestBlock(x);
                 if (map.GetTileUnsafe(x, y).TileID != 2) // Don't place trees underground rn, just on grass
                 {
+                    i++;
                     continue;
                 }
 
@@ -994,6 +996,7 @@ namespace SignsOfLife.Background
                         // A cluster therefore places at most 20 items, even if the drawn count is
                         // higher.
                         tries--;
+                        j++;
                         if (tries <= 0)
                         {
                             break;
