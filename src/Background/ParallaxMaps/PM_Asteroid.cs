@@ -271,7 +271,7 @@ namespace SignsOfLife.Background.ParallaxMaps
             spriteBatch.Begin(sortMode: SpriteSortMode.Deferred, blendState: BlendState.AlphaBlend);
             // Star texture is stretched to the square _fullStarBounds and rotated about its
             // centre, which sits at the bottom centre of the screen.
-            spriteBatch.Draw(_fullStarTexture, new Vector2(SpaceGame.SCREEN_WIDTH * 0.5f, SpaceGame.SCREEN_HEIGHT), _fullStarTexture.Bounds, color, worldRotationDeg, new Vector2(_fullStarTexture.Bounds.Width / 2, _fullStarTexture.Bounds.Height / 2), new Vector2(starW, starH), SpriteEffects.None, 0);
+            spriteBatch.Draw(_fullStarTexture, new Vector2(SpaceGame.SCREEN_WIDTH * 0.5f, SpaceGame.SCREEN_HEIGHT), _fullStarTexture.Bounds, color, MathHelper.ToRadians(worldRotationDeg), new Vector2(_fullStarTexture.Bounds.Width / 2, _fullStarTexture.Bounds.Height / 2), new Vector2(starW, starH), SpriteEffects.None, 0);
 
             spriteBatch.End();
             
