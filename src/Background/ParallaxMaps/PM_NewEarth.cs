@@ -628,9 +628,9 @@ namespace SignsOfLife.Background.ParallaxMaps {
                 float fullStarScaleX = (float)this._fullStarBounds.Width / this._fullStarTexture.Bounds.Width;
                 float fullStarScaleY = (float)this._fullStarBounds.Height / this._fullStarTexture.Bounds.Height;
 
-                spriteBatch.Draw(this._fullStarTexture, new Vector2((float)SpaceGame.SCREEN_WIDTH * 0.5f, SpaceGame.SCREEN_HEIGHT), this._fullStarTexture.Bounds, Color.White * alpha, worldRotationDeg, new Vector2(this._fullStarTexture.Bounds.Width / 2, this._fullStarTexture.Bounds.Height / 2), new Vector2(fullStarScaleX, fullStarScaleY), SpriteEffects.None, 0);
+                spriteBatch.Draw(this._fullStarTexture, new Vector2((float)SpaceGame.SCREEN_WIDTH * 0.5f, SpaceGame.SCREEN_HEIGHT), this._fullStarTexture.Bounds, Color.White * alpha, MathHelper.ToRadians(worldRotationDeg), new Vector2(this._fullStarTexture.Bounds.Width / 2, this._fullStarTexture.Bounds.Height / 2), new Vector2(fullStarScaleX, fullStarScaleY), SpriteEffects.None, 0);
 
-                spriteBatch.Draw(this._fullDayStarTexture, new Vector2((float)SpaceGame.SCREEN_WIDTH * 0.5f, SpaceGame.SCREEN_HEIGHT), this._fullStarTexture.Bounds, Color.White * 1 * (dayPercent / 2), worldRotationDeg, new Vector2(this._fullStarTexture.Bounds.Width / 2, this._fullStarTexture.Bounds.Height / 2), new Vector2(fullStarScaleX, fullStarScaleY), SpriteEffects.None, 0);
+                spriteBatch.Draw(this._fullDayStarTexture, new Vector2((float)SpaceGame.SCREEN_WIDTH * 0.5f, SpaceGame.SCREEN_HEIGHT), this._fullStarTexture.Bounds, Color.White * 1 * (dayPercent / 2), MathHelper.ToRadians(worldRotationDeg), new Vector2(this._fullStarTexture.Bounds.Width / 2, this._fullStarTexture.Bounds.Height / 2), new Vector2(fullStarScaleX, fullStarScaleY), SpriteEffects.None, 0);
 
                 //Draw the moving background flair objects
                 foreach(MovingBackgroundFlair mBGF in this._movingBackgroundFlairs) {
@@ -690,7 +690,7 @@ namespace SignsOfLife.Background.ParallaxMaps {
             Color planetColor = Color.Lerp(Color.Black, Color.White, (lightPer - 0.25f));
             // A 1-pixel-wide column of the gradient is stretched to the full screen width and
             // height.
-            spriteBatch.Draw(this._planetBackground, new Vector2(0, 0), new Rectangle(1, 1, 1, SpaceGame.SCREEN_HEIGHT), planetColor * alpha, 0, Vector2.Zero, new Vector2(SpaceGame.SCREEN_WIDTH, (float)SpaceGame.SCREEN_HEIGHT / this._planetBackground.Height), SpriteEffects.None, 0);
+            spriteBatch.Draw(this._planetBackground, new Vector2(0, 0), new Rectangle(1, 1, 1, this._planetBackground.Height - 1), planetColor * alpha, 0, Vector2.Zero, new Vector2(SpaceGame.SCREEN_WIDTH, (float)SpaceGame.SCREEN_HEIGHT / (this._planetBackground.Height - 1)), SpriteEffects.None, 0);
         }
 
         #endregion
