@@ -112,9 +112,9 @@ namespace SignsOfLife.Camera
             Vector2 sourceCorner = Vector2.Transform(topLeftCorner, tempTransform);
 
             
-            // The size is scaled by Zoom directly and ignores rotation, so the result only matches
+            // The size is divided by Zoom and ignores rotation, so the result only matches
             // the transform when rotation is zero.
-            return new Rectangle((int)sourceCorner.X, (int)sourceCorner.Y, (int)((float)screenRect.Width * this.Zoom), (int)((float)screenRect.Height * this.Zoom));
+            return new Rectangle((int)sourceCorner.X, (int)sourceCorner.Y, (int)((float)screenRect.Width / this.Zoom), (int)((float)screenRect.Height / this.Zoom));
         }
 
         /// <summary>
