@@ -83,7 +83,7 @@ namespace SignsOfLife
 
       if (_centeringCamera)
       {
-        float interpolant = (_curCenteringCameraTime / _centeringCameraTime);
+        float interpolant = _centeringCameraTime > 0 ? (_curCenteringCameraTime / _centeringCameraTime) : 1f;
         // Step shrinks as the transition nears its end, easing out; clamped to at least 1 ms so it
         // always finishes.
         float timeToInc = (float)gameTime.ElapsedGameTime.TotalMilliseconds * (1f - interpolant);
@@ -220,6 +220,10 @@ namespace SignsOfLife
 
 
         float amountToMove = (float) (gameTime.ElapsedGameTime.TotalMilliseconds / 1000f) * distAway;
+        if (amountToMove < 1f)
+        {
+          amountToMove = 1f;
+        }
 
         // Snaps when this frame's step would reach or pass the target, avoiding overshoot.
         if (GeomUtils.isWithin(_curMouseCameraOffset.X, _curMouseCameraOffset.Y, _destMouseCameraOffset.X, _destMouseCameraOffset.Y, amountToMove))
@@ -231,10 +235,9 @@ namespace SignsOfLife
           _curMouseCameraOffset += (dest * amountToMove);
         }
 
-        // Truncating to whole pixels lets the offset settle exactly on the target so the != check
-        // stops.
-        _curMouseCameraOffset.X = (int)_curMouseCameraOffset.X;
-        _curMouseCameraOffset.Y = (int)_curMouseCameraOffset.Y;
+        // Rounding to whole pixels keeps the offset on pixel boundaries while it closes in.
+        _curMouseCameraOffset.X = (float)System.Math.Round(_curMouseCameraOffset.X);
+        _curMouseCameraOffset.Y = (float)System.Math.Round(_curMouseCameraOffset.Y);
       }
 
       _cameraOffset = _curMouseCameraOffset;
