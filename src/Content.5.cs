@@ -198,7 +198,7 @@ namespace SignsOfLife
 
     /// <summary>
     /// A ContentManager whose Load may be called from several threads. Loading from disk is
-    /// serialised through one shared lock when it can be taken within 16 ms.
+    /// serialised through one shared lock.
     /// </summary>
     internal class ThreadSafeContentManager : ContentManager
     {
@@ -228,11 +228,12 @@ namespace SignsOfLife
         /// </summary>
         public override T Load<T>(string assetName)
         {
+            lock (loadLock)
             {
                 object result;
 
-                // Cache lookup happens before taking the lock, so an asset already loaded by any
-                // thread comes back without waiting on other loads.
+                // Cache lookup happens under the shared lock, so it never reads the cache while
+                // another thread's load is adding to it.
                 if (this.LoadedAssets.TryGetValue(assetName, out result))
                 {
                     // An asset cached under this name but of another type yields default(T) rather
@@ -247,15 +248,13 @@ namespace SignsOfLife
 
             // Make sure only one thread can read the file at the same time.
             var taken = false;
-            // Waits at most 16 ms. If another thread still holds the lock after that, taken stays
-            // false and loading goes ahead in the try block anyway, without the lock.
-            System.Threading.Monitor.TryEnter(loadLock, 16, ref taken);
+            // Waits until any other thread has released the lock.
+            System.Threading.Monitor.Enter(loadLock, ref taken);
 
             T asset;
             try
             {
-                // Runs whether or not the lock was taken, so two threads can both be inside the
-                // base loader for the same name.
+                // Runs with the lock held, so only one thread at a time is inside the base loader.
                 asset = base.Load<T>(assetName);
             }
             catch (System.Exception)
