@@ -119,7 +119,7 @@ namespace SignsOfLife.Entities
                 //rotate the mouse the opposite way we want to rotate the sprite            
                 float rotationRad = -_rotationRad;
 
-                if (IsFlipped)
+                if (!MatchParentFlip && IsFlipped)
                 {
                     rotationRad += MathHelper.Pi;
                 }
