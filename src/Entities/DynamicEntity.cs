@@ -454,9 +454,9 @@ namespace SignsOfLife.Entities
 
             IntPoint newTile = new IntPoint((int)Math.Floor(rect.X / 32f), (int) Math.Floor(rect.Y / 32f));
             IntPoint newChunkLoc = Map.GetChunkCoordsAtPoint(rect);
-            // Compares the chunk row against worldBounds.Height, so that height is treated as a
-            // count of chunk rows.
-            if (newChunkLoc.Y >= worldBounds.Height || newChunkLoc.Y < 0)
+            // Compares the chunk row against the chunk row at worldBounds.Height, the first row
+            // below the world.
+            if (newChunkLoc.Y >= Map.GetChunkCoordsAtPoint(new Vector2(rect.X, worldBounds.Height)).Y || newChunkLoc.Y < 0)
             {
                 // Kill dynamic entities that are off the top or bottom
                 if (!(this is PlayerEntity) && !(this is Items.InventoryItem) )
