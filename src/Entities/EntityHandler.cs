@@ -134,6 +134,7 @@ namespace SignsOfLife.Entities
             for (int i = _bottomProjectiles.Count - 1; i >= 0; i--)
             {
                 var projectile = _bottomProjectiles[i];
+                if (projectile is SciFiBeamThingy) continue;
                 if (projectile.IsDead)
                 {
                     projectile.Dispose();
