@@ -46,10 +46,9 @@ namespace SignsOfLife.Entities
                 if (timeElapsed > (1000d/_ticksPerSecond))
                 {
                     ticksElapsed = (int)(timeElapsed / (1000d / _ticksPerSecond));
-                    // When more ticks have passed than remain, the rest is paid out at once. When
-                    // exactly the remaining count passes, it pays normally and leaves activeEffect
-                    // true with 0 ticks left.
-                    if (ticksElapsed > _ticksRemaining)
+                    // When at least as many ticks have passed as remain, the rest is paid out at
+                    // once and activeEffect becomes false.
+                    if (ticksElapsed >= _ticksRemaining)
                     {
                         activeEffect = false;
                         return _healthPerTick * _ticksRemaining;
