@@ -164,9 +164,9 @@ namespace SignsOfLife.Entities.HeldItems.Guns {
                 _curFireTime = 0f;
                 return;
             }
-            // A single round is enough to pass this check, even though two are taken from the clip
+            // Two rounds are needed to pass this check, since two are taken from the clip
             // below.
-            if (AmmoInClip <= 0)
+            if (AmmoInClip < 2)
                 return;
 
             Map map = playerEntity.GetMap();
