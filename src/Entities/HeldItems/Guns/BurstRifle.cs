@@ -309,7 +309,7 @@ namespace SignsOfLife.Entities.HeldItems.Guns
 
             // This is reached with ammo in the clip when no burst round is ready and no reload
             // delay or transition is active.
-            return true;
+            return false;
         }
 
         protected override void PerformWeaponAction(PlayerEntity playerEntity, WeaponAction weaponAction, float transitionTime = 0.25f)
