@@ -187,7 +187,7 @@ namespace SignsOfLife.Entities.HeldItems.Guns
             }
 
             // Secondary fire needs at least 3 shells, yet it takes one shell from the clip and
-            // does not call ConsumeAmmo.
+            // consumes one shell of ammo.
             if (AmmoInClip < 3)
                 return;
 
@@ -224,6 +224,7 @@ namespace SignsOfLife.Entities.HeldItems.Guns
             }
 
             Fire(playerEntity, map, workingVector2, rotation);
+            ConsumeAmmo(1);
             SignsOfLife.Network.SteamNetworkClient.SendPlayerGunFire(playerEntity, map, workingVector2, rotation);
             Spread = heldOriginalSpread;
 
