@@ -221,7 +221,7 @@ namespace SignsOfLife.Entities.HeldItems.Guns
             // rounds loaded go on to the chamber check below.
             if (AmmoInClip <= 0)
             {
-                if (_holdAnimationPlayer.CurrentAnimation != "reload" || _holdAnimationPlayer.TransitionAnimation != "reload")
+                if (_holdAnimationPlayer.CurrentAnimation != "reload" && _holdAnimationPlayer.TransitionAnimation != "reload")
                 {
                     Reload();
                     return false;
