@@ -164,7 +164,7 @@ namespace SignsOfLife.Entities.HeldItems.Guns {
             if (_holdAnimationPlayer.CurrentAnimation == "fire" || _holdAnimationPlayer.TransitionAnimation == "fire")
                 return false;
             if (AmmoInClip <= 0) {
-                if (_holdAnimationPlayer.CurrentAnimation != "reload" ||
+                if (_holdAnimationPlayer.CurrentAnimation != "reload" &&
                     _holdAnimationPlayer.TransitionAnimation != "reload") {
                     Reload();
                     return false;
