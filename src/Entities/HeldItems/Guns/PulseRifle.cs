@@ -78,7 +78,8 @@ namespace SignsOfLife.Entities.HeldItems.Guns
                         if (enoughAmmo == false)
                         {
                             Reload();
-                            return;
+                            if (_holdAnimationPlayer.TransitionAnimation == "reload")
+                                return;
                         }
                         _holdAnimationPlayer.TransitionToAnimation("hold", 0.1f);
                         return;
