@@ -252,9 +252,9 @@ namespace SignsOfLife.Entities.HeldItems.Guns
             }
             else if (AmmoInClip <= 0)
             {
-                // With || this is false only when both current and transition are "reload", so a
-                // reload already playing and transitioning into itself is not restarted.
-                if (_holdAnimationPlayer.CurrentAnimation != "reload" || _holdAnimationPlayer.TransitionAnimation != "reload")
+                // With && this is false when either current or transition is "reload", so a
+                // reload already playing or pending is not restarted.
+                if (_holdAnimationPlayer.CurrentAnimation != "reload" && _holdAnimationPlayer.TransitionAnimation != "reload")
                 {
                     Reload();
                     return false;
