@@ -165,9 +165,9 @@ namespace SignsOfLife.Entities.HeldItems.Guns {
             if (_holdAnimationPlayer.CurrentAnimation == "fire" || _holdAnimationPlayer.TransitionAnimation == "fire")
                 return false;
             if (AmmoInClip <= 0) {
-                // This || is true unless both the current and the blending animation are "reload",
-                // so a new reload request can come while a reload is running.
-                if (_holdAnimationPlayer.CurrentAnimation != "reload" ||
+                // This && is true only when neither the current nor the blending animation is "reload",
+                // so no new reload request comes while a reload is running.
+                if (_holdAnimationPlayer.CurrentAnimation != "reload" &&
                     _holdAnimationPlayer.TransitionAnimation != "reload") {
                     Reload();
                     return false;
