@@ -196,7 +196,7 @@ namespace SignsOfLife.Entities.HeldItems.Guns
 
             if (AmmoInClip <= 0)
             {
-                if (_holdAnimationPlayer.CurrentAnimation != "reload" || _holdAnimationPlayer.TransitionAnimation != "reload")
+                if (_holdAnimationPlayer.CurrentAnimation != "reload" && _holdAnimationPlayer.TransitionAnimation != "reload")
                 {
                     Reload();
                     return false;
