@@ -276,7 +276,7 @@ namespace SignsOfLife.Entities.HeldItems.Guns
             // the fire delays.
             if (AmmoInClip <= 0)
             {
-                if (_holdAnimationPlayer.CurrentAnimation != "reload" || _holdAnimationPlayer.TransitionAnimation != "reload")
+                if (_holdAnimationPlayer.CurrentAnimation != "reload" && _holdAnimationPlayer.TransitionAnimation != "reload")
                 {
                     Reload();
                     return false;
