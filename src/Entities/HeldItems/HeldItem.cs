@@ -215,6 +215,7 @@ namespace SignsOfLife.Entities.HeldItems
             int contentHeight = 0;
             if (hasIcon && hasQuantityString) contentHeight = (int)Math.Max(iconBounds.Height, quantityMeasure.Y);
             else if (hasQuantityString) contentHeight = (int)quantityMeasure.Y;
+            else if (hasIcon) contentHeight = iconBounds.Height;
             AmmoBoxHeight = padding + contentHeight + padding;
             int xLoc = (int)drawLoc.X + padding;
             if (icon != null && iconBounds != Rectangle.Empty)
@@ -435,12 +436,12 @@ namespace SignsOfLife.Entities.HeldItems
                         Graphics.ColorShader.Parameters["desaturation"].SetValue(1f);
                     }
                     DrawHeldItem(spriteBatch);
-                    // After the back-arm pass the hue blend is set again rather than reset to
-                    // transparent. That tint stays on the shader until the front pass clears it.
+                    // After the back-arm pass the hue blend is reset to no tint and no
+                    // desaturation, so the player drawn next is not tinted.
                     if (CanHue && HueColor != Color.Transparent)
                     {
-                        Graphics.ColorShader.Parameters["blend"].SetValue(Graphics.GetColorTexture(HueColor));
-                        Graphics.ColorShader.Parameters["desaturation"].SetValue(1f);
+                        Graphics.ColorShader.Parameters["blend"].SetValue(Graphics._transparentTexture);
+                        Graphics.ColorShader.Parameters["desaturation"].SetValue(0f);
                     }
                 }
                 spriteBatch.End();
@@ -1267,10 +1268,10 @@ namespace SignsOfLife.Entities.HeldItems
         {
             // This is true only when the keyframe index has gone up since the last call. A restart
             // that drops the index back to 0 skips this block and only resets the stored value.
-            if (_holdAnimationPlayer.CurrentKeyframeIndex > fz)
+            if (_holdAnimationPlayer.CurrentKeyframeIndex > fz && _holdAnimationPlayer.animations.ContainsKey(_holdAnimationPlayer.CurrentAnimation))
             {
                 Animation curAnimation = _holdAnimationPlayer.animations[_holdAnimationPlayer.CurrentAnimation];
-                Keyframe curKeyframe = curAnimation.Keyframes[_holdAnimationPlayer.CurrentKeyframeIndex];
+                Keyframe curKeyframe = curAnimation.Keyframes.Count > _holdAnimationPlayer.CurrentKeyframeIndex ? curAnimation.Keyframes[_holdAnimationPlayer.CurrentKeyframeIndex] : default(Keyframe);
                 // A completion fires once, on the tick the keyframe index moves past its last
                 // recorded value onto the final keyframe of a non-looping animation. A final
                 // keyframe whose trigger is "animationComplete" is skipped here.
