@@ -64,12 +64,12 @@ namespace SignsOfLife.Entities.Items.Armor
         }
 
         /// <summary>
-        /// The slot is cleared and then base.equipPlayer is called, not base.unEquipPlayer.
+        /// The slot is cleared and then base.unEquipPlayer is called with the same network flag.
         /// </summary>
         public override void unEquipPlayer(PlayerEntity playerEntity, bool notifyNetwork)
         {
             playerEntity.Equipment.UnequipSlot(EquipSlot.BOOT);
-            base.equipPlayer(playerEntity, notifyNetwork);
+            base.unEquipPlayer(playerEntity, notifyNetwork);
         }
         /// <summary>
         /// Draws the back leg for a player: lower leg first, then the foot over it, using the art
