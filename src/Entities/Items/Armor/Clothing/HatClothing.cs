@@ -45,7 +45,7 @@ namespace SignsOfLife.Entities.Items.Armor.Clothing
         public override void unEquipPlayer(PlayerEntity playerEntity, bool notifyNetwork)
         {
             playerEntity.Equipment.UnequipSlot(EquipSlot.HAT);
-            base.equipPlayer(playerEntity, notifyNetwork);
+            base.unEquipPlayer(playerEntity, notifyNetwork);
         }
 
         /// <summary>
@@ -72,7 +72,11 @@ namespace SignsOfLife.Entities.Items.Armor.Clothing
 
             // Is the head hidden
             if (b.Hidden)
+            {
+                Graphics.ColorShader.Parameters["blend"].SetValue(Graphics._transparentTexture);
+                Graphics.ColorShader.Parameters["desaturation"].SetValue(0f);
                 return;
+            }
 
             // No effect
             SpriteEffects effects = SpriteEffects.None;
