@@ -82,7 +82,7 @@ namespace SignsOfLife.Entities.Items.Armor.Clothing
         public override void unEquipPlayer(PlayerEntity playerEntity, bool notifyNetwork)
         {
             playerEntity.Equipment.UnequipSlot(EquipSlot.PANTS);
-            base.equipPlayer(playerEntity, notifyNetwork);
+            base.unEquipPlayer(playerEntity, notifyNetwork);
         }
 
 
