@@ -92,7 +92,7 @@ namespace SignsOfLife.Entities.Items.Armor.Clothing
         {
             playerEntity.Equipment.UnequipSlot( EquipSlot.SHIRT);
 
-            base.equipPlayer(playerEntity, notifyNetwork);
+            base.unEquipPlayer(playerEntity, notifyNetwork);
         }
 
         /// <summary>
