@@ -48,7 +48,7 @@ namespace SignsOfLife.Entities.Items.Armor
         {
             playerEntity.Equipment.UnequipSlot(EquipSlot.GLOVE);
 
-            base.equipPlayer(playerEntity, notifyNetwork);
+            base.unEquipPlayer(playerEntity, notifyNetwork);
 
             playerEntity.RemoveDerivedHeldItem(_energyCharge);
         }
