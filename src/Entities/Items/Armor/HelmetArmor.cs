@@ -61,7 +61,7 @@ namespace SignsOfLife.Entities.Items.Armor
         {
             playerEntity.Equipment.UnequipSlot(EQUIP_SLOT);
 
-            base.equipPlayer(playerEntity, notifyNetwork);
+            base.unEquipPlayer(playerEntity, notifyNetwork);
         }
 
         /// <summary>
