@@ -98,8 +98,8 @@ namespace SignsOfLife.Entities.Items.Armor
             // Check for reset.
             if (playerEntity.IsOnGround())
             {
-                // Landing refills the whole budget. _timeRemaining is never decreased here, so
-                // only the energy check stops thrust in mid-air.
+                // Landing refills the whole budget. _timeRemaining is spent by thrust time below,
+                // so the fuel check or the energy check stops thrust in mid-air.
                 _timeRemaining = _maxTime;
                 _exaustedFuelForThisJump = false;
             }
@@ -191,6 +191,7 @@ namespace SignsOfLife.Entities.Items.Armor
             if (!_active) return;
 
             // Deplete fuel.
+            _timeRemaining -= (float)gameTime.ElapsedGameTime.TotalMilliseconds;
             if (_timeRemaining < 0)
             {
                 // The thrust below still runs for this frame even after fuel is marked exhausted.
