@@ -171,6 +171,7 @@ namespace SignsOfLife.Entities.Items.Armor
 
             // Thrust up
             playerEntity.VelY -= _jetpackAccel;
+            _timeRemaining -= (float) gameTime.ElapsedGameTime.TotalMilliseconds;
 
             _recentlyUsed = true;
 
