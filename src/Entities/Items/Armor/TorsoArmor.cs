@@ -81,7 +81,7 @@ namespace SignsOfLife.Entities.Items.Armor
         {
             playerEntity.Equipment.UnequipSlot(EquipSlot.TORSO);
 
-            base.equipPlayer(playerEntity, notifyNetwork);
+            base.unEquipPlayer(playerEntity, notifyNetwork);
         }
 
         /// <summary>
