@@ -362,8 +362,10 @@ namespace SignsOfLife.Entities.Items.Consumables {
 
             // Uses the speed from before the collision; a sum of absolute components of 0.1 or
             // less counts as resting contact and does not shatter.
-            if ((Math.Abs(this._lastVelX) + Math.Abs(this._lastVelY)) > minSpeedImpact) {
+            if (!this._shattered && (Math.Abs(this._lastVelX) + Math.Abs(this._lastVelY)) > minSpeedImpact) {
                 this.Shatter(map);
+                this._shattered = true;
+                this.IsDead = true;
             }
 
         }
