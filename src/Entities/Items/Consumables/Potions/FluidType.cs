@@ -79,9 +79,8 @@ namespace SignsOfLife.Entities.Items.Consumables.Potions
                 FluidAnimationSpriteBounds = new List<Rectangle>();
                 foreach(string frameName in FluidAnimationFrameSpriteNames)
                 {
-                    // Frames are looked up in the shared item texture, not in this type's own
-                    // TextureDictionary.
-                    Rectangle frameBounds = ContentHandler.GetItemTextureBounds(frameName);
+                    // Frames are looked up in this type's own TextureDictionary.
+                    Rectangle frameBounds = ContentHandler.GetRuntimeCompiledRectangle(TextureDictionary, frameName);
                     FluidAnimationSpriteBounds.Add(frameBounds);
                 }
             }
