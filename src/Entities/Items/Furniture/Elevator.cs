@@ -467,6 +467,7 @@ namespace SignsOfLife.Entities.Items.Furniture
 
                 if (!IsTileMagnetic(checkLeftTile) && !IsTileMagnetic(checkRightTile))
                 {
+                    MovingDirection = 0;
                     _destTileY = leftLoc.Y;
                 }
             }
