@@ -48,6 +48,8 @@ namespace SignsOfLife.Entities.Items.Furniture.Tech {
             if (map.IsPowered()) {
                 if (_fullPower) {
                     _fullPower = false;
+                    map.RemoveLightSource(_lightSource);
+                    _lightSource = null;
                     UpdateSprite();
                 }
             } else {
