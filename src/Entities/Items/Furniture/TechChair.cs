@@ -92,7 +92,10 @@ namespace SignsOfLife.Entities.Items.Furniture
             {
                 // Remounts the named player, so receivers show the same sitter as the sender.
                 PlayerEntity player = NetworkUtils.GetPlayer((CSteamID)inmsg.ReadUInt64());
-                player.Mount(this, "sit", "getInChair", "getOutChair");
+                if (player != null)
+                {
+                    player.Mount(this, "sit", "getInChair", "getOutChair");
+                }
             }
         }
     }
