@@ -234,11 +234,11 @@ namespace SignsOfLife.Entities.Items.HeldItems.Gadgets
             // same way.
             if (playerEntity.IsFlipped)
             {
-                _bulbGlobalCenter.X += gadgetBoneTransformation.Position.X;
+                _bulbGlobalCenter.X += playerBoneTransformation.Position.X + gadgetBoneTransformation.Position.X;
             }
             else
             {
-                _bulbGlobalCenter.X -= gadgetBoneTransformation.Position.X;
+                _bulbGlobalCenter.X -= playerBoneTransformation.Position.X + gadgetBoneTransformation.Position.X;
             }
 
             _bulbGlobalCenter = GeomUtils.rotatePoint(_bulbGlobalCenter, bulbCenterTransform, playerEntity.HoldRotation);
