@@ -305,6 +305,8 @@ namespace SignsOfLife.Entities.Items.HeldItems.Gadgets
 					return;
 				}
 
+				playerEntity.Energy -= energyConsumed;
+
 				if (_holdAnimationPlayer.CurrentAnimation == "blow")
 				{
 					float destAngle = CalcDestAngle();
