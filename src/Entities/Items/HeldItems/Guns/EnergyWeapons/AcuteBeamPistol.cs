@@ -377,19 +377,19 @@ namespace SignsOfLife.Entities.Items.HeldItems.Guns.EnergyWeapons
             _laserEndPoint = map.GetRayEndPoint(bulletSpawnLocation, bulletRotation - (float)Math.PI / 2, 2000, true, true, true, _curPlayerEntity, out le, null, out sp);
             ParticleHandler.TriggerManagedOnce("ParticleEffects/acute_beam_pistol_impact", _laserEndPoint, ParticleDepth.OVER_LIGHTING);
 
-            if (le != null)
-                le.DamagedByDirectDamage((DynamicEntity)playerEntity, 10, _laserEndPoint, DamageType.ENERGY);
-
-            if (sp != null)
-                sp.Damage(playerEntity, _laserEndPoint, 10);
-
-            _laserAlpha = 1;
-
-            // The modifier is computed here, but the damage dealt above is the fixed value 10 in
-            // both calls.
+            // The base damage of 10 is scaled by the gun's modifier, doubled for shot type 1.
             float modifier = GunDamageModifier;
             if (shotType == 1)
                 modifier *= 2;
+            int damage = (int)(10 * modifier);
+
+            if (le != null)
+                le.DamagedByDirectDamage((DynamicEntity)playerEntity, damage, _laserEndPoint, DamageType.ENERGY);
+
+            if (sp != null)
+                sp.Damage(playerEntity, _laserEndPoint, damage);
+
+            _laserAlpha = 1;
 
             // Each shot adds 0.15 heat. From cold, the seventh shot pushes heat past 1.0 (7 × 0.15
             // = 1.05), which clamps to 1 and latches the overheat.
