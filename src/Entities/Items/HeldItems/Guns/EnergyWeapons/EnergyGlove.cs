@@ -457,7 +457,7 @@ namespace SignsOfLife.Entities.Items.HeldItems.Guns.EnergyWeapons
             playerEntity.Energy -= this.EnergyCostPerShot;
 
             //Sounds - Charging sound
-            if (this._chargeCue != null)
+            if (this._chargeCue != null && this._chargeCue.IsPrepared)
             {
                 this._chargeCue.Play();
             }
