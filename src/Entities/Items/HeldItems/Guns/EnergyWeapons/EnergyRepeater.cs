@@ -145,6 +145,7 @@ namespace SignsOfLife.Entities.Items.HeldItems.Guns.EnergyWeapons
                             _stoppingChargeSound = false;
                             _chargeInstance.Stop(false);
                             _chargeInstance.Dispose();
+                            _chargeInstance = null;
                         }
                     }
                 }
