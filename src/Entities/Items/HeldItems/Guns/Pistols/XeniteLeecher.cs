@@ -246,7 +246,8 @@ namespace SignsOfLife.Entities.Items.HeldItems.Guns.Pistols
                             if (!playerEntity._map.IsLineOfSight(shootingPos, spot, null, false))
                                 continue;
         
-                            _energyPosition = spot; 
+                            if (!_suckingEnergy)
+                                _energyPosition = spot; 
                             _suckingPrefab = spsa;   
                             // The first stalk that passes every test wins, so with several
                             // candidates the pick follows the order of NearbyStaticPrefabs, not
