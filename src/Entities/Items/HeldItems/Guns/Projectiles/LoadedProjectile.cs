@@ -327,9 +327,9 @@ namespace SignsOfLife.Entities.Items.HeldItems.Guns.Projectiles
             // are replaced.
             LoadedProjectile lP = this.MemberwiseClone() as LoadedProjectile;
 
-            // The trail list is still the template's list, so clearing it here also clears the
-            // template's trail history.
-            lP._previousPositionsRotationsAndAlpha.Clear();
+            // The clone gets its own empty trail list, so live projectiles do not share trail
+            // history.
+            lP._previousPositionsRotationsAndAlpha = new List<Vector4>();
 
             if (LuaScriptPath != null && System.IO.File.Exists(ModDirectoryPath + LuaScriptPath))
             {
