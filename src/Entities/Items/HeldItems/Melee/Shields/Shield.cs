@@ -198,7 +198,10 @@ namespace SignsOfLife.Entities.Items.HeldItems.Melee.Shields
                 else
                 {
                     if (this._holdAnimationPlayer.CurrentAnimation == "lower")
+                    {
                         this._holdAnimationPlayer.PlaySpeedMultiplier = 1;
+                        this._holdAnimationPlayer.StartAnimation("hold", false);
+                    }
                     else
                         if (this._holdAnimationPlayer.CurrentAnimation == "hit")
                     {
