@@ -101,7 +101,7 @@ namespace SignsOfLife.Entities.Items.HeldItems.Tools
 
                         // Tiles are 32 pixels wide. For tile (3, 10) the seed pops at (112, 315):
                         // the horizontal centre of the tile, 5 pixels above its top edge.
-                        playerEntity._map.PopItemAt(tileX * 32 + 16, tileY * 32 - 5, InventoryItemHandler.GetNewItemByItemType(InventoryItemType.SEED_GRASS), 5f, 7f);
+                        playerEntity._map.PopItemAt(tileX * 32 + 16, tileY * 32 - 5, seed, 5f, 7f);
                     }
                 }
             }
