@@ -106,9 +106,9 @@ namespace SignsOfLife.Entities.Items.HeldItems.Xenoid.Spells.SpellProjectiles
                         {
                             _map.Teleport(lE, teleportArea);
 
-                            // Peers are told about the local player entity, not about lE, and they
+                            // Peers are told about the player entity that was hit, and they
                             // get the destination point.
-                            SteamNetworkServer.SendPlayerTeleportToPeers(SpaceGame._playerEntity, teleportArea);
+                            SteamNetworkServer.SendPlayerTeleportToPeers((PlayerEntity)lE, teleportArea);
                         }
                         else
                         {
