@@ -303,6 +303,7 @@ namespace SignsOfLife.Entities.Items.Materials
         {
             base.NetworkDeserialize(inmsg);
 
+            GUMP_XeniteArtifact xeniteUI = GetContainerUI() as GUMP_XeniteArtifact;
             int symbolsCount = inmsg.ReadInt32();
             for (int i = 0; i < symbolsCount; i++)
             {
@@ -311,6 +312,9 @@ namespace SignsOfLife.Entities.Items.Materials
                 {
                     _unlockedSymbols.Add(symbol);
                 }
+                xeniteUI._actionDial.LightSymbol(symbol);
+                xeniteUI._elementDial.LightSymbol(symbol);
+                xeniteUI._targetDial.LightSymbol(symbol);
             }
             int spellsCount = inmsg.ReadInt32();
             for (int i = 0; i < spellsCount; i++)
@@ -328,6 +332,8 @@ namespace SignsOfLife.Entities.Items.Materials
                     _unlockedSpells.Add(newSpell);
                 }
             }
+
+            xeniteUI.VerifyUnlockedSpells();
         }
 
         /// <summary>
