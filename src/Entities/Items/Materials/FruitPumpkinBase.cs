@@ -21,8 +21,7 @@ namespace SignsOfLife.Entities.Items.Materials
         float _curTimeMS;
         Rectangle _smashedSpriteBounds;
         /// <summary>
-        /// The numSeeds constructor argument is never stored, so this stays 1 unless a subclass
-        /// sets it.
+        /// Set from the numSeeds constructor argument; a subclass may also set it.
         /// </summary>
         protected int _numSeeds = 1;
         bool _large;
@@ -49,6 +48,7 @@ namespace SignsOfLife.Entities.Items.Materials
             Stackable = true;
             CanStomp = true;
             _smashedSpriteBounds = ContentHandler.GetItemTextureBounds(smashedSpriteName);            
+            _numSeeds = numSeeds;
             _large = large;
         }
 
