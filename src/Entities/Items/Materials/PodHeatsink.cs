@@ -100,7 +100,7 @@ namespace SignsOfLife.Entities.Items.Materials
                     // Draws the hot sprite at the item's scaled local position over the base
                     // drawing.
                     spriteBatch.Draw(ga, new Vector2(_localPosX * UI.UIElement.UIELEMENT_SCALE_VECTOR.X + container.X,
-                        _localPosY * UI.UIElement.UIELEMENT_SCALE_VECTOR.Y + container.Y), _spriteBounds, tintColor, 0f,
+                        _localPosY * UI.UIElement.UIELEMENT_SCALE_VECTOR.Y + container.Y), _hotBounds, tintColor * _hotAlpha, 0f,
                         new Vector2(0, 0), UI.UIElement.UIELEMENT_SCALE_VECTOR * this.Scale, rotationEffect, 0);
                 }
             }
@@ -145,7 +145,7 @@ namespace SignsOfLife.Entities.Items.Materials
                 // Centres the scaled item in the cell before applying UI scale and the container
                 // offset.
                 spriteBatch.Draw(ga, new Vector2(((localItemCellBounds.X + (localItemCellBounds.Width / 2)) - (this.Width * scaleFactor) / 2) * UI.UIElement.UIELEMENT_SCALE_VECTOR.X + container.X,
-                    ((localItemCellBounds.Y + (localItemCellBounds.Height / 2)) - (this.Height * scaleFactor) / 2) * UI.UIElement.UIELEMENT_SCALE_VECTOR.Y + container.Y), _spriteBounds, tintColor, 0f,
+                    ((localItemCellBounds.Y + (localItemCellBounds.Height / 2)) - (this.Height * scaleFactor) / 2) * UI.UIElement.UIELEMENT_SCALE_VECTOR.Y + container.Y), _hotBounds, tintColor * _hotAlpha, 0f,
                     new Vector2(0, 0), UI.UIElement.UIELEMENT_SCALE_VECTOR * scaleFactor, rotationEffect, 0);
             }
         }
