@@ -93,6 +93,8 @@ namespace SignsOfLife.Entities.Items.RiggedItems
                 if (_deactivating)
                 {
                     Deactivate();
+                    _vel.X = 0;
+                    return;
                 }
 
                 if (_vel.X > 0 || _vel.X < 0)
