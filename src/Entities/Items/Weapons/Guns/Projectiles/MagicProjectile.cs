@@ -198,7 +198,7 @@ namespace SignsOfLife.Entities.Items.Weapons.Guns.Projectiles
 
                     foreach (LivingEntity e in CurChunk.NearbyMobs)
                     {
-                        if (e.IsValidTarget())
+                        if ((e != Owner || HarmsOwner) && e.IsValidTarget())
                         {
                             if (InfiniteRange || GeomUtils.isWithin(X, Y, e.CurGlobalCenter.X, e.CurGlobalCenter.Y, range + e.BoundingRadiusRough))
                             {
@@ -326,7 +326,10 @@ namespace SignsOfLife.Entities.Items.Weapons.Guns.Projectiles
             // is hit even if the sweep would miss it.
             CheckTargetCollision();
 
-            CheckEntityCollisions(map);
+            if (!IsDead)
+            {
+                CheckEntityCollisions(map);
+            }
 
             CheckPrefabs(map);
 
