@@ -182,6 +182,7 @@ namespace SignsOfLife.Entities.Items.Weapons.Melee
             // times 0.5, which gives 2.
             if (_bladeLengthPercent > 0)
             {
+                _handPosition = GetGlobalBonePosition(playerEntity, _centerBladeBoneName);
                 playerEntity._map.NaiveLightRadiusDynamic(_handPosition, (_lightRange * _bladeLengthPercent));
             }
         }
