@@ -629,7 +629,7 @@ namespace SignsOfLife.Entities
                 // is drawn by base.DrawInWorld.
                 spriteBatch.Begin(SpriteSortMode.Deferred, null, null, null, null, null, SpaceGame.GetCamera().get_transformation());
                 spriteBatch.Draw(_texture, tongueBase, _tongueBaseTextureBounds.Location, Color.White, rotation, _tongueBaseTextureBounds.Origin, Vector2.One, SpriteEffects.None, 0f);
-                spriteBatch.Draw(_texture, tongueBase, _tongueBaseTextureBounds.Location, Color.White, rotation, _tongueBaseTextureBounds.Origin, new Vector2(tongueScaleX, 1f), SpriteEffects.None, 0f);
+                spriteBatch.Draw(_texture, tongueBase, _tongueCenterTextureBounds.Location, Color.White, rotation, _tongueCenterTextureBounds.Origin, new Vector2(tongueScaleX, 1f), SpriteEffects.None, 0f);
                 spriteBatch.Draw(_texture, _tongueTipPosition, _tongueEndTextureBounds.Location, Color.White, rotation, _tongueEndTextureBounds.Origin, Vector2.One, SpriteEffects.None, 0f);
                 spriteBatch.End();
             }
