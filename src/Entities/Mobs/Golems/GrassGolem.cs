@@ -87,12 +87,14 @@ namespace SignsOfLife.Entities.Mobs.Golems
             this._hasWeapon = true;
         }
         /// <summary>
-        /// Removes only the point the field still references, the last one added, and from
-        /// BoneCollisionPoints rather than _weaponCollisionPoints, so the other four remain.
+        /// Removes every weapon collision point, from both BoneCollisionPoints and
+        /// _weaponCollisionPoints.
         /// </summary>
         public void UnEquipWeapon()
         {
-            this.BoneCollisionPoints.Remove(weaponCollisionPoint);
+            foreach (BoneCollisionPoint point in _weaponCollisionPoints)
+                this.BoneCollisionPoints.Remove(point);
+            _weaponCollisionPoints.Clear();
         }
 
         //eyes (or the effect of the eyes..)
