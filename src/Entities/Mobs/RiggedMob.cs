@@ -387,7 +387,7 @@ namespace SignsOfLife.Entities.Mobs {
                 }
             }
 
-            if (MeleeHitsMobs) {
+            if (MeleeHitsMobs && _curChunk != null) {
                 // Find damage/collision with mobs
                 foreach (LivingEntity levEnt in _curChunk.NearbyMobs) {
                     if (levEnt.Intangible || IgnoreCollisionBoneEntities.Contains(levEnt.LivingEntityType) || levEnt == this || _damagedRecentlyEntities.Contains(levEnt)
