@@ -580,7 +580,7 @@ namespace SignsOfLife.Entities.NPCs.Aliens
             {
                 // These bone names are checked as they stand; any other bone, or a null bone, gets
                 // crit level 1.
-                if (bone.Name == "monstralorp_head")
+                if (bone.Name == "mb_head")
                 {
                     return 2;
                 }
