@@ -51,7 +51,7 @@ namespace SignsOfLife.Entities.NPCs.Dog.DogEquipment {
             }
             
             int barrelBoneIndex2 = _animationPlayer.GetBoneTransformIndex(_barrelBoneName);
-            BoneTransformation barrelBoneTransformation2 = dog._animationPlayer.BoneTransformations[barrelBoneIndex2];
+            BoneTransformation barrelBoneTransformation2 = _animationPlayer.BoneTransformations[barrelBoneIndex2];
             Vector2 rotationCenter = new Vector2(dog.X + dog._animationOffsetX, dog.Y + dog._animationOffsetY);
             
             if (dog.IsFlipped) {
