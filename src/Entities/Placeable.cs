@@ -230,10 +230,10 @@ namespace SignsOfLife.Entities {
             float startX = X - _currentBounds.Width / 2 + _defaultBounds.Width / 2;
             float startY = Y - _currentBounds.Height / 2 + _defaultBounds.Height / 2;
             if (mouseGlobalPoint.X > startX && mouseGlobalPoint.X < startX + _currentBounds.Width && mouseGlobalPoint.Y > startY && mouseGlobalPoint.Y < startY + _currentBounds.Height) {
-                // Offsets are measured in screen space so they count texture pixels at the current
+                // Offsets are measured in world space so they count texture pixels regardless of the
                 // camera zoom.
-                Vector2 localPoint = SpaceGame.GetCamera().WorldToScreen(mouseGlobalPoint);
-                Vector2 topLeft = SpaceGame.GetCamera().WorldToScreen(new Vector2(startX, startY));
+                Vector2 localPoint = mouseGlobalPoint;
+                Vector2 topLeft = new Vector2(startX, startY);
 
                 // get the offset from the mouse point from the sprite and also the width/height of the item
                 // use these two to calc the pixel on the png to get
