@@ -665,14 +665,17 @@ namespace SignsOfLife.Entities
                         // Candidates are mobs and other players whose rough bounding radius
                         // contains the foot point. The exact per-point test happens below.
                         List<LivingEntity> chunkMobs = new List<LivingEntity>();
-                        foreach (LivingEntity mob in CurChunk.NearbyMobs)
+                        if (CurChunk != null)
                         {
-                            if (GeomUtils.isWithin(
-                                    stompPoint.X, stompPoint.Y,
-                                    mob.CurGlobalCenter.X, mob.CurGlobalCenter.Y,
-                                    mob.BoundingRadiusRough))
+                            foreach (LivingEntity mob in CurChunk.NearbyMobs)
                             {
-                                chunkMobs.Add(mob);
+                                if (GeomUtils.isWithin(
+                                        stompPoint.X, stompPoint.Y,
+                                        mob.CurGlobalCenter.X, mob.CurGlobalCenter.Y,
+                                        mob.BoundingRadiusRough))
+                                {
+                                    chunkMobs.Add(mob);
+                                }
                             }
                         }
 
