@@ -80,7 +80,7 @@ namespace SignsOfLife.Entities
                 //
                 // Center is the backbone bone which is at the center
                 //
-                Vector2 center = new Vector2(this.X + this.Width / 2, this.Y + this.Height);
+                Vector2 center = new Vector2(this.X + this.Width / 2, this.Y + this.Height / 2);
 
                 //
                 // Grab all the bones where the shells are, offsets are calculated from keyframe data
