@@ -66,7 +66,7 @@ namespace SignsOfLife.Entities
             this.Health = this.MaxHealth = 99999;
             // Forced every frame, so any change to the offsets elsewhere never persists.
             this._animationOffsetX = 24;
-            this._animationOffsetY = 125;
+            this._animationOffsetY = 75;
         }
     }
 }
