@@ -325,14 +325,14 @@ namespace SignsOfLife.Entities
                     }
                     if (le is RiggedEntity)
                     {
-                        // When extra offsets are set, a rigged target is tested at Pos + offset
-                        // instead of at the path point. The current position is used for every
-                        // point on the path, and the hit is still reported at the path point.
+                        // When extra offsets are set, a rigged target is tested at the path point
+                        // plus each offset instead of at the path point alone. The hit is still
+                        // reported at the path point.
                         if (_additionalCollisionOffsets.Count > 0)
                         {
                             foreach (Vector2 offset in _additionalCollisionOffsets)
                             {
-                                Vector2 realCheckedPos = Pos + offset;
+                                Vector2 realCheckedPos = checkedPoint + offset;
                                 if (le.IsAtPointSemiOptimized(realCheckedPos))
                                 {
                                     hitSomething = true;
