@@ -237,9 +237,9 @@ namespace SignsOfLife.Entities
                     {
                         foreach (StaticPrefab prefab in chunk.StaticPrefabs)
                         {
-                            // Only escape pods are candidates for the nearest fallback, whatever
-                            // the map type.
-                            if (prefab.StaticPrefabType == StaticPrefabType.ESCAPE_POD || prefab.StaticPrefabType == StaticPrefabType.ESCAPE_POD_NEW)
+                            // Only the types in prefabTypesToCheck are candidates for the nearest
+                            // fallback.
+                            if (prefabTypesToCheck.Contains(prefab.StaticPrefabType))
                             {
                                 float a = GeomUtils.distance(prefab.GlobalCenter, CurGlobalCenter);
                                 if (nearestRespawnPrefab == null || a < distance)
@@ -882,17 +882,15 @@ namespace SignsOfLife.Entities
             }
 
             // The outer flag says the sender held a loaded item and the inner flag says an ammo
-            // state follows; the inner reads happen only when the local copy also holds a
+            // state follows; the state is applied only when the local copy also holds a
             // LoadedHeldItem.
             if (inmsg.ReadBoolean())
             {
-                if (HeldItem is LoadedHeldItem loadedHeldItem)
+                if (inmsg.ReadBoolean())
                 {
-                    if (inmsg.ReadBoolean())
-                    {
-                        bool curAmmoValid = inmsg.ReadBoolean();
+                    bool curAmmoValid = inmsg.ReadBoolean();
+                    if (HeldItem is LoadedHeldItem loadedHeldItem)
                         loadedHeldItem.OverrideAmmoValid = curAmmoValid;
-                    }
                 }
             }
 
