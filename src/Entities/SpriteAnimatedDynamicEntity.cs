@@ -255,17 +255,18 @@ namespace SignsOfLife.Entities
             }
 
             Vector2 me = new Vector2(X + Width * 0.5f, Y + Height * 0.5f);
+            Vector2 local = Utils.GeomUtils.rotatePoint(new Vector2(dynamicEntity.X, dynamicEntity.Y), me, -(float)Utils.GeomUtils.DegreeToRadian(_rotationDeg));
             Vector2 diff;
 
             if (IsFlipped)
             {
                 // When flipped, the x offset is stored mirrored, as centre minus entity, because
                 // UpdateAttachedDynamicEntities subtracts it again for flipped bodies.
-                diff = new Vector2(me.X - dynamicEntity.X, dynamicEntity.Y - me.Y);
+                diff = new Vector2(me.X - local.X, local.Y - me.Y);
             }
             else
             {
-                diff = new Vector2(dynamicEntity.X - me.X, dynamicEntity.Y - me.Y);
+                diff = new Vector2(local.X - me.X, local.Y - me.Y);
             }
 
 
