@@ -72,9 +72,8 @@ namespace SignsOfLife.Entities
 
         public bool IsPointWithin(Vector2 point)
         {
-            // Here the range is scaled by 32, treating it as tiles, unlike the box above which
-            // uses it unmodified.
-            if(GeomUtils.isWithin(point.X, point.Y, X, Y, _range * 32f))
+            // Here the range is used as pixels, like the box above.
+            if(GeomUtils.isWithin(point.X, point.Y, X, Y, _range))
             {
                 return true;
             }
