@@ -31,10 +31,10 @@ namespace SignsOfLife.Entities.StatusEffects
                 return;
             float num = Intensity;
             float fireResist = AffectedLivingEntity.LivingEntityStatusEffects.FireResist;
-            // Resist is subtracted from the stored Intensity each frame, so the damage in
-            // ApplyLast drops frame by frame. Once it reaches zero or below, no particles appear.
-            Intensity -= AffectedLivingEntity.LivingEntityStatusEffects.FireResist;
-            if (Intensity <= 0)
+            // Resist is subtracted from a copy of Intensity to get the effective intensity.
+            // If it is zero or below, no particles appear.
+            num -= fireResist;
+            if (num <= 0)
                 return;
             if (AffectedLivingEntity is RiggedEntity && !AffectedLivingEntity.DisplayingStatusEffectTypes.Contains(EffectType))
             {
@@ -85,7 +85,7 @@ namespace SignsOfLife.Entities.StatusEffects
         public override void ApplyLast(GameTime gameTime)
         {
             base.ApplyLast(gameTime);
-            float damage = (float)(gameTime.ElapsedGameTime.TotalMilliseconds / 1000.0) * Intensity;
+            float damage = (float)(gameTime.ElapsedGameTime.TotalMilliseconds / 1000.0) * Math.Max(0f, Intensity - AffectedLivingEntity.LivingEntityStatusEffects.FireResist);
 
             AffectedLivingEntity.DealDamage(damage, 0f, 0f, null, DamageType.HEAT, this.AffectedLivingEntity.CurGlobalCenter, null, null);
         }
