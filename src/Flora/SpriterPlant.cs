@@ -273,6 +273,8 @@ namespace SignsOfLife.Flora
 
             returnPlant._spriterAttachedDynamicEntities = new List<DynamicEntity>();
             returnPlant._spriterAttachedDynamicEntityBoneDict = new Dictionary<DynamicEntity, SpriterBoneData>();
+            returnPlant._particleKeyToParticleID = new Dictionary<string, int>();
+            returnPlant._attachedItemDatas = new List<AttachedItemData>();
 
             string[] keys = SFXData.Keys.ToArray();
             string[] values = SFXData.Values.ToArray();
@@ -337,7 +339,10 @@ namespace SignsOfLife.Flora
             luaTable["flora"] = this;
 
             NLua.LuaFunction luaFunction_Init = this._luaTable["initialize"] as NLua.LuaFunction;
-            luaFunction_Init.Call(this._luaTable);
+            if (luaFunction_Init != null)
+            {
+                luaFunction_Init.Call(this._luaTable);
+            }
         }
 
         public void SetFloraTypeValuesRandomly()
@@ -2818,8 +2823,8 @@ namespace SignsOfLife.Flora
 
             if (this.GrowthSpeedModifier > 1f)
             {
-                this._curGrowthTimeMS += gameTime.ElapsedGameTime.TotalMilliseconds * this.GrowthSpeedModifier - 1;
-                this._curFruitGrowthTime += gameTime.ElapsedGameTime.TotalMilliseconds * this.GrowthSpeedModifier - 1;
+                this._curGrowthTimeMS += gameTime.ElapsedGameTime.TotalMilliseconds * (this.GrowthSpeedModifier - 1);
+                this._curFruitGrowthTime += gameTime.ElapsedGameTime.TotalMilliseconds * (this.GrowthSpeedModifier - 1);
             }
 
             if (this._curGrowthTimeMS >= this._maxGrowthTimeMS)
@@ -3152,6 +3157,10 @@ namespace SignsOfLife.Flora
             xmlWriter.WriteString(this._health.ToString(CultureInfo.InvariantCulture));
             xmlWriter.WriteEndAttribute();
 
+            xmlWriter.WriteStartAttribute("CurStumpHealth");
+            xmlWriter.WriteString(((int)Math.Ceiling(this._stumpHealth)).ToString(CultureInfo.InvariantCulture));
+            xmlWriter.WriteEndAttribute();
+
             xmlWriter.WriteStartAttribute("FillFruitTries");
             xmlWriter.WriteString(this._fillFruitTries.ToString());
             xmlWriter.WriteEndAttribute();
@@ -3347,7 +3356,7 @@ namespace SignsOfLife.Flora
             int health = spriterPlant.MaxHealth;
             if (floraXMLData.Attribute("CurHealth") != null)
             {
-                health = int.Parse(floraXMLData.Attribute("CurHealth").Value, CultureInfo.InvariantCulture);
+                health = (int)Math.Ceiling(float.Parse(floraXMLData.Attribute("CurHealth").Value, CultureInfo.InvariantCulture));
             }
 
             int stumpHealth = spriterPlant.MaxStumpHealth;
