@@ -86,13 +86,13 @@ namespace SignsOfLife.Generators
         {
             for (int col = startPoint.X; col <= endPoint.X; col++)
             {
-                if (col < 0 || col >= map.GetNumRows())
+                if (col < 0 || col >= map.GetNumCols())
                 {
                     continue;
                 }
                 for (int row = startPoint.Y; row <= endPoint.Y; row++)
                 {
-                    if (row < 0 || row >= map.GetNumCols())
+                    if (row < 0 || row >= map.GetNumRows())
                     {
                         continue;
                     }
