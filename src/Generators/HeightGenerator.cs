@@ -31,7 +31,8 @@ namespace SignsOfLife.Generators
             {
                 int start = Math.Max((int)Get(x, 1), 0);
                 bool first = true;
-                retval[start, x] = 1;
+                if (start < ROWS)
+                    retval[start, x] = 1;
                 for (int y = start; y < ROWS; y++)
                 {
                     short v = (short)noise.GetBounded(x, y);
