@@ -51,6 +51,11 @@ namespace SignsOfLife.Generators.Terrain
             int middleX = map.GetNumCols()/2;
             int middleY = map.GetNumRows()/2;
             TileBlueprint startBasePrefab = Config.GetTileBlueprintByName("Mining Base");
+            if (startBasePrefab == null)
+            {
+                map.CalculateHighestBlocks();
+                return;
+            }
             // Centers the base horizontally; its top edge is row 64.
             int startX = middleX - startBasePrefab._tilePrefab.GetWidth()/2;
             if (startBasePrefab != null)
