@@ -562,7 +562,7 @@ namespace SignsOfLife.Generators.Terrain
                                     Func<Chunk, ParallelLoopState, int, int> futureReturn = delegate (Chunk chunk, ParallelLoopState State, int value)
                                     {
                                         if (State.ShouldExitCurrentIteration)
-                                            return 0;
+                                            return value;
 
                                         foreach (InventoryItem item in chunk.InventoryItems)
                                         {
@@ -573,7 +573,7 @@ namespace SignsOfLife.Generators.Terrain
                                             }
                                         }
                                         if (State.ShouldExitCurrentIteration)
-                                            return 0;
+                                            return value;
 
                                         foreach (NewTree tree in chunk.NewTrees)
                                         {
@@ -584,7 +584,7 @@ namespace SignsOfLife.Generators.Terrain
                                             }
                                         }
                                         if (State.ShouldExitCurrentIteration)
-                                            return 0;
+                                            return value;
 
                                         foreach (Bush bush in chunk.Bushes)
                                         {
@@ -598,7 +598,7 @@ namespace SignsOfLife.Generators.Terrain
                                         if (State.ShouldExitCurrentIteration)
                                             return 1;
                                         else
-                                            return 0;
+                                            return value;
                                     };
 
                                     Parallel.ForEach(
