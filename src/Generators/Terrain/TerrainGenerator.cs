@@ -467,7 +467,7 @@ namespace SignsOfLife.Generators.Terrain
                                         // early.
                                         Func<Chunk, ParallelLoopState, int, int> funcBody = (chunk, State, value) =>
                                         {
-                                            if (State.ShouldExitCurrentIteration) return 0;
+                                            if (State.ShouldExitCurrentIteration) return value;
 
                                             foreach (InventoryItem item in chunk.InventoryItems)
                                             {
@@ -482,7 +482,7 @@ namespace SignsOfLife.Generators.Terrain
                                                 }
                                             }
 
-                                            if (State.ShouldExitCurrentIteration) return 0;
+                                            if (State.ShouldExitCurrentIteration) return value;
 
                                             foreach (NewTree tree in chunk.NewTrees)
                                                 if (GeomUtils.isWithin(tree._trunkBase.Center.X,
@@ -493,7 +493,7 @@ namespace SignsOfLife.Generators.Terrain
                                                     return 1;
                                                 }
 
-                                            if (State.ShouldExitCurrentIteration) return 0;
+                                            if (State.ShouldExitCurrentIteration) return value;
                                             foreach (Bush bush in chunk.Bushes)
                                             {
                                                 if (GeomUtils.isWithin(bush.BaseCenter.X, bush.BaseCenter.Y,
@@ -505,7 +505,7 @@ namespace SignsOfLife.Generators.Terrain
                                             }
 
                                             if (State.ShouldExitCurrentIteration) return 1;
-                                            return 0;
+                                            return value;
                                         };
 
                                         // Counts number of blockers.
