@@ -47,10 +47,10 @@ namespace SignsOfLife.Generators.Terrain
                     LineSegment ls2 = new LineSegment(mid, pt.EndPoint);
                     ls2._alpha = pt._alpha;
                     pts.Add(ls2);
-                    // The offset shrinks after every split, so later splits move their midpoints
-                    // less and the path's overall shape stays close to the straight line.
-                    offset = offset / 2f;
                 }
+                // The offset shrinks after every generation, so later splits move their midpoints
+                // less and the path's overall shape stays close to the straight line.
+                offset = offset / 2f;
             }
 
             // Consecutive segments share endpoints, so the start point plus each segment's end
@@ -87,8 +87,8 @@ namespace SignsOfLife.Generators.Terrain
                 if (map.GetTileUnsafe(x, _y) != null)
                     continue;
 
-                ITile _N = map.GetTileUnsafe(x, _y - 1);
-                ITile _S = map.GetTileUnsafe(x, _y + 1);
+                ITile _N = _y > 0 ? map.GetTileUnsafe(x, _y - 1) : null;
+                ITile _S = _y < mapHeight - 1 ? map.GetTileUnsafe(x, _y + 1) : null;
                 ITile _E = map.GetTileUnsafe(MathUtils.LoopInt(mapWidth, x - 1), _y);
                 ITile _W = map.GetTileUnsafe(MathUtils.LoopInt(mapWidth, x + 1), _y);
 
