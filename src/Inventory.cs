@@ -420,10 +420,9 @@ namespace SignsOfLife
 
 		public void HandleRemoveAmmo(InventoryItem item)
 		{
-			// Only ammo, eggs and torches are taken out of a group here; bottle rockets and other
-			// IsAmmo items are grouped by HandleAddAmmo but never leave a group through this
-			// method.
-			if (item is Ammo || item is ThrowableEgg || item is Torch)
+			// Ammo, eggs, torches, bottle rockets and other IsAmmo items are taken out of a group
+			// here, matching the items HandleAddAmmo groups.
+			if (item is Ammo || item is ThrowableEgg || item is Torch || item.NewInventoryItemType == InventoryItemType.BOTTLE_ROCKET || item.IsAmmo == true)
 			{
 				// The loop breaks after the first group whose type matches, so it assumes at most
 				// one group per item type, which HandleAddAmmo keeps by reusing an existing group.
@@ -454,23 +453,22 @@ namespace SignsOfLife
 				foreach (InventoryItem containedItem in ((ContainerItem)item).GetContainerUI().Contents)
 				{
 					HandleRemoveAmmo(containedItem);
+				}
 
-					// This total is keyed by the container's own type and reduced by the
-					// container's amount once for every item inside it. A container holding three
-					// items with amount 1 lowers its entry by 3 in all; the entry is removed at
-					// zero or below.
-					if (_itemTypeTotalQuantity.ContainsKey(item.NewInventoryItemType))
+				// This total is keyed by the container's own type and reduced by the
+				// container's amount once per removed container; the entry is removed at
+				// zero or below.
+				if (_itemTypeTotalQuantity.ContainsKey(item.NewInventoryItemType))
+				{
+					int existingAmmoCount = _itemTypeTotalQuantity[item.NewInventoryItemType];
+					existingAmmoCount -= item.Amount;
+					if (existingAmmoCount > 0)
 					{
-						int existingAmmoCount = _itemTypeTotalQuantity[item.NewInventoryItemType];
-						existingAmmoCount -= item.Amount;
-						if (existingAmmoCount > 0)
-						{
-							_itemTypeTotalQuantity[item.NewInventoryItemType] = existingAmmoCount;
-						}
-						else
-						{
-							_itemTypeTotalQuantity.Remove(item.NewInventoryItemType);
-						}
+						_itemTypeTotalQuantity[item.NewInventoryItemType] = existingAmmoCount;
+					}
+					else
+					{
+						_itemTypeTotalQuantity.Remove(item.NewInventoryItemType);
 					}
 				}
 			}
