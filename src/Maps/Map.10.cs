@@ -115,7 +115,7 @@ namespace SignsOfLife.Maps
 				// Positive when the player is below the surface row in pixels; rumble fades
 				// linearly and vanishes at 1000 px depth, e.g. 250 px deep gives strength 0.75.
 				// Above ground it stays at full strength 1.
-				float distanceFromSurface = this.GetHighestBlock((int)(SpaceGame._playerEntity.CurGlobalCenter.X / 32)) * 32 - SpaceGame._playerEntity.CurGlobalCenter.Y;
+				float distanceFromSurface = SpaceGame._playerEntity.CurGlobalCenter.Y - this.GetHighestBlock((int)(SpaceGame._playerEntity.CurGlobalCenter.X / 32)) * 32;
 				float rumbleStrength = 1;
 				if(distanceFromSurface > 0)
 				{
