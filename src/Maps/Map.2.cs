@@ -149,7 +149,7 @@ namespace SignsOfLife.Maps
             // Four distinct surnames are drawn without replacement, one per role; the fixed draw
             // order keeps the result stable for a given Seed. When this branch is skipped the four
             // surname fields keep whatever value they already held.
-            if (Config.CommonSurnames.Count > 2)
+            if (Config.CommonSurnames.Count > 3)
             {
                 // A fresh Random seeded with Seed makes the same world produce the same surnames
                 // on every load and on every peer.
