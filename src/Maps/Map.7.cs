@@ -246,6 +246,7 @@ namespace SignsOfLife.Maps
                     throw new Exception();
                 }
                 items2.Remove(bestItem);
+                itemUUPositionDictsByUU[itemUU].Remove(itemUUPositionDictsByUU[itemUU].First(kv => kv.Value == bestItem).Key);
 
                 invItem.Pos = bestItem;
                 ForceAddItem(invItem);
@@ -962,11 +963,11 @@ namespace SignsOfLife.Maps
             int numMapCols = GetNumCols();
             for (int i = tileLeftI; i < (tileLeftI+numCols); i++)
             {
-                int loopedI = MathUtils.LoopInt(numMapCols, i);
+                int loopedI = MathUtils.LoopInt(numMapCols * _lightingSubdivisions, i);
                 for (int j = tileTopJ; j < (tileTopJ + numRows); j++)
                 {
                     //cant light tiles that dont exist silly
-                    if (j < 0 || j >= GetNumRows())
+                    if (j < 0 || j >= GetNumRows() * _lightingSubdivisions)
                     {
                         continue;
                     }
