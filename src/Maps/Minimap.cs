@@ -162,15 +162,14 @@ namespace SignsOfLife.Maps
 
         public int GetWidth()
         {
-            // This subtracts the remainder instead of returning the map size. With a width of 1100
-            // it gives 3 * 512 - 76 = 1460.
-            return (this._numChunksWide * MAX_WIDTH) - (this._mapWidth % MAX_WIDTH);
+            // Returns the map size in tiles. With a width of 1100 it gives 1100.
+            return this._mapWidth;
         }
 
         public int GetHeight()
         {
-            // The remainder here comes from the map width, not the height.
-            return (this._numChunksTall * MAX_WIDTH) - (this._mapWidth % MAX_WIDTH);
+            // Returns the map height in tiles.
+            return this._mapHeight;
         }
 
         public void Draw(SpriteBatch spriteBatch, Rectangle drawRect, bool drawPOIs, bool drawBackpacks, bool drawPlayers, bool additiveIcons)
@@ -248,8 +247,8 @@ namespace SignsOfLife.Maps
                     }
                 }
             }
-            spriteBatch.GraphicsDevice.ScissorRectangle = originalRect;
             spriteBatch.End();
+            spriteBatch.GraphicsDevice.ScissorRectangle = originalRect;
 
             // Icons are drawn without the camera transform, since DrawPOI2 already converts
             // positions to screen space itself.
@@ -267,9 +266,9 @@ namespace SignsOfLife.Maps
 
                 this.DrawDifferentPOIs(spriteBatch, screenDrawPosition, screenBounds, drawPOIS, drawBackpacks, drawPlayers, tileDraggingOffset);
 
-                spriteBatch.GraphicsDevice.ScissorRectangle = originalRect;
-
                 spriteBatch.End();
+
+                spriteBatch.GraphicsDevice.ScissorRectangle = originalRect;
             }
             else
             {
@@ -285,9 +284,9 @@ namespace SignsOfLife.Maps
 
                 this.DrawDifferentPOIs(spriteBatch, screenDrawPosition, screenBounds, drawPOIS, drawBackpacks, drawPlayers, tileDraggingOffset);
 
-                spriteBatch.GraphicsDevice.ScissorRectangle = originalRect;
-
                 spriteBatch.End();
+
+                spriteBatch.GraphicsDevice.ScissorRectangle = originalRect;
             }
         }
 
