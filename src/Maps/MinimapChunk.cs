@@ -53,7 +53,7 @@ namespace SignsOfLife.Maps
             int innerDesiredIndex = innerTileY * this._chunkWidth + innerTileX;
 
             // skip writes when nothing changes
-            if (innerDesiredIndex > 0 && innerDesiredIndex < this._colorMap.Length && this._colorMap[innerDesiredIndex] != color)
+            if (innerDesiredIndex >= 0 && innerDesiredIndex < this._colorMap.Length && this._colorMap[innerDesiredIndex] != color)
             {
                 if(innerTileX < 0)
                 {
