@@ -144,10 +144,9 @@ namespace SignsOfLife.Maps
 
         public void ReloadMap()
         {
-            // Integer division drops the remainder, so map edges beyond a whole chunk are never
-            // drawn.
-            _chunkWidth = _width / CHUNK_TILE_SIZE;
-            _chunkHeight = _height / CHUNK_TILE_SIZE;
+            // Rounding up keeps partial chunks at the map edges; cells past the map stay empty.
+            _chunkWidth = (_width + CHUNK_TILE_SIZE - 1) / CHUNK_TILE_SIZE;
+            _chunkHeight = (_height + CHUNK_TILE_SIZE - 1) / CHUNK_TILE_SIZE;
             _chunkgrid = new ColorChunk[_chunkWidth*_chunkHeight];
             for (int chunkY = 0; chunkY < _chunkHeight; chunkY++)
             {
@@ -162,7 +161,8 @@ namespace SignsOfLife.Maps
                         for (int x = 0; x < CHUNK_TILE_SIZE; x++)
                         {
                             Tile t = GetTileUnsafe(startX + x, ty);
-                            chunk.Colors[GetChunkIndex(x, y)] = getTileColor(t);
+                            chunk.Colors[GetChunkIndex(x, y)] =
+                                startX + x < _width ? getTileColor(t) : new Color(0, 0, 0, 0);
                         }
                     }
                     chunk.Bounds =
