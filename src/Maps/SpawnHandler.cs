@@ -260,7 +260,7 @@ namespace SignsOfLife.Maps
 			var cameraSize = 2000;
 			// The inner rectangle is the largest player viewport plus 2000px; samples must fall
 			// outside it, inside the ring grown by a further 2000px on each side.
-			var innerRect = new Rectangle((int) roughCenterLocation.X - (viewportBounds.Width / 2), (int) roughCenterLocation.Y - (viewportBounds.Height / 2), viewportBounds.Width + cameraSize, viewportBounds.Height + cameraSize);
+			var innerRect = new Rectangle((int) roughCenterLocation.X - ((viewportBounds.Width + cameraSize) / 2), (int) roughCenterLocation.Y - ((viewportBounds.Height + cameraSize) / 2), viewportBounds.Width + cameraSize, viewportBounds.Height + cameraSize);
 			var outerRect = innerRect;
 			outerRect.Inflate(cameraSize, cameraSize);	// Double the camera size, to ensure the spawn is in a buffer zone where it's not visible nor active
 														// Might consider decreasing this a bit if movement is slow enough that there's no reason to have a buffer of 2000px off screen
@@ -470,7 +470,7 @@ namespace SignsOfLife.Maps
 			if (tileY - 1 < 0)
 				return null;
 			byte lightValue;
-			if (map.GetHighestBlock(tileX) <= tileY)
+			if (map.GetHighestBlock(looped) <= tileY)
 				lightValue = (byte)(map.LightPercent * 255);
 			else
 				lightValue = map.GetLightLevelAtTile(looped, tileY-1);
@@ -499,9 +499,9 @@ namespace SignsOfLife.Maps
 				}
 				if (spawnGroup.MinTileX != -1 || spawnGroup.MaxTileX != -1)
 				{
-					if (spawnGroup.MinTileX != -1 && tileX < spawnGroup.MinTileX)
+					if (spawnGroup.MinTileX != -1 && looped < spawnGroup.MinTileX)
 						continue;
-					if (spawnGroup.MaxTileX != -1 && tileX > spawnGroup.MaxTileX)
+					if (spawnGroup.MaxTileX != -1 && looped > spawnGroup.MaxTileX)
 						continue;
 				}
 				if (spawnGroup.EnsureSurface || spawnGroup.EnsureUnderground)
