@@ -74,9 +74,10 @@ namespace SignsOfLife.Particles
                 steps = (int)System.Math.Ceiling((double)(speed / 32f));
             }
             Microsoft.Xna.Framework.Vector2 direction = Velocity;
-            // At zero speed Normalize yields NaN components, but stepLength is 0 as well, so the
-            // position does not move in a useful direction.
-            direction.Normalize();
+            // At zero speed Normalize would yield NaN components, so it is skipped and the
+            // direction stays zero.
+            if (speed > 0f)
+                direction.Normalize();
             float stepLength = speed / steps;
             for (int index = 0; index < steps; ++index)
             {
