@@ -195,11 +195,12 @@ namespace SignsOfLife.Particles
 		}
 
 		/// <summary>
-		/// This clears the effects and caches but keeps the managed-ID map, the queue, the stored
+		/// This clears the effects, caches and the managed-ID map but keeps the queue, the stored
 		/// original rotations and the ID counter.
 		/// </summary>
 		public static void CleanUp()
 		{
+			_managedIDToTimedParticleEffectDict.Clear();
 			_effectManager.Clear();
 			_effectManagerUnder.Clear();
 			_effectManagerUnderCreatures.Clear();
@@ -699,7 +700,7 @@ namespace SignsOfLife.Particles
 						var tileKeys = new List<int>(_managedIDToTimedParticleEffectDict.Keys);
 						int numManaged = tileKeys.Count;
 						for (int i = numManaged - 1; i >= 0; i--) {
-							if (tileEffectList[i]._particleEffect == particleEffect) {
+							if (tileEffectList[i] != null && tileEffectList[i]._particleEffect == particleEffect) {
 								_managedIDToTimedParticleEffectDict.Remove(tileKeys[i]);
 							}
 						}
@@ -846,6 +847,10 @@ namespace SignsOfLife.Particles
             var managedKeys = new List<int>(_managedIDToTimedParticleEffectDict.Keys);
 			foreach (int tKey in managedKeys) {
 				var tParticleEffect = _managedIDToTimedParticleEffectDict[tKey];
+				if (tParticleEffect == null) {
+					_managedIDToTimedParticleEffectDict.Remove(tKey);
+					continue;
+				}
 				if (tParticleEffect.CanDispose()) {
 					_managedIDToTimedParticleEffectDict.Remove(tKey);
 					CleanParticle(tParticleEffect._particleEffect);
@@ -863,14 +868,16 @@ namespace SignsOfLife.Particles
 		}
 
 		/// <summary>
-		/// Only the over-lighting, under-lighting and under-creatures managers are searched here,
-		/// so screen-depth effects stay registered in their managers after cleanup.
+		/// Every depth manager is searched here, so the effect is unregistered wherever it was
+		/// added.
 		/// </summary>
 		private static void CleanParticle(ParticleEffect particleEffect)
 		{
 			_effectManager.Remove(particleEffect);
 			_effectManagerUnder.Remove(particleEffect);
 			_effectManagerUnderCreatures.Remove(particleEffect);
+			_effectManagerScreen.Remove(particleEffect);
+			_effectManagerUnderScreen.Remove(particleEffect);
 
 			//there's gotta be a refactor, this is insane
 			var particleCaches = new List<ParticleEffectCache>(_particleEffectCacheDict.Values);
