@@ -154,10 +154,10 @@ namespace SignsOfLife
             nextY = entity.Pos.Y + entity.Mod.Y;
             // Horizontal pass uses the target X with the current Y, so a wall is found without
             // also hitting the floor under the feet.
-            int startCol = (int)(entityPointCompareToCheck.X / 32.0f);
+            int startCol = (int)Math.Floor(entityPointCompareToCheck.X / 32.0f);
             int startRow = (int)(entityPosCompare.Y / 32.0f);
             // Width - 1 keeps a box exactly 32 wide at X 0 inside column 0, not columns 0 and 1.
-            int endCol = (int)((entityPointCompareToCheck.X + entity.Width - 1) / 32.0f);
+            int endCol = (int)Math.Floor((entityPointCompareToCheck.X + entity.Width - 1) / 32.0f);
             int endRow = (int)((entityPosCompare.Y + entity.Height - 1) / 32.0f);
             // Any row holding a slope tile anywhere in the span is skipped entirely, so walking up
             // a slope is not stopped by a wall in the same row.
@@ -197,7 +197,7 @@ namespace SignsOfLife
                                 }
                                 else if (entity.Mod.X < 0.0f)
                                 {
-                                    nextX = loopCol * 32 + 32;
+                                    nextX = col * 32 + 32;
                                     Vector2 point = new Vector2(nextX, (float)(row * 32 + 16));
                                     NewCollided(entity, new IntPoint(loopCol, row), BoxSide.LEFT, originalModPos, point, firstCallOfType);
                                     firstCallOfType = false;
