@@ -521,7 +521,7 @@ namespace SignsOfLife.Prefabs.StaticPrefabs.PioneerStation.ComputerScreens
                 --category.SelectedIndex;
                 if (category.SelectedIndex < 0)
                 {
-                    category.SelectedIndex = category.AllResearchProgress.Count - 1;
+                    category.SelectedIndex = Math.Max(0, category.AllResearchProgress.Count - 1);
                     _resetItemPositions = true;
                 }
             }
