@@ -62,7 +62,7 @@ namespace SignsOfLife.Prefabs.StaticPrefabs
                 foreach (PlayerEntity playerEntity in Map.Players)
                 {
                     // determine if we got any players near this badboy
-                    if (GeomUtils.isWithin(playerEntity.CurGlobalCenter, GlobalCenter, 1000) && Map.IsLineOfSight(GlobalCenter, SpaceGame._playerEntity.CurGlobalCenter, this, false))
+                    if (GeomUtils.isWithin(playerEntity.CurGlobalCenter, GlobalCenter, 1000) && Map.IsLineOfSight(GlobalCenter, playerEntity.CurGlobalCenter, this, false))
                     {
                         thisFramesNearbyPlayers.Add(playerEntity);
 
@@ -89,7 +89,7 @@ namespace SignsOfLife.Prefabs.StaticPrefabs
                             }
                             else if (isRight && !wasRight)
                             {
-                                playerEntity.VelX = 4;
+                                playerEntity.VelX = -4;
                             }
                         }
                     }
