@@ -236,8 +236,8 @@ namespace SignsOfLife.Prefabs.StaticPrefabs
             base.DrawOver(spriteBatch, transformMatrix);
             if (_coverTime > 0)
             {
-                // Separate deferred batch without the transform matrix passed in Draw.
-                spriteBatch.Begin(SpriteSortMode.Deferred);
+                // Separate deferred batch with the transform matrix passed in Draw.
+                spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.AlphaBlend, null, null, null, null, transformMatrix);
                 int topBoneIndex = _animationPlayer.GetBoneTransformIndex(_topBoneName);
                 BoneTransformation topTransform = _animationPlayer.BoneTransformations[topBoneIndex];
 
