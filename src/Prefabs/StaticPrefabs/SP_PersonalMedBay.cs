@@ -84,7 +84,7 @@ namespace SignsOfLife.Prefabs.StaticPrefabs
                 {
                     if (_pinnedPowerSocket.HasPower(ENERGY_COST) && _pinnedPowerSocket.PowerSocketGUMP.Powered())
                     {
-                        SetState("teleport");
+                        SetState("idle");
                     }
                 }
                 else if ((!_pinnedPowerSocket.HasPower(ENERGY_COST) || !_pinnedPowerSocket.PowerSocketGUMP.Powered()))
@@ -93,15 +93,15 @@ namespace SignsOfLife.Prefabs.StaticPrefabs
                 }
             }
             // This reset releases any mounted player and clears every timer, so the cycle cannot
-            // finish while unpowered. On the host, the state is then set straight to "idle".
+            // finish while unpowered. The bay shows its idle animation but stays "unpowered".
             if (State == "unpowered")
             {
                 if (_curHealingPlayer != null)
                     _curHealingPlayer.BlockStand = false;
                 _curHealingPlayer = null;
 
-                if(NetworkUtils.IsHost && State != "idle")
-                    SetState("idle"); 
+                if(_animationPlayer.CurrentAnimation != "idle")
+                    AnimationPlayer.StartAnimation("idle"); 
 
                 _timeToActivate = 0;
                 _particleTime = 0;
