@@ -174,16 +174,19 @@ namespace SignsOfLife.Prefabs.StaticPrefabs
                 // half a door width in from each bone. As the doors close, the width shrinks and
                 // the printed body disappears behind them.
                 int num14 = (int)(X + _animationOffset.X + boneTransformation.Position.X + _doorCenterLeftBounds.Location.Width / 2);
-                // This width goes negative once the inner edges cross. Unlike the other two
-                // passes, it is not checked before being set as the scissor rectangle.
+                // This width goes negative once the inner edges cross, so, as in the other two
+                // passes, the size is checked before being set as the scissor rectangle.
                 int width = (int)(X + _animationOffset.X + boneTransformation2.Position.X - _doorCenterRightBounds.Location.Width / 2) - num14;
                 Rectangle rectangle3 = new Rectangle(num14, num12, width, num13);
                 rectangle3 = TransformGlobalRectToScreenRect(rectangle3);
-                Rectangle scissorRectangle2 = spriteBatch.GraphicsDevice.ScissorRectangle;
-                spriteBatch.GraphicsDevice.ScissorRectangle = rectangle3;
-                spriteBatch.Draw(_texture, position6, new Rectangle?(_skeletonTextureBounds.Location), Color.White);
-                spriteBatch.Draw(_texture, position7, new Rectangle?(_muscleTextureBounds.Location), Color.White);
-                spriteBatch.GraphicsDevice.ScissorRectangle = scissorRectangle2;
+                if (rectangle3.Width > 0 && rectangle3.Height > 0)
+                {
+                    Rectangle scissorRectangle2 = spriteBatch.GraphicsDevice.ScissorRectangle;
+                    spriteBatch.GraphicsDevice.ScissorRectangle = rectangle3;
+                    spriteBatch.Draw(_texture, position6, new Rectangle?(_skeletonTextureBounds.Location), Color.White);
+                    spriteBatch.Draw(_texture, position7, new Rectangle?(_muscleTextureBounds.Location), Color.White);
+                    spriteBatch.GraphicsDevice.ScissorRectangle = scissorRectangle2;
+                }
             }
             spriteBatch.End();
             // The arm and top are redrawn in a separate batch during the scan so they appear over
@@ -448,6 +451,7 @@ namespace SignsOfLife.Prefabs.StaticPrefabs
         /// </summary>
         protected override void KeyframeTriggerEvent(object sender, KeyframeTriggerEventArgs e)
         {
+            PlayerEntity completedRespawnPlayer = null;
             if (this._animationPlayer.CurrentAnimation == "respawn")
             {
                 string triggerString = e.TriggerString;
@@ -507,6 +511,7 @@ namespace SignsOfLife.Prefabs.StaticPrefabs
                             // the Draw pass and the keyframes above keep targeting it until the
                             // sequence ends.
                             playerEntity3.SpawnedInSpawner();
+                            completedRespawnPlayer = playerEntity3;
                             _respawningPlayers.RemoveAt(0);
                             if (!NetworkUtils.IsConnectedToRemoteServer)
                             {
@@ -544,9 +549,9 @@ namespace SignsOfLife.Prefabs.StaticPrefabs
                 }
                 else if (this._animationPlayer.CurrentAnimation == "respawn")
                 {
-                    if (_respawningPlayers.Count > 0)
+                    if (completedRespawnPlayer != null)
                     {
-                        PlayerEntity playerEntity4 = _respawningPlayers[0];
+                        PlayerEntity playerEntity4 = completedRespawnPlayer;
                         // The first-respawn dialogue plays once for the local player. It is marked
                         // by the "RespawnInfo" flag and is skipped if the AI companion cannot be
                         // interrupted right now.
