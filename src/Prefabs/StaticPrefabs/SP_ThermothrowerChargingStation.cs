@@ -95,6 +95,7 @@ namespace SignsOfLife.Prefabs.StaticPrefabs
                         gun.FillAmmo();
                     }
                 }
+                _chargingPlayer = null;
             }
         }
 
