@@ -137,7 +137,10 @@ namespace SignsOfLife.Prefabs.StaticPrefabs
 
             if (HorizontalDrawAnchor == HorizontalDrawAnchor.NONE || VerticalDrawAnchor == VerticalDrawAnchor.NONE) { return drawPosition; }
 
-            // Only CENTER_ALIGNED sets X. Any other horizontal anchor leaves X at 0, not at
+            drawPosition.X = Position.X;
+            drawPosition.Y = Position.Y;
+
+            // Only CENTER_ALIGNED moves X. Any other horizontal anchor keeps X at
             // Position.X.
             if (HorizontalDrawAnchor == HorizontalDrawAnchor.CENTER_ALIGNED)
             {
