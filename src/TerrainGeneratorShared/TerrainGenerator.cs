@@ -391,7 +391,8 @@ namespace TerrainGeneratorShared
             int minDistance = groupingDetails.GroupingRandMinTileDistance;
             int maxDistance = groupingDetails.GroupingRandMaxTileDistance;
 
-            // The loop ends only when a free spot is found.
+            // The loop ends when a free spot is found or after one try per tile of the ring's
+            // bounding square; in the latter case the sub-prefab stays unplaced.
             int it = 0;
             do
             {
@@ -439,7 +440,7 @@ namespace TerrainGeneratorShared
                 }
                 it++;
 
-            } while (true);
+            } while (it < (2 * maxDistance + 1) * (2 * maxDistance + 1));
         }
 
         /// <summary>
@@ -639,11 +640,11 @@ namespace TerrainGeneratorShared
                             int subPrefabCenterTileX = subDetail.DeterminedEndTileLocX;
                             int subPrefabCenterTileY = subDetail.DeterminedEndTileLocY;
 
-                            IntPoint endingPoint = TunnelGenerator.GetTargetTileLocation(new IntPoint(subPrefabCenterTileX, subPrefabCenterTileY), groupingDetail.LeftoverTunnelDetail, worldGenDetails, mapWidth, mapHeight);
                             TunnelDetail leftoverDetail = parentPrefabData.SubPrefabGroupingDetails.LeftoverTunnelDetail;
                             leftoverDetail.DeterminedEndTileLocX = subPrefabCenterTileX;
                             leftoverDetail.DeterminedEndTileLocY = subPrefabCenterTileY;
                             leftoverDetail.TunnelAngleDegrees = subDetail.TunnelAngleDegrees;
+                            IntPoint endingPoint = TunnelGenerator.GetTargetTileLocation(new IntPoint(subPrefabCenterTileX, subPrefabCenterTileY), groupingDetail.LeftoverTunnelDetail, worldGenDetails, mapWidth, mapHeight);
 
                             TunnelGenerator.DigTunnel(worldGenDetails.TerrainTileIDs, new IntPoint(subPrefabCenterTileX, subPrefabCenterTileY), endingPoint, mapWidth, mapHeight, leftoverDetail, leftoverDetail, worldGenDetails);
                         }
