@@ -89,8 +89,9 @@ namespace TerrainGeneratorShared.WorldGenPasses
             var closenessIterations = group.ClosenessIterations;
 
             var candidateBounds = new List<Rectangle>();
-            // Loops until enough distinct free rects are found; if the range cannot hold that
-            // many, this never ends.
+            var attempts = 0;
+            // Loops until enough distinct free rects are found; after mapWidth tries it keeps the
+            // rects found so far, or the last rect tried if none were free.
             do
             {
               startPercentX = (int)((prefabPlacementData.RandStartPercentX + (float)(MathUtils.Random.NextDouble() * (prefabPlacementData.RandEndPercentX - prefabPlacementData.RandStartPercentX))) * mapWidth);
@@ -111,6 +112,13 @@ namespace TerrainGeneratorShared.WorldGenPasses
                 }
               }
 
+              attempts++;
+              if (attempts >= mapWidth)
+              {
+                if (candidateBounds.Count == 0)
+                  candidateBounds.Add(candidateRect);
+                break;
+              }
             } while (true);
 
             // Filter Candidate Bounds by closest bounds
@@ -160,8 +168,9 @@ namespace TerrainGeneratorShared.WorldGenPasses
           else
           {
             Rectangle startRect;
-            // Retries random X values until the rect is free; a fully occupied range loops
-            // forever.
+            var attempts = 0;
+            // Retries random X values until the rect is free; after mapWidth tries the last rect
+            // is used.
             do
             {
               startPercentX = (int)((prefabPlacementData.RandStartPercentX + (float)(MathUtils.Random.NextDouble() * (prefabPlacementData.RandEndPercentX - prefabPlacementData.RandStartPercentX))) * mapWidth);
@@ -171,7 +180,8 @@ namespace TerrainGeneratorShared.WorldGenPasses
 
               worldPlacementY = highestY - pivotPoint.OffsetY;
               startRect = new Rectangle(worldPlacementX, worldPlacementY, prefabPlacementData.TilePrefabData.TileWidth, prefabPlacementData.TilePrefabData.TileHeight);
-            } while (TerrainGenerator.IsRectOccupied(startRect, worldGenDetails.OccupiedBounds));
+              attempts++;
+            } while (TerrainGenerator.IsRectOccupied(startRect, worldGenDetails.OccupiedBounds) && attempts < mapWidth);
             worldGenDetails.OccupiedBounds.Add(startRect);
 
           }
