@@ -284,31 +284,32 @@ namespace SignsOfLife
             {
                 for (int i = startTileX; i < endTileX; i++)
                 {
+                    int x = i;
                     if (i < 0)
                     {
-                        MathUtils.LoopInt(length, i);
+                        x = MathUtils.LoopInt(length, i);
                     }
                     if (i >= length)
                     {
-                        MathUtils.LoopInt(length, i);
+                        x = MathUtils.LoopInt(length, i);
                     }
                     // Rows outside the map are skipped. Columns are not re-checked after this
-                    // point, so i must already lie within the grid.
+                    // point, so x must already lie within the grid.
                     if (j < 0 || j >= height) { fluidtileoffsetX++; continue; }
 
 
-                    if (fluidsim.m_grid[i, j] > -1)
+                    if (fluidsim.m_grid[x, j] > -1)
                     {
-                        float mapwater = fluidsim.fluid[fluidsim.m_grid[i, j]].Mass;
+                        float mapwater = fluidsim.fluid[fluidsim.m_grid[x, j]].Mass;
 
                         if (mapwater > 0)
                         {
                             // World coordinates are used here, unlike the screen-relative offsets
                             // in the other draw methods, because the camera converts the scissor
                             // rectangle.
-                            drawX = i * TILE_WIDTH;
+                            drawX = x * TILE_WIDTH;
                             drawY = j * TILE_HEIGHT;
-                            DrawFluidTile(ref spriteBatch, i, j, drawX, drawY, Color.White, map, mapwater);
+                            DrawFluidTile(ref spriteBatch, x, j, drawX, drawY, Color.White, map, mapwater);
                             
 
                         }
@@ -362,7 +363,7 @@ namespace SignsOfLife
                     // gives an 8 px wide strip.
                     if (!map.IsTileWalkable(tileLocX - 1, tileLocY))
                     {
-                        if (IsFluidTile(tileLocX - 1, tileLocY - 1))
+                        if (tileLocX - 1 >= 0 && tileLocY - 1 >= 0 && IsFluidTile(tileLocX - 1, tileLocY - 1))
                         {
                             float tDisplay = fluidsim.fluid[fluidsim.m_grid[tileLocX - 1, tileLocY - 1]].DisplayedLeftMass;
 
@@ -380,7 +381,7 @@ namespace SignsOfLife
 
                         if (map.IsTileWalkable(tileLocX, tileLocY - 1))
                         {
-                            if (IsFluidTile(tileLocX, tileLocY - 1))
+                            if (tileLocY - 1 >= 0 && IsFluidTile(tileLocX, tileLocY - 1))
                             {
                                 float tDisplay = fluidsim.fluid[fluidsim.m_grid[tileLocX, tileLocY - 1]].DisplayedLeftMass;
                                 if (fluidsim.fluid[fluidsim.m_grid[tileLocX, tileLocY]].DisplayedLeftMass < tDisplay)
@@ -400,7 +401,7 @@ namespace SignsOfLife
                     // edge by starting it at 32 - tHeight.
                     if (!map.IsTileWalkable(tileLocX + 1, tileLocY))
                     {
-                        if (IsFluidTile(tileLocX + 1, tileLocY - 1))
+                        if (tileLocX + 1 < map.GetNumCols() && tileLocY - 1 >= 0 && IsFluidTile(tileLocX + 1, tileLocY - 1))
                         {
                             float tDisplay = fluidsim.fluid[fluidsim.m_grid[tileLocX + 1, tileLocY - 1]].DisplayedRightMass;
                             if (fluidsim.fluid[fluidsim.m_grid[tileLocX, tileLocY]].DisplayedRightMass < tDisplay)
@@ -416,7 +417,7 @@ namespace SignsOfLife
                         }
                         if (map.IsTileWalkable(tileLocX, tileLocY - 1))
                         {
-                            if (IsFluidTile(tileLocX, tileLocY - 1))
+                            if (tileLocY - 1 >= 0 && IsFluidTile(tileLocX, tileLocY - 1))
                             {
                                 float tDisplay = fluidsim.fluid[fluidsim.m_grid[tileLocX, tileLocY - 1]].DisplayedRightMass;
                                 if (fluidsim.fluid[fluidsim.m_grid[tileLocX, tileLocY]].DisplayedRightMass < tDisplay)
