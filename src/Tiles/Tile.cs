@@ -656,6 +656,7 @@ namespace SignsOfLife.Tiles
             _blobMap[147] = 14;
             _blobMap[148] = 4;
             _blobMap[149] = 48;
+            _blobMap[150] = 4;
             _blobMap[151] = 15;
             _blobMap[152] = 3;
             _blobMap[153] = 14;
@@ -683,6 +684,7 @@ namespace SignsOfLife.Tiles
             _blobMap[177] = 14;
             _blobMap[178] = 3;
             _blobMap[179] = 14;
+            _blobMap[180] = 4;
             _blobMap[181] = 48;
             _blobMap[182] = 4;
             _blobMap[183] = 15;
@@ -1198,7 +1200,7 @@ namespace SignsOfLife.Tiles
             }
 
             Tile westNeighbor = map.GetTileSafe(tileLocX-1, tileLocY);
-            Tile eastNeighbor = map.GetTileSafe(tileLocX - 1, tileLocY);
+            Tile eastNeighbor = map.GetTileSafe(tileLocX + 1, tileLocY);
 
             if (!westNeighbor.IsAir() && westNeighbor.TileID == 156)
             {
