@@ -88,6 +88,21 @@ namespace SignsOfLife.UI
                 expandStates.Add(chatLine.Expanded);
             }
 
+            // Categories added since the last switch exist only in the current list, so both
+            // orders take them before the swap.
+            foreach (string category in _categories)
+            {
+                if (!_autoSortCategories.Contains(category))
+                {
+                    _autoSortCategories.Add(category);
+                }
+                if (!_alphaSortCategories.Contains(category))
+                {
+                    _alphaSortCategories.Add(category);
+                }
+            }
+            _alphaSortCategories.Sort();
+
             if (sortMode == 1)
             {
                 _categories = _alphaSortCategories;
