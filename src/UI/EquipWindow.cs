@@ -313,7 +313,7 @@ namespace SignsOfLife.UI
                 {
                     if (itemInSlot != null)
                     {
-                        armor.unEquipPlayer(playerEntity, false);
+                        itemInSlot.unEquipPlayer(playerEntity, false);
                         playerEntity.GetInventory().AddItemRandom(itemInSlot, false);
                     }
                     // Only the slot field assignment runs under the inventory lock, which is the
