@@ -435,7 +435,7 @@ namespace SignsOfLife.UI
                 {
                     // The first slot containing the point decides the result, and later slots are
                     // not checked.
-                    return i.CanDropAt(item);
+                    return i.CanDropAt(item) && (!i.SingleItem || i.Contents.Count == 0 || CanPickUp(i.Contents[0]));
                 }
             }
 
