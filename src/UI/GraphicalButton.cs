@@ -215,7 +215,7 @@ namespace SignsOfLife.UI
 
 			// The event fires only if the release happens while still over the button. Moving off
 			// first cancels the press, because the flag is cleared either way.
-			if (GameInput._currentMouseState.LeftButton == ButtonState.Released)
+			if (GameInput._currentMouseState.LeftButton == ButtonState.Released && GameInput._oldMouseState.LeftButton == ButtonState.Pressed)
 			{
 				if (_buttonDepressed && IsAtPoint(localMouseX, localMouseY))
 				{
@@ -224,7 +224,7 @@ namespace SignsOfLife.UI
 				_buttonDepressed = false;
 			}
 
-			if (AllowRightClick && GameInput._currentMouseState.RightButton == ButtonState.Released)
+			if (AllowRightClick && GameInput._currentMouseState.RightButton == ButtonState.Released && GameInput._oldMouseState.RightButton == ButtonState.Pressed)
 			{
 				if (_buttonDepressed && IsAtPoint(localMouseX, localMouseY))
 				{
