@@ -100,15 +100,18 @@ namespace SignsOfLife.UI.Gumps
 
         protected void ZoomInButtonPressed(object sender, EventArgs e)
         {
-            // Button zoom steps are not clamped. Zoom can leave the MIN_ZOOM..MAX_ZOOM range,
-            // which pushes the indicator off its track and can make Zoom zero or negative before
-            // the division in Draw.
+            // The zoom-in step is not clamped. Zoom can rise above MAX_ZOOM, which pushes the
+            // indicator off its track.
             Zoom += 0.1f;
         }
 
         protected void ZoomOutButtonPressed(object sender, EventArgs e)
         {
             Zoom -= 0.1f;
+            if (Zoom < MIN_ZOOM)
+            {
+                Zoom = MIN_ZOOM;
+            }
         }
 
         private static void DrawPoint(SpriteBatch spriteBatch, Vector2 location)
