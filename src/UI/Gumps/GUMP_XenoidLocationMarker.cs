@@ -583,7 +583,7 @@ namespace SignsOfLife.UI.Gumps
 
         protected void GateButtonPressed(object sender, EventArgs e)
         {
-            if (_circlePercents[0] >= 1 && SpaceGame._playerEntity.IsOnGround())
+            if (_circlePercents[0] >= 1 && SpaceGame._playerEntity.IsOnGround() && SpaceGame._playerEntity._map.MapGuid == LocationMarker.MapGUID)
             {
                 if (!IsStand)
                 {
