@@ -137,10 +137,11 @@ namespace SignsOfLife.UI.Gumps
 
             int textIDIndex = _text.IndexOf("[");
 
-            // The search starts again from the beginning after every pass. A token with no "]" or
-            // with an unknown key stays in the text, so this loop never ends on such text.
+            // Each pass resumes the search at the current token, or just past it when the token
+            // has no "]" or an unknown key and so stays in the text.
             while (textIDIndex != -1)
             {
+                string previousText = _text;
                 int indexTerminator = _text.IndexOf("]", textIDIndex);
                 if (indexTerminator != -1)
                 {
@@ -170,7 +171,7 @@ namespace SignsOfLife.UI.Gumps
                     }
                 }
 
-                textIDIndex = _text.IndexOf("[");
+                textIDIndex = _text.IndexOf("[", ReferenceEquals(previousText, _text) ? textIDIndex + 1 : textIDIndex);
             }
 
             // Wrapping comes after substitution so line breaks fit the real surname lengths;
