@@ -346,11 +346,9 @@ namespace SignsOfLife.UI.Gumps
             {
                 tempSpecialStrings.Add("You will take " + ((int)(statusEffects.Vulnerability * 100 - 100)) + "% more damage from all sources.");//Vulnerability
             }
-            if (statusEffects.Protection < 0)
+            if (statusEffects.Protection > 0)
             {
-                // The condition tests Protection, but the percentage is computed from
-                // ThrowPowerModifier.
-                tempSpecialStrings.Add("You will take " + ((int)(statusEffects.ThrowPowerModifier * 100 - 100)) + "% less damage from all sources.");//Protection
+                tempSpecialStrings.Add("You will take " + ((int)(statusEffects.Protection * 100)) + "% less damage from all sources.");//Protection
             }
             if (statusEffects._hudMobHealthTime > 0)
             {
