@@ -116,13 +116,13 @@ namespace SignsOfLife.UI
             {
                 // Lines are not clipped. A positive offset can move the last line up to one
                 // spacing past the right edge.
-                Graphics.DrawLaser(spriteBatch, new Vector2(_x + _horizontalLineLocalStarts[i] + _offsetX, _y), new Vector2(_x + _horizontalLineLocalStarts[i] + _offsetX, _y + _height), Color.Cyan * _backgroundAlpha);
+                Graphics.DrawLaser(spriteBatch, new Vector2(_x + _horizontalLineLocalStarts[i] + _offsetX, _y), new Vector2(_x + _horizontalLineLocalStarts[i] + _offsetX, _y + _height), Color.Cyan * _lineAlpha);
             }
 
             lineCount = _verticalLineLocalStarts.Count;
             for (int i = 0; i < lineCount; i++)
             {
-                Graphics.DrawLaser(spriteBatch, new Vector2(_x, _y + _verticalLineLocalStarts[i] + _offsetY), new Vector2(_x + _width, _y + _verticalLineLocalStarts[i] + _offsetY), Color.Cyan * _backgroundAlpha);
+                Graphics.DrawLaser(spriteBatch, new Vector2(_x, _y + _verticalLineLocalStarts[i] + _offsetY), new Vector2(_x + _width, _y + _verticalLineLocalStarts[i] + _offsetY), Color.Cyan * _lineAlpha);
             }
         }
     }
