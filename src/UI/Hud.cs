@@ -116,7 +116,10 @@ class Hud
         _secondaryItemDetailPopup = new ItemDetailPopup(null);
         // With minimap type 1 the minimap window starts as a temp element, shown at the start.
         if(SignsOfLife.IO.Settings.MinimapType == 1) 
+        {
            _tempUIElements.Add(_gumpMap);
+           AddUIElement(_gumpMap);
+        }
 
     }
     
@@ -474,7 +477,7 @@ class Hud
                             }
                             // A tree tap is shown full-opacity whenever it is over a tappable spot
                             // on a nearby plant, overriding the earlier checks in this branch.
-                            if (placeable is SignsOfLife.Entities.Items.Placeables.RiggedPlaceables.TreeTap)
+                            if (placeable is SignsOfLife.Entities.Items.Placeables.RiggedPlaceables.TreeTap && container != null)
                             {
                                 Vector2 midpointPlaceableVector = new Vector2(container.X + placeable.LocalX + placeable.Width / 2, container.Y + placeable.LocalY + placeable.Height / 2);
                                 midpointPlaceableVector = SpaceGame.GetCamera().ScreenToWorld(midpointPlaceableVector);
