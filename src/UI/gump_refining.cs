@@ -122,6 +122,7 @@ namespace SignsOfLife.UI
                             // The current fuel unit ran out before the recipe finished; the next
                             // unit is lit instead. Any shortfall from the old unit is not carried
                             // over, so a fresh unit always starts full.
+                            _fuelRemaining = 0;
                             InventoryItem fuelItem = ConsumeFuel();
                             GiveCharcoal(fuelItem);
                         }
@@ -139,6 +140,10 @@ namespace SignsOfLife.UI
                             {
                                 StartRecipe(nextRecipe);
                             }
+                        }
+                        else
+                        {
+                            break;
                         }
                     }
                     else
@@ -393,7 +398,7 @@ namespace SignsOfLife.UI
                 InventoryItem item = subContainer.Contents[i];
                 GlazeType itemGlazeType = Consumable.GetGlazeTypeOfIngredient(item.NewInventoryItemType);
 
-                if (item.NewInventoryItemType == requiredItemType || (canGlaze && itemGlazeType == _glazeType))
+                if (item.NewInventoryItemType == requiredItemType || (canGlaze && _glazeType != GlazeType.NULL && itemGlazeType == _glazeType))
                 {
                     // A partial stack is reduced in place. A stack that is used up entirely is
                     // removed from the gump, the item registry and the slot.
