@@ -731,7 +731,7 @@ namespace SignsOfLife.Utils
 
         private static bool Between(int val, int bmin, int bmax)
         {
-            return (val >= bmin && val <= bmax);
+            return (val >= bmin && val < bmax);
         }
     }
 }
