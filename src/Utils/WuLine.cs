@@ -40,6 +40,11 @@ namespace SignsOfLife.Utils
             s1 = temp;
         }
 
+        static IntPoint MakePoint(bool steep, int x, int y)
+        {
+            return steep ? new IntPoint(y, x) : new IntPoint(x, y);
+        }
+
         static float worldCoordToMapCoord(float val)
         {
             return val;
@@ -63,15 +68,17 @@ namespace SignsOfLife.Utils
 
             //convert magnitude to 1 - this is the defined length that needs to be covered per tile
             float length = (float)Math.Sqrt(xDir * xDir + yDir * yDir);
-            // A zero-length segment divides by zero here and gives NaN directions.
+            // A zero-length segment has no direction and gives no cells.
+            if (length == 0)
+                return _plotArray;
             xDir /= length;
             yDir /= length;
 
             //Get the Amount to cover along the direction to account for smaller angles
-            float xMax = 16f / Math.Abs(xDir);
+            float xMax = 1f / Math.Abs(xDir);
             // A perfectly horizontal or vertical line makes one of these infinite, so that axis
             // never wins the rx < ry test.
-            float yMax = 16f / Math.Abs(yDir);
+            float yMax = 1f / Math.Abs(yDir);
 
             //Get the start and end
             int sx = (int)worldCoordToMapCoord(startX);
@@ -186,10 +193,10 @@ namespace SignsOfLife.Utils
             var _bx = xend;
             var _by = ipart(yend);
 
-            // Stops two columns before the end column, so the cell just before the end is never
-            // added. Example: from column 0 to column 5, interior columns 1 to 3 are added, then
+            // Covers every column between the start and end columns, so no cell before the end is
+            // skipped. Example: from column 0 to column 5, interior columns 1 to 4 are added, then
             // column 5.
-            for (var x = (int)_ax + 1; x < (int)_bx - 1; x++)
+            for (var x = (int)_ax + 1; x <= (int)_bx - 1; x++)
             {
                 if (steep)
                     _plotArray.Add(new IntPoint((ipart(intery)), x));
@@ -455,7 +462,7 @@ namespace SignsOfLife.Utils
             var _bx = xend;
             var _by = ipart(yend);
 
-            for (var x = (int)_ax + 1; x < (int)_bx - 1; x++)
+            for (var x = (int)_ax + 1; x <= (int)_bx - 1; x++)
             {
                 if (steep)
                 {
@@ -495,12 +502,13 @@ namespace SignsOfLife.Utils
             var result = new List<IntPoint>();
             double xDif = x2 - x1;
             double yDif = y2 - y1;
-            if (Math.Abs(xDif) < Math.Abs(yDif))
+            bool steep = Math.Abs(xDif) < Math.Abs(yDif);
+            if (steep)
             {
                 Swap(ref x1, ref y1);
                 Swap(ref x2, ref y2);
-                // The swap leaves x and y exchanged in the result points for steep lines; nothing
-                // swaps them back.
+                // The swap leaves x and y exchanged for steep lines; each point is swapped back
+                // when it is added.
                 Swap(ref xDif, ref yDif);
             }
             if (x2 < x1)
@@ -513,23 +521,23 @@ namespace SignsOfLife.Utils
             double yend = y1 + gradient * (xend - x1);
             int xBegin = (int)xend;
             int yBegin = ipart(yend);
-            result.Add(new IntPoint(xBegin, yBegin));
-            result.Add(new IntPoint(xBegin, yBegin + 1));
+            result.Add(MakePoint(steep, xBegin, yBegin));
+            result.Add(MakePoint(steep, xBegin, yBegin + 1));
 
             double intery = yend + gradient;
             xend = round(x2);
             yend = y2 + gradient * (xend - x2);
             int xEnd = (int)xend;
             int yEnd = ipart(yend);
-            result.Add(new IntPoint(xEnd, yEnd));
-            result.Add(new IntPoint(xEnd, yEnd + 1));
+            result.Add(MakePoint(steep, xEnd, yEnd));
+            result.Add(MakePoint(steep, xEnd, yEnd + 1));
 
-            // Unlike NewFindLine, this includes column xEnd-1, and both endpoints are added before
+            // Like NewFindLine, this includes column xEnd-1, and both endpoints are added before
             // the interior.
             for (var x = xBegin + 1; x <= xEnd - 1; x++)
             {
-                result.Add(new IntPoint(x, ipart(intery)));
-                result.Add(new IntPoint(x, ipart(intery) + 1));
+                result.Add(MakePoint(steep, x, ipart(intery)));
+                result.Add(MakePoint(steep, x, ipart(intery) + 1));
 
                 intery += gradient;
             }
