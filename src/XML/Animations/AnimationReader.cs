@@ -106,7 +106,7 @@ namespace SignsOfLife.XML.Animations
                 bool vflip;
                 if (!Boolean.TryParse(xkey.Attribute(XName.Get("vflip", xkey.GetDefaultNamespace().NamespaceName)).Value, out vflip))
                     vflip = false;
-                keyframe.FlipHorizontally = vflip;
+                keyframe.FlipVertically = vflip;
 
                 keyframe.Bones = new BoneCollection();
                 foreach (XElement xBone in xkey.Elements(XName.Get("Bone", xkey.GetDefaultNamespace().NamespaceName)))
@@ -221,7 +221,7 @@ namespace SignsOfLife.XML.Animations
                     bool vflip;
                     if (!Boolean.TryParse(xkey.Attribute(XName.Get("vflip", xkey.GetDefaultNamespace().NamespaceName)).Value, out vflip))
                         vflip = false;
-                    keyframe.FlipHorizontally = vflip;
+                    keyframe.FlipVertically = vflip;
 
                     keyframe.Bones = new BoneCollection();
                     foreach (XElement xBone in xkey.Elements(XName.Get("Bone", xkey.GetDefaultNamespace().NamespaceName)))
