@@ -418,7 +418,7 @@ namespace SignsOfLife.XML
         }
 
         /// <summary>
-        /// Numbers use TryParse with the current culture. Text that fails to parse gives 0 instead
+        /// Numbers use TryParse with the invariant culture. Text that fails to parse gives 0 instead
         /// of an error.
         /// </summary>
         public static void LoadCombatBalanceData()
@@ -453,21 +453,21 @@ namespace SignsOfLife.XML
                         string codexCategory = chunks[indexOfCategory];
 
                         float health;
-                        float.TryParse(chunks[indexOfHealth], out health);
+                        float.TryParse(chunks[indexOfHealth], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out health);
                         float meleeDamagePartOne;
-                        float.TryParse(chunks[indexOfMeleeDP1], out meleeDamagePartOne);
+                        float.TryParse(chunks[indexOfMeleeDP1], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out meleeDamagePartOne);
                         float meleeDamagePartTwo;
-                        float.TryParse(chunks[indexOfMeleeDP2], out meleeDamagePartTwo);
+                        float.TryParse(chunks[indexOfMeleeDP2], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out meleeDamagePartTwo);
                         float explosionPower;
-                        float.TryParse(chunks[indexOfExplosionPower], out explosionPower);
+                        float.TryParse(chunks[indexOfExplosionPower], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out explosionPower);
                         float explosionRange;
-                        float.TryParse(chunks[indexOfExplosionRange], out explosionRange);
+                        float.TryParse(chunks[indexOfExplosionRange], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out explosionRange);
 
                         float dmgReduction;
-                        float.TryParse(chunks[indexOfDmgReduction], out dmgReduction);
+                        float.TryParse(chunks[indexOfDmgReduction], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out dmgReduction);
 
                         float dmgReductionPercent;
-                        float.TryParse(chunks[indexOfDmgReductionPercent], out dmgReductionPercent);
+                        float.TryParse(chunks[indexOfDmgReductionPercent], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out dmgReductionPercent);
 
                         CreatureBalanceSettings balanceSettings = new CreatureBalanceSettings(name, health, meleeDamagePartOne, meleeDamagePartTwo, explosionPower, explosionRange,
                             dmgReduction, dmgReductionPercent);
@@ -1323,63 +1323,63 @@ namespace SignsOfLife.XML
                                 gunData.ClipSize = clipSize;
 
                             float minDamage;
-                            if (float.TryParse(chunks[4], out minDamage))
+                            if (float.TryParse(chunks[4], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out minDamage))
                                 gunData.MinDamage = minDamage;
 
                             float maxDamage;
-                            if (float.TryParse(chunks[5], out maxDamage))
+                            if (float.TryParse(chunks[5], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out maxDamage))
                                 gunData.MaxDamage = maxDamage;
 
                             float minSpread;
-                            if (float.TryParse(chunks[6], out minSpread))
+                            if (float.TryParse(chunks[6], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out minSpread))
                                 gunData.MinSpread = minSpread;
 
                             float maxSpread;
-                            if (float.TryParse(chunks[7], out maxSpread))
+                            if (float.TryParse(chunks[7], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out maxSpread))
                                 gunData.MaxSpread = maxSpread;
 
                             float altMinSpread;
-                            if (float.TryParse(chunks[8], out altMinSpread))
+                            if (float.TryParse(chunks[8], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out altMinSpread))
                                 gunData.AltMinSpread = altMinSpread;
 
                             float altMaxSpread;
-                            if (float.TryParse(chunks[9], out altMaxSpread))
+                            if (float.TryParse(chunks[9], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out altMaxSpread))
                                 gunData.AltMaxSpread = altMaxSpread;
 
                             float handlingSpeed;
-                            if (float.TryParse(chunks[10], out handlingSpeed))
+                            if (float.TryParse(chunks[10], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out handlingSpeed))
                                 gunData.HandlingSpeed = handlingSpeed;
 
                             float kick;
-                            if (float.TryParse(chunks[11], out kick))
+                            if (float.TryParse(chunks[11], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out kick))
                                 gunData.Kick = kick;
 
                             float altKick;
-                            if (float.TryParse(chunks[12], out altKick))
+                            if (float.TryParse(chunks[12], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out altKick))
                                 gunData.AltKick = altKick;
 
                             float fireDelay;
-                            if (float.TryParse(chunks[13], out fireDelay))
+                            if (float.TryParse(chunks[13], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out fireDelay))
                                 gunData.FireDelay = fireDelay;
 
                             float altFireDelay;
-                            if (float.TryParse(chunks[14], out altFireDelay))
+                            if (float.TryParse(chunks[14], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out altFireDelay))
                                 gunData.AltFireDelay = altFireDelay;
 
                             float burstInterval;
-                            if (float.TryParse(chunks[15], out burstInterval))
+                            if (float.TryParse(chunks[15], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out burstInterval))
                                 gunData.BurstIntervalDelay = burstInterval;
 
                             float altBurstInterval;
-                            if (float.TryParse(chunks[16], out altBurstInterval))
+                            if (float.TryParse(chunks[16], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out altBurstInterval))
                                 gunData.AltBurstIntervalDelay = altBurstInterval;
 
                             float weight;
-                            if (float.TryParse(chunks[17], out weight))
+                            if (float.TryParse(chunks[17], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out weight))
                                 gunData.Weight = weight;
 
                             float energyCost;
-                            if (float.TryParse(chunks[18], out energyCost))
+                            if (float.TryParse(chunks[18], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out energyCost))
                                 gunData.EnergyCostPerShot = energyCost;
 
                             int numPellets;
@@ -1387,7 +1387,7 @@ namespace SignsOfLife.XML
                                 gunData.NumPellets = numPellets;
 
                             float movementAimPenalty;
-                            if (float.TryParse(chunks[20], out movementAimPenalty))
+                            if (float.TryParse(chunks[20], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out movementAimPenalty))
                                 gunData.MovementAimingPenalty = movementAimPenalty;
 
                             bool recoilOnFire;
@@ -1399,19 +1399,19 @@ namespace SignsOfLife.XML
                                 gunData.AltRecoilOnFire = altRecoilOnFire;
 
                             float gunDamageMod;
-                            if (float.TryParse(chunks[23], out gunDamageMod))
+                            if (float.TryParse(chunks[23], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out gunDamageMod))
                                 gunData.GunDamageModifier = gunDamageMod;
 
                             float altGunDamageMod;
-                            if (float.TryParse(chunks[24], out altGunDamageMod))
+                            if (float.TryParse(chunks[24], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out altGunDamageMod))
                                 gunData.AltGunDamageModifier = altGunDamageMod;
 
                             float chargeTime;
-                            if (float.TryParse(chunks[25], out chargeTime))
+                            if (float.TryParse(chunks[25], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out chargeTime))
                                 gunData.ChargeTime = chargeTime;
 
                             float altChargeTime;
-                            if (float.TryParse(chunks[26], out altChargeTime))
+                            if (float.TryParse(chunks[26], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out altChargeTime))
                                 gunData.AltChargeTime = altChargeTime;
 
                             //and add it to the library of guns
