@@ -80,6 +80,10 @@ namespace SignsOfLife.Entities.HeldItems.Guns
                         if (AmmoInClip <= 0)
                         {
                             Reload();
+                            if (GetAmmoRemaining(CurAmmoType) <= 0)
+                            {
+                                _holdAnimationPlayer.TransitionToAnimation("hold");
+                            }
                         }
                         else
                         {
