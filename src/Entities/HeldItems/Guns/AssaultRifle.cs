@@ -207,6 +207,7 @@ namespace SignsOfLife.Entities.HeldItems.Guns {
             _firedAlt = true;
 
             Fire(playerEntity, map, bulletSpawnLocation, rotation, 0);
+            ConsumeAmmo(2);
 
             // Sent after the local Fire so other players spawn the same shot from the same spot
             // and angle.
