@@ -193,6 +193,7 @@ namespace SignsOfLife.Entities.HeldItems.Guns
                 if (AltRecoilOnFire)
                     RecoilPosture = true;
                 Fire(playerEntity, map, bulletSpawnLocation, firedPointAngle);
+                ConsumeAmmo(1);
                 PlayFireAnimation(_curPlayerEntity);
                 // The same spawn point and angle go to peers so they can repeat the shot.
                 SteamNetworkClient.SendPlayerGunFire(playerEntity, map, bulletSpawnLocation, firedPointAngle);
