@@ -45,14 +45,10 @@ namespace SignsOfLife.Entities.Items.Armor
             base.equipPlayer(playerEntity, notifyNetwork);
         }
 
-        /// <summary>
-        /// Unequip calls base.equipPlayer; both base methods only send equipment when notifyNetwork
-        /// is true, so the effect is the same.
-        /// </summary>
         public override void unEquipPlayer(PlayerEntity playerEntity, bool notifyNetwork)
         {
             playerEntity.Equipment.UnequipSlot(EquipSlot.BACK);
-            base.equipPlayer(playerEntity, notifyNetwork);
+            base.unEquipPlayer(playerEntity, notifyNetwork);
         }
 
         /// <summary>
