@@ -1,6 +1,9 @@
 using System;
 using Microsoft.Xna.Framework;
 using SignsOfLife.Entities;
+using SignsOfLife.Entities.Items;
+using SignsOfLife.Entities.Items.Armor;
+using SignsOfLife.Entities.Player;
 using SignsOfLife.Entities.Vehicles;
 using SignsOfLife.IO;
 using SignsOfLife.Maps;
@@ -215,6 +218,39 @@ namespace SignsOfLife.Tests
                 _g.RunFramesUntil(() => !p.Dying);
                 Assert.True(p.Health > 0);
                 Assert.Equal(0, p.GetInventory().CountMatchingItemType(GameFixture.Item("sol.apple_seed").NewInventoryItemType));
+            });
+        }
+
+        [Fact]
+        public void AJumpjetHeldInTheAirStopsWhenItsFuelForTheJumpIsSpent()
+        {
+            _g.InWorld(() =>
+            {
+                PlayerEntity p = SpaceGame._playerEntity;
+                var jet = (MiningSuitJumpjetMk2)InventoryItemHandler.GetNewItemByItemType(InventoryItemType.MINING_SUIT_JUMPJET_MK2);
+                jet.equipPlayer(p, true);
+                int n = 0, x = SpaceGame._map.GetNumCols() / 2 + 60;
+                // Open sky over the surface, well clear of any ledge the previous cases left the player on.
+                p.X = x * 32;
+                p.Y = (SpaceGame._map.GetHighestBlock(x) - 40) * 32;
+                _g.RunFramesUntil(() => ++n > 5 && p.VelY > 0);
+                p.Energy = p.MaxEnergy;
+                KeyBindingsHandler.PerformAction(BindableAction.JUMP, ActionState.PRESSED, p, new GameTime(), SpaceGame._hud, null, 0, 0);
+                _g.RunFramesUntil(() => jet._active);
+                bool started = jet._active;
+                n = 0;
+                // 1.5 s of holding jump, twice the jumpjet's 0.7 s of thrust for one jump.
+                DateTime end = DateTime.Now.AddSeconds(1.5);
+                _g.RunFramesUntil(() => ++n > 90 && DateTime.Now > end);
+                bool thrusting = jet._active;
+                float energy = p.Energy;
+                KeyBindingsHandler.PerformAction(BindableAction.JUMP, ActionState.RELEASED, p, new GameTime(), SpaceGame._hud, null, 0, 0);
+                p.Equipment.UnequipSlot(EquipSlot.BACK);
+                _g.RunFramesUntil(() => p.IsOnGround());
+                p.Health = p.MaxHealth;
+                Assert.True(started);
+                Assert.True(energy > 0);
+                Assert.False(thrusting);
             });
         }
     }
