@@ -67,9 +67,9 @@ namespace SignsOfLife.Entities.Items.Furniture
             base.NetworkDeserialize(inmsg);
             if (inmsg.ReadBoolean())
             {
-                // The ID must resolve to a known player, and the mount uses the same animation
-                // names as Reached so remote sitters look the same.
-                NetworkUtils.GetPlayer(new CSteamID(inmsg.ReadUInt64())).Mount(this, "sit", "getInChair", "getOutChair");
+                // An unknown ID mounts no one, and the mount uses the same animation names as
+                // Reached so remote sitters look the same.
+                NetworkUtils.GetPlayer(new CSteamID(inmsg.ReadUInt64()))?.Mount(this, "sit", "getInChair", "getOutChair");
             }
         }
         
