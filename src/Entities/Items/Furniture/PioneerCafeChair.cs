@@ -74,8 +74,8 @@ namespace SignsOfLife.Entities.Items.Furniture
                 //reconstruct the player and force them to mount the chair
                 Steamworks.CSteamID sitterId = (Steamworks.CSteamID)inmsg.ReadUInt64();
                 PlayerEntity sitter = SignsOfLife.Network.NetworkUtils.GetPlayer(sitterId);
-                // Assumes the sitter is a known player; an unknown ID would give null here.
-                sitter.Mount(this, "sit", "getInChair", "getOutChair");
+                // An unknown ID gives null here, and then no one is mounted.
+                sitter?.Mount(this, "sit", "getInChair", "getOutChair");
             }
         }
     }
