@@ -74,8 +74,8 @@ namespace SignsOfLife.Entities.Items.Furniture
                 //reconstruct the player and force them to mount the chair
                 Steamworks.CSteamID sitterId = (Steamworks.CSteamID)inmsg.ReadUInt64();
                 PlayerEntity sitter = SignsOfLife.Network.NetworkUtils.GetPlayer(sitterId);
-                // A null result from GetPlayer for an unknown ID would throw here.
-                sitter.Mount(this, "sit", "getInChair", "getOutChair");
+                // A null result from GetPlayer for an unknown ID mounts no one.
+                sitter?.Mount(this, "sit", "getInChair", "getOutChair");
             }
         }
     }
