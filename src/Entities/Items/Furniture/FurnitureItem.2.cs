@@ -136,7 +136,7 @@ namespace SignsOfLife.Entities.Items.Furniture {
             // Must read in the same order NetworkSerialize writes after the base fields: a bool,
             // then the sitter's SteamID as a ulong only when that bool is true.
             if (inmsg.ReadBoolean()) {
-                NetworkUtils.GetPlayer(new CSteamID(inmsg.ReadUInt64())).Mount(this, "sitToilet", "getInChair", "getOutChair");
+                NetworkUtils.GetPlayer(new CSteamID(inmsg.ReadUInt64()))?.Mount(this, "sitToilet", "getInChair", "getOutChair");
             }
         }
     }
