@@ -85,6 +85,19 @@ namespace SignsOfLife.Tests
         }
 
         [Fact]
+        public void AnEatenLargePumpkinGivesTwoSeeds()
+        {
+            _g.InWorld(() =>
+            {
+                HeldItem pumpkin = Hold(InventoryItemType.FRUIT_LARGE_PUMPKIN, 1);
+                CommandHandler.HandleCommand("/HUNGRY");
+                Click(BindableAction.PRIMARY, () => P.GetInventory().FindMatchingItem(pumpkin, true) == null);
+                Assert.Null(P.GetInventory().FindMatchingItem(pumpkin, true));
+                Assert.Equal(2, P.GetInventory().CountMatchingItemType(InventoryItemType.SEED_PUMPKIN));
+            });
+        }
+
+        [Fact]
         public void BothBandagesStopTheBleedingAndAreUsedUp()
         {
             _g.InWorld(() =>
