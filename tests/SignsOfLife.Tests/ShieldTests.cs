@@ -52,5 +52,37 @@ namespace SignsOfLife.Tests
                 _g.RunFramesUntil(() => p._displayingHeldItem == null);
             });
         }
+
+        [Fact]
+        public void ALoweredShieldRaisesAgain()
+        {
+            _g.InWorld(() =>
+            {
+                PlayerEntity p = SpaceGame._playerEntity;
+                var shield = (Shield)InventoryItemHandler.GetNewItemByItemType(InventoryItemType.WOODEN_SHIELD);
+                p.GetInventory().AddItemAutoStackRandom(shield);
+                p.Equipment.EquipShield(shield);
+                p.EquipHeldItem(shield, false);
+                try
+                {
+                    for (int i = 0; i < 2; i++)
+                    {
+                        int frames = 0;
+                        KeyBindingsHandler.PerformAction(BindableAction.SHIELD_BLOCK, ActionState.PRESSED, p, new GameTime(), SpaceGame._hud, null, 0, 0);
+                        _g.RunFramesUntil(() => shield._holdAnimationPlayer.CurrentAnimation == "raisedIdle" || ++frames > 300);
+                        Assert.Equal("raisedIdle", shield._holdAnimationPlayer.CurrentAnimation);
+                        KeyBindingsHandler.PerformAction(BindableAction.SHIELD_BLOCK, ActionState.RELEASED, p, new GameTime(), SpaceGame._hud, null, 0, 0);
+                        _g.RunFramesUntil(() => (shield._holdAnimationPlayer.CurrentAnimation == "hold" && !shield._holdAnimationPlayer.Transitioning) || ++frames > 600);
+                    }
+                }
+                finally
+                {
+                    KeyBindingsHandler.PerformAction(BindableAction.SHIELD_BLOCK, ActionState.RELEASED, p, new GameTime(), SpaceGame._hud, null, 0, 0);
+                    p.Equipment.EquipShield(null);
+                    p.EquipHeldItem(null, false);
+                    _g.RunFramesUntil(() => p._displayingHeldItem == null);
+                }
+            });
+        }
     }
 }
