@@ -71,10 +71,10 @@ namespace SignsOfLife.Prefabs.StaticPrefabs.XenoidDecor.Overgrowth
             // find the pixel within our texture for the given point in the world and see if it's transparent.
             if (globalPoint.X > X + _animationOffset.X && globalPoint.X < X + _animationOffset.X + _currentBounds.Width && globalPoint.Y > Y + _animationOffset.Y && globalPoint.Y < Y + _animationOffset.Y + _currentBounds.Height)
             {
-                // Both points go through the same camera transform and are then subtracted, which
-                // gives the pixel offset inside the drawn region.
-                var localPointF = SpaceGame.GetCamera().WorldToScreen(globalPoint);
-                var localCornerF = SpaceGame.GetCamera().WorldToScreen(new Vector2(X+_animationOffset.X, Y + _animationOffset.Y));
+                // Both points are in world space and are then subtracted, which gives the pixel
+                // offset inside the drawn region whatever the camera zoom.
+                var localPointF = globalPoint;
+                var localCornerF = new Vector2(X+_animationOffset.X, Y + _animationOffset.Y);
                 var offsetX = (int)Math.Floor(localPointF.X - localCornerF.X);
                 var offsetY = (int)Math.Floor(localPointF.Y - localCornerF.Y);
                 if (Flipped)
