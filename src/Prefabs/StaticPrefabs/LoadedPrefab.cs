@@ -333,11 +333,10 @@ namespace SignsOfLife.Prefabs.StaticPrefabs {
 				}
 
 				if (globalPoint.X > X && globalPoint.X < X + Width && globalPoint.Y > Y && globalPoint.Y < Y + Height) {
-					Vector2 mousePositionOnScreen = SpaceGame.GetCamera().WorldToScreen(globalPoint);
+					Vector2 mousePositionOnScreen = globalPoint;
 					// The animation offset moves the sprite's origin, so pixel offsets are
-					// measured on screen from there. The camera transform keeps zoom consistent
-					// for both points.
-					Vector2 animationPositionOnScreen = SpaceGame.GetCamera().WorldToScreen(new Vector2(X+_animationOffset.X,Y+_animationOffset.Y));
+					// measured in world space from there, whatever the camera zoom.
+					Vector2 animationPositionOnScreen = new Vector2(X+_animationOffset.X,Y+_animationOffset.Y);
 
 					//Find the point on the source rectangle
 					int mouseXSource = (int)Math.Floor(mousePositionOnScreen.X-animationPositionOnScreen.X);
@@ -703,9 +702,9 @@ namespace SignsOfLife.Prefabs.StaticPrefabs {
 				}
 
 				if (globalPoint.X > X && globalPoint.X < X + Width && globalPoint.Y > Y && globalPoint.Y < Y + Height) {
-					Vector2 mousePositionOnScreen = SpaceGame.GetCamera().WorldToScreen(globalPoint);
+					Vector2 mousePositionOnScreen = globalPoint;
 					Vector2 temp = DetermineDrawPosition();
-					Vector2 animationPositionOnScreen = SpaceGame.GetCamera().WorldToScreen(temp);
+					Vector2 animationPositionOnScreen = temp;
 
 					//Find the point on the source rectangle
 					int mouseXSource = (int)Math.Floor(mousePositionOnScreen.X-animationPositionOnScreen.X);
