@@ -1,14 +1,18 @@
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Text;
+using System.Xml.Linq;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
 using SignsOfLife.Cutscenes;
 using SignsOfLife.Entities;
+using SignsOfLife.Entities.HeldItems;
 using SignsOfLife.Entities.Items;
 using SignsOfLife.Entities.Items.Consumables;
 using SignsOfLife.Entities.Items.Furniture;
 using SignsOfLife.Entities.Items.HeldItems.Consumables;
+using SignsOfLife.Flora;
 using SignsOfLife.IO;
 using SignsOfLife.Maps;
 using SignsOfLife.Prefabs.StaticPrefabs;
@@ -89,6 +93,29 @@ namespace SignsOfLife.Tests
                 player.X = crop.CurGlobalCenter.X - player.Width / 2;
                 AutoPickUpFor(300, () => player.GetInventory().CountMatchingItemType(InventoryItemType.FOOD_LETTUCE) > lettuce);
                 Assert.Equal(lettuce + 1, player.GetInventory().CountMatchingItemType(InventoryItemType.FOOD_LETTUCE));
+            });
+        }
+
+        [Fact]
+        public void FloraHitForHalfAPointSavesAndLoadsBack()
+        {
+            _g.InWorld(() =>
+            {
+                PlayerEntity player = SpaceGame._playerEntity;
+                Map map = SpaceGame._map;
+                Chunk chunk = map._chunks.Cast<Chunk>().First(c => c._spriterPlants.Exists(p => p.MaxHealth > 1 && !p._drawingStump));
+                SpriterPlant plant = chunk._spriterPlants.First(p => p.MaxHealth > 1 && !p._drawingStump);
+                player.ResetHeldItem();
+                HeldItem bandage = (HeldItem)InventoryItemHandler.GetNewItemByItemType(InventoryItemType.BANDAGE_CLOTH);
+                player.GetInventory().AddItemAutoStackRandom(bandage);
+                player.EquipHeldItem(bandage, true);
+                _g.RunFramesUntil(() => player.HeldItem == bandage);
+                plant.Damage(bandage, 0.5f);
+                XElement root = XDocument.Parse(Encoding.UTF8.GetString(chunk.SerializeFlora()).Substring(1)).Element("xml");
+                Assert.Equal(chunk._spriterPlants.Count, root.Elements("Flora").Select(e => SpriterPlant.DeserializeFlora(map, e)).Count());
+                plant.SetHealth(plant.MaxHealth);
+                player.ResetHeldItem();
+                player.GetInventory().RemoveItem(bandage);
             });
         }
 
