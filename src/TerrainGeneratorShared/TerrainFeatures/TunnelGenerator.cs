@@ -625,10 +625,10 @@ namespace TerrainGeneratorShared.TerrainFeatures
                     LineSegment seg2 = new LineSegment(midPoint, seg.EndPoint);
                     seg2._alpha = seg._alpha;
                     segments.Add(seg2);
-
-                    // Offset is halved after each split segment
-                    offset /= 2;
                 }
+
+                // Offset is halved after each generation
+                offset /= 2;
             }
 
             // Return final list of points
