@@ -214,6 +214,20 @@ namespace SignsOfLife.Tests
         }
 
         [Fact]
+        public void BroodpackEggsLeaveTheAmmoCountWhenTakenOutOfTheBackpack()
+        {
+            _g.InWorld(() =>
+            {
+                Inventory inventory = SpaceGame._playerEntity.GetInventory();
+                InventoryItem eggs = InventoryItemHandler.GetNewItemByItemType(InventoryItemType.BROODPACK_EGG);
+                inventory.AddItemAutoStackRandom(eggs);
+                Assert.NotNull(inventory.GetCombinedAmmo(InventoryItemType.BROODPACK_EGG));
+                inventory.RemoveItem(eggs);
+                Assert.Null(inventory.GetCombinedAmmo(InventoryItemType.BROODPACK_EGG));
+            });
+        }
+
+        [Fact]
         public void QuickSlotsDrawTheirItemsInsideThemselvesAfterEachLayout()
         {
             _g.InWorld(() =>
