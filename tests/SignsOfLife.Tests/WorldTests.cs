@@ -42,6 +42,20 @@ namespace SignsOfLife.Tests
         }
 
         [Fact]
+        public void ALitRectangleInTheLowerRightOfTheWorldLightsItsOwnCells()
+        {
+            _g.InWorld(() =>
+            {
+                Map map = SpaceGame._map;
+                int tileX = map.GetNumCols() * 3 / 4, tileY = map.GetNumRows() * 3 / 4;
+                int cellX = tileX * Map._lightingSubdivisions, cellY = tileY * Map._lightingSubdivisions;
+                map.SetLightLevel(cellX, cellY, 0);
+                map.LightRectangle(new Rectangle(tileX * 32, tileY * 32, 32, 32), 1f);
+                Assert.Equal(255, map.GetLightLevel(cellX, cellY));
+            });
+        }
+
+        [Fact]
         public void NewWorldPlaysFrames()
         {
             _g.EnterNewWorld();
