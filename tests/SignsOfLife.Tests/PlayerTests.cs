@@ -124,6 +124,31 @@ namespace SignsOfLife.Tests
         }
 
         [Fact]
+        public void AWallInTheLastColumnStopsThePlayerWalkingLeftAcrossTheSeam()
+        {
+            _g.InWorld(() =>
+            {
+                PlayerEntity p = SpaceGame._playerEntity;
+                Map map = p._map;
+                // A floor across the left edge of the world and a dirt wall in the last column,
+                // which the world wraps to the left of column 0.
+                int last = map.GetNumCols() - 1, floor = Map.GetTileLocAtPoint(p.CurGlobalCenter).Y;
+                for (int x = -3; x <= 6; x++)
+                    for (int y = floor - 8; y <= floor; y++)
+                        map.SetTileByID(MathUtils.LoopInt(last + 1, x), y, y == floor || x == -1 ? 2 : 0, true);
+                SpaceGame._map.Teleport(p, new Vector2(8, floor * 32 - p.Height));
+                p.DisruptTime = 0;
+                KeyBindingsHandler.PerformAction(BindableAction.LEFT, ActionState.PRESSED, p, new GameTime(), SpaceGame._hud, null, 0, 0);
+                int n = 0;
+                float left = p.X;
+                _g.RunFramesUntil(() => { left = Math.Min(left, p.X); return ++n > 60; });
+                KeyBindingsHandler.PerformAction(BindableAction.LEFT, ActionState.RELEASED, p, new GameTime(), SpaceGame._hud, null, 0, 0);
+                // The player stops flush against the wall, never inside it.
+                Assert.InRange(left, -0.5f, 8f);
+            });
+        }
+
+        [Fact]
         public void DamageNumbersFadeAndGo()
         {
             _g.InWorld(() =>
