@@ -157,6 +157,20 @@ namespace SignsOfLife.Tests
         }
 
         [Fact]
+        public void ARestingCollisionParticleStaysWhereItIs()
+        {
+            _g.InWorld(() =>
+            {
+                // A smoke particle without gravity at rest in the air above the player.
+                Vector2 at = SpaceGame._playerEntity.CurGlobalCenter - new Vector2(0, 160);
+                var particle = new SignsOfLife.Particles.CollisionParticle(null, at, Vector2.Zero, "smoke_test", 5000);
+                particle.AffectedByGravity = false;
+                particle.Update(new GameTime(TimeSpan.Zero, TimeSpan.FromMilliseconds(16)), SpaceGame._map);
+                Assert.Equal(at, particle.Position);
+            });
+        }
+
+        [Fact]
         public void SaveIsRefusedForAWorldNeverInserted()
         {
             _g.InWorld(() =>
