@@ -114,6 +114,33 @@ namespace SignsOfLife.Tests
         }
 
         [Fact]
+        public void ACampfireCatchingUpStopsCookingWhenItsOnlyCoalBurnsOut()
+        {
+            _g.InWorld(() =>
+            {
+                IntPoint tile = Map.GetTileLocAtPoint(P.CurGlobalCenter.X, P.CurGlobalCenter.Y);
+                SP_Campfire campfire = PlaceCampfire(new IntPoint(tile.X + 2, tile.Y));
+                campfire.RightClicked(campfire.X, campfire.Y);
+                GUMP_Campfire gump = campfire._campfireGump;
+                InventoryItem mushrooms = InventoryItemHandler.GetNewItemByItemType(InventoryItemType.FUNGI_GREY_MUSHROOM);
+                mushrooms.Amount = 10;
+                mushrooms.LocalX = 82;
+                mushrooms.LocalY = 25;
+                gump.AddItem(mushrooms);
+                Put(gump, InventoryItemType.FIRESTARTER, 225, 51);
+                Put(gump, InventoryItemType.COAL, 226, 117);
+                typeof(GUMP_Refining).GetMethod("RefineButtonPressed", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(gump, new object[] { null, EventArgs.Empty });
+                SpaceGame._hud.RemoveTempUIElement(gump);
+                // One coal lit, none left in the fuel slot; ten 5 s cooks need far more than it holds.
+                gump.HandlePassedTime(TimeSpan.FromSeconds(200));
+                bool rawLeft = gump.Contents.Any(i => i.NewInventoryItemType == InventoryItemType.FUNGI_GREY_MUSHROOM);
+                P.GiveMegIfNeeded(InventoryItemType.WRIST_LASER);
+                SpaceGame._map.RemoveStaticPrefab(campfire);
+                Assert.True(rawLeft);
+            });
+        }
+
+        [Fact]
         public void ACampfiresItemsAndLitStateLoadBackAfterASave()
         {
             _g.InWorld(() =>
