@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Reflection;
 using Microsoft.Xna.Framework;
 using SignsOfLife.Entities;
 using SignsOfLife.Entities.Items;
@@ -153,6 +154,19 @@ namespace SignsOfLife.Tests
                 Assert.Contains(loaded.GetInventory().Contents, i => i is Datapad d && d.GetTextID() == -1);
                 player.GetInventory().RemoveItem(datapad);
                 SpaceGame._hud.RemoveTempUIElement(window);
+            });
+        }
+
+        [Fact]
+        public void DatapadTextWithAnUnknownBracketWordFinishesCleaning()
+        {
+            _g.InWorld(() =>
+            {
+                var window = new GumpDatapad(0, 0);
+                typeof(GumpDatapad).GetField("_rawText", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(window, "Ask the [CAPTAIN] about the [broken] hatch [and");
+                // Run aside so a cleaning that never ends fails here instead of stopping the game.
+                bool finished = System.Threading.Tasks.Task.Run(() => window.CleanText()).Wait(TimeSpan.FromSeconds(20));
+                Assert.True(finished);
             });
         }
 
