@@ -140,6 +140,22 @@ namespace SignsOfLife.Tests
         }
 
         [Fact]
+        public void CreatureFallenBelowTheWorldDies()
+        {
+            _g.InWorld(() =>
+            {
+                LivingEntity hog = Spawn("hog");
+                Chunk chunk = hog.CurChunk;
+                hog.Y = SpaceGame._map.GetWorldBounds().Height + 64;
+                int frames = 0;
+                _g.RunFramesUntil(() => hog.IsDead || ++frames > 30);
+                Assert.True(hog.IsDead);
+                _g.RunFramesUntil(() => !chunk.Mobs.Contains(hog));
+                Assert.DoesNotContain(hog, chunk.Mobs);
+            });
+        }
+
+        [Fact]
         public void NewWorldSpawnHandlerSpawnsNearThePlayer()
         {
             _g.InWorld(() =>
