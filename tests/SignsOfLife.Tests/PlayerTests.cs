@@ -1,5 +1,6 @@
 using System;
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Input;
 using SignsOfLife.Entities;
 using SignsOfLife.Entities.Items;
 using SignsOfLife.Entities.Items.Armor;
@@ -20,6 +21,31 @@ namespace SignsOfLife.Tests
     {
         private readonly GameFixture _g;
         public PlayerTests(GameFixture g) { _g = g; }
+
+        [Fact]
+        public void EdgePeekMovesTheViewItsFullDistance()
+        {
+            _g.InWorld(() =>
+            {
+                int edgePeek = Settings.EdgePeek;
+                Settings.EdgePeek = 1;
+                try
+                {
+                    // The mouse held at the screen's left edge for ten seconds of frames.
+                    GameInput._currentMouseState = new MouseState(0, SpaceGame.SCREEN_HEIGHT / 2, 0,
+                        ButtonState.Released, ButtonState.Released, ButtonState.Released, ButtonState.Released, ButtonState.Released);
+                    var frame = new GameTime(TimeSpan.Zero, TimeSpan.FromMilliseconds(16));
+                    for (int i = 0; i < 600; i++)
+                        CameraHandler.UpdateCamera(frame);
+                    Assert.Equal(-(SpaceGame.SCREEN_WIDTH / 4), CameraHandler._curMouseCameraOffset.X);
+                }
+                finally
+                {
+                    Settings.EdgePeek = edgePeek;
+                    CameraHandler._curMouseCameraOffset = Vector2.Zero;
+                }
+            });
+        }
 
         [Fact]
         public void LongFallHurtsAndDeathRespawnsAtAPrimedXenolith()
