@@ -38,22 +38,22 @@ namespace SignsOfLife.Entities.StatusEffects
                 _msToNextStrand = Utils.MathUtils.random.Next(150, 300);
                 // The cast truncates toward zero. An intensity of 2.9 allows 2 strands, and
                 // anything below 1 allows none.
-                int num = (int)this.Intensity;
+                int maxStrands = (int)this.Intensity;
                 int count = AffectedLivingEntity.LivingEntityStatusEffects._antGooStrands.Count;
-                if (count < num)
+                if (count < maxStrands)
                 {
                     // This loop runs once. It exists so that break can leave the strand attempt
                     // without leaving the method.
                     for (int i = 0; i < 1; i++)
                     {
-                        int count2 = AffectedLivingEntity.LivingEntityStatusEffects._antGooAttachBones.Count;
-                        int index = Utils.MathUtils.random.Next(count2);
-                        string text = "";
-                        Rectangle rectangle;
-                        Vector2 vector = Vector2.Zero;
+                        int attachBoneCount = AffectedLivingEntity.LivingEntityStatusEffects._antGooAttachBones.Count;
+                        int index = Utils.MathUtils.random.Next(attachBoneCount);
+                        string boneName = "";
+                        Rectangle offsetBounds;
+                        Vector2 boneOffset = Vector2.Zero;
                         // With no attach bones configured, a rigged entity falls back to a random
                         // bone. Anything else gets no strand this tick.
-                        if (count2 <= 0)
+                        if (attachBoneCount <= 0)
                         {
                             if (!(AffectedLivingEntity is RiggedEntity))
                             {
@@ -65,12 +65,12 @@ namespace SignsOfLife.Entities.StatusEffects
                                 index = Utils.MathUtils.random.Next(riggedEntity._animationPlayer.BoneTransformations.Length);
                                 // The random index comes from BoneTransformations but is checked
                                 // against the first keyframe's bone list. When the check fails,
-                                // text stays empty and the offset stays zero.
+                                // boneName stays empty and the offset stays zero.
                                 if (riggedEntity._animationPlayer.Animations[riggedEntity._animationPlayer.CurrentAnimation].Keyframes[0].Bones.Count > index)
                                 {
-                                    text = riggedEntity._animationPlayer.Animations[riggedEntity._animationPlayer.CurrentAnimation].Keyframes[0].Bones[index].Name;
+                                    boneName = riggedEntity._animationPlayer.Animations[riggedEntity._animationPlayer.CurrentAnimation].Keyframes[0].Bones[index].Name;
                                     // Next(8) yields 0..7, so each axis offset falls in -4..3.
-                                    vector = new Vector2(-4 + Utils.MathUtils.random.Next(8), -4 + Utils.MathUtils.random.Next(8));
+                                    boneOffset = new Vector2(-4 + Utils.MathUtils.random.Next(8), -4 + Utils.MathUtils.random.Next(8));
                                 }
                             }
                             else
@@ -80,49 +80,49 @@ namespace SignsOfLife.Entities.StatusEffects
                         }
                         else
                         {
-                            text = AffectedLivingEntity.LivingEntityStatusEffects._antGooAttachBones[index];
-                            rectangle = AffectedLivingEntity.LivingEntityStatusEffects._antGooAttachOffsetBounds[index];
-                            vector = new Vector2(rectangle.X + Utils.MathUtils.random.Next(rectangle.Width), rectangle.Y + Utils.MathUtils.random.Next(rectangle.Height));
+                            boneName = AffectedLivingEntity.LivingEntityStatusEffects._antGooAttachBones[index];
+                            offsetBounds = AffectedLivingEntity.LivingEntityStatusEffects._antGooAttachOffsetBounds[index];
+                            boneOffset = new Vector2(offsetBounds.X + Utils.MathUtils.random.Next(offsetBounds.Width), offsetBounds.Y + Utils.MathUtils.random.Next(offsetBounds.Height));
                         }
-                        Vector2 vector2 = AffectedLivingEntity.CurGlobalCenter;
+                        Vector2 strandStart = AffectedLivingEntity.CurGlobalCenter;
                         if (AffectedLivingEntity is RiggedEntity)
                         {
-                            vector2 = (AffectedLivingEntity as RiggedEntity).GetGlobalBonePosition(text, vector);
+                            strandStart = (AffectedLivingEntity as RiggedEntity).GetGlobalBonePosition(boneName, boneOffset);
                         }
                         // The direction is pi plus or minus up to pi/4, which is a 90 degree cone
                         // around the angle pi.
-                        float num2 = (float)Math.PI;
+                        float angle = (float)Math.PI;
                         if (Utils.MathUtils.random.NextDouble() < 0.5)
                         {
-                            num2 += (float)(Utils.MathUtils.random.NextDouble() * 3.141592653589793 / 4.0);
+                            angle += (float)(Utils.MathUtils.random.NextDouble() * 3.141592653589793 / 4.0);
                         }
                         else
                         {
-                            num2 -= (float)(Utils.MathUtils.random.NextDouble() * 3.141592653589793 / 4.0);
+                            angle -= (float)(Utils.MathUtils.random.NextDouble() * 3.141592653589793 / 4.0);
                         }
-                        Vector2 vector3 = Utils.GeomUtils.angleRadToVector(num2);
-                        int num3 = 20;
-                        int num4 = 0;
-                        bool flag = false;
-                        Vector2 vector4 = vector2;
+                        Vector2 direction = Utils.GeomUtils.angleRadToVector(angle);
+                        int maxProbeSteps = 20;
+                        int probeStep = 0;
+                        bool hitSolid = false;
+                        Vector2 probePos = strandStart;
                         // This probes 20 steps of 8 units, so a strand reaches at most 160 units
                         // to a non-air tile. If no tile is hit, no strand is added.
-                        while (num4 < num3)
+                        while (probeStep < maxProbeSteps)
                         {
-                            vector4 += vector3 * 8f;
-                            if (!AffectedLivingEntity._map.GetTileAtPoint(vector4).IsAir())
+                            probePos += direction * 8f;
+                            if (!AffectedLivingEntity._map.GetTileAtPoint(probePos).IsAir())
                             {
-                                flag = true;
+                                hitSolid = true;
                                 break;
                             }
-                            num4++;
+                            probeStep++;
                         }
                         // The Duration > 1000 check keeps the lower bound of Next(1000, min(2500,
                         // Duration)) under its upper bound. For example, Duration 1800 gives a
                         // strand lifetime of 1000..1799 ms.
-                        if (flag && Duration > 1000f)
+                        if (hitSolid && Duration > 1000f)
                         {
-                            AffectedLivingEntity.LivingEntityStatusEffects._antGooStrands.Add(new AntGooStrand(Utils.MathUtils.random.Next(1000, Math.Min(2500, (int)Duration)), (float)Utils.MathUtils.random.NextDouble() * 0.5f + 0.5f, text, vector, vector4));
+                            AffectedLivingEntity.LivingEntityStatusEffects._antGooStrands.Add(new AntGooStrand(Utils.MathUtils.random.Next(1000, Math.Min(2500, (int)Duration)), (float)Utils.MathUtils.random.NextDouble() * 0.5f + 0.5f, boneName, boneOffset, probePos));
                         }
                     }
                 }

@@ -21,41 +21,41 @@ namespace SignsOfLife.Entities.StatusEffects
 
             // The per-frame spawn chance is Intensity/30. An intensity of 15 gives 50%, and 30 or
             // more gives a particle every frame.
-            float num = Intensity / 30f;
-            if (MathUtils.random.NextDouble() < num)
+            float spawnChance = Intensity / 30f;
+            if (MathUtils.random.NextDouble() < spawnChance)
             {
-                Vector2 zero = Vector2.Zero;
+                Vector2 spawnPos = Vector2.Zero;
 
                 if (AffectedLivingEntity is RiggedEntity)
                 {
                     RiggedEntity riggedEntity = this.AffectedLivingEntity as RiggedEntity;
-                    zero = riggedEntity.GetGlobalBonePosition(_affectedBoneName, _affectedOffset);
+                    spawnPos = riggedEntity.GetGlobalBonePosition(_affectedBoneName, _affectedOffset);
                 }
                 else
                 {
-                    // The vector computed below is never used. The spawn point is the centre plus
+                    // The centre computed below is never used. The spawn point is the centre plus
                     // the offset, rotated by the entity's rotation.
                     if (AffectedLivingEntity is SpriteAnimatedDynamicEntity)
                     {
                         SpriteAnimatedDynamicEntity spriteAnimatedDynamicEntity = this.AffectedLivingEntity as SpriteAnimatedDynamicEntity;
-                        Vector2 vector = new Vector2(spriteAnimatedDynamicEntity.X + spriteAnimatedDynamicEntity.Width * 0.5f, spriteAnimatedDynamicEntity.Y + (float)spriteAnimatedDynamicEntity.Height * 0.5f);
-                        zero = GeomUtils.rotatePoint(this.AffectedLivingEntity.CurGlobalCenter + this._affectedOffset, this.AffectedLivingEntity.CurGlobalCenter, this.AffectedLivingEntity.Rotation);
+                        Vector2 center = new Vector2(spriteAnimatedDynamicEntity.X + spriteAnimatedDynamicEntity.Width * 0.5f, spriteAnimatedDynamicEntity.Y + (float)spriteAnimatedDynamicEntity.Height * 0.5f);
+                        spawnPos = GeomUtils.rotatePoint(this.AffectedLivingEntity.CurGlobalCenter + this._affectedOffset, this.AffectedLivingEntity.CurGlobalCenter, this.AffectedLivingEntity.Rotation);
                     }
                 }
 
-                float num2 = AffectedLivingEntity.Velocity.Length();
-                float num3 = GeomUtils.DirectionVector2AngleRad(new Vector2(0f, 1f) + AffectedLivingEntity.Velocity);
-                float val = (float)Math.PI;
-                // The speed is fixed at 1. The measured velocity and the angle num3 do not affect
+                float speed = AffectedLivingEntity.Velocity.Length();
+                float velocityAngle = GeomUtils.DirectionVector2AngleRad(new Vector2(0f, 1f) + AffectedLivingEntity.Velocity);
+                float angle = (float)Math.PI;
+                // The speed is fixed at 1. The measured velocity and velocityAngle do not affect
                 // the particle.
-                num2 = 1f;
-                float num4 = (float)Math.PI / 4f;
+                speed = 1f;
+                float angleSpread = (float)Math.PI / 4f;
                 // The launch angle is pi plus a uniform value in [-pi/4, pi/4].
-                val += (float)((MathUtils.random.NextDouble() * (double)num4 * 2.0) - (double)num4);
-                BloodParticle val2 = new BloodParticle(this.AffectedLivingEntity, zero, GeomUtils.angleRadToVector(val) * num2, this.AffectedLivingEntity.BloodColor);
-                val2._rotation = (float)(MathUtils.random.NextDouble() * 6.283185307179586);
+                angle += (float)((MathUtils.random.NextDouble() * (double)angleSpread * 2.0) - (double)angleSpread);
+                BloodParticle particle = new BloodParticle(this.AffectedLivingEntity, spawnPos, GeomUtils.angleRadToVector(angle) * speed, this.AffectedLivingEntity.BloodColor);
+                particle._rotation = (float)(MathUtils.random.NextDouble() * 6.283185307179586);
 
-                this.AffectedLivingEntity._map.BelowLightingManualParticles.Add(val2);
+                this.AffectedLivingEntity._map.BelowLightingManualParticles.Add(particle);
             }
 
             if (!AffectedLivingEntity.DisplayingStatusEffectTypes.Contains(EffectType))

@@ -30,12 +30,12 @@ namespace SignsOfLife.Entities.StatusEffects
                 if (AffectedLivingEntity is RiggedEntity)
                 {
                     RiggedEntity riggedEntity = this.AffectedLivingEntity as RiggedEntity;
-                    int num = 0;
-                    foreach (int num2 in riggedEntity._particleEmitBoneIDs)
+                    int emitterIndex = 0;
+                    foreach (int boneID in riggedEntity._particleEmitBoneIDs)
                     {
-                        Vector2 vector = riggedEntity.GetGlobalBoneOrigin(num2);
-                        ParticleHandler.TriggerManagedPersistent(_pIDReservedSpit[num], "ParticleEffects/status_spit", vector, ParticleDepth.UNDER_LIGHTING, 0f, null, null, null);
-                        num++;
+                        Vector2 bonePos = riggedEntity.GetGlobalBoneOrigin(boneID);
+                        ParticleHandler.TriggerManagedPersistent(_pIDReservedSpit[emitterIndex], "ParticleEffects/status_spit", bonePos, ParticleDepth.UNDER_LIGHTING, 0f, null, null, null);
+                        emitterIndex++;
                     }
                 }
             }

@@ -25,12 +25,12 @@ namespace SignsOfLife.Entities.StatusEffects
                 if (ShowParticles && AffectedLivingEntity is RiggedEntity)
                 {
                     RiggedEntity riggedEntity = this.AffectedLivingEntity as RiggedEntity;
-                    int num = 0;
-                    foreach (int num2 in riggedEntity._particleEmitBoneIDs)
+                    int emitterIndex = 0;
+                    foreach (int boneID in riggedEntity._particleEmitBoneIDs)
                     {
-                        Vector2 vector = riggedEntity.GetGlobalBoneOrigin(num2);
-                        ParticleHandler.TriggerManagedPersistent(_pIDReservedRegen[num], "ParticleEffects/status_regeneration", vector, ParticleDepth.OVER_LIGHTING, 0f, null, null, null);
-                        num++;
+                        Vector2 bonePos = riggedEntity.GetGlobalBoneOrigin(boneID);
+                        ParticleHandler.TriggerManagedPersistent(_pIDReservedRegen[emitterIndex], "ParticleEffects/status_regeneration", bonePos, ParticleDepth.OVER_LIGHTING, 0f, null, null, null);
+                        emitterIndex++;
                     }
                 }
             }
