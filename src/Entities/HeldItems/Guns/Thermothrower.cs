@@ -383,7 +383,7 @@ namespace SignsOfLife.Entities.HeldItems.Guns
 
            
 
-            Vector2 vector2 = this.GetGlobalBonePosition(playerEntity, "thermothrower_base", Vector2.Zero);
+            Vector2 baseBonePos = this.GetGlobalBonePosition(playerEntity, "thermothrower_base", Vector2.Zero);
             
             bool isCryo = true;
             if(CurAmmoType == InventoryItemType.AMMO_HEATCELL)
@@ -434,30 +434,30 @@ namespace SignsOfLife.Entities.HeldItems.Guns
                 }
 
 
-                int num = playerEntity._animationPlayer.GetBoneTransformIndex(playerEntity._frontUpperArmBoneName);
-                Vector2 vector2_1 = playerEntity._animationPlayer.BoneTransformations[num].Position;
-                float x;
-                float num6 = playerEntity.Y + playerEntity._animationOffsetY + vector2_1.Y;
+                int armBoneIndex = playerEntity._animationPlayer.GetBoneTransformIndex(playerEntity._frontUpperArmBoneName);
+                Vector2 armBonePos = playerEntity._animationPlayer.BoneTransformations[armBoneIndex].Position;
+                float armX;
+                float armY = playerEntity.Y + playerEntity._animationOffsetY + armBonePos.Y;
                 float holdRotation = playerEntity.HoldRotation;
                 if (!playerEntity.IsFlipped)
-                    x = playerEntity.X + playerEntity._animationOffsetX - vector2_1.X;
+                    armX = playerEntity.X + playerEntity._animationOffsetX - armBonePos.X;
                 else
-                    x = playerEntity.X + playerEntity._animationOffsetX + vector2_1.X;
+                    armX = playerEntity.X + playerEntity._animationOffsetX + armBonePos.X;
 
                 // Y is mirrored and X flips with facing so the spawn offset follows the arm
                 // rotation; the result is the muzzle end of the newest beam segment.
                 Matrix matrix = Matrix.CreateScale(1f * (playerEntity.IsFlipped ? -1f : 1f), -1f, 1f) * Matrix.CreateRotationZ(holdRotation);
-                Vector2 vector2_2 = Vector2.Transform(this.BulletSpawnOffset, matrix);
-                vector2_2.X += x;
-                vector2_2.Y += num6;
+                Vector2 muzzlePos = Vector2.Transform(this.BulletSpawnOffset, matrix);
+                muzzlePos.X += armX;
+                muzzlePos.Y += armY;
                 // Moved up and left by 15 to match the point segments are anchored to.
-                vector2_2.X -= 15;
-                vector2_2.Y -= 15;
+                muzzlePos.X -= 15;
+                muzzlePos.Y -= 15;
 
-                int num7 = _streamAProjectiles.Count;
-                if (num7 > 1)
+                int streamCount = _streamAProjectiles.Count;
+                if (streamCount > 1)
                 {
-                    for (int i = 0; i < num7 - 1; i++)
+                    for (int i = 0; i < streamCount - 1; i++)
                     {
                         // Segment i is stretched from projectile i to i+1; the sprite's width is
                         // scaled so 1.0 covers its native width.
@@ -487,16 +487,16 @@ namespace SignsOfLife.Entities.HeldItems.Guns
                 
                 // Joins the last projectile in the list to the muzzle so the beam reaches back to
                 // the gun.
-                if (num7 > 0)
+                if (streamCount > 0)
                 {
-                    float beamAngle = GeomUtils.getAimAngleRad(_streamAProjectiles[num7 - 1].Pos, vector2_2) - (float)(Math.PI / 2);
-                    float beamDist = GeomUtils.distance(_streamAProjectiles[num7 - 1].Pos, vector2_2);
+                    float beamAngle = GeomUtils.getAimAngleRad(_streamAProjectiles[streamCount - 1].Pos, muzzlePos) - (float)(Math.PI / 2);
+                    float beamDist = GeomUtils.distance(_streamAProjectiles[streamCount - 1].Pos, muzzlePos);
                     if (beamDist < 125)
                     {
                         float scale = beamDist / (float)beamSpriteBounds.Width;
-                        float beamOpacity = (float)_streamAProjectiles[num7 - 1].LifeTime / (float)_streamAProjectiles[num7 - 1].MaxLifeTime;
+                        float beamOpacity = (float)_streamAProjectiles[streamCount - 1].LifeTime / (float)_streamAProjectiles[streamCount - 1].MaxLifeTime;
                         spriteBatch.Draw(this.Texture,
-                            _streamAProjectiles[num7 - 1].Pos + new Vector2(_streamAProjectiles[num7 - 1].Width / 2, _streamAProjectiles[num7 - 1].Height / 2),
+                            _streamAProjectiles[streamCount - 1].Pos + new Vector2(_streamAProjectiles[streamCount - 1].Width / 2, _streamAProjectiles[streamCount - 1].Height / 2),
                             new Rectangle?(beamSpriteBounds),
                             Color.White * beamOpacity,
                             beamAngle,
@@ -510,10 +510,10 @@ namespace SignsOfLife.Entities.HeldItems.Guns
 
                 // Same drawing for stream B, using the second connector sprite so the two beams
                 // look different.
-                num7 = _streamBProjectiles.Count;
-                if (num7 > 1)
+                streamCount = _streamBProjectiles.Count;
+                if (streamCount > 1)
                 {
-                    for (int i = 0; i < num7 - 1; i++)
+                    for (int i = 0; i < streamCount - 1; i++)
                     {
                         float beamAngle = GeomUtils.getAimAngleRad(_streamBProjectiles[i].Pos, _streamBProjectiles[i + 1].Pos) - (float)(Math.PI / 2);
                         float beamDist = GeomUtils.distance(_streamBProjectiles[i].Pos, _streamBProjectiles[i + 1].Pos);
@@ -535,16 +535,16 @@ namespace SignsOfLife.Entities.HeldItems.Guns
                 }
 
 
-                if (num7 > 0)
+                if (streamCount > 0)
                 {
-                    float beamAngle = GeomUtils.getAimAngleRad(_streamBProjectiles[num7 - 1].Pos, vector2_2) - (float)(Math.PI / 2);
-                    float beamDist = GeomUtils.distance(_streamBProjectiles[num7 - 1].Pos, vector2_2);
+                    float beamAngle = GeomUtils.getAimAngleRad(_streamBProjectiles[streamCount - 1].Pos, muzzlePos) - (float)(Math.PI / 2);
+                    float beamDist = GeomUtils.distance(_streamBProjectiles[streamCount - 1].Pos, muzzlePos);
                     if (beamDist < 125)
                     {
                         float scale = beamDist / (float)beamSpriteBounds2.Width;
-                        float beamOpacity = (float)_streamBProjectiles[num7 - 1].LifeTime / (float)_streamBProjectiles[num7 - 1].MaxLifeTime;
+                        float beamOpacity = (float)_streamBProjectiles[streamCount - 1].LifeTime / (float)_streamBProjectiles[streamCount - 1].MaxLifeTime;
                         spriteBatch.Draw(this.Texture,
-                            _streamBProjectiles[num7 - 1].Pos + new Vector2(_streamBProjectiles[num7 - 1].Width / 2, _streamBProjectiles[num7 - 1].Height / 2),
+                            _streamBProjectiles[streamCount - 1].Pos + new Vector2(_streamBProjectiles[streamCount - 1].Width / 2, _streamBProjectiles[streamCount - 1].Height / 2),
                             new Rectangle?(beamSpriteBounds2),
                             Color.White * beamOpacity,
                             beamAngle,

@@ -129,14 +129,14 @@ namespace SignsOfLife.Entities.NPCs.Aliens
 					Vector2 globalBonePosition = base.GetGlobalBonePosition("xenoid_hand_front", Vector2.Zero);
 					this._chargeTimeRemaining = 0;
 					ParticleHandler.TriggerManagedOnce("ParticleEffects/xenite_multiweapon_rangedDischarge", globalBonePosition, ParticleDepth.OVER_LIGHTING, 0f, null, null, null);
-					float num = 0f;
+					float shotAngle = 0f;
 					if (this.IsFlipped)
 					{
 						// A flipped scout faces right, so the shot angle is π and not 0, in line
 						// with the facing rule in PerformActionHelper.
-						num = 3.1415927f;
+						shotAngle = 3.1415927f;
 					}
-					XeniteMWProjectile projectile = new XeniteMWProjectile(globalBonePosition.X, globalBonePosition.Y, 26, 23, num, this, 1f);
+					XeniteMWProjectile projectile = new XeniteMWProjectile(globalBonePosition.X, globalBonePosition.Y, 26, 23, shotAngle, this, 1f);
 					EntityHandler.AddTopProjectile(this._map, projectile);
 					AudioHandler.PlayPositionalSoundFX("xenoid_multigun_fire", this.CurGlobalCenter, 0f);
 				}
@@ -247,17 +247,17 @@ namespace SignsOfLife.Entities.NPCs.Aliens
 				return;
 			}
 			this._curActionTime = 0;
-			float num = GeomUtils.distance(this.CurGlobalCenter, this.Target.CurGlobalCenter);
+			float targetDistance = GeomUtils.distance(this.CurGlobalCenter, this.Target.CurGlobalCenter);
 			// A teleport needs more than 4 s since the last attempt, and then either more than 2 s
 			// without sight of the target, or a distance over 300 with more than 8 s since the
 			// last teleport and no teleport effect still active. _timeSinceLastSeenTarget is set
 			// to 0 at the top of this method, so only the distance branch can pass here.
-			if (this._timeSinceLastTeleportAttemptMS > 4000.0 && (this._timeSinceLastSeenTarget > 2000.0 || (num > 300f && this._timeSinceLastTeleport > 8000.0 && this._teleportFX == null)))
+			if (this._timeSinceLastTeleportAttemptMS > 4000.0 && (this._timeSinceLastSeenTarget > 2000.0 || (targetDistance > 300f && this._timeSinceLastTeleport > 8000.0 && this._teleportFX == null)))
 			{
 				this.DoTeleportToTarget();
 				return;
 			}
-			bool flag = false;
+			bool actionChosen = false;
 			// Ranged and backjump attacks are only chosen when _armored is 1, the same condition
 			// that draws the multiweapon arm.
 			if (this._armored == 1)
@@ -274,34 +274,34 @@ namespace SignsOfLife.Entities.NPCs.Aliens
 					{
 						this.PerformAction(LivingEntityAction.BACKJUMP_LEFT_SHOOT_RIGHT, 2400, 2400);
 					}
-					flag = true;
+					actionChosen = true;
 				}
-				if (!flag && this._curTimeToNextBullet <= 0)
+				if (!actionChosen && this._curTimeToNextBullet <= 0)
 				{
-					float num2 = GeomUtils.getAimAngleRad(this.CurGlobalCenter.X, this.CurGlobalCenter.Y, this.Target.CurGlobalCenter.X, this.Target.CurGlobalCenter.Y);
+					float aimAngle = GeomUtils.getAimAngleRad(this.CurGlobalCenter.X, this.CurGlobalCenter.Y, this.Target.CurGlobalCenter.X, this.Target.CurGlobalCenter.Y);
 					if (this.Target.CurGlobalCenter.X < this.CurGlobalCenter.X)
 					{
 						// 4.712389 is 3π/2 and 1.5707964 is π/2, the aim angles for a target
 						// straight left or right. The shot fires only within 0.2618 rad (15°) of
 						// that line, so a target well above or below is not shot at.
-						if (Math.Abs(GeomUtils.diffAngleRadSlow(num2, 4.712389f)) < XenoidScout.RANGED_SHOOT_ANGLE_THRESHOLD)
+						if (Math.Abs(GeomUtils.diffAngleRadSlow(aimAngle, 4.712389f)) < XenoidScout.RANGED_SHOOT_ANGLE_THRESHOLD)
 						{
 							this.PerformAction(LivingEntityAction.RANGED_LEFT, 1800, 1800);
-							flag = true;
+							actionChosen = true;
 							// The 5000 ms bullet cooldown starts only when a ranged shot is
 							// actually chosen; a backjump shot does not start it.
 							this._curTimeToNextBullet = this._maxTimeToNextBullet;
 						}
 					}
-					else if (Math.Abs(GeomUtils.diffAngleRadSlow(num2, 1.5707964f)) < XenoidScout.RANGED_SHOOT_ANGLE_THRESHOLD)
+					else if (Math.Abs(GeomUtils.diffAngleRadSlow(aimAngle, 1.5707964f)) < XenoidScout.RANGED_SHOOT_ANGLE_THRESHOLD)
 					{
 						this.PerformAction(LivingEntityAction.RANGED_RIGHT, 1800, 1800);
-						flag = true;
+						actionChosen = true;
 						this._curTimeToNextBullet = this._maxTimeToNextBullet;
 					}
 				}
 			}
-			if (!flag && GeomUtils.isWithin(this.CurGlobalCenter.X, this.CurGlobalCenter.Y, this.Target.CurGlobalCenter.X, this.Target.CurGlobalCenter.Y, (float)this.MELEE_ENGAGE_RANGE))
+			if (!actionChosen && GeomUtils.isWithin(this.CurGlobalCenter.X, this.CurGlobalCenter.Y, this.Target.CurGlobalCenter.X, this.Target.CurGlobalCenter.Y, (float)this.MELEE_ENGAGE_RANGE))
 			{
 				// Next(2) returns 0 or 1, so light and heavy strikes are picked with equal odds.
 				switch (MathUtils.random.Next(2))
@@ -327,9 +327,9 @@ namespace SignsOfLife.Entities.NPCs.Aliens
 					}
 					break;
 				}
-				flag = true;
+				actionChosen = true;
 			}
-			if (!flag)
+			if (!actionChosen)
 			{
 				if (this.Target.CurGlobalCenter.X < this.CurGlobalCenter.X)
 				{
@@ -371,14 +371,14 @@ namespace SignsOfLife.Entities.NPCs.Aliens
 				Vector2 globalBonePosition = base.GetGlobalBonePosition("xenoid_handsensor_front", Vector2.Zero);
 				// The weapon is drawn at the hand sensor bone and turned to match the forearm.
 				// When flipped the angle is mirrored, for example 0.5 becomes 2π − 0.5 ≈ 5.78.
-				float num = this._animationPlayer.BoneTransformations[this._animationPlayer.GetBoneTransformIndex("xenoid_forearm_front")].Rotation;
+				float weaponRotation = this._animationPlayer.BoneTransformations[this._animationPlayer.GetBoneTransformIndex("xenoid_forearm_front")].Rotation;
 				if (this.IsFlipped)
 				{
-					num = 6.2831855f - num;
+					weaponRotation = 6.2831855f - weaponRotation;
 				}
 				// The weapon fades out as the death sprite fades in, at alpha 1 minus the fade-in
 				// percent.
-				this._multiweaponAnimationPlayer.Draw(spriteBatch, new Vector2(globalBonePosition.X, globalBonePosition.Y), this.IsFlipped, false, num, Color.White * (1f - this._deathSpriteFadeInPercent), new Vector2(1f, 1f), SpaceGame.GetCamera().get_transformation());
+				this._multiweaponAnimationPlayer.Draw(spriteBatch, new Vector2(globalBonePosition.X, globalBonePosition.Y), this.IsFlipped, false, weaponRotation, Color.White * (1f - this._deathSpriteFadeInPercent), new Vector2(1f, 1f), SpaceGame.GetCamera().get_transformation());
 			}
 		}
 
