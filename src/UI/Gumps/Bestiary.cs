@@ -92,13 +92,13 @@ namespace SignsOfLife.UI.Gumps
             // The expand and collapse buttons sit 8 pixels right of the "Codex" heading,
             // vertically centred on the title box. Each later button advances by the previous
             // button's width plus 8.
-            Vector2 vector = new Vector2(this._titleBoxStart.X + (float)headingWidth + 8f, this._titleBoxStart.Y + (float)(this._titleBoxMidBounds.Height / 2));
-            this._collapseAllButton = new GraphicalButton(new Vector2(vector.X, vector.Y - (float)(compiledRectangle.Height / 2)), Bestiary._spriteSheetPath, Bestiary._spriteSheetMapPath, "collapseAll", "collapseAll_press", "collapseAll_hover", "collapseAll", "collapseAll_press", "collapseAll_hover");
+            Vector2 buttonPos = new Vector2(this._titleBoxStart.X + (float)headingWidth + 8f, this._titleBoxStart.Y + (float)(this._titleBoxMidBounds.Height / 2));
+            this._collapseAllButton = new GraphicalButton(new Vector2(buttonPos.X, buttonPos.Y - (float)(compiledRectangle.Height / 2)), Bestiary._spriteSheetPath, Bestiary._spriteSheetMapPath, "collapseAll", "collapseAll_press", "collapseAll_hover", "collapseAll", "collapseAll_press", "collapseAll_hover");
             this._collapseAllButton.Pressed += new ButtonPressedHandler(this.CollapseAllButtonPressed);
             this._tooltipRegions.Add(new TooltipRegion(new Rectangle((int)this._collapseAllButton.X, (int)this._collapseAllButton.Y, this._collapseAllButton.Width, this._collapseAllButton.Height), TooltipRegionType.COLLAPSE_ALL));
-            vector.X += (float)(compiledRectangle.Width + 8);
+            buttonPos.X += (float)(compiledRectangle.Width + 8);
             compiledRectangle = ContentHandler.GetCompiledRectangle(Bestiary._spriteSheetMapPath, "expandAll");
-            this._expandAllButton = new GraphicalButton(new Vector2(vector.X, vector.Y - (float)(compiledRectangle.Height / 2)), Bestiary._spriteSheetPath, Bestiary._spriteSheetMapPath, "expandAll", "expandAll_press", "expandAll_hover", "expandAll", "expandAll_press", "expandAll_hover");
+            this._expandAllButton = new GraphicalButton(new Vector2(buttonPos.X, buttonPos.Y - (float)(compiledRectangle.Height / 2)), Bestiary._spriteSheetPath, Bestiary._spriteSheetMapPath, "expandAll", "expandAll_press", "expandAll_hover", "expandAll", "expandAll_press", "expandAll_hover");
             this._expandAllButton.Pressed += new ButtonPressedHandler(this.ExpandAllButtonPressed);
             this._tooltipRegions.Add(new TooltipRegion(new Rectangle((int)this._expandAllButton.X, (int)this._expandAllButton.Y, this._expandAllButton.Width, this._expandAllButton.Height), TooltipRegionType.EXPAND_ALL));
             // The holo grid is 16 pixels larger than the display area on every side, so it
@@ -159,9 +159,9 @@ namespace SignsOfLife.UI.Gumps
 
         private void AddCategoryButton(string categoryName)
         {
-            string momentaryString = "";
-            string momentaryString2 = "";
-            string momentaryString3 = "";
+            string buttonName = "";
+            string hoverName = "";
+            string pressedName = "";
             string text = categoryName;
             if (text != null)
             {
@@ -171,31 +171,31 @@ namespace SignsOfLife.UI.Gumps
                     {
                         if (text == "Datapads")
                         {
-                            momentaryString = "codex_buttonData";
-                            momentaryString2 = "codex_buttonData";
-                            momentaryString3 = "codex_buttonData";
+                            buttonName = "codex_buttonData";
+                            hoverName = "codex_buttonData";
+                            pressedName = "codex_buttonData";
                         }
                     }
                     else
                     {
-                        momentaryString = "codex_buttonStructures";
-                        momentaryString2 = "codex_buttonStructures";
-                        momentaryString3 = "codex_buttonStructures";
+                        buttonName = "codex_buttonStructures";
+                        hoverName = "codex_buttonStructures";
+                        pressedName = "codex_buttonStructures";
                     }
                 }
                 else
                 {
-                    momentaryString = "codex_buttonCreatures";
-                    momentaryString2 = "codex_buttonCreatures";
-                    momentaryString3 = "codex_buttonCreatures";
+                    buttonName = "codex_buttonCreatures";
+                    hoverName = "codex_buttonCreatures";
+                    pressedName = "codex_buttonCreatures";
                 }
             }
             // Category buttons stack downward from _shineOffset, 55 pixels apart, in the order
             // they are added. The tooltip area is a fixed 48x48 square at the button's top-left.
-            GraphicalButton graphicalButton = new GraphicalButton(new Vector2(this._shineOffset.X, this._shineOffset.Y + (float)(this._categoryButtons.Count * 55)), Bestiary._spriteSheetPath, Bestiary._spriteSheetMapPath, momentaryString, momentaryString3, momentaryString2, momentaryString, momentaryString3, momentaryString2);
-            int num = 48;
-            int num2 = 48;
-            Rectangle scaledRectangle = new Rectangle((int)graphicalButton.X, (int)graphicalButton.Y, num, num2);
+            GraphicalButton graphicalButton = new GraphicalButton(new Vector2(this._shineOffset.X, this._shineOffset.Y + (float)(this._categoryButtons.Count * 55)), Bestiary._spriteSheetPath, Bestiary._spriteSheetMapPath, buttonName, pressedName, hoverName, buttonName, pressedName, hoverName);
+            int tooltipWidth = 48;
+            int tooltipHeight = 48;
+            Rectangle scaledRectangle = new Rectangle((int)graphicalButton.X, (int)graphicalButton.Y, tooltipWidth, tooltipHeight);
             TooltipRegion item = null;
             // The button's Name doubles as the dictionary key that Update uses to mark the
             // selected button.
@@ -379,9 +379,9 @@ namespace SignsOfLife.UI.Gumps
         /// </summary>
         public void AddDatapad(Datapad datapad)
         {
-            foreach (int num in this.GetDownloadedDatapads())
+            foreach (int downloadedID in this.GetDownloadedDatapads())
             {
-                if (num == datapad.GetTextID())
+                if (downloadedID == datapad.GetTextID())
                 {
                     return;
                 }
@@ -392,9 +392,9 @@ namespace SignsOfLife.UI.Gumps
 
         public void AddDatapad(DatapadTextData datapadData)
         {
-            foreach (int num in this.GetDownloadedDatapads())
+            foreach (int downloadedID in this.GetDownloadedDatapads())
             {
-                if (num == datapadData._id)
+                if (downloadedID == datapadData._id)
                 {
                     return;
                 }
@@ -456,7 +456,7 @@ namespace SignsOfLife.UI.Gumps
 
         private void AddCreatureHelper(LivingEntityType livingEntityType, List<InventoryItemType> drops, bool hidden = false)
         {
-            bool flag = false;
+            bool alreadyListed = false;
             // New drops are appended to every record of this type without removing duplicates.
             // AddDropIfNew is the path that skips repeated items.
             for (int i = Bestiary._creatureDatas.Count - 1; i >= 0; i--)
@@ -474,11 +474,11 @@ namespace SignsOfLife.UI.Gumps
             {
                 if (chatLine._livingEntity != null && chatLine._livingEntity.LivingEntityType == livingEntityType)
                 {
-                    flag = true;
+                    alreadyListed = true;
                     break;
                 }
             }
-            if (!flag)
+            if (!alreadyListed)
             {
                 LivingEntity livingEntity = LivingEntity.CreateNew(livingEntityType);
                 // A type that CreateNew cannot build is neither listed nor recorded, even though
@@ -744,15 +744,15 @@ namespace SignsOfLife.UI.Gumps
         /// </summary>
         private void ContinueFilteringCreatures()
         {
-            int num = this._queuedAddCreatures.Count;
-            int num2 = 0;
-            for (int i = num - 1; i >= 0; i--)
+            int queuedCount = this._queuedAddCreatures.Count;
+            int addedCount = 0;
+            for (int i = queuedCount - 1; i >= 0; i--)
             {
                 LivingEntity item = this._queuedAddCreatures[i];
                 this._queuedAddCreatures.RemoveAt(i);
                 this._creaturesSearchTextBox.AddCreature(item, true);
-                num2++;
-                if (num2 >= this.MAX_ADD_ENTITIES_PER_FRAME)
+                addedCount++;
+                if (addedCount >= this.MAX_ADD_ENTITIES_PER_FRAME)
                 {
                     break;
                 }
@@ -863,15 +863,15 @@ namespace SignsOfLife.UI.Gumps
 
         private void ContinueFilteringStructures()
         {
-            int num = this._queuedAddStructures.Count;
-            int num2 = 0;
-            for (int i = num - 1; i >= 0; i--)
+            int queuedCount = this._queuedAddStructures.Count;
+            int addedCount = 0;
+            for (int i = queuedCount - 1; i >= 0; i--)
             {
                 StaticPrefab item = this._queuedAddStructures[i];
                 this._queuedAddStructures.RemoveAt(i);
                 this._structuresSearchTextBox.AddStructure(item, true);
-                num2++;
-                if (num2 >= this.MAX_ADD_ENTITIES_PER_FRAME)
+                addedCount++;
+                if (addedCount >= this.MAX_ADD_ENTITIES_PER_FRAME)
                 {
                     break;
                 }
@@ -881,15 +881,15 @@ namespace SignsOfLife.UI.Gumps
 
         private void ContinueFilteringDatapads()
         {
-            int num = this._queuedAddDatapads.Count;
-            int num2 = 0;
-            for (int i = num - 1; i >= 0; i--)
+            int queuedCount = this._queuedAddDatapads.Count;
+            int addedCount = 0;
+            for (int i = queuedCount - 1; i >= 0; i--)
             {
                 DatapadTextData item = this._queuedAddDatapads[i];
                 this._queuedAddDatapads.RemoveAt(i);
                 this._datapadsSearchTextBox.AddDatapad(item, true);
-                num2++;
-                if (num2 >= this.MAX_ADD_ENTITIES_PER_FRAME)
+                addedCount++;
+                if (addedCount >= this.MAX_ADD_ENTITIES_PER_FRAME)
                 {
                     break;
                 }
@@ -938,20 +938,20 @@ namespace SignsOfLife.UI.Gumps
             }
             this.DrawBoxWithBackground(spriteBatch, (int)this.X + Bestiary._searchBoxLocalRect.X, (int)this.Y + Bestiary._searchBoxLocalRect.Y, Bestiary._searchBoxLocalRect.Width, Bestiary._searchBoxLocalRect.Height);
             this.DrawBoxWithBackground(spriteBatch, (int)this.X + Bestiary._titleBoxLocalRect.X, (int)this.Y + Bestiary._titleBoxLocalRect.Y, Bestiary._titleBoxLocalRect.Width, Bestiary._titleBoxLocalRect.Height);
-            int num = ContentHandler.GetSpriteFontHeight(ContentHandler.SpriteFont);
-            Graphics.DrawString(spriteBatch, this._titleString, new Vector2((float)(5 + this.X) + (float)Bestiary._titleBoxLocalRect.X, this.Y + (float)Bestiary._titleBoxLocalRect.Y + (float)(Bestiary._titleBoxLocalRect.Height / 2) - (float)(num / 2)), DrawStringParams.Create(Color.Cyan, ContentHandler.SpriteFont, false, ""));
-            string text = this._searchString;
-            if (text.Length <= 0)
+            int fontHeight = ContentHandler.GetSpriteFontHeight(ContentHandler.SpriteFont);
+            Graphics.DrawString(spriteBatch, this._titleString, new Vector2((float)(5 + this.X) + (float)Bestiary._titleBoxLocalRect.X, this.Y + (float)Bestiary._titleBoxLocalRect.Y + (float)(Bestiary._titleBoxLocalRect.Height / 2) - (float)(fontHeight / 2)), DrawStringParams.Create(Color.Cyan, ContentHandler.SpriteFont, false, ""));
+            string searchText = this._searchString;
+            if (searchText.Length <= 0)
             {
-                Graphics.DrawString(spriteBatch, "Search", new Vector2((float)(5 + this.X) + (float)Bestiary._searchBoxLocalRect.X, this.Y + (float)Bestiary._searchBoxLocalRect.Y + (float)(Bestiary._searchBoxLocalRect.Height / 2) - (float)(num / 2)), DrawStringParams.Create(Color.Cyan * 0.5f, ContentHandler.SpriteFont, false, ""));
+                Graphics.DrawString(spriteBatch, "Search", new Vector2((float)(5 + this.X) + (float)Bestiary._searchBoxLocalRect.X, this.Y + (float)Bestiary._searchBoxLocalRect.Y + (float)(Bestiary._searchBoxLocalRect.Height / 2) - (float)(fontHeight / 2)), DrawStringParams.Create(Color.Cyan * 0.5f, ContentHandler.SpriteFont, false, ""));
             }
             // The caret is appended only while the HUD blink timer is positive, so it blinks in
             // step with other HUD text fields.
             if (this.SearchHasFocus && SpaceGame._hud._lineThingVisibleTime > 0)
             {
-                text += "|";
+                searchText += "|";
             }
-            Graphics.DrawString(spriteBatch, text, new Vector2((float)(5 + this.X) + (float)Bestiary._searchBoxLocalRect.X, this.Y + (float)Bestiary._searchBoxLocalRect.Y + (float)(Bestiary._searchBoxLocalRect.Height / 2) - (float)(num / 2)), DrawStringParams.Create(Color.Cyan, ContentHandler.SpriteFont, false, ""));
+            Graphics.DrawString(spriteBatch, searchText, new Vector2((float)(5 + this.X) + (float)Bestiary._searchBoxLocalRect.X, this.Y + (float)Bestiary._searchBoxLocalRect.Y + (float)(Bestiary._searchBoxLocalRect.Height / 2) - (float)(fontHeight / 2)), DrawStringParams.Create(Color.Cyan, ContentHandler.SpriteFont, false, ""));
             spriteBatch.End();
             this._listTextBox.Draw(spriteBatch, new Vector2(this.X, this.Y), null);
             if (this.IsDrawingDatapad())
@@ -1001,32 +1001,32 @@ namespace SignsOfLife.UI.Gumps
                     // preview to the display area. The scissor is the intersection with the
                     // current one, so an outer clip is kept, and it is restored before End.
                     spriteBatch.Begin(SpriteSortMode.Immediate, BlendState.AlphaBlend, null, null, Graphics._scissorRasterizerState, null, new Matrix?(identity));
-                    Rectangle scissorRectangle = SpaceGame.GetGraphicsDevice().ScissorRectangle;
-                    Rectangle scissorRectangle2 = Rectangle.Intersect(scissorRectangle, new Rectangle((int)(this.X + (float)this._creatureDisplayBounds.X), (int)(this.Y + (float)this._creatureDisplayBounds.Y), this._creatureDisplayBounds.Width, this._creatureDisplayBounds.Height));
-                    SpaceGame.GetGraphicsDevice().ScissorRectangle = scissorRectangle2;
+                    Rectangle savedScissor = SpaceGame.GetGraphicsDevice().ScissorRectangle;
+                    Rectangle displayScissor = Rectangle.Intersect(savedScissor, new Rectangle((int)(this.X + (float)this._creatureDisplayBounds.X), (int)(this.Y + (float)this._creatureDisplayBounds.Y), this._creatureDisplayBounds.Width, this._creatureDisplayBounds.Height));
+                    SpaceGame.GetGraphicsDevice().ScissorRectangle = displayScissor;
                     this._displayHoloGrid.Draw(spriteBatch, false);
-                    Rectangle empty = Rectangle.Empty;
-                    empty.Width = this._displayingCreature.Width;
-                    empty.Height = this._displayingCreature.Height;
-                    float num2 = 1f;
-                    Vector2 vector = Vector2.Zero;
+                    Rectangle subjectSize = Rectangle.Empty;
+                    subjectSize.Width = this._displayingCreature.Width;
+                    subjectSize.Height = this._displayingCreature.Height;
+                    float scale = 1f;
+                    Vector2 offset = Vector2.Zero;
                     if (this._displayingCreature.DoOverrideBestiaryScale)
                     {
-                        num2 = this._displayingCreature.OverrideBestiaryScale;
+                        scale = this._displayingCreature.OverrideBestiaryScale;
                     }
                     if (this._displayingCreature.DoOverrideBestiaryOffset)
                     {
-                        vector = this._displayingCreature.OverrideBestiaryOffset;
+                        offset = this._displayingCreature.OverrideBestiaryOffset;
                     }
                     // The static debug overrides take precedence over each entity's own scale and
                     // offset.
                     if (Bestiary.DoOverrideScale)
                     {
-                        num2 = Bestiary.OverrideScale;
+                        scale = Bestiary.OverrideScale;
                     }
                     if (Bestiary.DoOverrideOffset)
                     {
-                        vector = Bestiary.OverrideOffset;
+                        offset = Bestiary.OverrideOffset;
                     }
                     // The render target is drawn with its centre as origin at the centre of the
                     // display area, so the scale shrinks or grows the subject about that centre.
@@ -1036,86 +1036,86 @@ namespace SignsOfLife.UI.Gumps
                     {
                         spriteEffects = SpriteEffects.FlipHorizontally;
                     }
-                    spriteBatch.Draw(this._creatureRenderTarget, position + vector, new Rectangle?(this._creatureRenderTarget.Bounds), Color.White, 0f, new Vector2((float)(this._creatureRenderTarget.Width / 2), (float)(this._creatureRenderTarget.Height / 2)), num2, spriteEffects, 0f);
-                    SpaceGame.GetGraphicsDevice().ScissorRectangle = scissorRectangle;
+                    spriteBatch.Draw(this._creatureRenderTarget, position + offset, new Rectangle?(this._creatureRenderTarget.Bounds), Color.White, 0f, new Vector2((float)(this._creatureRenderTarget.Width / 2), (float)(this._creatureRenderTarget.Height / 2)), scale, spriteEffects, 0f);
+                    SpaceGame.GetGraphicsDevice().ScissorRectangle = savedScissor;
                     spriteBatch.End();
                 }
             }
             else if (this.IsDrawingStructures() && this._displayingStructure != null)
             {
-                Matrix identity2 = Matrix.Identity;
-                spriteBatch.Begin(SpriteSortMode.Immediate, BlendState.AlphaBlend, null, null, Graphics._scissorRasterizerState, null, new Matrix?(identity2));
-                Rectangle scissorRectangle3 = SpaceGame.GetGraphicsDevice().ScissorRectangle;
-                Rectangle scissorRectangle4 = Rectangle.Intersect(scissorRectangle3, new Rectangle((int)(this.X + (float)this._creatureDisplayBounds.X), (int)(this.Y + (float)this._creatureDisplayBounds.Y), this._creatureDisplayBounds.Width, this._creatureDisplayBounds.Height));
-                SpaceGame.GetGraphicsDevice().ScissorRectangle = scissorRectangle4;
+                Matrix identity = Matrix.Identity;
+                spriteBatch.Begin(SpriteSortMode.Immediate, BlendState.AlphaBlend, null, null, Graphics._scissorRasterizerState, null, new Matrix?(identity));
+                Rectangle savedScissor = SpaceGame.GetGraphicsDevice().ScissorRectangle;
+                Rectangle displayScissor = Rectangle.Intersect(savedScissor, new Rectangle((int)(this.X + (float)this._creatureDisplayBounds.X), (int)(this.Y + (float)this._creatureDisplayBounds.Y), this._creatureDisplayBounds.Width, this._creatureDisplayBounds.Height));
+                SpaceGame.GetGraphicsDevice().ScissorRectangle = displayScissor;
                 this._displayHoloGrid.Draw(spriteBatch, false);
-                Rectangle empty2 = Rectangle.Empty;
-                empty2.Width = this._displayingStructure.Width;
-                empty2.Height = this._displayingStructure.Height;
-                float num3 = 1f;
-                Vector2 vector2 = Vector2.Zero;
+                Rectangle subjectSize = Rectangle.Empty;
+                subjectSize.Width = this._displayingStructure.Width;
+                subjectSize.Height = this._displayingStructure.Height;
+                float scale = 1f;
+                Vector2 offset = Vector2.Zero;
                 // A structure too big for the display is scaled by its shorter display side over
                 // its longer own side. For example, in the 287x130 area a 260x100 structure gets
                 // 130 / 260 = 0.5. Smaller structures stay at 1.
-                int num4 = empty2.Width;
-                if (empty2.Height > num4)
+                int subjectLongSide = subjectSize.Width;
+                if (subjectSize.Height > subjectLongSide)
                 {
-                    num4 = empty2.Height;
+                    subjectLongSide = subjectSize.Height;
                 }
-                int num5 = this._creatureDisplayBounds.Width;
-                if (this._creatureDisplayBounds.Height < num5)
+                int displayShortSide = this._creatureDisplayBounds.Width;
+                if (this._creatureDisplayBounds.Height < displayShortSide)
                 {
-                    num5 = this._creatureDisplayBounds.Height;
+                    displayShortSide = this._creatureDisplayBounds.Height;
                 }
-                if (num4 > num5)
+                if (subjectLongSide > displayShortSide)
                 {
-                    num3 = (float)num5 / (float)num4;
+                    scale = (float)displayShortSide / (float)subjectLongSide;
                 }
                 if (this._displayingStructure.DoOverrideBestiaryScale)
                 {
-                    num3 = this._displayingStructure.OverrideBestiaryScale;
+                    scale = this._displayingStructure.OverrideBestiaryScale;
                 }
                 if (this._displayingStructure.DoOverrideBestiaryOffset)
                 {
-                    vector2 = this._displayingStructure.OverrideBestiaryOffset;
+                    offset = this._displayingStructure.OverrideBestiaryOffset;
                 }
                 if (Bestiary.DoOverrideScale)
                 {
-                    num3 = Bestiary.OverrideScale;
+                    scale = Bestiary.OverrideScale;
                 }
                 if (Bestiary.DoOverrideOffset)
                 {
-                    vector2 = Bestiary.OverrideOffset;
+                    offset = Bestiary.OverrideOffset;
                 }
-                Vector2 position2 = new Vector2((float)(this.X + (float)this._creatureDisplayBounds.X + (float)(this._creatureDisplayBounds.Width / 2)), (float)(this.Y + (float)this._creatureDisplayBounds.Y + (float)(this._creatureDisplayBounds.Height / 2)));
+                Vector2 position = new Vector2((float)(this.X + (float)this._creatureDisplayBounds.X + (float)(this._creatureDisplayBounds.Width / 2)), (float)(this.Y + (float)this._creatureDisplayBounds.Y + (float)(this._creatureDisplayBounds.Height / 2)));
                 SpriteEffects effects = SpriteEffects.None;
-                spriteBatch.Draw(this._creatureRenderTarget, position2 + vector2, new Rectangle?(this._creatureRenderTarget.Bounds), Color.White, 0f, new Vector2((float)(this._creatureRenderTarget.Width / 2), (float)(this._creatureRenderTarget.Height / 2)), num3, effects, 0f);
-                SpaceGame.GetGraphicsDevice().ScissorRectangle = scissorRectangle3;
+                spriteBatch.Draw(this._creatureRenderTarget, position + offset, new Rectangle?(this._creatureRenderTarget.Bounds), Color.White, 0f, new Vector2((float)(this._creatureRenderTarget.Width / 2), (float)(this._creatureRenderTarget.Height / 2)), scale, effects, 0f);
+                SpaceGame.GetGraphicsDevice().ScissorRectangle = savedScissor;
                 spriteBatch.End();
             }
             // Each selected or hovered button gets an additive overlay in its own batch. Selected
             // wins over hovered and is drawn 12 pixels up and to the left. The hover overlay is
             // drawn one pixel to the right.
-            foreach (GraphicalButton graphicalButton2 in this._categoryButtons)
+            foreach (GraphicalButton categoryButton in this._categoryButtons)
             {
-                if (graphicalButton2._selected || graphicalButton2._hovering)
+                if (categoryButton._selected || categoryButton._hovering)
                 {
                     spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.Additive, null, null, null, null, null);
                     Rectangle additiveOverlay = Rectangle.Empty;
-                    int num6 = 0;
-                    int num7 = 0;
-                    if (graphicalButton2._selected)
+                    int overlayOffsetX = 0;
+                    int overlayOffsetY = 0;
+                    if (categoryButton._selected)
                     {
-                        num6 = (num7 = -12);
+                        overlayOffsetX = (overlayOffsetY = -12);
                         additiveOverlay = this._buttonAdditiveSelectedOverlay;
                     }
-                    else if (graphicalButton2._hovering)
+                    else if (categoryButton._hovering)
                     {
                         additiveOverlay = this._buttonAdditiveHoverOverlay;
-                        num6 = 1;
-                        num7 = 0;
+                        overlayOffsetX = 1;
+                        overlayOffsetY = 0;
                     }
-                    spriteBatch.Draw(Bestiary._uiTexture, new Vector2(this.X + graphicalButton2.X + (float)num6, this.Y + graphicalButton2.Y + (float)num7), new Rectangle?(additiveOverlay), Color.White);
+                    spriteBatch.Draw(Bestiary._uiTexture, new Vector2(this.X + categoryButton.X + (float)overlayOffsetX, this.Y + categoryButton.Y + (float)overlayOffsetY), new Rectangle?(additiveOverlay), Color.White);
                     spriteBatch.End();
                 }
             }
