@@ -140,8 +140,8 @@ namespace SignsOfLife.UI
                     this._selectedGlowAlpha = 1f;
                 if ((double)this.ExpandedAmount > 0.0)
                 {
-                    float num = (float)(gameTime.ElapsedGameTime.TotalMilliseconds / 1000.0 * 30.0);
-                    this.ExpandedAmount = this.ExpandedAmount - num;
+                    float expandStep = (float)(gameTime.ElapsedGameTime.TotalMilliseconds / 1000.0 * 30.0);
+                    this.ExpandedAmount = this.ExpandedAmount - expandStep;
                     if ((double)this.ExpandedAmount <= 0.0)
                         this.ExpandedAmount = 0.0f;
                     // Holder bounds are recomputed only while the amount is changing. The source
@@ -159,8 +159,8 @@ namespace SignsOfLife.UI
                     this._selectedGlowAlpha = 0.0f;
                 if ((double)this.ExpandedAmount < 6.0)
                 {
-                    float num = (float)(gameTime.ElapsedGameTime.TotalMilliseconds / 1000.0 * 30.0);
-                    this.ExpandedAmount = this.ExpandedAmount + num;
+                    float expandStep = (float)(gameTime.ElapsedGameTime.TotalMilliseconds / 1000.0 * 30.0);
+                    this.ExpandedAmount = this.ExpandedAmount + expandStep;
                     if ((double)this.ExpandedAmount >= 6.0)
                         this.ExpandedAmount = 6f;
                     this._slotHolderBounds.Y = this._startingSpriteBoundsY + (int)this.ExpandedAmount;
@@ -183,9 +183,9 @@ namespace SignsOfLife.UI
             // The Y of 71 is fixed and does not follow Position.Y. It is 55, the icon's draw
             // offset, plus whatever places the bar on screen. The rectangle is padded 4 pixels on
             // every side.
-            Vector2 zero = new Vector2(this.Position.X + (this._slotHolderBounds.Width / 2 - this._iconBounds.Width / 2), 71f);
-            int num = 4;
-            return new Rectangle((int)zero.X - num, (int)zero.Y - num, this._iconBounds.Width + (num * 2), this._iconBounds.Height + (num * 2));
+            Vector2 iconPos = new Vector2(this.Position.X + (this._slotHolderBounds.Width / 2 - this._iconBounds.Width / 2), 71f);
+            int padding = 4;
+            return new Rectangle((int)iconPos.X - padding, (int)iconPos.Y - padding, this._iconBounds.Width + (padding * 2), this._iconBounds.Height + (padding * 2));
         }
 
         public void Draw(SpriteBatch spriteBatch, Texture2D texture, NewScrollSlot selectedSlot)
@@ -212,9 +212,9 @@ namespace SignsOfLife.UI
                     scaleX = 42f / (float)this._selectedItem.Width;
                 if (this._selectedItem.Height > 42)
                 {
-                    float num = 42f / (float)this._selectedItem.Height;
-                    if ((double)num < (double)scaleX)
-                        scaleX = num;
+                    float scaleY = 42f / (float)this._selectedItem.Height;
+                    if ((double)scaleY < (double)scaleX)
+                        scaleX = scaleY;
                 }
                 this._selectedItem.DrawScreenCentered(spriteBatch, this.itemDrawPosition.X, this.itemDrawPosition.Y, scaleX, 1f, 0.0f);
             }
@@ -241,16 +241,16 @@ namespace SignsOfLife.UI
                     scaleX = 42f / (float)this._selectedItem.Width;
                 if (this._selectedItem.Height > 42)
                 {
-                    float num = 42f / (float)this._selectedItem.Height;
-                    if ((double)num < (double)scaleX)
-                        scaleX = num;
+                    float scaleY = 42f / (float)this._selectedItem.Height;
+                    if ((double)scaleY < (double)scaleX)
+                        scaleX = scaleY;
                 }
                 this._selectedItem.DrawScreenCentered(spriteBatch, this.itemDrawPosition.X, this.itemDrawPosition.Y, scaleX, 1f, 0.0f);
                 // The ammo text sits 9 pixels below the item centre and fades with _ammoAlpha.
                 if (this._selectedItem._smallAmmoString != null && (double)this._ammoAlpha > 0.0)
                 {
-                    Vector2 vector2 = ContentHandler.SpriteFontSmall.MeasureString(this._selectedItem._smallAmmoString);
-                    Graphics.DrawString(spriteBatch, this._selectedItem._smallAmmoString, new Vector2((float)(int)((double)this.itemDrawPosition.X - (double)vector2.X / 2.0), (float)(int)((double)this.itemDrawPosition.Y - (double)vector2.Y / 2.0 + 9.0)), DrawStringParams.Create(false, new Color?(Color.White * this._ammoAlpha), ContentHandler.SpriteFontSmall, ""));
+                    Vector2 ammoTextSize = ContentHandler.SpriteFontSmall.MeasureString(this._selectedItem._smallAmmoString);
+                    Graphics.DrawString(spriteBatch, this._selectedItem._smallAmmoString, new Vector2((float)(int)((double)this.itemDrawPosition.X - (double)ammoTextSize.X / 2.0), (float)(int)((double)this.itemDrawPosition.Y - (double)ammoTextSize.Y / 2.0 + 9.0)), DrawStringParams.Create(false, new Color?(Color.White * this._ammoAlpha), ContentHandler.SpriteFontSmall, ""));
                 }
             }
             // The cycle arrows appear only on the selected slot, only while its glow is visible,
@@ -340,10 +340,10 @@ namespace SignsOfLife.UI
                 return;
             // With no match the index is -1, so ScrollUp starts at -2 and wraps to the last stack,
             // and ScrollDown starts at 0.
-            int num = this.GetItemIndex(this._selectedItem) - 1;
-            if (num < 0)
-                num = count - 1;
-            this._selectedItem = this._slotItems[num].CurrentItem;
+            int newIndex = this.GetItemIndex(this._selectedItem) - 1;
+            if (newIndex < 0)
+                newIndex = count - 1;
+            this._selectedItem = this._slotItems[newIndex].CurrentItem;
             this.ActivateSelectedItem(playerEntity);
         }
 
@@ -355,10 +355,10 @@ namespace SignsOfLife.UI
             int count = this._slotItems.Count;
             if (count <= 0)
                 return;
-            int num = this.GetItemIndex(this._selectedItem) + 1;
-            if (num >= count)
-                num = 0;
-            this._selectedItem = this._slotItems[num].CurrentItem;
+            int newIndex = this.GetItemIndex(this._selectedItem) + 1;
+            if (newIndex >= count)
+                newIndex = 0;
+            this._selectedItem = this._slotItems[newIndex].CurrentItem;
             this.ActivateSelectedItem(playerEntity);
         }
 
