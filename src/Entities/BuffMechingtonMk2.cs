@@ -464,7 +464,7 @@ namespace SignsOfLife.Entities
 			return true;
 		}
 
-		protected override void _animator_EventTriggered(string obj)
+		protected override void _animator_EventTriggered(string eventName)
 		{
 			// Events fired while a transition is blending into another animation are ignored. This
 			// keeps the outgoing animation's events from firing twice or firing late.
@@ -473,16 +473,16 @@ namespace SignsOfLife.Entities
 				return;
 			}
 
-			System.Console.WriteLine("Event Happened: " + obj);
+			System.Console.WriteLine("Event Happened: " + eventName);
 
-			if (obj == "EVT|PFX|INST|UND_LGT|bm_mk2_partBreak" && _animator.CurrentAnimation.Name == "stagger_tail")
+			if (eventName == "EVT|PFX|INST|UND_LGT|bm_mk2_partBreak" && _animator.CurrentAnimation.Name == "stagger_tail")
 			{
 				ApplyCharMap("staggered_tail");
 			}
 
 			// _brainPopped guards against the shatter event firing more than once per fight, which
 			// would drop several brain items. ResetFight clears it.
-			if (obj == "EVT|PFX|INST|OVR_LGT|bm_mk2_braincase_shatter")
+			if (eventName == "EVT|PFX|INST|OVR_LGT|bm_mk2_braincase_shatter")
 			{
 				if (!_brainPopped)
 				{
@@ -523,7 +523,7 @@ namespace SignsOfLife.Entities
 
 				}
 			}
-			else if (obj == "LayEgg")
+			else if (eventName == "LayEgg")
 			{
 				// Only the host spawns the egg or brood; clients receive the mob through world
 				// sync. Hiding the egg bone keeps the carried egg from being drawn alongside the
@@ -561,7 +561,7 @@ namespace SignsOfLife.Entities
 					
 				}
 			}
-			else if (obj == "EVT_PeckGround")
+			else if (eventName == "EVT_PeckGround")
 			{
 				CameraHandler.ShakeScreen(15f, 3000f);
 				Vector2 peckPos = GetSpriterGlobalBonePosition("bm_mk2_head");
@@ -580,27 +580,27 @@ namespace SignsOfLife.Entities
 
 				AudioHandler.PlayPositionalSoundFX("bm_mk2_groundPeckShockwave", peckPos, 0f);
 			}
-			else if (obj == "jumpJetJump")
+			else if (eventName == "jumpJetJump")
 			{
 				JumpHeight = 15f;
 				Jump();
 			}
-			else if (obj == "sfx_step")
+			else if (eventName == "sfx_step")
 			{
 				AudioHandler.PlayPositionalSoundFX("bm_mk2_footstep", new Vector2(CurGlobalCenter.X, Y + Height -3), 0f);
 			}
-			else if (obj == "sfx_peck")
+			else if (eventName == "sfx_peck")
 			{
 				AudioHandler.PlayPositionalSoundFX("bm_mk2_peck", CurGlobalCenter, 0f);
 			}
-			else if (obj == "sfx_scratch")
+			else if (eventName == "sfx_scratch")
 			{
 			}
-			else if (obj == "sfx_screech")
+			else if (eventName == "sfx_screech")
 			{
 				AudioHandler.PlayPositionalSoundFX("bm_mk2_damage_screech", CurGlobalCenter, 0f);
 			}
-			else if (obj == "advanced_peck_explosion")
+			else if (eventName == "advanced_peck_explosion")
 			{
 				// Only the first matching point is used, because of the break, so each event
 				// causes one explosion even when both point names are present.
@@ -624,7 +624,7 @@ namespace SignsOfLife.Entities
 				}
 				
 			}
-			else if (obj == "emit_projectile")
+			else if (eventName == "emit_projectile")
 			{
 				Vector2 emitPos = GetSpriterGlobalBonePosition("bm_mk2_headTurret");
 				Vector2 impulse;
@@ -648,7 +648,7 @@ namespace SignsOfLife.Entities
 
 				AudioHandler.PlayPositionalSoundFX("bm_mk2_fire_bounceProjectile", emitPos, 0f);
 			}
-			else if (obj == "EVT|fireBigBall")
+			else if (eventName == "EVT|fireBigBall")
 			{
 				// The bomb uses the last anchor rotation cached by UpdateAll, so it must fire
 				// while a bomb action is still current or the position and rotation are stale.
@@ -664,10 +664,10 @@ namespace SignsOfLife.Entities
 				bomb.HarmsOwner = false;
 				EntityHandler.AddTopProjectile(_map, bomb);
 			}
-			base._animator_EventTriggered(obj);
+			base._animator_EventTriggered(eventName);
 		}
 
-		protected override void _animator_AnimationFinished(string obj)
+		protected override void _animator_AnimationFinished(string animationName)
 		{
 			var loop = false;
 			if (_animator.CurrentAnimation.Looping)
@@ -676,32 +676,32 @@ namespace SignsOfLife.Entities
 			}
 			if (!loop)
 			{
-				System.Console.WriteLine(obj + " Finished");
+				System.Console.WriteLine(animationName + " Finished");
 			}
 			// The persistent animation is resumed before any per-animation handling, so a handler
 			// that calls Play here overrides it for that finish.
 			ContinuePersistentAnimation();
-			if (obj == _peckAnimationString)
+			if (animationName == _peckAnimationString)
 			{
 				// Setting fn equal to fm lets the next AI tick act immediately after a peck
 				// instead of waiting out the action timer.
 				fn = fm;
 			}
-			else if (obj == "open_vent_head")
+			else if (animationName == "open_vent_head")
 			{
 				ApplyCharMap("head_plates_hidden");
 			}
-			else if (obj == "open_vent_tail")
+			else if (animationName == "open_vent_tail")
 			{
 				ApplyCharMap("tail_plates_hidden");
 			}
-			else if (obj == "open_vent_chest")
+			else if (animationName == "open_vent_chest")
 			{
 				ApplyCharMap("chest_plates_hidden");
 				PlayPersistentAnimation("charge_buildUp", _defaultTransitionTime * 1000);
 				AudioHandler.PlayPositionalSoundFX("bm_mk2_bigBall_chargeUp", CurGlobalCenter, 0f);
 			}
-			else if (obj == "charge_release")
+			else if (animationName == "charge_release")
 			{
 				RemoveCharMap("chest_plates_hidden");
 				// Releasing the charge reverses the vent-opening sequence: the plates are
@@ -709,13 +709,13 @@ namespace SignsOfLife.Entities
 				// un-exposed and its collision bones reset.
 				_animator.Play("close_vent_chest");
 			}
-			else if (obj == "close_vent_chest")
+			else if (animationName == "close_vent_chest")
 			{
 				_chestVentExposed = false;
 				SetIgnoreCollisionBoneState();
 				_animator.Play("roost");
 			}
-			else if (obj == "jump_jet")
+			else if (animationName == "jump_jet")
 			{
 				PerformAction(LivingEntityAction.HOVER, 1000, 1000);
 			}
@@ -723,20 +723,20 @@ namespace SignsOfLife.Entities
 		#endregion
 
 		#region Turret Animations
-		protected void _turretAnimator_EventTriggered(string obj)
+		protected void _turretAnimator_EventTriggered(string eventName)
 		{
 			if (_additionalAnimator_Turret.Animator.NextAnimation != null)
 			{
 				return;
 			}
 
-			System.Console.WriteLine("Event Happened: " + obj);
+			System.Console.WriteLine("Event Happened: " + eventName);
 
 			//EVT|PFX|INST|UND_LGT|bm_mk2_wingLaserCharge1
-			if (obj.Length >= 4 && (obj.Substring(0, 4).ToUpper() == "EVT|"))
+			if (eventName.Length >= 4 && (eventName.Substring(0, 4).ToUpper() == "EVT|"))
 			{
 				var sep = "|";
-				string[] arr1 = obj.Split(sep[0]);
+				string[] arr1 = eventName.Split(sep[0]);
 				if (arr1.Length >= 2 && arr1[1].ToUpper() == "PFX")
 				{
 					if (arr1.Length >= 3 && arr1[2].ToUpper() == "INST")
@@ -775,9 +775,9 @@ namespace SignsOfLife.Entities
 			}
 		}
 
-		protected void _turretAnimator_AnimationComplete(string obj)
+		protected void _turretAnimator_AnimationComplete(string animationName)
 		{
-			if (obj == "chargeUp")
+			if (animationName == "chargeUp")
 			{
 				_additionalAnimator_Turret.Animator.Play("fire");
 
@@ -787,7 +787,7 @@ namespace SignsOfLife.Entities
 				// the laser, which lets it fade out.
 				_laserTimeRemainingMS = 125;
 			}
-			else if (obj == "fire")
+			else if (animationName == "fire")
 			{
 				_additionalAnimator_Turret.Animator.Play("idle");
 			}

@@ -47,13 +47,13 @@ namespace SignsOfLife.Entities
             this.PerformAction(LivingEntityAction.RETRACTED, -1, -1);
         }
 
-        protected override void _animator_AnimationFinished(string obj)
+        protected override void _animator_AnimationFinished(string animationName)
         {
-            if (obj == "deploy")
+            if (animationName == "deploy")
             {
                 this.PerformAction(LivingEntityAction.DEPLOYED, -1, -1);
             }
-            else if (obj == "spit_upward" || obj == "spit_downward" || obj == "spit_forward")
+            else if (animationName == "spit_upward" || animationName == "spit_downward" || animationName == "spit_forward")
             {
                 // Counted when the spit animation ends, not when the seed spawns. A spit
                 // interrupted before finishing does not use up a seed.
@@ -67,21 +67,21 @@ namespace SignsOfLife.Entities
                     this.PerformAction(LivingEntityAction.DEPLOYED, -1, -1);
                 }
             }
-            else if (obj == "flinch")
+            else if (animationName == "flinch")
             {
                 this.ContinuePersistentAnimation();
             }
-            else if (obj == "retract")
+            else if (animationName == "retract")
             {
                 this.PerformAction(LivingEntityAction.RETRACTED, -1, -1);
             }
         }
 
-        protected override void _animator_EventTriggered(string obj)
+        protected override void _animator_EventTriggered(string eventName)
         {
-            base._animator_EventTriggered(obj);
+            base._animator_EventTriggered(eventName);
 
-            if (obj == "sfx_spit")
+            if (eventName == "sfx_spit")
             {
                 AudioHandler.PlayPositionalSoundFX("podfruit_turret_spit", this.CurGlobalCenter, 0.0f);
                 // Only the host creates the seed item, so clients do not spawn duplicates. The
@@ -113,7 +113,7 @@ namespace SignsOfLife.Entities
                     }
                 }
             }
-            else if (obj == "sfx_deploy")
+            else if (eventName == "sfx_deploy")
             {
                 AudioHandler.PlayPositionalSoundFX("podfruit_deploy", this.CurGlobalCenter, 0.0f);
             }

@@ -71,9 +71,9 @@ namespace SignsOfLife.Entities
             PerformAction(LivingEntityAction.IDLE);
         }
 
-        protected override void _animator_AnimationFinished(string obj)
+        protected override void _animator_AnimationFinished(string animationName)
         {
-            if (obj == "flinch")
+            if (animationName == "flinch")
             {
                 ContinuePersistentAnimation();
             }
@@ -81,16 +81,16 @@ namespace SignsOfLife.Entities
             // When the wind-up animation ends, the action timer is forced to its full duration.
             // The angry AI then reaches its decision block on the next update and turns PREP_RUN
             // into RUN at once, rather than waiting out the 1500 ms prep.
-            if (obj == "prep_run")
+            if (animationName == "prep_run")
             {
                 _actionTime = _actionDuration;
             }
         }
 
-        protected override void _animator_EventTriggered(string obj)
+        protected override void _animator_EventTriggered(string eventName)
         {
-            base._animator_EventTriggered(obj);
-            if (obj == "sfx_heavyImpact")
+            base._animator_EventTriggered(eventName);
+            if (eventName == "sfx_heavyImpact")
             {
                 PlaySoundEffect("heavyImpact", 1.0f, minDist: 2500);
                 ShakeScreen(8, 2000);

@@ -93,7 +93,7 @@ namespace SignsOfLife.Entities
 
 		#region Tendril Animations
 
-		protected void _leftTendril_EventTriggered(string obj)
+		protected void _leftTendril_EventTriggered(string eventName)
 		{
 			// Events are ignored while the tendril is blending into another animation, so a
 			// transition out of "whip" or "slap" cannot spawn a second projectile or replay a
@@ -101,7 +101,7 @@ namespace SignsOfLife.Entities
 			if (_leftTendril.Animator.NextAnimation != null)
 				return;
 
-			if (obj == "EVT|spawn_projectile")
+			if (eventName == "EVT|spawn_projectile")
 			{
 				// Only the host creates the projectile; it is added through the server-only path.
 				if (NetworkUtils.IsHost)
@@ -122,24 +122,24 @@ namespace SignsOfLife.Entities
 				}
 			}
 
-			else if (obj == "sfx_whip")
+			else if (eventName == "sfx_whip")
 			{
 				AudioHandler.PlayPositionalSoundFX("parasite_whip", CurGlobalCenter, 0f);
 				return;
 
 			}
 
-			else if (obj == "sfx_whipCrack")
+			else if (eventName == "sfx_whipCrack")
 			{
 				AudioHandler.PlayPositionalSoundFX("parasite_whipCrack", CurGlobalCenter, 0f);
 				return;
 			}
 		}
 
-		protected void _leftTendril_AnimationComplete(string obj)
+		protected void _leftTendril_AnimationComplete(string animationName)
 		{
 			// "whip" and "slap" are one-shot motions that ease back to idle over 250 ms.
-			if (obj == "whip" || obj == "slap")
+			if (animationName == "whip" || animationName == "slap")
 			{
 				_leftTendril.Animator.Transition("idle", 250f);
 				return;
@@ -148,24 +148,24 @@ namespace SignsOfLife.Entities
 
 		#endregion
 
-		protected override void _animator_AnimationFinished(string obj)
+		protected override void _animator_AnimationFinished(string animationName)
 		{
-			if (obj == "flinch")
+			if (animationName == "flinch")
 			{
 				ContinuePersistentAnimation();
 				return;
 			}
 
-			if (obj == "attack")
+			if (animationName == "attack")
 			{	
 				PlayPersistentAnimation("idle", 250f);
 				return;
 			}
 		}
 
-		protected override void _animator_EventTriggered(string obj)
+		protected override void _animator_EventTriggered(string eventName)
 		{
-			base._animator_EventTriggered(obj);
+			base._animator_EventTriggered(eventName);
 		}
 
 		public override void Update(GameTime gameTime, Map map)

@@ -256,8 +256,8 @@ namespace SignsOfLife.Entities {
         /// The retract animation ends the totem's life. The flinch, emerge and single_action
         /// animations all return it to idle.
         /// </summary>
-        protected override void _animator_AnimationFinished(string obj) {
-            switch (obj) {
+        protected override void _animator_AnimationFinished(string animationName) {
+            switch (animationName) {
                 case "flinch":
                     PerformAction(LivingEntityAction.IDLE, 500, 500);
                     break;
@@ -273,8 +273,8 @@ namespace SignsOfLife.Entities {
             }
         }
 
-        protected override void _animator_EventTriggered(string obj) {
-            base._animator_EventTriggered(obj);
+        protected override void _animator_EventTriggered(string eventName) {
+            base._animator_EventTriggered(eventName);
         }
 
         /// <summary>

@@ -41,22 +41,22 @@ namespace SignsOfLife.Entities
             base.PerformAction(LivingEntityAction.IDLE);
         }
 
-        protected override void _animator_AnimationFinished(string obj)
+        protected override void _animator_AnimationFinished(string animationName)
         {
             // After a one-shot flinch, resume whatever persistent animation was playing before it.
-            if (obj == "flinch")
+            if (animationName == "flinch")
             {
                 ContinuePersistentAnimation();
             }
         }
 
 
-        protected override void _animator_EventTriggered(string obj)
+        protected override void _animator_EventTriggered(string eventName)
         {
-            base._animator_EventTriggered(obj);
+            base._animator_EventTriggered(eventName);
             // The animation fires this event at the moment of impact, so sound and screen shake
             // line up with the blow.
-            if (obj == "sfx_heavyImpact")
+            if (eventName == "sfx_heavyImpact")
             {
                 PlaySoundEffect("heavyImpact", 1.0f, 0, 2500);
                 ShakeScreen(8, 2000, 1500);

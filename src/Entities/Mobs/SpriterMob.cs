@@ -206,9 +206,9 @@ namespace SignsOfLife.Entities.Mobs
         }
 
         /// <summary>The end of a once-played animation leads back as PlayAnimationOnce set up.</summary>
-        protected virtual void _animator_AnimationFinished(string obj)
+        protected virtual void _animator_AnimationFinished(string animationName)
         {
-            if (_onceAnimation == null || obj != _onceAnimation)
+            if (_onceAnimation == null || animationName != _onceAnimation)
                 return;
             _onceAnimation = null;
 
@@ -228,19 +228,19 @@ namespace SignsOfLife.Entities.Mobs
         /// Spriter events: hit boxes on and off, and "EVT|PFX|INST|depth|name" particle bursts
         /// from the point or sprite of that name.
         /// </summary>
-        protected virtual void _animator_EventTriggered(string obj)
+        protected virtual void _animator_EventTriggered(string eventName)
         {
-            if (obj == "enableCollisions")
+            if (eventName == "enableCollisions")
             {
                 _collisionsEnabled = true;
             }
-            else if (obj == "disableCollisions")
+            else if (eventName == "disableCollisions")
             {
                 _collisionsEnabled = false;
             }
-            else if (obj.StartsWith("EVT|PFX|INST|"))
+            else if (eventName.StartsWith("EVT|PFX|INST|"))
             {
-                string[] parts = obj.Split('|');
+                string[] parts = eventName.Split('|');
                 if (parts.Length >= 5)
                 {
                     string effectName = parts[4];

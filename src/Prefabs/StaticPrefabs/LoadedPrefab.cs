@@ -1026,15 +1026,15 @@ namespace SignsOfLife.Prefabs.StaticPrefabs {
 		}
 
 		//Animator
-		protected virtual void _animator_EventTriggered(string obj) {
+		protected virtual void _animator_EventTriggered(string eventName) {
 			if (Func_EventTriggered!=null) {
-				Func_EventTriggered.Call(this._luaTable,obj);
+				Func_EventTriggered.Call(this._luaTable,eventName);
 			}
 		}
 
-		protected virtual void _animator_AnimationFinished(string obj) {
+		protected virtual void _animator_AnimationFinished(string animationName) {
 			if (Func_AnimationComplete!=null) {
-				Func_AnimationComplete.Call(this._luaTable,obj);
+				Func_AnimationComplete.Call(this._luaTable,animationName);
 			}
 		}
 

@@ -39,15 +39,15 @@ namespace SignsOfLife.Prefabs.StaticPrefabs
 
 		#endregion CONSTRUCTORS
 
-        protected override void _animator_EventTriggered(string obj)
+        protected override void _animator_EventTriggered(string eventName)
         {
         }
 
-        protected override void _animator_AnimationFinished(string obj)
+        protected override void _animator_AnimationFinished(string animationName)
         {
             // Only the end of "homeward" marks the prefab dead; "idle" finishing leaves it in
             // place.
-            if (obj == "homeward") _isDead = true;
+            if (animationName == "homeward") _isDead = true;
         }
 
         public override void Update(GameTime gameTime)
