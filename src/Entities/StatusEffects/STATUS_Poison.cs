@@ -26,7 +26,7 @@ namespace SignsOfLife.Entities.StatusEffects
         {
             // Intensity is damage per second: at 60 frames per second with Intensity 6, each frame
             // gives 0.1 before resistance.
-            float damage = (float)(gameTime.ElapsedGameTime.TotalMilliseconds / (double)1000.0) * Intensity;
+            float damage = (float)(gameTime.ElapsedGameTime.TotalMilliseconds / 1000.0) * Intensity;
             // A resistance of 1 or more gives zero or negative damage, which the check below
             // skips.
             damage *= 1.0f - AffectedLivingEntity.LivingEntityStatusEffects.PoisonResistPercent;

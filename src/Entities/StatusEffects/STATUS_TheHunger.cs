@@ -23,7 +23,7 @@ namespace SignsOfLife.Entities.StatusEffects
             {
                 // At 60 frames per second, Intensity 0.01 removes about 0.000167 each frame;
                 // non-player entities are unaffected.
-                playerEntity.FullnessPercent -= (float)(gameTime.ElapsedGameTime.TotalMilliseconds / (double)1000.0) * Intensity;
+                playerEntity.FullnessPercent -= (float)(gameTime.ElapsedGameTime.TotalMilliseconds / 1000.0) * Intensity;
 
                 if (playerEntity.FullnessPercent <= 0.0f)
                     playerEntity.FullnessPercent = 0.0f;

@@ -19,7 +19,7 @@ namespace SignsOfLife.Entities.StatusEffects
             base.ApplyEffect(gameTime);
 
             // Intensity is energy per minute: Intensity 60 gives 1 per second.
-            ChargeAlienEnergy(AffectedLivingEntity, (float)(gameTime.ElapsedGameTime.TotalMilliseconds / (double)1000.0) / 60.0f * Intensity);
+            ChargeAlienEnergy(AffectedLivingEntity, (float)(gameTime.ElapsedGameTime.TotalMilliseconds / 1000.0) / 60.0f * Intensity);
 
             if (!AffectedLivingEntity.DisplayingStatusEffectTypes.Contains(EffectType))
             {

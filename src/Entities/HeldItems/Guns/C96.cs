@@ -92,7 +92,7 @@ namespace SignsOfLife.Entities.HeldItems.Guns
                 float particleRotation = (float)Utils.GeomUtils.DegreeToRadian((float)(Utils.MathUtils.random.NextDouble() * spreadMax) - spreadMax / 2f);
 
                 MuzzleFlashParticle muzzleFlashParticle = new MuzzleFlashParticle(bulletSpawnLocation, baseRotation + particleRotation,
-                    new Vector2((float)0.5, (float)0.5f), 75);
+                    new Vector2(0.5f, 0.5f), 75);
                 // Runs once per particle, adding a light at the muzzle each time.
                 map.NaiveLightRadiusDynamic(bulletSpawnLocation, 5);
                 muzzleFlashParticle.Color = Color.Orange;

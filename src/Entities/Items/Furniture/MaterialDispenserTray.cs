@@ -68,7 +68,7 @@ namespace SignsOfLife.Entities.Items.Furniture
                 InventoryItem currentItem = _hoveringItems[i];
                 // An item stays held while in the world with its center inside a box from 128 px
                 // above the tray down to its bottom. Otherwise it is dropped from all four lists.
-                if (currentItem.IsInWorld && GeomUtils.IsWithinBounds(currentItem.CurGlobalCenter.X, currentItem.CurGlobalCenter.Y, new Rectangle((int)X, (int)Y - (int)128, Width, Height + (int)128)))
+                if (currentItem.IsInWorld && GeomUtils.IsWithinBounds(currentItem.CurGlobalCenter.X, currentItem.CurGlobalCenter.Y, new Rectangle((int)X, (int)Y - 128, Width, Height + 128)))
                 {
                     float curStateOffset = _hoveringOffsets[i];
                     bool curState = _hoveringStates[i];

@@ -527,11 +527,11 @@ namespace SignsOfLife.Entities.NPCs.Aliens
         {
             if (Target.CurGlobalCenter.X < CurGlobalCenter.X)
             {
-                this.PerformAction(LivingEntityAction.LIGHT_MELEE_LEFT, (int)900, (int)900);
+                this.PerformAction(LivingEntityAction.LIGHT_MELEE_LEFT, 900, 900);
             }
             else
             {
-                this.PerformAction(LivingEntityAction.LIGHT_MELEE_RIGHT, (int)900, (int)900);
+                this.PerformAction(LivingEntityAction.LIGHT_MELEE_RIGHT, 900, 900);
             }
         }
 
