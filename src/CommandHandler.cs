@@ -735,15 +735,15 @@ namespace SignsOfLife
             {
                 // Marks every mob in every chunk of the map as dead, not just the nearby ones.
                 Chunk[,] chunks = SpaceGame._playerEntity._map._chunks;
-                int maxX = (int)chunks.GetUpperBound(0);
-                int maxY = (int)chunks.GetUpperBound(1);
+                int maxX = chunks.GetUpperBound(0);
+                int maxY = chunks.GetUpperBound(1);
                 // Despite its name, minY indexes dimension 0 and is bounded by maxX, the upper
                 // bound of dimension 0. The inner counter minX runs over dimension 1. The names
                 // are swapped, but every chunk is still visited exactly once.
-                int minY = (int)chunks.GetLowerBound(0);
+                int minY = chunks.GetLowerBound(0);
                 while (minY <= maxX)
                 {
-                    int minX = (int)chunks.GetLowerBound(1);
+                    int minX = chunks.GetLowerBound(1);
                     while (minX <= maxY)
                     {
                         foreach (LivingEntity mob in chunks[minY, minX].Mobs)

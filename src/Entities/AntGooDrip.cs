@@ -40,7 +40,7 @@ namespace SignsOfLife.Entities
             MinDamage = 0;
             MaxDamage = 0;
 
-            _texture = (Texture2D)ContentHandler.GetTexture(_texturePath);
+            _texture = ContentHandler.GetTexture(_texturePath);
             _spriteBounds = ContentHandler.GetCompiledRectangle(_textureMapPath, _textureName);
 
             _pIDDrip = ParticleHandler.GetNextParticleID();
@@ -58,7 +58,7 @@ namespace SignsOfLife.Entities
             MinDamage = 0;
             MaxDamage = 0;
 
-            _texture = (Texture2D)ContentHandler.GetTexture(_texturePath);
+            _texture = ContentHandler.GetTexture(_texturePath);
             _spriteBounds = ContentHandler.GetCompiledRectangle(_textureMapPath, _textureName);
 
             _pIDDrip = ParticleHandler.GetNextParticleID();

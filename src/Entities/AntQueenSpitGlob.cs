@@ -39,7 +39,7 @@ namespace SignsOfLife.Entities
             MinDamage = 15;
             MaxDamage = 15;
 
-            _texture = (Texture2D)ContentHandler.GetTexture(_texturePath);
+            _texture = ContentHandler.GetTexture(_texturePath);
             _spriteBounds = ContentHandler.GetCompiledRectangle(_textureMapPath, _textureName);
 
             _pIDSpit = ParticleHandler.GetNextParticleID();
@@ -59,7 +59,7 @@ namespace SignsOfLife.Entities
             MinDamage = 15;
             MaxDamage = 15;
 
-            _texture = (Texture2D)ContentHandler.GetTexture(_texturePath);
+            _texture = ContentHandler.GetTexture(_texturePath);
             _spriteBounds = ContentHandler.GetCompiledRectangle(_textureMapPath, _textureName);
 
             _pIDSpit = ParticleHandler.GetNextParticleID();

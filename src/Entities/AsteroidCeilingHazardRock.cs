@@ -47,7 +47,7 @@ namespace SignsOfLife.Entities
             MinDamage = 1;
             MaxDamage = 1;
 
-            _texture = (Texture2D)ContentHandler.GetTexture(_texturePath);
+            _texture = ContentHandler.GetTexture(_texturePath);
             // Picks one of three boulder sprites at random; Next(Count) never returns Count.
             _spriteBounds = ContentHandler.GetCompiledRectangle(_textureMapPath, _rockSpriteNames[MathUtils.random.Next(_rockSpriteNames.Count)]);
 

@@ -36,7 +36,7 @@ namespace SignsOfLife.Entities
             MinDamage = 0;
             MaxDamage = 0;
 
-            _texture = (Texture2D)ContentHandler.GetTexture(_texturePath);
+            _texture = ContentHandler.GetTexture(_texturePath);
             _spriteBounds = ContentHandler.GetCompiledRectangle(_textureMapPath, _textureName);
 
             ProjectileMaterial = ProjectileMaterial.ROCK;

@@ -35,7 +35,7 @@ namespace SignsOfLife.Entities {
         : base(_name, x, y, width, height, owner, null, gunDamageModifier) {
             _shotType = shotType;
 
-            _projectileTexture = (Texture2D)ContentHandler.GetTexture(_texturePath);
+            _projectileTexture = ContentHandler.GetTexture(_texturePath);
             _projectileBounds = ContentHandler.GetItemTextureBounds(_textureName);
 
             _speed = 80;

@@ -32,7 +32,7 @@ namespace SignsOfLife.Entities
         public GaussSlug(float x, float y, int width, int height, float rotation, DynamicEntity owner, float gunDamageModifier = 1.0f)
         : base(_name, x, y, width, height, owner, null, gunDamageModifier)
         {
-            _projectileTexture = (Texture2D)ContentHandler.GetTexture(_texturePath);
+            _projectileTexture = ContentHandler.GetTexture(_texturePath);
             _projectileBounds = ContentHandler.GetItemTextureBounds(_textureName);
 
             _speed = 120;
@@ -62,7 +62,7 @@ namespace SignsOfLife.Entities
         public GaussSlug(float x, float y, int width, int height, Vector2 velocity, DynamicEntity owner, float gunDamageModifier = 1.0f)
             : base(_name, x, y, width, height, owner, null, gunDamageModifier)
         {
-            _projectileTexture = (Texture2D)ContentHandler.GetTexture(_texturePath);
+            _projectileTexture = ContentHandler.GetTexture(_texturePath);
             _projectileBounds = ContentHandler.GetItemTextureBounds(_textureName);
 
             Velocity = velocity;

@@ -103,7 +103,7 @@ namespace SignsOfLife.Entities
 
             // The light is added before the Dying check, so a corpse keeps lighting its
             // surroundings while it lies there.
-            map.NaiveLightRadiusDynamic((Vector2)CurGlobalCenter, 6);
+            map.NaiveLightRadiusDynamic(CurGlobalCenter, 6);
 
             if (Dying)
                 return;

@@ -80,15 +80,15 @@ namespace SignsOfLife.Entities
             // TimeSpan, so a frame of one second or longer counts as less than its full length
             // here; cooldowns may also go below zero, and any value at or under zero counts as
             // ready.
-            _rustleSpawnCooldown -= (int)gameTime.ElapsedGameTime.Milliseconds;
+            _rustleSpawnCooldown -= gameTime.ElapsedGameTime.Milliseconds;
          }
 
          if (_strongRustleSpawnCooldown > 0)
          {
-            _strongRustleSpawnCooldown -= (int)gameTime.ElapsedGameTime.Milliseconds;
+            _strongRustleSpawnCooldown -= gameTime.ElapsedGameTime.Milliseconds;
          }
 
-         _curTimeTillCheckMobs += (int)gameTime.ElapsedGameTime.Milliseconds;
+         _curTimeTillCheckMobs += gameTime.ElapsedGameTime.Milliseconds;
          if (_curTimeTillCheckMobs >= _maxTimeTillCheckMobs)
          {
             _curTimeTillCheckMobs = 0;
@@ -120,7 +120,7 @@ namespace SignsOfLife.Entities
             }
          }
 
-         _curTimeTillCheckPlayers += (int)gameTime.ElapsedGameTime.Milliseconds;
+         _curTimeTillCheckPlayers += gameTime.ElapsedGameTime.Milliseconds;
          if (_curTimeTillCheckPlayers >= _maxTimeTillCheckPlayers)
          {
             _curTimeTillCheckPlayers = 0;

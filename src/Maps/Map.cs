@@ -215,7 +215,7 @@ namespace SignsOfLife.Maps
         private float _alienPodSpawnChance = 1f;
         public double _deviceMessageDelay = 4000;
         private const int TILE_SIZE = 32;
-        public const int TILE_WIDTH = (int) TILE_SIZE, TILE_HEIGHT = (int) TILE_SIZE;
+        public const int TILE_WIDTH = TILE_SIZE, TILE_HEIGHT = TILE_SIZE;
         /// <summary>
         /// A chunk in pixels is CHUNK_TILE_WIDTH times TILE_WIDTH, so 64 * 32 = 2048. These values
         /// have to change together.

@@ -54,8 +54,8 @@ namespace SignsOfLife.UI
           
             // Milliseconds is only the milliseconds part of the elapsed time, so a frame lasting a
             // second or more adds only that remainder.
-            _curTime += (float)(gameTime.ElapsedGameTime.Milliseconds / 1000f);
-            _deathTime += (float)(gameTime.ElapsedGameTime.Milliseconds / 1000f);
+            _curTime += gameTime.ElapsedGameTime.Milliseconds / 1000f;
+            _deathTime += gameTime.ElapsedGameTime.Milliseconds / 1000f;
 
             if (_deathTime > _lifetime)
             {

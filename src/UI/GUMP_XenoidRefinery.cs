@@ -153,8 +153,8 @@ namespace SignsOfLife.UI {
 								InventoryItem refineResult3 = InventoryItemHandler.GetNewItemByItemType(outputType);
 
 								refineResult3.Amount = refineResult3Count;
-								refineResult3.LocalX = MathUtils.random.Next(_resultSC.Bounds.X, _resultSC.Bounds.X + _resultSC.Bounds.Width - (int)refineResult3.Width);
-								refineResult3.LocalY = MathUtils.random.Next(_resultSC.Bounds.Y, _resultSC.Bounds.Y + _resultSC.Bounds.Height - (int)refineResult3.Height);
+								refineResult3.LocalX = MathUtils.random.Next(_resultSC.Bounds.X, _resultSC.Bounds.X + _resultSC.Bounds.Width - refineResult3.Width);
+								refineResult3.LocalY = MathUtils.random.Next(_resultSC.Bounds.Y, _resultSC.Bounds.Y + _resultSC.Bounds.Height - refineResult3.Height);
 
 								AddItem(refineResult3);
 							}
@@ -163,8 +163,8 @@ namespace SignsOfLife.UI {
 								InventoryItem lastRawItem = InventoryItemHandler.GetNewItemByItemType(_lastRawType);
 
 								lastRawItem.Amount = changeCount;
-								lastRawItem.LocalX = MathUtils.random.Next(_resultSC.Bounds.X, _resultSC.Bounds.X + _resultSC.Bounds.Width - (int)lastRawItem.Width);
-								lastRawItem.LocalY = MathUtils.random.Next(_resultSC.Bounds.Y, _resultSC.Bounds.Y + _resultSC.Bounds.Height - (int)lastRawItem.Height);
+								lastRawItem.LocalX = MathUtils.random.Next(_resultSC.Bounds.X, _resultSC.Bounds.X + _resultSC.Bounds.Width - lastRawItem.Width);
+								lastRawItem.LocalY = MathUtils.random.Next(_resultSC.Bounds.Y, _resultSC.Bounds.Y + _resultSC.Bounds.Height - lastRawItem.Height);
 
 								AddItem(lastRawItem);
 							}
@@ -325,22 +325,22 @@ namespace SignsOfLife.UI {
 								}
 
 								InventoryItem newItem0 = InventoryItemHandler.GetNewItemByItemType(itemType);
-								newItem0.LocalX = (_material0SC.Bounds.X + (_material0SC.Bounds.Width / 2)) - (int)newItem0.Width / 2;
-								newItem0.LocalY = (_material0SC.Bounds.Y + (_material0SC.Bounds.Height / 2)) - (int)newItem0.Height / 2;
+								newItem0.LocalX = (_material0SC.Bounds.X + (_material0SC.Bounds.Width / 2)) - newItem0.Width / 2;
+								newItem0.LocalY = (_material0SC.Bounds.Y + (_material0SC.Bounds.Height / 2)) - newItem0.Height / 2;
 								newItem0.Amount = amountToMake;
 
 								AddItem(newItem0);
 
 								InventoryItem newItem1 = InventoryItemHandler.GetNewItemByItemType(itemType);
-								newItem1.LocalX = (_material1SC.Bounds.X + (_material1SC.Bounds.Width / 2)) - (int)newItem1.Width / 2;
-								newItem1.LocalY = (_material1SC.Bounds.Y + (_material1SC.Bounds.Height / 2)) - (int)newItem1.Height / 2;
+								newItem1.LocalX = (_material1SC.Bounds.X + (_material1SC.Bounds.Width / 2)) - newItem1.Width / 2;
+								newItem1.LocalY = (_material1SC.Bounds.Y + (_material1SC.Bounds.Height / 2)) - newItem1.Height / 2;
 								newItem1.Amount = (amountToMake) + leftOver;
 
 								AddItem(newItem1);
 
 								InventoryItem newItem2 = InventoryItemHandler.GetNewItemByItemType(itemType);
-								newItem2.LocalX = (_material2SC.Bounds.X + (_material2SC.Bounds.Width / 2)) - (int)newItem2.Width / 2;
-								newItem2.LocalY = (_material2SC.Bounds.Y + (_material2SC.Bounds.Height / 2)) - (int)newItem2.Height / 2;
+								newItem2.LocalX = (_material2SC.Bounds.X + (_material2SC.Bounds.Width / 2)) - newItem2.Width / 2;
+								newItem2.LocalY = (_material2SC.Bounds.Y + (_material2SC.Bounds.Height / 2)) - newItem2.Height / 2;
 								newItem2.Amount = amountToMake;
 
 								AddItem(newItem2);
@@ -400,7 +400,7 @@ namespace SignsOfLife.UI {
 			}
 
 			//need to scissor the output
-			Rectangle screenBounds = new Rectangle(0, 0, (int)SpaceGame.SCREEN_WIDTH, (int)SpaceGame.SCREEN_HEIGHT);
+			Rectangle screenBounds = new Rectangle(0, 0, SpaceGame.SCREEN_WIDTH, SpaceGame.SCREEN_HEIGHT);
 			Rectangle subContainerScreenBounds = new Rectangle((int)(X + _resultSC.Bounds.X), (int)(Y + _resultSC.Bounds.Y), _resultSC.Bounds.Width, _resultSC.Bounds.Height);
 			// The scissor is intersected with the screen because a scissor rectangle outside the
 			// viewport is invalid once the panel is dragged partly off-screen.
@@ -612,7 +612,7 @@ namespace SignsOfLife.UI {
 			foreach (SubContainer sc in _itemSubContainers) {
 				// The item centre is tested against the socket bounds grown by half the item size,
 				// so an item dropped near a socket's edge still snaps into it.
-				if (IsWithinBounds(item.LocalX + item.Width / 2, item.LocalY + item.Height / 2, new Rectangle(sc.Bounds.X - (int)item.Width / 2, sc.Bounds.Y - (int)item.Height / 2, sc.Bounds.Width + (int)item.Width / 2, +sc.Bounds.Height + (int)item.Height / 2))) {
+				if (IsWithinBounds(item.LocalX + item.Width / 2, item.LocalY + item.Height / 2, new Rectangle(sc.Bounds.X - item.Width / 2, sc.Bounds.Y - item.Height / 2, sc.Bounds.Width + item.Width / 2, +sc.Bounds.Height + item.Height / 2))) {
 					MoveWithinBounds(item, sc.Bounds, sc);
 					return;
 				}

@@ -47,7 +47,7 @@ namespace SignsOfLife.UI
             // Centres the label on the point (41, 41) from the slot origin, truncated to whole
             // pixels.
             _labelPosition = new Vector2(position.X + (int)(41 - _labelBounds.X / 2.0f), position.Y + (int)(41 - _labelBounds.Y / 2.0f));
-            _itemDrawPosition = new Vector2(position.X + (int)(24), position.Y + (int)(24));
+            _itemDrawPosition = new Vector2(position.X + 24, position.Y + 24);
             _index = index;
         }
 

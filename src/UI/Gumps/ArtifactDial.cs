@@ -78,7 +78,7 @@ namespace SignsOfLife.UI.Gumps {
                     // Input only counts inside a circle of radius half the sprite width, and only
                     // when the parent element is topmost at the cursor. This keeps overlapping UI
                     // from spinning the dial.
-                    if (Utils.GeomUtils.isWithin(GameInput._currentMouseState.X, GameInput._currentMouseState.Y, (float)LocalCenterPosition.X + parentX, (float)LocalCenterPosition.Y + parentY, _spriteBounds.Width / 2)
+                    if (Utils.GeomUtils.isWithin(GameInput._currentMouseState.X, GameInput._currentMouseState.Y, LocalCenterPosition.X + parentX, LocalCenterPosition.Y + parentY, _spriteBounds.Width / 2)
                         && SpaceGame._hud.getUIElementAtPoint(GameInput._currentMouseState.X, GameInput._currentMouseState.Y) == parent) {
                         if (GameInput._currentMouseState.LeftButton == ButtonState.Pressed) {
                             // Acceleration is 2 rad/s², so the dial needs one second of holding to

@@ -129,7 +129,7 @@ namespace SignsOfLife.UI.Gumps
             _swatchColors = new List<Color>();
             // 360 / 32 is 11.25, truncated to 11 by integer division, so the 32 swatches run from
             // hue 0 to 341 and never wrap back to red.
-            int hueChange = (int)(360 / (_swatchCols * _swatchRows));
+            int hueChange = 360 / (_swatchCols * _swatchRows);
             int curIndex = 0;
             for (int j = 0; j < _swatchRows; j++)
             {

@@ -208,7 +208,7 @@ namespace SignsOfLife.UI.Gumps
                     spriteBatch.Draw(SpaceGame._playerEntity.AIEntity._texture, new Vector2((int)finalBlockPosition.X, (int)finalBlockPosition.Y), SpaceGame._playerEntity.AIEntity._blueArrow, Color.White, (float)(Math.PI/2),
                             new Vector2(SpaceGame._playerEntity.AIEntity._blueArrow.Width, SpaceGame._playerEntity.AIEntity._blueArrow.Height / 2), new Vector2(1,1), SpriteEffects.None, 0);
                 } else if (direction == 1) {
-                    spriteBatch.Draw(SpaceGame._playerEntity.AIEntity._texture, new Vector2((int)finalBlockPosition.X, (int)finalBlockPosition.Y), SpaceGame._playerEntity.AIEntity._blueArrow, Color.White, (float)(0),
+                    spriteBatch.Draw(SpaceGame._playerEntity.AIEntity._texture, new Vector2((int)finalBlockPosition.X, (int)finalBlockPosition.Y), SpaceGame._playerEntity.AIEntity._blueArrow, Color.White, 0f,
                             new Vector2(SpaceGame._playerEntity.AIEntity._blueArrow.Width, SpaceGame._playerEntity.AIEntity._blueArrow.Height / 2), new Vector2(1,1), SpriteEffects.None, 0);
                 } else {
                     spriteBatch.Draw(SpaceGame._playerEntity.AIEntity._texture, finalBlockPosition, SpaceGame._playerEntity.AIEntity._POIIndicator, Color.White, 0,

@@ -51,13 +51,13 @@ namespace SignsOfLife.UI.Gumps
             if (SpaceGame._playerEntity.IsMenuOpen) {
                 // Fades at 2 units per second, so a full fade in or out takes 0.5 s regardless of
                 // frame rate.
-                _minimizeAlpha += (float)(gameTime.ElapsedGameTime.TotalMilliseconds / (double)1000) * 2;
+                _minimizeAlpha += (float)(gameTime.ElapsedGameTime.TotalMilliseconds / 1000.0) * 2;
                 if (_minimizeAlpha > 1) {
                     _minimizeAlpha = 1;
                 }
 
             } else {
-                _minimizeAlpha -= (float)(gameTime.ElapsedGameTime.TotalMilliseconds / (double)1000) * 2;
+                _minimizeAlpha -= (float)(gameTime.ElapsedGameTime.TotalMilliseconds / 1000.0) * 2;
                 if (_minimizeAlpha < 0) {
                     _minimizeAlpha = 0;
                 }
@@ -76,8 +76,8 @@ namespace SignsOfLife.UI.Gumps
             int mapSize = 174;
 
             // Block coordinates of the player, 32 pixels per block.
-            float worldCenterX = (SpaceGame._playerEntity.CurGlobalCenter.X / (float)32);
-            float worldCenterY = (SpaceGame._playerEntity.CurGlobalCenter.Y / (float)32);
+            float worldCenterX = (SpaceGame._playerEntity.CurGlobalCenter.X / 32f);
+            float worldCenterY = (SpaceGame._playerEntity.CurGlobalCenter.Y / 32f);
 
             // Zoom is forced to 1 on every draw, so whatever the camera had is reset here.
             SpaceGame._playerEntity.Minimap.GetCamera().Zoom = 1;

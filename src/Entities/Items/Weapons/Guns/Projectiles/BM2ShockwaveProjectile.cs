@@ -158,11 +158,11 @@ namespace SignsOfLife.Entities.Items.Weapons.Guns.Projectiles
                                     // 1500 ms at half. Weaker waves use the soft landing.
                                     if (_alpha < 0.5f)
                                     {
-                                        p.Stun((int)((float)3000 * _alpha), "landSoft", 0.25f);
+                                        p.Stun((int)(3000f * _alpha), "landSoft", 0.25f);
                                     }
                                     else
                                     {
-                                        p.Stun((int)((float)3000 * _alpha), "landHard", 0.25f);
+                                        p.Stun((int)(3000f * _alpha), "landHard", 0.25f);
                                     }
                                 }
                             }

@@ -56,9 +56,9 @@ namespace SignsOfLife.Entities.Items.HeldItems.Xenoid.Spells.SpellProjectiles
             // Turn by up to 10 rad/s times a random factor; at 16 ms a frame that is at most about
             // 0.16 rad.
             if (_clockwise)
-                velocityAngle = velocityAngle + (float)(gameTime.ElapsedGameTime.TotalMilliseconds / 1000f) * (float)MathUtils.random.NextDouble() * (float)(10);
+                velocityAngle = velocityAngle + (float)(gameTime.ElapsedGameTime.TotalMilliseconds / 1000f) * (float)MathUtils.random.NextDouble() * 10f;
             else
-                velocityAngle = velocityAngle - (float)(gameTime.ElapsedGameTime.TotalMilliseconds / 1000f) * (float)MathUtils.random.NextDouble() * (float)(10);
+                velocityAngle = velocityAngle - (float)(gameTime.ElapsedGameTime.TotalMilliseconds / 1000f) * (float)MathUtils.random.NextDouble() * 10f;
 
             Velocity = SignsOfLife.Utils.GeomUtils.AngleRadToVector_Good(velocityAngle) * speed;
 

@@ -74,7 +74,7 @@ namespace SignsOfLife.Entities.Items.HeldItems.Xenoid.Spells.SpellProjectiles
             }
             else
             {
-                ParticleHandler.TriggerManagedPersistent(_pID, "ParticleEffects/flame_totem_tileExplosion", _emitPosition, ParticleDepth.OVER_LIGHTING, rot - (float)MathHelper.PiOver2);
+                ParticleHandler.TriggerManagedPersistent(_pID, "ParticleEffects/flame_totem_tileExplosion", _emitPosition, ParticleDepth.OVER_LIGHTING, rot - MathHelper.PiOver2);
 
                 _activateDelayRemainingMS -= gameTime.ElapsedGameTime.TotalMilliseconds;
 
