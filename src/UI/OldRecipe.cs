@@ -77,8 +77,7 @@ namespace SignsOfLife.UI
         public int RequiresNumItem(InventoryItem item)
         {
             // Returns how many component entries share the item's name, not the amount required.
-            var num =  _componentNames.Count(name => name == item.Name);
-            return num;
+            return _componentNames.Count(name => name == item.Name);
         }
     }
 }

@@ -435,8 +435,7 @@ namespace SignsOfLife.UI
 
             // A hit only counts where the sprite pixel is not transparent, so clicks on
             // see-through areas miss this element.
-            bool pixelIsTransparent = !TextureUtils.IsPixelOnTextureTransparent(_texture, x, y);
-            return pixelIsTransparent;
+            return !TextureUtils.IsPixelOnTextureTransparent(_texture, x, y);
         }
         /// <summary>
         /// IsDead makes the sound play at most once. The sound is only for temporary, visible
