@@ -267,22 +267,18 @@ namespace SignsOfLife
             }
             finally
             {
-                // Exit must only be called when TryEnter reported the lock as taken; exiting a
+                // Exit must only be called when Enter reported the lock as taken; exiting a
                 // monitor this thread does not own throws SynchronizationLockException.
                 if (taken)
                     System.Threading.Monitor.Exit(loadLock);
                 else
-                    // We only get here if try enter timed out.
-                    // This will happen if some one is holding the load lock for more
-                    // then the try enter time out of 16ms.
-                    // In this scenario normal loading may cause content to be double loaded 
-                    // into the LoadedAssets list.
+                    // Not reached in practice: Enter waits for the lock instead of
+                    // timing out, so taken is always true by the time the try block runs.
                     base.Load<T>(assetName);
             }
 
-            // The value from the try block, or default(T) after a failure. Any second load made in
-            // the finally block is not returned, and an exception from that load is not caught
-            // here.
+            // The value from the try block, or default(T) after a failure. The lock is always
+            // taken, so the finally block makes no second load.
             return asset;
         }
     }

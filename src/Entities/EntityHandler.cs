@@ -100,8 +100,8 @@ namespace SignsOfLife.Entities
 
         public static void updateProjectiles(Map map, GameTime gameTime)
         {
-            // Beams are handled first and removed from every list, so the top-layer loop below
-            // skips them. Going backwards keeps the index valid after a Remove. A dead projectile
+            // Beams are handled first and removed from every list, so both layer loops below
+            // skip them. Going backwards keeps the index valid after a Remove. A dead projectile
             // still gets one last Update after it is disposed and removed.
             for (int i = _scifiBeamThingies.Count - 1; i >= 0; i--)
             {

@@ -103,8 +103,8 @@ namespace SignsOfLife.Entities.HeldItems.Guns
                 {
                     ReloadEnd();
                     _holdAnimationPlayer.TransitionToAnimation("hold");
-                    // The post-reload delay blocks the non-burst attack path in AllowAttack for
-                    // 200 ms after the magazine is refilled.
+                    // The post-reload delay makes the non-burst path in AllowAttack return early
+                    // for 200 ms after the magazine is refilled; that path never allows a shot.
                     _curDelayAfterReload = _delayAfterReload;
                     // Clearing the interval delay lets a burst start straight after a reload
                     // instead of waiting out the remaining gap.

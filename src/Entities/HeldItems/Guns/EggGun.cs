@@ -85,7 +85,8 @@ namespace SignsOfLife.Entities.HeldItems.Guns
             if (e.TriggerString == "animationComplete")
             {
 
-                // An empty clip after a shot goes straight into reload instead of back to hold.
+                // An empty clip after a shot goes into reload, or back to hold if the local
+                // player has no spare ammo.
                 if (_holdAnimationPlayer.CurrentAnimation == "fire")
                 {
                     if (AmmoInClip <= 0)

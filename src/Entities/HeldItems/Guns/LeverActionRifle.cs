@@ -217,8 +217,8 @@ namespace SignsOfLife.Entities.HeldItems.Guns
             {
                 return false;
             }
-            // The empty-clip reload starts from almost any state and returns false. Shots with
-            // rounds loaded go on to the chamber check below.
+            // The empty-clip reload starts unless a reload is already playing or pending, and
+            // returns false. Shots with rounds loaded go on to the chamber check below.
             if (AmmoInClip <= 0)
             {
                 if (_holdAnimationPlayer.CurrentAnimation != "reload" && _holdAnimationPlayer.TransitionAnimation != "reload")
