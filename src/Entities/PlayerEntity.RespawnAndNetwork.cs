@@ -252,7 +252,7 @@ namespace SignsOfLife.Entities
                     }
 
                     //If the respawner prefab is null, either because of an error or because no escape pod / respawner module was placed
-                    //beforehand, set it to the escape pod closest to the player.
+                    //beforehand, set it to the escape pod (or, on the starting asteroid, respawner) closest to the player.
                     if (respawnPrefab == null)
                     {
                         respawnPrefab = nearestRespawnPrefab;

@@ -106,9 +106,10 @@ namespace SignsOfLife.Entities.Items.RiggedItems
                         _animationPlayer.StartAnimation("walk", false);
                     }
                 }
-                // Runs on every deployed frame after the walk check, so the first deployed frame
-                // still sees the old velocity and starts "walk" only on the next frame; after that
-                // the spider always moves left at one unit per frame.
+                // Runs on every deployed frame that is not folding, after the walk check, so the
+                // first deployed frame still sees the old velocity and starts "walk" only on the
+                // next frame; after that the spider moves left at one unit per frame until it
+                // folds.
                 _vel.X = -1;
             }
         }

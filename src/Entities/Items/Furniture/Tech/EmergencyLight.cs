@@ -7,7 +7,8 @@ using SignsOfLife.Particles;
 namespace SignsOfLife.Entities.Items.Furniture.Tech {
     /// <summary>
     /// Placeable that switches to its lit sprite, a light source and a persistent particle effect
-    /// while the map has no power, and back to the inactive sprite when power returns.
+    /// while the map has no power, and back to the inactive sprite with no light when power
+    /// returns.
     /// </summary>
     internal class EmergencyLight : Placeable {
 
