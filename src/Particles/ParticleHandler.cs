@@ -840,7 +840,8 @@ namespace SignsOfLife.Particles
 
 		/// <summary>
 		/// This runs every 5000 ms of game time from Update. Only effects whose timers allow
-		/// disposal are removed from both the managed-ID map and the once-queue.
+		/// disposal are removed from both the managed-ID map and the once-queue; null entries
+		/// in the managed-ID map are dropped as well.
 		/// </summary>
 		private static void ManagedCleanup()
 		{

@@ -128,8 +128,8 @@ namespace SignsOfLife.UI
                         }
 
 
-                        // If no further fuel item existed, ConsumeFuel leaves _fuelRemaining at
-                        // zero or below and the recipe is not completed.
+                        // If no further fuel item existed, _fuelRemaining stays at zero, the
+                        // recipe is not completed and the catch-up stops.
                         if (_fuelRemaining > 0)
                         {
                             CompleteCurRecipe();
@@ -388,8 +388,8 @@ namespace SignsOfLife.UI
 
         /// <summary>
         /// Removes up to requiredRemoveAmount units of the given type, newest items first, and
-        /// returns the units still owed (0 when fully covered). With canGlaze set, any ingredient
-        /// of the current glaze type counts as a match too.
+        /// returns the units still owed (0 when fully covered). With canGlaze set and a glaze type
+        /// chosen (not NULL), any ingredient of that glaze type counts as a match too.
         /// </summary>
         int RemoveMaterialFromSubContainer(InventoryItemType requiredItemType, int requiredRemoveAmount, SubContainer subContainer, bool canGlaze)
         {

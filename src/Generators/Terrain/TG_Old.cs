@@ -555,10 +555,11 @@ namespace SignsOfLife.Generators.Terrain
                                     int blockers = 0;
 
                                     // Each chunk returns 1 if any deposit, tree or bush lies
-                                    // within 8 tiles of testLocation. The finaliser sums these
-                                    // into blockers, and any non-zero sum rejects the spot. Once
-                                    // Break is seen, the chunks still running report 1 rather than
-                                    // 0.
+                                    // within 8 tiles of testLocation, and otherwise passes on its
+                                    // thread's running value. The finaliser sums these into
+                                    // blockers, and any non-zero sum rejects the spot. Once Break
+                                    // is seen, a chunk that stops early passes on that value and
+                                    // one that finishes its scan reports 1.
                                     Func<Chunk, ParallelLoopState, int, int> futureReturn = delegate (Chunk chunk, ParallelLoopState State, int value)
                                     {
                                         if (State.ShouldExitCurrentIteration)
