@@ -94,6 +94,8 @@ namespace SignsOfLife.Tests
                 Click(BindableAction.PRIMARY, () => P.GetInventory().FindMatchingItem(pumpkin, true) == null);
                 Assert.Null(P.GetInventory().FindMatchingItem(pumpkin, true));
                 Assert.Equal(2, P.GetInventory().CountMatchingItemType(InventoryItemType.SEED_PUMPKIN));
+                // Its 15 s heal would outlast the test and hide later damage.
+                P.ClearStatusEffects();
             });
         }
 
