@@ -269,7 +269,9 @@ namespace SignsOfLife.Tests
                 MouseState pointer = Mouse.GetState();
                 var held = player.GetInventory().AllItemsRecursive();
                 int x = map.GetNumCols() / 2 + column;
-                while (map.IsTileOccupied(x, map.GetHighestBlock(x)) || FloraNear(map, x * 32)) x += 3;
+                // Level with both neighbours: a step beside the column lifts the player onto it.
+                while (map.IsTileOccupied(x, map.GetHighestBlock(x)) || FloraNear(map, x * 32)
+                    || map.GetHighestBlock(x - 1) != map.GetHighestBlock(x) || map.GetHighestBlock(x + 1) != map.GetHighestBlock(x)) x += 3;
                 int y = map.GetHighestBlock(x);
                 player.X = x * 32 + 16 - player.Width / 2;
                 player.Y = y * 32 - player.Height - 2;
