@@ -451,21 +451,23 @@ namespace SignsOfLife.Maps
                 }
             }
 
+            // The hologram target is cleared whenever a hologram was drawn since the last clear,
+            // or when the device has lost its contents; this runs before the holograms are
+            // rendered into it, and the previous targets are bound again for the screen pass.
+            if (_recentlyDrewHologram || Graphics.HologramRenderTarget.IsContentLost)
+            {
+                _recentlyDrewHologram = false;
+                RenderTargetBinding[] previousTargets = SpaceGame.GetGraphicsDevice().GetRenderTargets();
+                SpaceGame.GetGraphicsDevice().SetRenderTarget(Graphics.HologramRenderTarget);
+                SpaceGame.GetGraphicsDevice().Clear(Color.Transparent);
+                SpaceGame.GetGraphicsDevice().SetRenderTargets(previousTargets);
+            }
             if (visibleHolograms.Count > 0)
             {
                 foreach (HologramDecoy hologram in visibleHolograms)
                 {
                     hologram.DrawHologramToRenderTarget(spriteBatch);
                 }
-            }
-            // The hologram target is cleared whenever a hologram was drawn since the last clear,
-            // or when the device has lost its contents; this runs after the holograms are rendered
-            // into it and before they are drawn to the screen.
-            if (_recentlyDrewHologram || Graphics.HologramRenderTarget.IsContentLost)
-            {
-                _recentlyDrewHologram = false;
-                SpaceGame.GetGraphicsDevice().SetRenderTarget(Graphics.HologramRenderTarget);
-                SpaceGame.GetGraphicsDevice().Clear(Color.Transparent);
             }
             if (visibleHolograms.Count > 0)
             {
@@ -503,8 +505,8 @@ namespace SignsOfLife.Maps
                     player.DrawShaderPlayerToRenderTarget(spriteBatch);
                 }
             }
-            // Same clearing rule as for holograms: the flag set while collecting makes this call
-            // clear the target after the players have been rendered into it.
+            // The flag set while collecting makes this call clear the shared target; each player
+            // has been rendered into its own target, which this clear does not touch.
             if (_recentlyDrewShaderPlayer || Graphics.ShaderPlayerRenderTarget.IsContentLost)
             {
                 _recentlyDrewShaderPlayer = false;
