@@ -6,7 +6,9 @@ using SignsOfLife.Entities;
 using SignsOfLife.Entities.Items;
 using SignsOfLife.IO;
 using SignsOfLife.Maps;
+using SignsOfLife.Prefabs.StaticPrefabs;
 using SignsOfLife.States;
+using SignsOfLife.Tiles;
 using SignsOfLife.UI;
 using SignsOfLife.UI.Gumps;
 using SignsOfLife.XML;
@@ -193,6 +195,24 @@ namespace SignsOfLife.Tests
                 SpaceGame._map = new Map();
                 try { Assert.False(SaveHandler.TryForceSave()); }
                 finally { SpaceGame._map = saved; }
+            });
+        }
+
+        [Fact]
+        public void AFlippedAngleConduitJoinsTheSidesItIsDrawnToward()
+        {
+            _g.InWorld(() =>
+            {
+                // This build's tile data has no conduit; a bare angle piece (ID 1201) is enough.
+                if (Config.GetTileConfigData(1201) == null)
+                    Config.AddTileConfig(new TileData(1201, 0, new[] { new Rectangle(0, 0, 32, 32) }, false, false));
+                var capacitor = new SP_XenoidCarrierSphereCapacitor();
+                Tile angle = TileHandler.GetNewTileByID(1201);
+                angle.Flipped = true;
+                // Up and right, drawn mirrored, is up and left; turned a quarter more, right and up.
+                Assert.Equal(new[] { TileNeighbor.Top, TileNeighbor.Left }, capacitor.GetConnectedTileDirections(angle));
+                angle.RotByte = 1;
+                Assert.Equal(new[] { TileNeighbor.Right, TileNeighbor.Top }, capacitor.GetConnectedTileDirections(angle));
             });
         }
     }

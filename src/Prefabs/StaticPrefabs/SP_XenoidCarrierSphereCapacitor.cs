@@ -620,9 +620,9 @@ namespace SignsOfLife.Prefabs.StaticPrefabs
         }
 
         /// <summary>
-        /// Rotation is applied before the flip. Swapping the order changes the result for odd
-        /// rotations; for example, Top rotated once and then flipped gives Left, while flipped
-        /// first and then rotated it gives Right.
+        /// The flip is applied before rotation, as SpriteBatch mirrors the sprite and then turns it.
+        /// Swapping the order changes the result for odd rotations; for example, Top rotated once
+        /// and then flipped gives Left, while flipped first and then rotated it gives Right.
         /// </summary>
         public List<TileNeighbor> RotateAndFlipSides(List<TileNeighbor> defaultBoxSides, bool flipped, int rotByte)
         {
@@ -634,8 +634,8 @@ namespace SignsOfLife.Prefabs.StaticPrefabs
 
                 if (flipped)
                 {
-                    //first rotate then flip
-                    side = FlipSide(side);
+                    //first flip then rotate, as the sprite is drawn
+                    side = RotateSide(FlipSide(boxSide), rotByte);
 
 
                 }
@@ -684,8 +684,8 @@ namespace SignsOfLife.Prefabs.StaticPrefabs
         }
 
         /// <summary>
-        /// The mapping swaps both axes, Top with Bottom and Left with Right, so this is a
-        /// 180-degree turn rather than a mirror about one axis.
+        /// Mirrors horizontally, as SpriteEffects.FlipHorizontally draws the tile: Left and Right
+        /// swap, Top and Bottom stay.
         /// </summary>
         public TileNeighbor FlipSide(TileNeighbor boxSide)
         {
@@ -694,10 +694,10 @@ namespace SignsOfLife.Prefabs.StaticPrefabs
                 //flip horizontally
 
                 case TileNeighbor.Top:
-                    return TileNeighbor.Bottom;
+                    return TileNeighbor.Top;
 
                 case TileNeighbor.Bottom:
-                    return TileNeighbor.Top;
+                    return TileNeighbor.Bottom;
 
                 case TileNeighbor.Left:
                     return TileNeighbor.Right;
