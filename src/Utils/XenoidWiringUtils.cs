@@ -215,8 +215,8 @@ namespace SignsOfLife.Utils
         }
 
         /// <summary>
-        /// Rotation is applied before flipping; swapping the order gives other sides for asymmetric
-        /// shapes.
+        /// Flipping is applied before rotation, as the tile is drawn mirrored and then turned;
+        /// swapping the order gives other sides for asymmetric shapes.
         /// </summary>
         public static List<TileNeighbor> RotateAndFlipSides(List<TileNeighbor> defaultBoxSides, bool flipped, int rotByte)
         {
@@ -227,7 +227,7 @@ namespace SignsOfLife.Utils
                 var rotatedBoxSide = RotateSide(defaultBoxSide, rotByte);
 
                 if (flipped)
-                    rotatedBoxSide = FlipSide(rotatedBoxSide);
+                    rotatedBoxSide = RotateSide(FlipSide(defaultBoxSide), rotByte);
 
                 rotatedBoxSides.Add(rotatedBoxSide);
             }
@@ -260,14 +260,15 @@ namespace SignsOfLife.Utils
         }
 
         /// <summary>
-        /// Flips both axes, which is a 180-degree turn.
+        /// Mirrors horizontally, as the tile is drawn flipped: Left and Right swap, Top and Bottom
+        /// stay.
         /// </summary>
         public static TileNeighbor FlipSide(TileNeighbor boxSide)
         {
             switch (boxSide)
             {
-                case TileNeighbor.Top: return TileNeighbor.Bottom;
-                case TileNeighbor.Bottom: return TileNeighbor.Top;
+                case TileNeighbor.Top: return TileNeighbor.Top;
+                case TileNeighbor.Bottom: return TileNeighbor.Bottom;
                 case TileNeighbor.Left: return TileNeighbor.Right;
                 case TileNeighbor.Right: return TileNeighbor.Left;
                 default: return TileNeighbor.NULL;

@@ -213,6 +213,7 @@ namespace SignsOfLife.Tests
                 Assert.Equal(new[] { TileNeighbor.Top, TileNeighbor.Left }, capacitor.GetConnectedTileDirections(angle));
                 angle.RotByte = 1;
                 Assert.Equal(new[] { TileNeighbor.Right, TileNeighbor.Top }, capacitor.GetConnectedTileDirections(angle));
+                Assert.Equal(new[] { TileNeighbor.Right, TileNeighbor.Top }, SignsOfLife.Utils.XenoidWiringUtils.GetConnectedTileDirections(angle));
             });
         }
     }
