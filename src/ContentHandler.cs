@@ -510,7 +510,7 @@ namespace SignsOfLife
         {
             var contentPath = Path.IsPathRooted(path) ? path : Path.GetFullPath(Path.Combine(CONTENT_RUNTIME_BASE, path) + ".png");
             // This check runs outside getTextureLock. Two threads that both miss on the same path
-            // both reach the locked Add, and the second Add throws.
+            // both decode it; the later one takes the texture the first cached and drops its own.
             if (_textureDict.ContainsKey(contentPath))
             {
                 return _textureDict[contentPath];
@@ -549,6 +549,11 @@ namespace SignsOfLife
             var returnValue = TextureUtils.FromStream(stream);
             lock (getTextureLock)
             {
+                if (_textureDict.TryGetValue(contentPath, out Texture2D cached))
+                {
+                    returnValue.Dispose();
+                    return cached;
+                }
                 _textureDict[contentPath] = returnValue;
                 return returnValue;
             }

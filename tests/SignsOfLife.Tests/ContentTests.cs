@@ -1,5 +1,10 @@
+using System;
+using System.IO;
 using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
 using SignsOfLife.Entities;
 using SignsOfLife.Entities.HeldItems;
 using SignsOfLife.Entities.HeldItems.Guns;
@@ -136,6 +141,34 @@ namespace SignsOfLife.Tests
                     Assert.Same(w, SpaceGame._hud.getUIElementAtPoint((int)w.X + slot.Center.X, (int)w.Y + slot.Center.Y));
                     NewHUD.TouchedHUDButtonHelper(button, false);
                 }
+            });
+        }
+
+        /// <summary>A PNG whose first read waits until both loaders have missed the cache.</summary>
+        private sealed class MeetingStream : MemoryStream
+        {
+            private readonly Barrier _both;
+            private bool _met;
+            public MeetingStream(byte[] png, Barrier both) : base(png) { _both = both; }
+            private void Meet() { if (!_met) { _met = true; _both.SignalAndWait(10000); } }
+            public override int Read(byte[] buffer, int offset, int count) { Meet(); return base.Read(buffer, offset, count); }
+            public override int Read(Span<byte> buffer) { Meet(); return base.Read(buffer); }
+            public override int ReadByte() { Meet(); return base.ReadByte(); }
+        }
+
+        [Fact]
+        public void TwoThreadsLoadingOneRuntimeTextureGetTheSameOne()
+        {
+            _g.Run(() =>
+            {
+                byte[] png = File.ReadAllBytes("Content/Runtime/Base/blank.png");
+                string path = Path.Combine(_g.UserData, "twice.png");
+                var both = new Barrier(2);
+                Task<Texture2D>[] loads = Enumerable.Range(0, 2).Select(_ => Task.Run(() => ContentHandler.GetTextureRuntime(new MeetingStream(png, both), path))).ToArray();
+                // Making a texture off this thread waits for its frames.
+                _g.RunFramesUntil(() => loads.All(t => t.IsCompleted));
+                Assert.Same(loads[0].Result, loads[1].Result);
+                Assert.Same(loads[0].Result, ContentHandler.GetTextureRuntime(path));
             });
         }
     }
