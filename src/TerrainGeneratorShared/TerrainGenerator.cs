@@ -338,6 +338,7 @@ namespace TerrainGeneratorShared
             int randY = 0;
             Rectangle rect;
             Rectangle expandedRect;
+            int it = 0;
             do
             {
                 // Random.Next excludes its upper bound, so maxTileX and maxTileY themselves are
@@ -348,10 +349,15 @@ namespace TerrainGeneratorShared
                 expandedRect = rect;
                 // The candidate must clear a 30-tile margin around existing bounds, but only a
                 // 5-tile margin is recorded. Spacing between two prefabs is therefore decided by
-                // the later one's 30-tile test. Sampling repeats until a free spot is found.
+                // the later one's 30-tile test. Sampling repeats until a free spot is found or
+                // after one try per tile of the range; in the latter case the prefab stays unplaced.
                 expandedRect.Inflate(30, 30);
                 rect.Inflate(5, 5);
-            } while (IsRectOccupied(expandedRect, worldGenDetails.OccupiedBounds));
+            } while (IsRectOccupied(expandedRect, worldGenDetails.OccupiedBounds) && ++it < (maxTileX - minTileX) * (maxTileY - minTileY));
+            if (IsRectOccupied(expandedRect, worldGenDetails.OccupiedBounds))
+            {
+                return;
+            }
 
             prefabData.WorldPlacementX = randX;
             prefabData.WorldPlacementY = randY;

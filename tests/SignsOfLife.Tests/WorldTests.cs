@@ -173,6 +173,22 @@ namespace SignsOfLife.Tests
         }
 
         [Fact]
+        public void APrefabWithNoFreeSpotIsLeftUnplaced()
+        {
+            _g.Run(() =>
+            {
+                var details = new TerrainGeneratorShared.WorldGenDetails();
+                details.OccupiedBounds.Add(new Rectangle(0, 0, 100, 100));
+                var prefab = new TerrainGeneratorShared.Prefabs.PrefabPlacementData { EndPercentX = 1, EndPercentY = 1, TilePrefabData = new TerrainGeneratorShared.Prefabs.TilePrefabData { TileWidth = 10, TileHeight = 10 } };
+                MethodInfo place = typeof(TerrainGeneratorShared.TerrainGenerator).GetMethod("DeterminePrefabPlacement", BindingFlags.NonPublic | BindingFlags.Instance);
+                // Run aside so a search that never ends fails here instead of stopping the game.
+                bool finished = System.Threading.Tasks.Task.Run(() => place.Invoke(new TerrainGeneratorShared.TerrainGenerator(), new object[] { prefab, details, 100, 100 })).Wait(TimeSpan.FromSeconds(20));
+                Assert.True(finished);
+                Assert.False(prefab.DeterminedPlacement);
+            });
+        }
+
+        [Fact]
         public void ARestingCollisionParticleStaysWhereItIs()
         {
             _g.InWorld(() =>
