@@ -308,5 +308,31 @@ namespace SignsOfLife.Tests
                 Assert.Same(SpaceGame._hud._equipWindow, holder);
             });
         }
+
+        [Fact]
+        public void MapWindowGridIsClippedToTheMapArea()
+        {
+            _g.InWorld(() =>
+            {
+                GraphicsDevice device = SpaceGame.GetGraphicsDevice();
+                var map = new GUMP_Map(0, 0);
+                map.Update(new GameTime(), SpaceGame._hud);
+                var target = new RenderTarget2D(device, 512, 350);
+                Rectangle screenScissor = device.ScissorRectangle;
+                device.SetRenderTarget(target);
+                device.Clear(Color.Transparent);
+                device.ScissorRectangle = target.Bounds;
+                map.Draw(new SpriteBatch(device), null, false);
+                device.SetRenderTarget(null);
+                device.ScissorRectangle = screenScissor;
+                // The grid is 300 high, the map area 286 from Y 56: below it only the panel shows.
+                var drawn = new Color[512];
+                var panel = new Color[512];
+                target.GetData(0, new Rectangle(0, 346, 512, 1), drawn, 0, 512);
+                ContentHandler.GetTexture("Sprites/Gumps/largemap_placeholder").GetData(0, new Rectangle(0, 346, 512, 1), panel, 0, 512);
+                Assert.Equal(panel, drawn);
+                target.Dispose();
+            });
+        }
     }
 }

@@ -266,8 +266,8 @@ namespace SignsOfLife.UI.Gumps
             _holoGrid.Draw(spriteBatch, false);
 
 
-            spriteBatch.GraphicsDevice.ScissorRectangle = savedRect;
             spriteBatch.End();
+            spriteBatch.GraphicsDevice.ScissorRectangle = savedRect;
                 
         }
 
