@@ -286,22 +286,21 @@ namespace SignsOfLife.UI
         }
 
         /// <summary>
-        /// The up button calls ScrollDown and the down button calls ScrollUp, matching the sign of
-        /// the offset. Edges are exclusive.
+        /// The up button calls ScrollUp and the down button calls ScrollDown. Edges are exclusive.
         /// </summary>
         public void Pressed(float localX, float localY)
         {
             if (localX > _scrollUpButton._bounds.X && localX < _scrollUpButton._bounds.X + _scrollUpButton._bounds.Width
                             && localY > _scrollUpButton._bounds.Y && localY < _scrollUpButton._bounds.Y + _scrollUpButton._bounds.Height)
             {
-                ScrollDown();
+                ScrollUp();
             }
 
 
             if (localX > _scrollDownButton._bounds.X && localX < _scrollDownButton._bounds.X + _scrollDownButton._bounds.Width
                             && localY > _scrollDownButton._bounds.Y && localY < _scrollDownButton._bounds.Y + _scrollDownButton._bounds.Height)
             {
-                ScrollUp();
+                ScrollDown();
             }
 
         }

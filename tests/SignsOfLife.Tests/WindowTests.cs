@@ -334,5 +334,25 @@ namespace SignsOfLife.Tests
                 target.Dispose();
             });
         }
+
+        [Fact]
+        public void SpellListArrowsClickedOnceMoveTheListTheirWay()
+        {
+            _g.InWorld(() =>
+            {
+                var mnemonic = (AlienMnemonic)InventoryItemHandler.GetNewItemByItemType(InventoryItemType.ALIEN_MNEMONIC);
+                var gump = (GUMP_XeniteArtifact)mnemonic.GetContainerUI();
+                var list = new SpellPanelBox(new Rectangle(0, 0, 150, 60), new Rectangle(160, 0, 20, 20), new Rectangle(160, 60, 20, 20),
+                    new Rectangle(160, 20, 20, 40), new Rectangle(160, 20, 20, 20));
+                for (int i = 0; i < 5; i++)
+                    list.AddPanel(Spell.GetNewSpellBySpellType(SpellType.FIREBALL), gump);
+                FieldInfo offset = typeof(SpellPanelBox).GetField("_startTextTopPosY", BindingFlags.NonPublic | BindingFlags.Instance);
+                list.Update(new GameTime(), 0, 0, gump);
+                list.Pressed(170, 70);
+                Assert.Equal(-5f, (float)offset.GetValue(list));
+                list.Pressed(170, 10);
+                Assert.Equal(0f, (float)offset.GetValue(list));
+            });
+        }
     }
 }
