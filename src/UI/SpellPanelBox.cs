@@ -233,8 +233,6 @@ namespace SignsOfLife.UI
             {
                 var f = (finalClippingRectangle.Y + finalClippingRectangle.Height) - (currentClippingRectangle.Y + currentClippingRectangle.Height);
 
-                finalClippingRectangle.Y = currentClippingRectangle.Y + 98;
-
                 finalClippingRectangle.Height = finalClippingRectangle.Height - f;
             }
 

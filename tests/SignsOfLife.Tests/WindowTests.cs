@@ -354,5 +354,32 @@ namespace SignsOfLife.Tests
                 Assert.Equal(0f, (float)offset.GetValue(list));
             });
         }
+
+        [Fact]
+        public void SpellListTallerThanItsParentsClipShowsItsTopRows()
+        {
+            _g.InWorld(() =>
+            {
+                GraphicsDevice device = SpaceGame.GetGraphicsDevice();
+                var mnemonic = (AlienMnemonic)InventoryItemHandler.GetNewItemByItemType(InventoryItemType.ALIEN_MNEMONIC);
+                var list = new SpellPanelBox(new Rectangle(0, 0, 150, 100), new Rectangle(160, 0, 20, 20), new Rectangle(160, 100, 20, 20),
+                    new Rectangle(160, 20, 20, 80), new Rectangle(160, 20, 20, 20));
+                for (int i = 0; i < 5; i++)
+                    list.AddPanel(Spell.GetNewSpellBySpellType(SpellType.FIREBALL), (GUMP_XeniteArtifact)mnemonic.GetContainerUI());
+                var target = new RenderTarget2D(device, 200, 200);
+                Rectangle screenScissor = device.ScissorRectangle;
+                device.SetRenderTarget(target);
+                device.Clear(Color.Transparent);
+                // The parent clips at Y 50, halfway down the list.
+                device.ScissorRectangle = new Rectangle(0, 0, 200, 50);
+                list.Draw(new SpriteBatch(device), Vector2.Zero);
+                device.SetRenderTarget(null);
+                device.ScissorRectangle = screenScissor;
+                var top = new Color[150 * 50];
+                target.GetData(0, new Rectangle(0, 0, 150, 50), top, 0, top.Length);
+                Assert.Contains(top, c => c.A > 0);
+                target.Dispose();
+            });
+        }
     }
 }
