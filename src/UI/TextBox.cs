@@ -351,16 +351,15 @@ namespace SignsOfLife.UI
 
         public void Pressed(float localX, float localY)
         {
-            // Strict bounds, so clicks exactly on an edge miss. ScrollDown is called for the up
-            // button, because a smaller offset moves the text the other way.
+            // Strict bounds, so clicks exactly on an edge miss.
             if (localX > _scrollUpButton._bounds.X && localX < _scrollUpButton._bounds.X + _scrollUpButton._bounds.Width && localY > _scrollUpButton._bounds.Y && localY < _scrollUpButton._bounds.Y + _scrollUpButton._bounds.Height)
             {
-                ScrollDown();
+                ScrollUp();
             }
 
             if (localX > _scrollDownButton._bounds.X && localX < _scrollDownButton._bounds.X + _scrollDownButton._bounds.Width && localY > _scrollDownButton._bounds.Y && localY < _scrollDownButton._bounds.Y + _scrollDownButton._bounds.Height)
             {
-                ScrollUp();
+                ScrollDown();
             }
         }
 

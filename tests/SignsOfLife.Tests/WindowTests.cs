@@ -381,5 +381,23 @@ namespace SignsOfLife.Tests
                 target.Dispose();
             });
         }
+
+        [Fact]
+        public void TextBoxArrowsClickedOnceMoveTheTextTheirWay()
+        {
+            _g.Run(() =>
+            {
+                var box = new TextBox(new Rectangle(0, 0, 200, 40), new Rectangle(210, 0, 20, 20), new Rectangle(210, 60, 20, 20),
+                    new Rectangle(210, 20, 20, 40), new Rectangle(210, 20, 20, 20), false);
+                for (int i = 0; i < 10; i++)
+                    box.AddChatLine("line " + i);
+                FieldInfo offset = typeof(TextBox).GetField("_startTextTopPosY", BindingFlags.NonPublic | BindingFlags.Instance);
+                box.Update(new GameTime(), 0, 0);
+                box.Pressed(220, 70);
+                Assert.Equal(-5f, (float)offset.GetValue(box));
+                box.Pressed(220, 10);
+                Assert.Equal(0f, (float)offset.GetValue(box));
+            });
+        }
     }
 }
