@@ -81,25 +81,16 @@ namespace SignsOfLife.UI
 
         public void Update(GameTime gameTime)
         {
-            // The offset advances once per line, so drift speed scales with the line count. With 3
-            // lines the effective speed is 3 × _speed.
-            int lineCount = _horizontalLineLocalStarts.Count;
-            for (int i = 0; i < lineCount; i++)
-            {
-                _offsetX += (float)(gameTime.ElapsedGameTime.TotalMilliseconds / 1000.0) * _speed;
-                // Once past one spacing, the offset becomes spacing minus offset, which is a small
-                // negative value. The pattern then continues from just before zero.
-                if (_offsetX > _spaceBetweenLines)
-                    _offsetX = _spaceBetweenLines - _offsetX;
-            }
+            // The offset advances once per frame at _speed pixels per second on both axes.
+            _offsetX += (float)(gameTime.ElapsedGameTime.TotalMilliseconds / 1000.0) * _speed;
+            // Once past one spacing, the offset becomes spacing minus offset, which is a small
+            // negative value. The pattern then continues from just before zero.
+            if (_offsetX > _spaceBetweenLines)
+                _offsetX = _spaceBetweenLines - _offsetX;
 
-            lineCount = _verticalLineLocalStarts.Count;
-            for (int i = 0; i < lineCount; i++)
-            {
-                _offsetY += (float)(gameTime.ElapsedGameTime.TotalMilliseconds / 1000.0) * _speed;
-                if (_offsetY > _spaceBetweenLines)
-                    _offsetY = _spaceBetweenLines - _offsetY;
-            }
+            _offsetY += (float)(gameTime.ElapsedGameTime.TotalMilliseconds / 1000.0) * _speed;
+            if (_offsetY > _spaceBetweenLines)
+                _offsetY = _spaceBetweenLines - _offsetY;
 
         }
 

@@ -1,3 +1,4 @@
+using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Reflection;
@@ -398,6 +399,16 @@ namespace SignsOfLife.Tests
                 box.Pressed(220, 10);
                 Assert.Equal(0f, (float)offset.GetValue(box));
             });
+        }
+
+        [Fact]
+        public void HoloGridDriftsAtItsSpeedOnBothAxesWhateverItsLineCount()
+        {
+            // 100 wide and 40 high at a spacing of 16: six lines across, two down.
+            var grid = new HoloGridSquare(0, 0, 100, 40, 16, 10, 0.1f, 1);
+            grid.Update(new GameTime(TimeSpan.Zero, TimeSpan.FromMilliseconds(100)));
+            Assert.Equal(1f, (float)typeof(HoloGridSquare).GetField("_offsetX", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(grid), 3);
+            Assert.Equal(1f, (float)typeof(HoloGridSquare).GetField("_offsetY", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(grid), 3);
         }
     }
 }
