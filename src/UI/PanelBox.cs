@@ -254,22 +254,22 @@ namespace SignsOfLife.UI
 
         /// <summary>
         /// Bounds checks are strict, so a click exactly on an edge misses. Each button calls the
-        /// scroll method opposite to what its field name suggests.
+        /// scroll method its field name suggests.
         /// </summary>
         public void Pressed(float localX, float localY)
         {
             if (localX > _scrollUpButton._bounds.X && localX < _scrollUpButton._bounds.X + _scrollUpButton._bounds.Width
             && localY > _scrollUpButton._bounds.Y && localY < _scrollUpButton._bounds.Y + _scrollUpButton._bounds.Height)
             {
-                //Scroll down button pressed
-                ScrollDown();
+                //Scroll up button pressed
+                ScrollUp();
             }
 
             if (localX > _scrollDownButton._bounds.X && localX < _scrollDownButton._bounds.X + _scrollDownButton._bounds.Width
             && localY > _scrollDownButton._bounds.Y && localY < _scrollDownButton._bounds.Y + _scrollDownButton._bounds.Height)
             {
-                //Scroll up button pressed
-                ScrollUp();
+                //Scroll down button pressed
+                ScrollDown();
             }
         }
 

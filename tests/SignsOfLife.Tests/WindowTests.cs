@@ -384,7 +384,7 @@ namespace SignsOfLife.Tests
         }
 
         [Fact]
-        public void TextBoxArrowsClickedOnceMoveTheTextTheirWay()
+        public void ScrollArrowsClickedOnceMoveTheTextTheirWay()
         {
             _g.Run(() =>
             {
@@ -398,6 +398,18 @@ namespace SignsOfLife.Tests
                 Assert.Equal(-5f, (float)offset.GetValue(box));
                 box.Pressed(220, 10);
                 Assert.Equal(0f, (float)offset.GetValue(box));
+
+                // The settings menu's list of rows has the same two arrows.
+                var rows = new PanelBox(new Rectangle(0, 0, 200, 100), new Rectangle(210, 0, 20, 20), new Rectangle(210, 100, 20, 20),
+                    new Rectangle(210, 20, 20, 80), new Rectangle(210, 20, 20, 20)) { PanelWidth = 190, PanelHeight = 40 };
+                for (int i = 0; i < 5; i++)
+                    rows.AddPanel(ContentHandler.SpriteFont, "row " + i, new SignsOfLife.UI.Menus.OptionBox(Vector2.Zero, 95, 40, "row " + i));
+                offset = typeof(PanelBox).GetField("_startTextTopPosY", BindingFlags.NonPublic | BindingFlags.Instance);
+                rows.Update(new GameTime(), 0, 0, Vector2.Zero);
+                rows.Pressed(220, 110);
+                Assert.Equal(-5f, (float)offset.GetValue(rows));
+                rows.Pressed(220, 10);
+                Assert.Equal(0f, (float)offset.GetValue(rows));
             });
         }
 
