@@ -849,6 +849,7 @@ namespace SignsOfLife.Entities
                     (item as ArmorItem).equipPlayer(_playerEntity, false);
                 if (item is Shield)
                     Shield = item as Shield;
+                CalculateEffects = true;
             }
             else
                 UnequipSlot(equipSlot);
@@ -865,6 +866,7 @@ namespace SignsOfLife.Entities
                     (item as ArmorItem).equipPlayer(_playerEntity, false);
                 if (item is Shield)
                     Shield = item as Shield;
+                CalculateEffects = true;
             }
             else
                 UnequipSlot(equipSlot);
