@@ -127,17 +127,16 @@ namespace SignsOfLife.Entities {
             invItemTypesToRemove.Add(InventoryItemHandler.GetNewInventoryItemTypeByUUID("sol.power_core"));
 
             foreach (InventoryItemType invItemType in invItemTypesToRemove) {
-                // RecursivelyRemoveMatching is asked for up to 100 of each type, and the shortfall
-                // (100 minus the number removed) is added to numComposites. For example, if the
-                // player carries 3 picks, 97 is added, so each listed type adds at least 0 and at
-                // most 100 to the scrap count.
+                // RecursivelyRemoveMatching is asked for up to 100 of each type, and the number
+                // removed is added to numComposites. For example, if the player carries 3 picks,
+                // 3 is added, so each listed type adds at least 0 and at most 100 to the scrap count.
                 int numRemoved = GetInventory().RecursivelyRemoveMatching(invItemType, 100);
-                int numSpawned = 100 - numRemoved;
+                int numSpawned = numRemoved;
                 numComposites += numSpawned;
             }
 
             // One CompositeScrap is added per count, which includes equipped suit pieces removed
-            // above plus the per-type shortfall from the inventory pass. Each item goes to
+            // above plus the items removed in the inventory pass. Each item goes to
             // SpaceGame._playerEntity's inventory rather than this entity's.
             for (int i = 0; i < numComposites; i++) {
                 InventoryItem item = new CompositeScrap();
