@@ -11,8 +11,7 @@ namespace SignsOfLife.Entities.StatusEffects
         protected override void ApplyEffect(GameTime gameTime)
         {
             base.ApplyEffect(gameTime);
-            // This calls MovementStaminaCost, the same helper the movement cost effect uses.
-            MovementStaminaCost(AffectedLivingEntity, Intensity);
+            MeleeStaminaCost(AffectedLivingEntity, Intensity);
         }
     }
 }
