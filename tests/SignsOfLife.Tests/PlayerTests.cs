@@ -5,6 +5,7 @@ using SignsOfLife.Entities;
 using SignsOfLife.Entities.Items;
 using SignsOfLife.Entities.Items.Armor;
 using SignsOfLife.Entities.Player;
+using SignsOfLife.Entities.StatusEffects;
 using SignsOfLife.Entities.Vehicles;
 using SignsOfLife.IO;
 using SignsOfLife.Maps;
@@ -302,6 +303,37 @@ namespace SignsOfLife.Tests
                 Assert.True(started);
                 Assert.True(energy > 0);
                 Assert.False(thrusting);
+            });
+        }
+
+        [Fact]
+        public void SmashTurnsOnlyTheCarriedSuitPiecesIntoScrap()
+        {
+            _g.InWorld(() =>
+            {
+                PlayerEntity p = SpaceGame._playerEntity;
+                p.GetInventory().ClearContentsSafe();
+                for (int i = 0; i < 2; i++)
+                    p.GetInventory().AddItemAutoStackRandom(InventoryItemHandler.GetNewItemByItemType(InventoryItemType.HEPHAESTUS_MINING_SUIT_HELMET));
+                CommandHandler.HandleCommand("/smash");
+                Assert.Equal(2, p.GetInventory().CountMatchingItemType(InventoryItemType.COMPOSITE_SCRAP));
+                _g.RunFramesUntil(() => !p.Dying);
+            });
+        }
+
+        [Fact]
+        public void AMeleeStaminaCostEffectChangesTheMeleeCostNotTheMovementCost()
+        {
+            _g.InWorld(() =>
+            {
+                PlayerEntity p = SpaceGame._playerEntity;
+                StatusEffect effect = StatusEffect.GetStatusEffectByType(StatusEffectType.MELEE_STAMINA_COST, p, 60000f, -0.5f, false);
+                p.AddStatusEffect(effect);
+                int n = 0;
+                _g.RunFramesUntil(() => ++n > 2);
+                effect.IsDead = true;
+                Assert.Equal(0.5f, p.LivingEntityStatusEffects.MeleeStaminaCostPercent, 3);
+                Assert.Equal(1f, p.LivingEntityStatusEffects.MovementStaminaCostPercent, 3);
             });
         }
     }
