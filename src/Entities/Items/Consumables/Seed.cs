@@ -363,7 +363,8 @@ namespace SignsOfLife.Entities.Items.Consumables
                     if(collidedSide == BoxSide.BOTTOM)
                     {
                         //Possibly planted territory...
-                        IntPoint curTileLoc = Map.GetTileLocAtPoint(X + Width / 2, Y + Height + 3);
+                        // The row is the one hit: the seed is moved onto it only after this call.
+                        IntPoint curTileLoc = new IntPoint(Map.GetTileLocAtPoint(X + Width / 2, Y).X, collidedTileLoc.Y);
 
                         // Tiles on the map edge, row 0 and column 0 included, never take a seed.
                         if(curTileLoc.X <= 0 || curTileLoc.X >= _map.GetNumCols() || curTileLoc.Y <= 0 || curTileLoc.Y >= _map.GetNumRows())
