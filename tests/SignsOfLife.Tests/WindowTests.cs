@@ -337,36 +337,12 @@ namespace SignsOfLife.Tests
         }
 
         [Fact]
-        public void SpellListArrowsClickedOnceMoveTheListTheirWay()
-        {
-            _g.InWorld(() =>
-            {
-                var mnemonic = (AlienMnemonic)InventoryItemHandler.GetNewItemByItemType(InventoryItemType.ALIEN_MNEMONIC);
-                var gump = (GUMP_XeniteArtifact)mnemonic.GetContainerUI();
-                var list = new SpellPanelBox(new Rectangle(0, 0, 150, 60), new Rectangle(160, 0, 20, 20), new Rectangle(160, 60, 20, 20),
-                    new Rectangle(160, 20, 20, 40), new Rectangle(160, 20, 20, 20));
-                for (int i = 0; i < 5; i++)
-                    list.AddPanel(Spell.GetNewSpellBySpellType(SpellType.FIREBALL), gump);
-                FieldInfo offset = typeof(SpellPanelBox).GetField("_startTextTopPosY", BindingFlags.NonPublic | BindingFlags.Instance);
-                list.Update(new GameTime(), 0, 0, gump);
-                list.Pressed(170, 70);
-                Assert.Equal(-5f, (float)offset.GetValue(list));
-                list.Pressed(170, 10);
-                Assert.Equal(0f, (float)offset.GetValue(list));
-            });
-        }
-
-        [Fact]
         public void SpellListTallerThanItsParentsClipShowsItsTopRows()
         {
             _g.InWorld(() =>
             {
                 GraphicsDevice device = SpaceGame.GetGraphicsDevice();
-                var mnemonic = (AlienMnemonic)InventoryItemHandler.GetNewItemByItemType(InventoryItemType.ALIEN_MNEMONIC);
-                var list = new SpellPanelBox(new Rectangle(0, 0, 150, 100), new Rectangle(160, 0, 20, 20), new Rectangle(160, 100, 20, 20),
-                    new Rectangle(160, 20, 20, 80), new Rectangle(160, 20, 20, 20));
-                for (int i = 0; i < 5; i++)
-                    list.AddPanel(Spell.GetNewSpellBySpellType(SpellType.FIREBALL), (GUMP_XeniteArtifact)mnemonic.GetContainerUI());
+                SpellPanelBox list = FireballList(100, out _);
                 var target = new RenderTarget2D(device, 200, 200);
                 Rectangle screenScissor = device.ScissorRectangle;
                 device.SetRenderTarget(target);
@@ -386,31 +362,50 @@ namespace SignsOfLife.Tests
         [Fact]
         public void ScrollArrowsClickedOnceMoveTheTextTheirWay()
         {
-            _g.Run(() =>
+            _g.InWorld(() =>
             {
                 var box = new TextBox(new Rectangle(0, 0, 200, 40), new Rectangle(210, 0, 20, 20), new Rectangle(210, 60, 20, 20),
                     new Rectangle(210, 20, 20, 40), new Rectangle(210, 20, 20, 20), false);
                 for (int i = 0; i < 10; i++)
                     box.AddChatLine("line " + i);
-                FieldInfo offset = typeof(TextBox).GetField("_startTextTopPosY", BindingFlags.NonPublic | BindingFlags.Instance);
                 box.Update(new GameTime(), 0, 0);
-                box.Pressed(220, 70);
-                Assert.Equal(-5f, (float)offset.GetValue(box));
-                box.Pressed(220, 10);
-                Assert.Equal(0f, (float)offset.GetValue(box));
+                DownThenUp(box, box.Pressed, 220, 70);
 
                 // The settings menu's list of rows has the same two arrows.
                 var rows = new PanelBox(new Rectangle(0, 0, 200, 100), new Rectangle(210, 0, 20, 20), new Rectangle(210, 100, 20, 20),
                     new Rectangle(210, 20, 20, 80), new Rectangle(210, 20, 20, 20)) { PanelWidth = 190, PanelHeight = 40 };
                 for (int i = 0; i < 5; i++)
                     rows.AddPanel(ContentHandler.SpriteFont, "row " + i, new SignsOfLife.UI.Menus.OptionBox(Vector2.Zero, 95, 40, "row " + i));
-                offset = typeof(PanelBox).GetField("_startTextTopPosY", BindingFlags.NonPublic | BindingFlags.Instance);
                 rows.Update(new GameTime(), 0, 0, Vector2.Zero);
-                rows.Pressed(220, 110);
-                Assert.Equal(-5f, (float)offset.GetValue(rows));
-                rows.Pressed(220, 10);
-                Assert.Equal(0f, (float)offset.GetValue(rows));
+                DownThenUp(rows, rows.Pressed, 220, 110);
+
+                // So has a spell list.
+                SpellPanelBox list = FireballList(60, out GUMP_XeniteArtifact gump);
+                list.Update(new GameTime(), 0, 0, gump);
+                DownThenUp(list, list.Pressed, 170, 70);
             });
+        }
+
+        /// <summary>A click on the down arrow moves the content up 5; one on the up arrow brings it back.</summary>
+        private static void DownThenUp(object box, System.Action<float, float> pressed, float arrowX, float downArrowY)
+        {
+            FieldInfo offset = box.GetType().GetField("_startTextTopPosY", BindingFlags.NonPublic | BindingFlags.Instance);
+            pressed(arrowX, downArrowY);
+            Assert.Equal(-5f, (float)offset.GetValue(box));
+            pressed(arrowX, 10);
+            Assert.Equal(0f, (float)offset.GetValue(box));
+        }
+
+        /// <summary>A 150 wide spell list of the given height holding five fireballs, as an alien mnemonic's window shows it.</summary>
+        private static SpellPanelBox FireballList(int height, out GUMP_XeniteArtifact gump)
+        {
+            var mnemonic = (AlienMnemonic)InventoryItemHandler.GetNewItemByItemType(InventoryItemType.ALIEN_MNEMONIC);
+            gump = (GUMP_XeniteArtifact)mnemonic.GetContainerUI();
+            var list = new SpellPanelBox(new Rectangle(0, 0, 150, height), new Rectangle(160, 0, 20, 20), new Rectangle(160, height, 20, 20),
+                new Rectangle(160, 20, 20, height - 20), new Rectangle(160, 20, 20, 20));
+            for (int i = 0; i < 5; i++)
+                list.AddPanel(Spell.GetNewSpellBySpellType(SpellType.FIREBALL), gump);
+            return list;
         }
 
         [Fact]
